@@ -1,0 +1,16 @@
+using UnityEngine;
+using UnityEngine.Events;
+
+using Norvelia.Core.Shared.Utilities;
+
+using TorlaNex.AppUtilities;
+using TorlaNex.MightAndMayhem.Client.Unity.Assets;
+
+public enum Alignment
+{
+    /// <summary>
+    /// Text alignment choice for dynamic bitmap font rendering.
+    /// </summary>
+    LEFT,
+    RIGHT
+}

@@ -1,0 +1,77 @@
+using System.Collections.Generic;
+using TorlaNex.MightAndMayhem.Client.Models;
+using TorlaNex.MightAndMayhem.Client.Models.BattleSystem;
+using UnityEngine;
+using UnityEngine.UI;
+
+/// <summary>
+/// Manage the state of the BattleAbilityEffect_Sleep data object
+/// </summary>
+public class BattleAbilityEffect_Sleep : BattleAbilityEffect
+{
+	/// <summary>
+	/// stores the targets affected
+	/// </summary>
+	List<CharacterManager> targets = new List<CharacterManager>();
+
+	/// <summary>
+	/// create the BattleAbilityEffect_Sleep object
+	/// </summary>
+	public BattleAbilityEffect_Sleep()
+	{
+	}
+
+	/// <summary>
+	/// attach the instance to the ability and initialize
+	/// </summary>
+	/// <param name="ability">the link to the parent BattleAbility</param>
+	/// <param name="data">the root data for this object</param>
+	public override void Init(BattleAbility ability, TorlaNex.MightAndMayhem.Client.Data.AbilityEffect data)
+	{
+		base.Init(ability, data);
+		BattleEvents.OnVisualImpact += OnVisualImpact;
+	}
+
+	/// <summary>
+	/// remove the old instance
+	/// </summary>
+	public override void Remove()
+	{
+		base.Remove();
+		BattleEvents.OnVisualImpact -= OnVisualImpact;
+	}
+
+	/// <summary>
+	/// custom logic of the BattleAbilityEffect object for the specified target
+	/// </summary>
+	/// <param name="target">the target of the Effect</param>
+	public override void ExecuteLogic(CharacterManager target)
+	{
+		base.ExecuteLogic(target);
+
+		//dont let the same target be hit mutiple times
+		if (targets.Contains(target)) return;
+		// Each target is queued once and put to sleep at this ability's visual impact.
+		targets.Add(target);
+	}
+
+	/// <summary>
+	/// check for the visual impact of the attack
+	/// </summary>
+	/// <param name="ability">the ability being hit by</param>
+	/// <param name="target">the target this function originated from</param>
+	private void OnVisualImpact(BattleAbility ability, CharacterManager target)
+	{
+		if (SourceAbility == null) return;
+		if (SourceAbility != ability) return;
+		if (targets.Count == 0) return;
+
+		foreach (CharacterManager character in targets)
+		{
+			if (character == null) continue;
+			// BaseValue is truncated to an int for the sleep duration value.
+			character.ApplyEffect(this, EffectTypes.Sleep, 5122, (int)BaseValue, 0f, true);
+		}
+		targets.Clear();
+	}
+}

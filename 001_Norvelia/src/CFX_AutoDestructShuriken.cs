@@ -1,0 +1,25 @@
+using System.Collections;
+using UnityEngine;
+
+[RequireComponent(typeof (ParticleSystem))]
+public class CFX_AutoDestructShuriken : MonoBehaviour {
+	public bool OnlyDeactivate;
+
+	void OnEnable() {
+		StartCoroutine(CheckIfAlive());
+	}
+
+	/// <summary>
+	/// Polls every half second, including children, and destroys the object once no particles
+	/// remain.
+	/// </summary>
+	IEnumerator CheckIfAlive () {
+		while(true) {
+			yield return new WaitForSeconds(0.5f);
+			if(!GetComponent<ParticleSystem>().IsAlive(true)) {
+				Destroy(gameObject);
+				break;
+			}
+		}
+	}
+}

@@ -1,0 +1,6 @@
+/// <summary>
+/// OffBoost adds nothing to the base StatusEffect behaviour.
+/// </summary>
+public class StatusEffect_OffBoost : StatusEffect
+{
+}

@@ -1,0 +1,107 @@
+using System;
+using UnityEngine;
+using TorlaNex.MightAndMayhem.Client.Models.BattleSystem;
+
+/// <summary>
+/// Same countdown as Reanimate, but the revived health follows how healthy the rest of the team is.
+/// </summary>
+public class StatusEffect_RegrowHead : StatusEffect
+{
+	public StatusEffect_RegrowHead()
+	{
+	}
+
+	public override void Init()
+	{
+		base.Init();
+		BattleEvents.OnRoundEndIn += new Action<int>(this.OnRoundEndIn);
+		BattleEvents.OnStatusEffectAdded += new BattleEvents.StatusEffectApplicationRequest(this.OnStatusEffectAdded);
+		BattleEvents.OnCharacterRevived += new Action<CharacterManager>(this.OnCharacterRevived);
+	}
+
+	public override void Remove()
+	{
+		base.Remove();
+		BattleEvents.OnRoundEndIn -= new Action<int>(this.OnRoundEndIn);
+		BattleEvents.OnStatusEffectAdded -= new BattleEvents.StatusEffectApplicationRequest(this.OnStatusEffectAdded);
+		BattleEvents.OnCharacterRevived -= new Action<CharacterManager>(this.OnCharacterRevived);
+	}
+
+	protected override string IconId()
+	{
+		return "iS11";
+	}
+
+	private void OnRoundEndIn(int activeTeamId)
+	{
+		base.Stacks--;
+		bool flag = base.Stacks > 0;
+		if (flag)
+		{
+			return;
+		}
+		bool flag2 = base.TargetCharacter == null;
+		if (flag2)
+		{
+			return;
+		}
+		float num = 0f;
+		float num2 = 0f;
+		foreach (BattleCharacterModel battleCharacterModel in base.TargetCharacter.CachedAccount.Team.Characters)
+		{
+			// Only active characters that are still alive count toward the average.
+			bool flag3 = !battleCharacterModel.IsActive || battleCharacterModel.IsDead;
+			if (!flag3)
+			{
+				num += 1f;
+				num2 += battleCharacterModel.CurrentHealthRatio;
+			}
+		}
+		// With no living active teammate, nothing is revived and the effect stays with Stacks at
+		// zero or below.
+		bool flag4 = num <= 0f;
+		if (!flag4)
+		{
+			// Average health ratio, e.g. 0.8 and 0.4 give 0.6, so a bearer with 1000 max health
+			// returns with 600.
+			float num3 = num2 / num;
+			bool flag5 = base.TargetCharacter.ApplyRevive(null, (float)base.TargetCharacter.CachedCharacter.Health * num3, 1.33f, true);
+			if (flag5)
+			{
+				BattleManager.LoadFX("RegrowHead", base.TargetCharacter.GetWorldObject(), "b_Origin", string.Empty);
+			}
+		}
+	}
+
+	private void OnStatusEffectAdded(BattleStatusEffectModel model, ref bool cancelApplication)
+	{
+		bool flag = model.Type != this.Data.Type;
+		if (flag)
+		{
+			return;
+		}
+		bool flag2 = model.Target != this.Data.Target;
+		if (flag2)
+		{
+			return;
+		}
+		cancelApplication = true;
+		// Repeat applications keep the smaller remaining count.
+		base.Stacks = Math.Min(model.Stacks, base.Stacks);
+	}
+
+	private void OnCharacterRevived(CharacterManager character)
+	{
+		bool flag = base.TargetCharacter == null;
+		if (flag)
+		{
+			return;
+		}
+		bool flag2 = base.TargetCharacter != character;
+		if (flag2)
+		{
+			return;
+		}
+		base.TargetCharacter.RemoveEffect(this);
+	}
+}

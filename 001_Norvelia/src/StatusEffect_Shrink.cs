@@ -1,0 +1,160 @@
+using System;
+using UnityEngine;
+using TorlaNex.MightAndMayhem.Client.Models.BattleSystem;
+
+/// <summary>
+/// Lowers PowerMod by the floor of Potency and scales the model to 0.75 while active. Remove
+/// restores both.
+/// </summary>
+public class StatusEffect_Shrink : global::StatusEffect
+{
+	private Shrinker shrinker;
+
+	public StatusEffect_Shrink()
+	{
+	}
+
+	public override void Init()
+	{
+		base.Init();
+		BattleEvents.OnBattleStartIn += new Action(this.OnBattleStartIn);
+		BattleEvents.OnRoundEndIn += new Action<int>(this.OnRoundEndIn);
+		BattleEvents.OnStatusEffectAdded += new BattleEvents.StatusEffectApplicationRequest(this.OnStatusEffectAdded);
+		BattleEvents.OnCharacterDefeated += new Action<CharacterManager, BattleAbilityEffect>(this.OnCharacterDefeated);
+		BattleEvents.OnCharacterLoaded += new Action<CharacterManager>(this.OnCharacterLoaded);
+	}
+
+	public override void Activate()
+	{
+		base.Activate();
+		// Set before the null check, so it is true even when no target exists.
+		this.happened = true;
+		bool flag = base.TargetCharacter == null;
+		if (!flag)
+		{
+			base.TargetCharacter.CachedCharacter.PowerMod -= Mathf.FloorToInt(this.Data.Potency);
+			this.LoadFX();
+		}
+	}
+
+	public override void Remove()
+	{
+		base.Remove();
+		BattleEvents.OnBattleStartIn -= new Action(this.OnBattleStartIn);
+		BattleEvents.OnRoundEndIn -= new Action<int>(this.OnRoundEndIn);
+		BattleEvents.OnStatusEffectAdded -= new BattleEvents.StatusEffectApplicationRequest(this.OnStatusEffectAdded);
+		BattleEvents.OnCharacterDefeated -= new Action<CharacterManager, BattleAbilityEffect>(this.OnCharacterDefeated);
+		BattleEvents.OnCharacterLoaded -= new Action<CharacterManager>(this.OnCharacterLoaded);
+		GameObject worldObject = (base.TargetCharacter != null) ? base.TargetCharacter.GetWorldObject() : null;
+		bool flag = worldObject != null;
+		if (flag)
+		{
+			Transform transform = worldObject.transform;
+			// Undoes one 0.75 scale. LoadFX also runs on battle start and on character load, and
+			// each run multiplies again, so the scale only returns to normal when LoadFX ran
+			// exactly once on the current model.
+			transform.localScale /= 0.75f;
+			GameObject original = (GameObject)Resources.Load("Cinematic/Prefabs/Voodoo_Bang");
+			UnityEngine.Object.Instantiate<GameObject>(original, worldObject.transform.position, original.transform.rotation);
+		}
+		bool flag2 = base.TargetCharacter == null;
+		if (!flag2)
+		{
+			// Must add back exactly what Activate took away. Both use floor of Data.Potency, so
+			// Potency must not change while the effect is active.
+			base.TargetCharacter.CachedCharacter.PowerMod += Mathf.FloorToInt(this.Data.Potency);
+		}
+	}
+
+	protected override string IconId()
+	{
+		return "iS26";
+	}
+
+	private void OnBattleStartIn()
+	{
+		bool hasActivated = this.Data.HasActivated;
+		if (!hasActivated)
+		{
+			return;
+		}
+		this.LoadFX();
+	}
+
+	private void OnRoundEndIn(int activeTeamId)
+	{
+		// Counts down on every round end. The effect is removed when Stacks reaches zero.
+		base.Stacks--;
+		bool flag = base.Stacks > 0;
+		if (flag)
+		{
+			return;
+		}
+		bool flag2 = base.TargetCharacter == null;
+		if (!flag2)
+		{
+			base.TargetCharacter.RemoveEffect(this);
+		}
+	}
+
+	private void OnStatusEffectAdded(BattleStatusEffectModel model, ref bool cancelApplication)
+	{
+		bool flag = model.Type != this.Data.Type;
+		if (!flag)
+		{
+			bool flag2 = model.Target != this.Data.Target;
+			if (!flag2)
+			{
+				// Repeat applications extend the duration to the larger count. Power is not
+				// reduced a second time.
+				base.Stacks = Math.Max(model.Stacks, base.Stacks);
+				cancelApplication = true;
+			}
+		}
+	}
+
+	private void OnCharacterDefeated(CharacterManager character, BattleAbilityEffect source)
+	{
+		bool flag = base.TargetCharacter == null;
+		if (!flag)
+		{
+			bool flag2 = base.TargetCharacter != character;
+			if (!flag2)
+			{
+				base.TargetCharacter.RemoveEffect(this);
+			}
+		}
+	}
+
+	private void OnCharacterLoaded(CharacterManager character)
+	{
+		bool flag = base.TargetCharacter == null;
+		if (!flag)
+		{
+			bool flag2 = base.TargetCharacter != character;
+			if (!flag2)
+			{
+				this.LoadFX();
+			}
+		}
+	}
+
+	private void LoadFX()
+	{
+		bool flag = base.TargetCharacter == null;
+		if (!flag)
+		{
+			GameObject worldObject = base.TargetCharacter.GetWorldObject();
+			bool flag2 = worldObject == null;
+			if (!flag2)
+			{
+				Transform transform = worldObject.transform;
+				// Multiplies the current scale instead of setting it, so every call shrinks the
+				// model further.
+				transform.localScale *= 0.75f;
+				GameObject original = (GameObject)Resources.Load("Cinematic/Prefabs/Voodoo_Bang");
+				UnityEngine.Object.Instantiate<GameObject>(original, worldObject.transform.position, original.transform.rotation);
+			}
+		}
+	}
+}

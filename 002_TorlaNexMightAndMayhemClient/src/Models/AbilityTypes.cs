@@ -1,0 +1,11 @@
+namespace TorlaNex.MightAndMayhem.Client.Models
+{
+    public enum AbilityTypes
+    {
+        /// <summary>
+        /// Active is 1 and Passive is 2. The value 0 names no type.
+        /// </summary>
+        Active = 1,
+        Passive
+    }
+}

@@ -1,0 +1,291 @@
+namespace TorlaNex.MightAndMayhem.Client.Models
+{
+    /// <summary>
+    /// These numbers are the request codes. Implicit members take the previous value plus one, so
+    /// inserting a member mid-block shifts every later code in that block.
+    /// </summary>
+    public enum GameClientOps : int
+    {
+        //== SYSTEM OPERATIONS (0x0000 - 0x00FF) ==================================
+        ReloadAccountData = 0x1,
+        /// <summary>
+        /// System codes start at 1, so GameValidation is 0x2 and RegisterIOSPushToken is 0x8.
+        /// </summary>
+        GameValidation,
+        LoadGameMetadata,
+        AuthenticateUser,
+        RegisterUser,
+        RegisterDevice,
+        LogClientError,
+        RegisterIOSPushToken,
+
+        //== ACCOUNT OPERATIONS (0x0100 - 0x01FF) =================================
+        SetSessionID = 0x100,
+        /// <summary>
+        /// Counting on from 0x100 makes UpdateEUAgreements 0x125, still inside this block's range.
+        /// </summary>
+        GetSystemAnnouncement,
+        GetSystemMailbox,
+        MarkSystemMessageRead,
+        OpenSystemMessage,
+        SetDisplayName,
+        ChangeEmail,
+        ConnectToFaceBook,
+        Logout,
+        RequestAdBanner,
+        ActivateTitle,
+        AccountHeartbeat,
+        AddOrUpdateProfileItem,
+        DeleteProfileItem,
+        ActivateBattleFlag,
+        MapChestOpened,
+        RequestDailyReward,
+        RequestDailyQuests,
+        RequestDailyQuestReward,
+        RegisterDialogueCompleted,
+        ResetPassword,
+        ChangePassword,
+        RequestArenaQuestReward,
+        RequestCycleDailyQuest,
+        RequestStartDailyQuest,
+        RequestUnlockDailyQuestSlot,
+        RequestPendingAccountRewards,
+        RedeemAccountReward,
+        RedeemAllAccountRewards,
+        RedeemFacebookGems,
+        RequestCollectGoldFromGoldmine,
+        RequestArenaTournamentReward,
+        RequestArenaTournamentSeasonReward,
+        RequestDailyRewardReroll,
+        RequestRedeemPromoCode,
+        RequestAdReward,
+        CampaignChestOpened,
+        UpdateEUAgreements,
+
+        //== UTILITY OPERATIONS (0x0300 - 0x03FF) =================================
+        GetLocalAnalytics = 0x301,
+        /// <summary>
+        /// These values are explicit, so the skipped 0x304 matches no member.
+        /// </summary>
+        GetLocalAnalyticByID = 0x302,
+        PostLocalAnalytic = 0x303,
+        GetAchievementReward = 0x305,
+
+        //== BARRACKS OPERATIONS (0x0400 - 0x04FF) ================================
+        BoostFighter = 0x401,
+        TrainFighter = 0x402,
+        EarlyPurchaseCharacter = 0x403,
+        SpecialPurchaseCharacter = 0x405,
+        UpgradeCharacter = 0x407,
+        DestroyCharacter = 0x409,
+        DeployCharacters = 0x40A,
+        RequestExternalBarracks = 0x40B,
+        PurchaseCharacter = 0x40C,
+        FinishTraining = 0x40E,
+        PurchaseCastleUpgrade = 0x410,
+        PurchaseBattleBoost,
+        PurchaseBattleFlag,
+        FinishCastleUpgrade,
+        RequestStartingCharacters,
+        SetActiveSkinPackage,
+        PurchaseSkinPackage,
+        PurchaseCharacterCrate,
+
+        //== BATTLEMAP OPERATIONS (0x0500 - 0x05FF) ===============================
+        StartMission = 0x502,
+
+        //== PURCHASE OPERATIONS (0x0600 - 0x06FF) ================================
+        CurrencyTransaction = 0x601,
+        PurchaseCompleted,
+        PurchaseGold,
+        BeginPurchase,
+        VerifyGooglePurchase,
+        VerifyApplePurchase,
+        PurchaseShopBundle,
+        VerifyAmazonPurchase,
+        VerifyEditorPurchase,
+        VerifyFacebookPurchase,
+        ProcessSteamPurchase,
+        VerifySteamPurchase,
+
+        //== TUTORIAL OPERATIONS (0x0700 - 0x07FF) ================================
+        SetTutorialProgress = 0x700,
+        SetContextualTutorialCompleted,
+        ResetContextualTutorials,
+        SetStartingCharacters,
+
+        //== TOURNAMENT OPERATIONS (0x0800 - 0x08FF) ==============================
+        GetLeaderboardData = 0x0801,
+        GetTournamentInfo = 0x0803,
+
+        //== CHAT OPERATIONS (0x0900 - 0x09FF) ====================================
+        GetChatLog = 0x901,
+        SendChatMessage,
+        GetChatInbox,
+        SendPrivateMessage,
+        MarkPrivateMessageRead,
+        SendFriendRequest,
+        ReportAbuse,
+        RemoveFriend,
+        GetFriendList,
+        AcceptFriendRequest,
+        RejectFriendRequest,
+        CancelFriendRequest,
+        StopIgnoringPlayer,
+        PostSocialFriendList,
+        IgnorePlayer,
+        DeletePrivateMessage,
+        SendGiftChest,
+        RedeemDailyGift,
+        RedeemAllDailyGifts,
+        RequestPendingDailyGifts,
+        ReferAFriendSubmitted,
+        ReferAFriendSubmissionConfirmed,
+        SendAdminChest,
+
+        //== BATTLE OPERATIONS (0x0A00 - 0x0AFF) =================================
+        StartSandboxBattle = 0x0A00,
+        LogBattleResults = 0x0A01,
+        GetBattleResults = 0x0A02,
+        QueueForMatch = 0x0A03,
+        UseBattleAbility = 0x0A04,
+        DequeueForMatch = 0x0A05,
+        RequestEndRound = 0x0A06,
+        ForfeitBattle = 0x0A07,
+        UseBattleBoost = 0x0A08,
+        PlayerReady = 0x0A09,
+        RequestDuel = 0x0A0A,
+        AcceptDuel = 0x0A0B,
+        RejectDuel = 0x0A0C,
+        DuelPlayerReady = 0x0A0D,
+        PlayerAbilityAnimationCompleted = 0x0A0E,
+        CancelDuel = 0x0A0F,
+        DisplayEmote = 0x0A10,
+        PlayerTurnCompleted = 0x0A11,
+        PlayerRoundCompleted = 0x0A12,
+        PlayerCharacterDefeated = 0x0A13,
+        PlayerCharacterRevived = 0x0A14,
+        QueueForDraftMatch = 0x0A15,
+        DequeueForDraftMatch = 0x0A16,
+        StartHordeBattle = 0x0A17,
+        StartRaidBattle = 0x0A18,
+        StartTutorialBattle = 0x0A19,
+        SendBattleResults = 0x0A1A,
+        SendBattleData = 0x0A1B,
+        RequestResumeSavedBattle = 0x0A1C,
+        RequestForfeitSavedBattle = 0x0A1D,
+        RequestRemoteAccountStatuses = 0x0A1E,
+        PurchaseReviveAndContinue = 0x0A1F,
+        PersistedCharacterHealthModified = 0x0A20,
+        HordeCharacterDefeated = 0x0A21,
+        CharacterChargingStarted = 0x0A22,
+        CharacterChargingEnded = 0x0A23,
+        CharacterChargingCompleted = 0x0A24,
+        RequestClientWager = 0x0A25,
+        //== ITEM OPERATIONS ======================================================
+        SellItem = 0xB00,
+        UpgradeItem,
+        FinishCraftingItem,
+        PurchaseItemCrate,
+        EquipItem,
+        SellItemAll,
+        PurchasePremiumCrate,
+        PurchasePremiumCrateBundle,
+        PurchaseTokenStandardCrate,
+        PurchaseTokenPremiumCrate,
+        UnequipItem,
+        MassSellItem,
+
+        //== WORLD EVENT OPERATIONS ===============================================
+        StartWorldEventBattle = 0x0C00,
+        StartWorldEventWave,
+        ContinueWorldEventWave,
+
+        //== ARENA TOURNAMENT =====
+        RequestEnterEliteTournament = 0x0D00,
+        RequestSubmitDraftCharacterSelection,
+        RequestSubmitDraftItemSelection,
+        RequestSubmitDraftCompleted,
+        RequestQueueForEliteTournamentBattle,
+        RequestEliteTournamentReward,
+
+        //== ALLIANCE =============================================================
+        RequestAllianceList = 0xF00,
+        RequestAllianceData,
+        RequestCreateAlliance,
+        RequestAllianceMembership,
+        RequestLeaveAlliance,
+        RequestPromoteAllianceMember,
+        RequestDemoteAllianceMember,
+        SubmitAllianceChatMessage,
+        EditAllianceAnnouncement,
+        RequestAllianceLeaderboard,
+        RequestBeginAllianceRaid,
+        RequestBeginNextAllianceRaidEncounter,
+        RequestStartAllianceRaidEncounterBattle,
+        RequestAcceptAllianceMembershipRequest,
+        RequestRejectAllianceMembershipRequest,
+        RequestAllianceGemDeposit,
+        RequestAllianceGoldDeposit,
+        RequestCancelAllianceMembershipRequest,
+        RequestKickAllianceMember,
+        RequestPurchaseAllianceBoost,
+        RequestAllianceReward,
+        RequestPurchaseAllianceUpgrade,
+        RequestResumeAllianceRaidEncounterBattle,
+        NotifyAllianceRewardClaimed,
+
+        //== LANGUAGE OPERATIONS ==================================================
+        RequestLanguageData = 0x1000,
+        SetLanguage,
+
+        //== HACK COMMAND OPERATIONS (0xFF00 - 0xFFFF) ============================
+        HackAddOrbs = 0xFF01,
+        HackAddGold,
+        HackAddGems,
+        HackAddAllCharacters,
+        HackAddCharacter,
+        HackSetTrophies,
+        HackAddItem,
+        HackCompleteMission,
+        HackCompleteQuest,
+        HackFlushAllData,
+        HackResetAccount,
+        HackSendTreasureChest,
+        HackEndBattle,
+        HackEndAllBattles,
+        HackResetDailyReward,
+        HackAddDust,
+        HackAddTokens,
+        HackDebugTime,
+        HackAddAllItems,
+        HackAddAllBattleBoosts,
+        HackAddAllBattleFlags,
+        HackAddBattleBoost,
+        HackAddBattleFlag,
+        HackResetDraft,
+        HackCreateAlliance,
+        HackJoinAllianceByName,
+        HackJoinAllianceById,
+        HackCompleteActiveRaidEncounter,
+        HackLeaveAlliance,
+        HackDisbandAllianceById,
+        HackDisbandAllAlliances,
+        HackListAlliances,
+        HackEndAllianceRaid,
+        HackSendCharacterCrate,
+        HackSendItemCrate,
+        HackCompleteCampaign,
+    }
+
+    /// <summary>
+    /// The members rise with urgency, from Background at 0 to Immediate at 3.
+    /// </summary>
+    public enum GameOpPriorities
+    {
+        Background = 0,
+        Normal,
+        High,
+        Immediate
+    }
+}
