@@ -267,7 +267,7 @@ public partial class Account
         }
 
         /// Show a Wait Screen and Start Battle
-        ModalWaitScreen.Show(Localization.GetString(Strings.PLEASE_WAIT), true);
+        ModalWaitScreen.Show(Localization.GetString(LocalizationKeys.PLEASE_WAIT), true);
         
         // The wait screen is already shown when the request goes out. This method returns true
         // once the request is sent, not when the battle actually starts.

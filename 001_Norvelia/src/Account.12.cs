@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Net.Mail;
-using MnMCharacter = TorlaNex.MightAndMayhem.Client.Character;
+using MnMCharacter = TorlaNex.MightAndMayhem.Client.Data.Character;
 using ProtoBuf;
 using UnityEngine;
 using Facebook.Unity;

@@ -398,7 +398,7 @@ public partial class Account
     //General - totals and highest
     //Total pvp wins
 	public static int Analytic_TotalPvpWins {
-		get { return Account.account.AccountStats[AccountStatistics.PvpVictories]; }
+		get { return Account.account.AccountStats[AccountStatistics.TotalPvpWins]; }
 	}
 
     //Flawless victories (count)
@@ -413,7 +413,7 @@ public partial class Account
 
     //Total pvp knockouts
     public static int Analytic_TotalPvpKnockouts {
-		get { return Account.account.AccountStats[AccountStatistics.PvpKnockouts]; }
+		get { return Account.account.AccountStats[AccountStatistics.TotalPvpKnockouts]; }
 	}
 
     //Total pvp troops lost
@@ -423,7 +423,7 @@ public partial class Account
 
     //Total pve knockouts
     public static int Analytic_TotalPveKnockouts {
-		get { return Account.account.AccountStats[AccountStatistics.PveKnockouts]; }
+		get { return Account.account.AccountStats[AccountStatistics.TotalPveKnockouts]; }
 	}
 
     //Total pve troops lost
@@ -464,7 +464,7 @@ public partial class Account
 
     //Upgrade parts found
     public static int Analytic_UpgradePartsFound {
-		get { return Account.account.AccountStats[AccountStatistics.UpgradePartsFound]; }
+		get { return Account.account.AccountStats[AccountStatistics.ItemsFound]; }
 	}
 
     //boosts used in battle
@@ -495,7 +495,7 @@ public partial class Account
 
     //Highest trophy count
     public static int Analytic_HighestTrophyCount {
-		get { return Account.account.AccountStats[AccountStatistics.HighestTrophyCount]; }
+		get { return Account.account.AccountStats[AccountStatistics.MaxTrophies]; }
 	}
 
     //Troops

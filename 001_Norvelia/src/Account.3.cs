@@ -302,7 +302,7 @@ public partial class Account : MonoBehaviour
 		}
 
 		int cost = characterMetadata.GetEvolutionCost(character.Evolution);
-		cost = GameMetadata.GetCostAdjustmentForSaleType(SaleTypes.CharacterEvolve, cost);
+		cost = GameMetadata.GetCostAdjustmentForSaleType(SaleTypes.CHARACTER_EVOLVE, cost);
 		
 		if (!ins.CanPurchase(CurrencyTypes.Gold, cost))
 		{
@@ -489,13 +489,13 @@ public partial class Account : MonoBehaviour
 
 		if (!spentToken) // only modify/validate currency is no tokens were spent
 		{
-			if (!ins.CanPurchase(CurrencyTypes.Orb, cost))
+			if (!ins.CanPurchase(CurrencyTypes.Orbs, cost))
 			{
 				ModalGemOffer.Show(cost);
 				return false;
 			}
 
-			ins.Purchase(CurrencyTypes.Orb, cost);
+			ins.Purchase(CurrencyTypes.Orbs, cost);
 		}
 
 		GameOperations.RequestPurchaseCharacterCrate(type);
@@ -874,13 +874,13 @@ public partial class Account : MonoBehaviour
 	{
 		int cost = 100;
 
-		if (!ins.CanPurchase(CurrencyTypes.Orb, cost))
+		if (!ins.CanPurchase(CurrencyTypes.Orbs, cost))
 		{
 			ModalGemOffer.Show(cost, ReConfirmOpeningLockedChest_PurchaseSuccess, ReConfirmOpeningLockedChest_PurchaseFailed, ReConfirmOpeningLockedChest_PurchaseCanceled);
 			return;
 		}
 
-		ins.Purchase(CurrencyTypes.Orb, cost);
+		ins.Purchase(CurrencyTypes.Orbs, cost);
 		account.NextMapChest = ServerTime.Now.AddHours(4);
 
 		GameOperations.RequestOpenMapChest(true);

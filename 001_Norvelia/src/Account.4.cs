@@ -175,7 +175,7 @@ public partial class Account
 
     if (Gold < cost)
     {
-      ModalPushAlert.ShowAlert(Localization.GetString(Localization.ID.INSUFFICIENT_FUNDS, DisplayUtils.GetCurrencyIcon(CurrencyTypes.Gold)));
+      ModalPushAlert.ShowAlert(Localization.GetString(LocalizationKeys.INSUFFICIENT_FUNDS, DisplayUtils.GetCurrencyIcon(CurrencyTypes.Gold)));
       return false;
     }
 
@@ -310,7 +310,7 @@ public partial class Account
 
     if (itemExists)
     {
-      ModalAlert.ShowAlert(Localization.GetString(Localization.ID.EQUIPMENT_ERROR), Localization.GetString(Localization.ID.CHARACTER_ALREADY_HAS_ITEM));
+      ModalAlert.ShowAlert(Localization.GetString(LocalizationKeys.EQUIPMENT_ERROR), Localization.GetString(LocalizationKeys.CHARACTER_ALREADY_HAS_ITEM));
       return;
     }
 
@@ -325,18 +325,18 @@ public partial class Account
     if (characterData.EQuippedItems[itemSlot] != null && GameMetadata.Items.ContainsKey(characterData.EQuippedItems[itemSlot].ItemId))
     {
       Dictionary<string, Action> options = new Dictionary<string, Action>();
-      options.Add(Localization.GetString(Localization.ID.SELECT), ConfirmEquipItem);
+      options.Add(Localization.GetString(LocalizationKeys.SELECT), ConfirmEquipItem);
       options.Add(Localization.GetString(Localization.CommonStrings.Cancel), null);
 
-      ModalAlert.ShowAlert(Localization.GetString(Localization.ID.CHANGE_EQUIPPED_ITEM), Localization.GetString(Localization.ID.COMPARE_EQUIPMENT, characterData.EQuippedItems[itemSlot].GetLocalizedName(), itemData.GetLocalizedName()), options);
+      ModalAlert.ShowAlert(Localization.GetString(LocalizationKeys.CHANGE_EQUIPPED_ITEM), Localization.GetString(LocalizationKeys.COMPARE_EQUIPMENT, characterData.EQuippedItems[itemSlot].GetLocalizedName(), itemData.GetLocalizedName()), options);
     }
     else
     {
       Dictionary<string, Action> options = new Dictionary<string, Action>();
-      options.Add(Localization.GetString(Localization.ID.SELECT), ConfirmEquipItem);
+      options.Add(Localization.GetString(LocalizationKeys.SELECT), ConfirmEquipItem);
       options.Add(Localization.GetString(Localization.CommonStrings.Cancel), null);
 
-      ModalAlert.ShowAlert(Localization.GetString(Localization.ID.EQUIP), Localization.GetString(Localization.ID.EQUIP_ITEM_QUERY, itemData.GetLocalizedName()), options);
+      ModalAlert.ShowAlert(Localization.GetString(LocalizationKeys.EQUIP), Localization.GetString(LocalizationKeys.EQUIP_ITEM_QUERY, itemData.GetLocalizedName()), options);
     }
   }
 
@@ -416,10 +416,10 @@ public partial class Account
     confirmUnequip_ItemSlot = itemSlot;
 
     Dictionary<string, Action> options = new Dictionary<string, Action>();
-    options.Add(Localization.GetString(Localization.ID.UNEQUIP), ConfirmUnequipItem);
+    options.Add(Localization.GetString(LocalizationKeys.UNEQUIP), ConfirmUnequipItem);
     options.Add(Localization.GetString(Localization.CommonStrings.Cancel), null);
 
-    ModalAlert.ShowAlert(Localization.GetString(Localization.ID.UNEQUIP_ITEM), Localization.GetString(Localization.ID.UNEQUIP_ITEM_CONFIRM, characterData.EQuippedItems[itemSlot].GetLocalizedName(), LogCharacters.Gem, cost), options);
+    ModalAlert.ShowAlert(Localization.GetString(LocalizationKeys.UNEQUIP_ITEM), Localization.GetString(LocalizationKeys.UNEQUIP_ITEM_CONFIRM, characterData.EQuippedItems[itemSlot].GetLocalizedName(), LogCharacters.Gem, cost), options);
   }
 
   public static void ConfirmUnequipItem()
@@ -483,7 +483,7 @@ public partial class Account
 
     switch (type)
     {
-      case ItemCrateTypes.STANDARD:
+      case ItemCrateTypes.Standard:
         // An owned crate of the matching type is used first and costs no gems. Gems are charged
         // only when none remain.
         if (account.StandardItemCrates > 0)
@@ -492,7 +492,7 @@ public partial class Account
           usedCrate = true;
         }
         break;
-      case ItemCrateTypes.PREMIUM:
+      case ItemCrateTypes.Premium:
         if (account.PremiumItemCrates > 0)
         {
           account.PremiumItemCrates--;
@@ -505,10 +505,10 @@ public partial class Account
     {
       switch (type)
       {
-        case ItemCrateTypes.STANDARD:
+        case ItemCrateTypes.Standard:
           crateCost = GameMetadata.GetCostAdjustmentForSaleType(SaleTypes.Weekend_Standard_Crate, crateCost);
           break;
-        case ItemCrateTypes.PREMIUM:
+        case ItemCrateTypes.Premium:
           crateCost = GameMetadata.GetCostAdjustmentForSaleType(SaleTypes.Weekend_Premium_Crate, crateCost);
           break;
       }
@@ -615,7 +615,7 @@ public partial class Account
     // gems reports 15. A fall is applied silently.
     if (Gems < newValue)
     {
-      ModalPushAlert.ShowAlert(Localization.GetString(Localization.ID.GIVE_CURRENCY, newValue - Gems, DisplayUtils.GetCurrencyIcon(CurrencyTypes.Gem)));
+      ModalPushAlert.ShowAlert(Localization.GetString(LocalizationKeys.GIVE_CURRENCY, newValue - Gems, DisplayUtils.GetCurrencyIcon(CurrencyTypes.Gems)));
     }
 
     // The setter already raises GemsModified, so listeners are notified a second time by the block
@@ -632,7 +632,7 @@ public partial class Account
   {
     if (Gold < newValue)
     {
-      ModalPushAlert.ShowAlert(Localization.GetString(Localization.ID.GIVE_CURRENCY, newValue - Gold, DisplayUtils.GetCurrencyIcon(CurrencyTypes.Gold)));
+      ModalPushAlert.ShowAlert(Localization.GetString(LocalizationKeys.GIVE_CURRENCY, newValue - Gold, DisplayUtils.GetCurrencyIcon(CurrencyTypes.Gold)));
     }
     Gold = newValue;
 
@@ -646,7 +646,7 @@ public partial class Account
   {
     if (Orbs < newValue)
     {
-      ModalPushAlert.ShowAlert(Localization.GetString(Localization.ID.GIVE_CURRENCY, newValue - Orbs, DisplayUtils.GetCurrencyIcon(CurrencyTypes.Orb)));
+      ModalPushAlert.ShowAlert(Localization.GetString(LocalizationKeys.GIVE_CURRENCY, newValue - Orbs, DisplayUtils.GetCurrencyIcon(CurrencyTypes.Orbs)));
     }
     Orbs = newValue;
 
@@ -660,7 +660,7 @@ public partial class Account
   {
     if (Dust < newValue)
     {
-      ModalPushAlert.ShowAlert(Localization.GetString(Localization.ID.GIVE_CURRENCY, newValue - Dust, DisplayUtils.GetCurrencyIcon(CurrencyTypes.CraftingDust)));
+      ModalPushAlert.ShowAlert(Localization.GetString(LocalizationKeys.GIVE_CURRENCY, newValue - Dust, DisplayUtils.GetCurrencyIcon(CurrencyTypes.Dust)));
     }
     Dust = newValue;
 
@@ -723,7 +723,7 @@ public partial class Account
   {
     TorlaNex.MightAndMayhem.Client.Data.DailyQuest quest = GameMetadata.DailyQuests[id];
     ModalPushAlert.ShowAlert(Localization.GetString(
-        Localization.ID.DAILY_QUEST_REWARDED
+        LocalizationKeys.DAILY_QUEST_REWARDED
       , DisplayUtils.GetCurrencyIcon(quest.RewardCurrencyType)
       , quest.RewardValue
       , Localization.GetString(quest.TitleId)));
@@ -791,14 +791,14 @@ public partial class Account
     // already active sends the request without spending anything.
     foreach (DailyQuestData data in DailyQuests.Cast<DailyQuestData>().Where(d => d.ID == id && !d.IsActive))
     {
-      if (!ins.CanPurchase(CurrencyTypes.Gem, TorlaNex.MightAndMayhem.Client.Data.DailyQuest.EarlyActivationCost))
+      if (!ins.CanPurchase(CurrencyTypes.Gems, TorlaNex.MightAndMayhem.Client.Data.DailyQuest.EarlyActivationCost))
       {
-        ModalPushAlert.ShowAlert(Localization.GetString(Localization.ID.INSUFFICIENT_FUNDS, DisplayUtils.GetCurrencyIcon(CurrencyTypes.Gem)));
+        ModalPushAlert.ShowAlert(Localization.GetString(LocalizationKeys.INSUFFICIENT_FUNDS, DisplayUtils.GetCurrencyIcon(CurrencyTypes.Gems)));
         ModalGemOffer.Show(TorlaNex.MightAndMayhem.Client.Data.DailyQuest.EarlyActivationCost);
         return false;
       }
 
-      ins.Purchase(CurrencyTypes.Gem, TorlaNex.MightAndMayhem.Client.Data.DailyQuest.EarlyActivationCost);
+      ins.Purchase(CurrencyTypes.Gems, TorlaNex.MightAndMayhem.Client.Data.DailyQuest.EarlyActivationCost);
       data.ActivationTime = ServerTime.Now;
     }
 
@@ -832,14 +832,14 @@ public partial class Account
 
     int cost = TorlaNex.MightAndMayhem.Client.Data.DailyQuest.EarlyUnlockSlotCost;
 
-    if (!ins.CanPurchase(CurrencyTypes.Gem, cost))
+    if (!ins.CanPurchase(CurrencyTypes.Gems, cost))
     {
-      ModalPushAlert.ShowAlert(Localization.GetString(Localization.ID.INSUFFICIENT_FUNDS, DisplayUtils.GetCurrencyIcon(CurrencyTypes.Gem)));
+      ModalPushAlert.ShowAlert(Localization.GetString(LocalizationKeys.INSUFFICIENT_FUNDS, DisplayUtils.GetCurrencyIcon(CurrencyTypes.Gems)));
       ModalGemOffer.Show(cost);
       return false;
     }
 
-    ins.Purchase(CurrencyTypes.Gem, cost);
+    ins.Purchase(CurrencyTypes.Gems, cost);
 
     ++account.DailyQuestLimit;
     GameOperations.RequestUnlockDailyQuestSlot();

@@ -24,6 +24,8 @@ public partial class Account
         }, ModalCharacterDialogue.Alignment.RIGHT),
     }, CachedCallback, true);
     
+    // Repeats CachedCallback, which Account.cs declares for the whole partial class; stays out of the build.
+#if CACHED_CALLBACK_REPEAT
     /// <summary>
     /// Shared by every dialogue in this file: each Show call reads the field at call time, so
     /// whatever was stored last is what runs when the window closes. Assign it before calling any
@@ -31,6 +33,7 @@ public partial class Account
     /// Show calls will pick up.
     /// </summary>
     private static Action CachedCallback;
+#endif
 
     /// <summary>
     /// Wolf Event

@@ -195,7 +195,7 @@ public partial class Account
 	/// </summary>
 	public static bool ClaimArenaTournamentReward(int rank)
 	{
-		if(ArenaTournament.GetTrophyRankReward(rank) == ArenaTournamentRewardTypes.None)
+		if(ArenaTournament.GetTrophyRankReward(rank) == ArenaTournamentRewardTypes.NONE)
 			return false;
 
 		if(!account.ArenaTournamentRewardsClaimed.Contains(rank))
@@ -556,7 +556,7 @@ public partial class Account
 		if(!Account.ins.CanPurchase(boost.PurchaseCurrencyType, cost))
 		{
 			ModalPushAlert.ShowAlert(Localization.GetString(2385, DisplayUtils.GetCurrencyIcon(boost.PurchaseCurrencyType)));
-			if(boost.PurchaseCurrencyType == CurrencyTypes.Gem)
+			if(boost.PurchaseCurrencyType == CurrencyTypes.Gems)
 				ModalGemOffer.Show(cost, null);
 			if(failedCallback != null)
 				failedCallback();
@@ -612,7 +612,7 @@ public partial class Account
 		if(!Account.ins.CanPurchase(boost.PurchaseCurrencyType, cost))
 		{
 			ModalPushAlert.ShowAlert(Localization.GetString(2385, DisplayUtils.GetCurrencyIcon(boost.PurchaseCurrencyType)));
-			if(boost.PurchaseCurrencyType == CurrencyTypes.Gem)
+			if(boost.PurchaseCurrencyType == CurrencyTypes.Gems)
 				ModalGemOffer.Show(cost, null);
 			if(purchaseBattleBoostConfirmationFailed != null)
 				purchaseBattleBoostConfirmationFailed();

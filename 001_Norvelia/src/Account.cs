@@ -238,7 +238,7 @@ public partial class Account
         // if that request fails.
         Gems += achievement.Rewards[achievementData.Rewarded];
 
-        ModalPushAlert.ShowAlert(Localization.GetString(2411, achievement.Rewards[achievementData.Rewarded], DisplayUtils.GetCurrencyIcon(CurrencyTypes.GEMS)));
+        ModalPushAlert.ShowAlert(Localization.GetString(2411, achievement.Rewards[achievementData.Rewarded], DisplayUtils.GetCurrencyIcon(CurrencyTypes.Gems)));
         // Incremented only after the alert reads Rewards[Rewarded], so the alert shows the amount
         // just paid.
         achievementData.Rewarded++;

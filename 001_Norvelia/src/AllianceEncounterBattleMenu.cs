@@ -190,11 +190,11 @@ public class AllianceEncounterBattleMenu : UI_Menu
 
 		AllianceRaidEncounter encounter = GameMetadata.AllianceRaidEncounters[cachedEncounterId];
 		// At most one tutorial runs per opening. The boss tutorial is checked first.
-		if (!Account.ContextualTutorialHasCompleted(ContextualTutorials.TutorialBossBattle1) && encounter.BattleType == BattleTypes.Boss)
+		if (!Account.ContextualTutorialHasCompleted(ContextualTutorials.Alliance_FirstBoss) && encounter.BattleType == BattleTypes.Boss)
 		{
 			Tutorial_FirstBoss();
 		}
-		else if (!Account.ContextualTutorialHasCompleted(ContextualTutorials.TutorialHordeBattle1) && encounter.BattleType == BattleTypes.Horde)
+		else if (!Account.ContextualTutorialHasCompleted(ContextualTutorials.Alliance_FirstHorde) && encounter.BattleType == BattleTypes.Horde)
 		{
 			Tutorial_FirstHorde();
 		}
@@ -563,15 +563,15 @@ public class AllianceEncounterBattleMenu : UI_Menu
 		}
 		else
 		{
-			// Non-boss encounters skip role selection and always use Default.
-			ReadyToStartBattle(TeamRoles.Default);
+			// Non-boss encounters skip role selection and always use None.
+			ReadyToStartBattle(TeamRoles.None);
 		}
 	}
 
 	void OnBattleRoleSelected(TeamRoles role)
 	{
 		//Cancelled battle role selection.
-		if (role == TeamRoles.Default)
+		if (role == TeamRoles.None)
 		{
 			CancelBattle();
 			return;
@@ -733,7 +733,7 @@ public class AllianceEncounterBattleMenu : UI_Menu
 	{
 		// Marked complete only from the dialogue callback, so closing the menu earlier shows the
 		// tutorial again next time.
-		Account.ContextualTutorialCompleted(ContextualTutorials.TutorialBossBattle1);
+		Account.ContextualTutorialCompleted(ContextualTutorials.Alliance_FirstBoss);
 	}
 
 	void Tutorial_FirstHorde()
@@ -751,6 +751,6 @@ public class AllianceEncounterBattleMenu : UI_Menu
 
 	void Tutorial_FirstHorde_2()
 	{
-		Account.ContextualTutorialCompleted(ContextualTutorials.TutorialHordeBattle1);
+		Account.ContextualTutorialCompleted(ContextualTutorials.Alliance_FirstHorde);
 	}
 }

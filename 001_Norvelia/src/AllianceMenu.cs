@@ -184,7 +184,7 @@ public class AllianceMenu : UI_Menu
         {
             if ( Account.account.AllianceGuid != Guid.Empty )
             {
-                ModalWaitScreen.Show(Localization.GetString(Localizations.Menu_Alliance_Loading));
+                ModalWaitScreen.Show(Localization.GetString(LocalizationKeys.Menu_Alliance_Loading));
 
                 // The event fires ShowDelayed once AllianceDataLoaded returns true, which reopens
                 // the menu with the remembered DefaultToMap value.
@@ -382,7 +382,7 @@ public class AllianceMenu : UI_Menu
 
         RebuildRaidLootDrops();
 
-        if ( !Account.ContextualTutorialHasCompleted(ContextualTutorials.ALLIANCE_RAID_1) )
+        if ( !Account.ContextualTutorialHasCompleted(ContextualTutorials.Alliance_FirstRaid) )
         {
             Tutorial_FirstRaid();
         }
@@ -409,7 +409,7 @@ public class AllianceMenu : UI_Menu
         Panel_Base_Battle_RaidSelection.SetActive(false);
         LoadRaidMap();
 
-        if ( !Account.ContextualTutorialHasCompleted(ContextualTutorials.RAID_ENCOUNTER_1) )
+        if ( !Account.ContextualTutorialHasCompleted(ContextualTutorials.Alliance_FirstEncounter) )
         {
             Tutorial_FirstEncounter();
         }
@@ -461,15 +461,15 @@ public class AllianceMenu : UI_Menu
         {
             AllianceRaid raid = GameMetadata.AllianceRaids[Account.Alliance.ActiveRaid.Id];
             ActiveRaidName.SetText(raid.NameId);
-            ActiveRaidInfo.SetText(Localizations.Menu_Alliance_ActiveRaidInfo_Participate);
-            ActiveRaidButton.SetText(Localizations.Menu_Alliance_ActiveRaidButton_Continue);
+            ActiveRaidInfo.SetText(LocalizationKeys.Menu_Alliance_ActiveRaidInfo_Participate);
+            ActiveRaidButton.SetText(LocalizationKeys.Menu_Alliance_ActiveRaidButton_Continue);
             DisplayUtils.SetRegionBanner(raid.BannerId, ActiveRaidBanner);
         }
         else
         {
-            ActiveRaidName.SetText(Localizations.Menu_Alliance_ActiveRaidInfo_NoActive_Title);
-            ActiveRaidInfo.SetText(Localizations.Menu_Alliance_ActiveRaidInfo_NoActive);
-            ActiveRaidButton.SetText(Localizations.Menu_Alliance_ActiveRaidButton_NoActive);
+            ActiveRaidName.SetText(LocalizationKeys.Menu_Alliance_ActiveRaidInfo_NoActive_Title);
+            ActiveRaidInfo.SetText(LocalizationKeys.Menu_Alliance_ActiveRaidInfo_NoActive);
+            ActiveRaidButton.SetText(LocalizationKeys.Menu_Alliance_ActiveRaidButton_NoActive);
             // This fixed banner id is used whenever there is no active raid.
             DisplayUtils.SetRegionBanner(11, ActiveRaidBanner);
         }
@@ -485,7 +485,7 @@ public class AllianceMenu : UI_Menu
         ShowHomeMenu();
         Panel_Base_Home_RaidTabs.SetActive(true);
         Panel_Base_Home_VaultTabs.SetActive(false);
-        LogBaseInfo.SetText(Localizations.Alliance_AllianceVaultAllScores);
+        LogBaseInfo.SetText(LocalizationKeys.Alliance_AllianceVaultAllScores);
         RebuildRaidLog();
     }
 
@@ -497,7 +497,7 @@ public class AllianceMenu : UI_Menu
         ShowHomeMenu();
         Panel_Base_Home_RaidTabs.SetActive(false);
         Panel_Base_Home_VaultTabs.SetActive(true);
-        LogBaseInfo.SetText(Localizations.Alliance_DonationsHeader);
+        LogBaseInfo.SetText(LocalizationKeys.Alliance_DonationsHeader);
         RebuildDonationLog();
     }
 
@@ -525,7 +525,7 @@ public class AllianceMenu : UI_Menu
         Panel_Base_Shop_Boosts.SetActive(true);
         RebuildAllianceBoosts();
 
-        if ( !Account.ContextualTutorialHasCompleted(ContextualTutorials.ALLIANCE_BOOSTS) )
+        if ( !Account.ContextualTutorialHasCompleted(ContextualTutorials.Alliance_Boosts) )
         {
             Tutorial_AllianceBoosts();
         }
@@ -617,11 +617,11 @@ public class AllianceMenu : UI_Menu
         }
         else
         {
-            AnnouncementMessage.SetText(Localizations.Alliance_NoHeadline);
+            AnnouncementMessage.SetText(LocalizationKeys.Alliance_NoHeadline);
         }
         // The edit button is shown only to the leader, and only if the local account is still
         // listed as a member.
-        EditAnnouncementButton.SetActive(Account.Alliance.Members.ContainsKey(Account.AccountID) && Account.Alliance.Members[Account.AccountID].Rank == AllianceRanks.LEADER);
+        EditAnnouncementButton.SetActive(Account.Alliance.Members.ContainsKey(Account.AccountID) && Account.Alliance.Members[Account.AccountID].Rank == AllianceRanks.Leader);
     }
 
     /**
@@ -694,7 +694,7 @@ public class AllianceMenu : UI_Menu
             log.Gems = member.GemContributions;
             log.Gold = member.GoldContributions;
             log.Rank = 0;
-            log.TransactionType = AllianceTransactionTypes.DEPOSIT;
+            log.TransactionType = AllianceTransactionTypes.Donation;
             logs.Add(member.AccountId, log);
         }
 
@@ -1130,16 +1130,16 @@ public class AllianceMenu : UI_Menu
         AllianceMemberData member = Account.Alliance.Members[Account.AccountID];
         // Only officers and higher ranks may start a raid. Ranks are compared by their ordering,
         // so any rank at or above the officer rank passes.
-        if ( member.Rank < AllianceRanks.OFFICER )
+        if ( member.Rank < AllianceRanks.Captain )
         {
-            ModalPushAlert.ShowAlert(Localization.GetString(Localizations.Alliance_NeedRankToRaid, LogColors.WrapTitle(Localization.GetString(AllianceMemberData.GetLocalizationKeyForRank(AllianceRanks.OFFICER)))));
+            ModalPushAlert.ShowAlert(Localization.GetString(LocalizationKeys.Alliance_NeedRankToRaid, LogColors.WrapTitle(Localization.GetString(AllianceMemberData.GetLocalizationKeyForRank(AllianceRanks.Captain)))));
             return;
         }
 
         int cost = GameMetadata.GetCostAdjustmentForSaleType(SaleTypes.AllianceRaid, GameMetadata.AllianceRaids[SelectedRaid].GetGoldCost(SelectedRaidDifficulty));
         if ( Account.Alliance.StoredGold < cost )
         {
-            ModalPushAlert.ShowAlert(Localization.GetString(Localizations.Alliance_NotEnoughResource, LogCharacters.Gold));
+            ModalPushAlert.ShowAlert(Localization.GetString(LocalizationKeys.Alliance_NotEnoughResource, LogCharacters.Gold));
             return;
         }
 
@@ -1207,9 +1207,9 @@ public class AllianceMenu : UI_Menu
             return;
         }
         AllianceMemberData member = Account.Alliance.Members[Account.AccountID];
-        if ( member.Rank < AllianceRanks.OFFICER )
+        if ( member.Rank < AllianceRanks.Captain )
         {
-            ModalAlert.ShowAlert(Localization.GetString(Localizations.NEEDS_PERMISSION), Localization.GetString(Localizations.Alliance_NeedRankToPurchase, LogColors.WrapTitle(Localization.GetString(AllianceMemberData.GetLocalizationKeyForRank(AllianceRanks.OFFICER)))));
+            ModalAlert.ShowAlert(Localization.GetString(LocalizationKeys.NEEDS_PERMISSION), Localization.GetString(LocalizationKeys.Alliance_NeedRankToPurchase, LogColors.WrapTitle(Localization.GetString(AllianceMemberData.GetLocalizationKeyForRank(AllianceRanks.Captain)))));
             return;
         }
 
@@ -1226,14 +1226,14 @@ public class AllianceMenu : UI_Menu
 
         if ( Account.Alliance.StoredGems < gemCost )
         {
-            ModalAlert.ShowAlert(Localization.GetString(Localizations.Alliance_NotEnoughVault), Localization.GetString(Localizations.Alliance_VaultPurchaseMore, LogCharacters.Gem));
+            ModalAlert.ShowAlert(Localization.GetString(LocalizationKeys.Alliance_NotEnoughVault), Localization.GetString(LocalizationKeys.Alliance_VaultPurchaseMore, LogCharacters.Gem));
             return;
         }
 
         // We already know we have enough resources from alliance gems, just confirm the purchase here
         purchaseAllianceBoostConfirmationId = boostId;
-        string title = Localization.GetString(Localizations.Alliance_SpendVault);
-        string msg = Localization.GetString(Localizations.Alliance_SpendVault_Details, Localization.GetString(boost.NameId), LogCharacters.Gem, gemCost);
+        string title = Localization.GetString(LocalizationKeys.Alliance_SpendVault);
+        string msg = Localization.GetString(LocalizationKeys.Alliance_SpendVault_Details, Localization.GetString(boost.NameId), LogCharacters.Gem, gemCost);
         Dictionary<string, Action> options = new Dictionary<string, Action>();
         options.Add(Localization.GetString(Localization.CommonStrings.Yes), PurchaseAllianceBoostConfirmed);
         options.Add(Localization.GetString(Localization.CommonStrings.No), null);
@@ -1252,9 +1252,9 @@ public class AllianceMenu : UI_Menu
             return;
         }
         AllianceMemberData member = Account.Alliance.Members[Account.AccountID];
-        if ( member.Rank < AllianceRanks.OFFICER )
+        if ( member.Rank < AllianceRanks.Captain )
         {
-            ModalAlert.ShowAlert(Localization.GetString(Localizations.NEEDS_PERMISSION), Localization.GetString(Localizations.Alliance_NeedRankToPurchase, LogColors.WrapTitle(Localization.GetString(AllianceMemberData.GetLocalizationKeyForRank(AllianceRanks.OFFICER)))));
+            ModalAlert.ShowAlert(Localization.GetString(LocalizationKeys.NEEDS_PERMISSION), Localization.GetString(LocalizationKeys.Alliance_NeedRankToPurchase, LogColors.WrapTitle(Localization.GetString(AllianceMemberData.GetLocalizationKeyForRank(AllianceRanks.Captain)))));
             return;
         }
 
@@ -1269,7 +1269,7 @@ public class AllianceMenu : UI_Menu
 
         if ( Account.Alliance.StoredGems < gemCost )
         {
-            ModalAlert.ShowAlert(Localization.GetString(Localizations.Alliance_NotEnoughVault), Localization.GetString(Localizations.Alliance_VaultPurchaseMore, LogCharacters.Gem));
+            ModalAlert.ShowAlert(Localization.GetString(LocalizationKeys.Alliance_NotEnoughVault), Localization.GetString(LocalizationKeys.Alliance_VaultPurchaseMore, LogCharacters.Gem));
             return;
         }
 
@@ -1287,15 +1287,15 @@ public class AllianceMenu : UI_Menu
             return;
         }
         AllianceMemberData member = Account.Alliance.Members[Account.AccountID];
-        if ( member.Rank < AllianceRanks.OFFICER )
+        if ( member.Rank < AllianceRanks.Captain )
         {
-            ModalPushAlert.ShowAlert(Localization.GetString(Localizations.Alliance_NeedRankToUpgrade, LogColors.WrapTitle(Localization.GetString(AllianceMemberData.GetLocalizationKeyForRank(AllianceRanks.OFFICER)))));
+            ModalPushAlert.ShowAlert(Localization.GetString(LocalizationKeys.Alliance_NeedRankToUpgrade, LogColors.WrapTitle(Localization.GetString(AllianceMemberData.GetLocalizationKeyForRank(AllianceRanks.Captain)))));
             return;
         }
 
         if ( Account.Alliance.StoredGold < Account.Alliance.UpgradeCost )
         {
-            ModalPushAlert.ShowAlert(Localization.GetString(Localizations.Alliance_NotEnoughResource, LogCharacters.Gold));
+            ModalPushAlert.ShowAlert(Localization.GetString(LocalizationKeys.Alliance_NotEnoughResource, LogCharacters.Gold));
             return;
         }
 
@@ -1466,7 +1466,7 @@ public class AllianceMenu : UI_Menu
         }
         DefaultToMap = false;
 
-        if ( !Account.ContextualTutorialHasCompleted(ContextualTutorials.ALLIANCE_INTRO) )
+        if ( !Account.ContextualTutorialHasCompleted(ContextualTutorials.Alliance_FirstTime) )
         {
             Tutorial_FirstTime();
         }
@@ -1875,7 +1875,7 @@ public class AllianceMenu : UI_Menu
         }
 
         SoundManager.ExecuteSoundEvent("MenuClick");
-        ModalPushAlert.ShowAlert(Localization.GetString(Localizations.MEMBERS_ONLY_INSTRUCTIONS));
+        ModalPushAlert.ShowAlert(Localization.GetString(LocalizationKeys.MEMBERS_ONLY_INSTRUCTIONS));
     }
 
     /** Method that is invoked when the user taps the button that wants to view the raid log. */
@@ -2011,7 +2011,7 @@ public class AllianceMenu : UI_Menu
     {
         CharacterDialogue[] dialogues = new CharacterDialogue[]
         {
-            new CharacterDialogue(DialogueCharacters.Priestess, new string[] { Localization.GetString(Localizations.Tutorial_Alliance_Intro1), Localization.GetString(Localizations.Tutorial_Alliance_Intro2), Localization.GetString(Localizations.Tutorial_Alliance_Intro3) }, Alignment.RIGHT),
+            new CharacterDialogue(DialogueCharacters.Priestess, new string[] { Localization.GetString(LocalizationKeys.Tutorial_Alliance_Intro1), Localization.GetString(LocalizationKeys.Tutorial_Alliance_Intro2), Localization.GetString(LocalizationKeys.Tutorial_Alliance_Intro3) }, Alignment.RIGHT),
         };
         ModalCharacterDialogue.Show(dialogues, Tutorial_FirstTime_2);
     }
@@ -2022,62 +2022,62 @@ public class AllianceMenu : UI_Menu
     /// </summary>
     private void Tutorial_FirstTime_2()
     {
-        Account.ContextualTutorialCompleted(ContextualTutorials.ALLIANCE_INTRO);
+        Account.ContextualTutorialCompleted(ContextualTutorials.Alliance_FirstTime);
     }
 
     private void Tutorial_FirstRaid()
     {
         CharacterDialogue[] dialogues = new CharacterDialogue[]
         {
-            new CharacterDialogue(DialogueCharacters.Priestess, new string[] { Localization.GetString(Localizations.Tutorial_AllianceRaid_1_1), Localization.GetString(Localizations.Tutorial_AllianceRaid_1_2, LogCharacters.Gold), Localization.GetString(Localizations.Tutorial_AllianceRaid_1_3), Localization.GetString(Localizations.Tutorial_AllianceRaid_1_4) }, Alignment.RIGHT),
+            new CharacterDialogue(DialogueCharacters.Priestess, new string[] { Localization.GetString(LocalizationKeys.Tutorial_AllianceRaid_1_1), Localization.GetString(LocalizationKeys.Tutorial_AllianceRaid_1_2, LogCharacters.Gold), Localization.GetString(LocalizationKeys.Tutorial_AllianceRaid_1_3), Localization.GetString(LocalizationKeys.Tutorial_AllianceRaid_1_4) }, Alignment.RIGHT),
         };
         ModalCharacterDialogue.Show(dialogues, Tutorial_FirstRaid_2);
     }
 
     private void Tutorial_FirstRaid_2()
     {
-        Account.ContextualTutorialCompleted(ContextualTutorials.ALLIANCE_RAID_1);
+        Account.ContextualTutorialCompleted(ContextualTutorials.Alliance_FirstRaid);
     }
 
     private void Tutorial_FirstEncounter()
     {
         CharacterDialogue[] dialogues = new CharacterDialogue[]
         {
-            new CharacterDialogue(DialogueCharacters.Priestess, new string[] { Localization.GetString(Localizations.Tutorial_AllianceEncounter_1_1), Localization.GetString(Localizations.Tutorial_AllianceEncounter_1_2), Localization.GetString(Localizations.Tutorial_AllianceEncounter_1_3) }, Alignment.RIGHT),
+            new CharacterDialogue(DialogueCharacters.Priestess, new string[] { Localization.GetString(LocalizationKeys.Tutorial_AllianceEncounter_1_1), Localization.GetString(LocalizationKeys.Tutorial_AllianceEncounter_1_2), Localization.GetString(LocalizationKeys.Tutorial_AllianceEncounter_1_3) }, Alignment.RIGHT),
         };
         ModalCharacterDialogue.Show(dialogues, Tutorial_FirstEncounter_2);
     }
 
     private void Tutorial_FirstEncounter_2()
     {
-        Account.ContextualTutorialCompleted(ContextualTutorials.RAID_ENCOUNTER_1);
+        Account.ContextualTutorialCompleted(ContextualTutorials.Alliance_FirstEncounter);
     }
 
     private void Tutorial_Leaderboards()
     {
         CharacterDialogue[] dialogues = new CharacterDialogue[]
         {
-            new CharacterDialogue(DialogueCharacters.Priestess, new string[] { Localization.GetString(Localizations.Tutorial_AllianceLeaderboard_1_1), Localization.GetString(Localizations.Tutorial_AllianceLeaderboard_1_2) }, Alignment.RIGHT),
+            new CharacterDialogue(DialogueCharacters.Priestess, new string[] { Localization.GetString(LocalizationKeys.Tutorial_AllianceLeaderboard_1_1), Localization.GetString(LocalizationKeys.Tutorial_AllianceLeaderboard_1_2) }, Alignment.RIGHT),
         };
         ModalCharacterDialogue.Show(dialogues, Tutorial_Leaderboards_2);
     }
 
     private void Tutorial_Leaderboards_2()
     {
-        Account.ContextualTutorialCompleted(ContextualTutorials.ALLIANCE_LEADERBOARD);
+        Account.ContextualTutorialCompleted(ContextualTutorials.Alliance_Leaderboards);
     }
 
     private void Tutorial_AllianceBoosts()
     {
         CharacterDialogue[] dialogues = new CharacterDialogue[]
         {
-            new CharacterDialogue(DialogueCharacters.Priestess, new string[] { Localization.GetString(Localizations.Tutorial_AllianceBoosts_1), Localization.GetString(Localizations.Tutorial_AllianceBoosts_2), Localization.GetString(Localizations.Tutorial_AllianceBoosts_3) }, Alignment.RIGHT),
+            new CharacterDialogue(DialogueCharacters.Priestess, new string[] { Localization.GetString(LocalizationKeys.Tutorial_AllianceBoosts_1), Localization.GetString(LocalizationKeys.Tutorial_AllianceBoosts_2), Localization.GetString(LocalizationKeys.Tutorial_AllianceBoosts_3) }, Alignment.RIGHT),
         };
         ModalCharacterDialogue.Show(dialogues, Tutorial_AllianceBoosts_2);
     }
 
     private void Tutorial_AllianceBoosts_2()
     {
-        Account.ContextualTutorialCompleted(ContextualTutorials.ALLIANCE_BOOSTS);
+        Account.ContextualTutorialCompleted(ContextualTutorials.Alliance_Boosts);
     }
 }

@@ -19,6 +19,8 @@ public class AllianceMenu_AllianceBoostNode : MonoBehaviour
     public LocalizedText Name = null;
     /** The text control used to report the cost of this boost. */
     public LocalizedText Cost = null;
+    /** The text control used to describe the boost and its duration. */
+    public LocalizedText Description = null;
 
     /** The identifier of the AllianceBoost that this menu node is representing. */
     private int boostId = -1;
@@ -39,6 +41,7 @@ public class AllianceMenu_AllianceBoostNode : MonoBehaviour
 
         DisplayUtils.SetAllianceBoostIcon(boost, Icon);
         Name.SetText(boost.NameId);
+        Description.SetText(2271, Localization.GetString(boost.DescriptionId), DisplayUtils.ConvertSecondsToLongTimeString(boost.Duration));
 
         string cost, status;
         GetDisplayInfo(boost, out cost, out status);
@@ -129,21 +132,21 @@ public class AllianceMenu_AllianceBoostNode : MonoBehaviour
                 {
                     if ( boost.IncursPenalty )
                     {
-                        status = Localization.GetString(Localizations.PURCHASE_N);
+                        status = Localization.GetString(LocalizationKeys.PURCHASE_N);
                     }
                     else
                     {
-                        status = Localization.GetString(Localizations.UNLOCK);
+                        status = Localization.GetString(LocalizationKeys.UNLOCK);
                     }
                 }
                 else
                 {
-                    status = Localization.GetString(Localizations.ACTIVATE_N);
+                    status = Localization.GetString(LocalizationKeys.ACTIVATE_N);
                 }
             }
             else
             {
-                status = Localization.GetString(Localizations.ACTIVE);
+                status = Localization.GetString(LocalizationKeys.ACTIVE);
             }
             // The displayed cost is the sale-adjusted figure for the alliance boost sale type, not
             // the raw cost from the duration lookup.
@@ -153,7 +156,7 @@ public class AllianceMenu_AllianceBoostNode : MonoBehaviour
         else
         {
             cost = "---";
-            status = Localization.GetString(Localizations.LOCKED);
+            status = Localization.GetString(LocalizationKeys.LOCKED);
         }
     }
 }

@@ -39,7 +39,7 @@ public class AllianceMenu_RaidSelectionNode : MonoBehaviour
             // Despite its name, this holds the time elapsed since the stored cooldown time. It
             // assumes RaidCooldowns has this raid's key whenever RaidOnCooldown is true.
             TimeSpan remainingCooldown = ServerTime.Now - Account.Alliance.RaidCooldowns[raid.Id];
-            int adjustedCooldown = GameMetadata.GetCostAdjustmentForSaleType(SaleTypes.AllianceRaidCooldown, raid.CooldownTime);
+            int adjustedCooldown = GameMetadata.GetCostAdjustmentForSaleType(SaleTypes.ALLIANCE_RAID_COOLDOWN, raid.CooldownTime);
             // Shown time is the adjusted cooldown minus the elapsed time. An adjusted 3600 s with
             // 1500 s elapsed shows 2100 s.
             Info.SetText(2379, 0, DisplayUtils.TimespanToLocalizedString(TimeSpan.FromSeconds(adjustedCooldown) - remainingCooldown));

@@ -208,7 +208,7 @@ public class AllianceSelectionMenu : UI_Menu
 
         // The first-time guide plays on every visit to the join panel until its completion is
         // recorded by Tutorial_FirstTime_2.
-        if (!Account.ContextualTutorialHasCompleted(ContextualTutorials.UI_GAMEMENUS_ALLIANCES_SELECTIONMENU))
+        if (!Account.ContextualTutorialHasCompleted(ContextualTutorials.AllianceSelect_FirstTime))
         {
             Tutorial_FirstTime();
         }
@@ -231,13 +231,13 @@ public class AllianceSelectionMenu : UI_Menu
 
         switch (CurrentFlagSelectionType)
         {
-            case AllianceFlagIconTypes.Base:
+            case AllianceFlagIconTypes.Primary:
                 ShowDesignPanel_DesignFlag_Base();
                 break;
-            case AllianceFlagIconTypes.Design:
+            case AllianceFlagIconTypes.Secondary:
                 ShowDesignPanel_DesignFlag_Design();
                 break;
-            case AllianceFlagIconTypes.Logo:
+            case AllianceFlagIconTypes.Tertiary:
                 ShowDesignPanel_DesignFlag_Logo();
                 break;
             // Only the three layer types have a sub-panel. Any other value logs an error and
@@ -370,13 +370,13 @@ public class AllianceSelectionMenu : UI_Menu
         float[] result = new float[] { 1f, 1f, 1f, 1f };
         switch (CurrentFlagSelectionType)
         {
-            case AllianceFlagIconTypes.Base:
+            case AllianceFlagIconTypes.Primary:
                 result = NewAllianceData.Flag.PrimaryTint;
                 break;
-            case AllianceFlagIconTypes.Design:
+            case AllianceFlagIconTypes.Secondary:
                 result = NewAllianceData.Flag.SecondaryTint;
                 break;
-            case AllianceFlagIconTypes.Logo:
+            case AllianceFlagIconTypes.Tertiary:
                 result = NewAllianceData.Flag.TertiaryTint;
                 break;
         }
@@ -390,13 +390,13 @@ public class AllianceSelectionMenu : UI_Menu
         var result = 0;
         switch (CurrentFlagSelectionType)
         {
-            case AllianceFlagIconTypes.Base:
+            case AllianceFlagIconTypes.Primary:
                 result = NewAllianceData.Flag.PrimaryId;
                 break;
-            case AllianceFlagIconTypes.Design:
+            case AllianceFlagIconTypes.Secondary:
                 result = NewAllianceData.Flag.SecondaryId;
                 break;
-            case AllianceFlagIconTypes.Logo:
+            case AllianceFlagIconTypes.Tertiary:
                 result = NewAllianceData.Flag.TertiaryId;
                 break;
         }
@@ -408,13 +408,13 @@ public class AllianceSelectionMenu : UI_Menu
     {
         switch (CurrentFlagSelectionType)
         {
-            case AllianceFlagIconTypes.Base:
+            case AllianceFlagIconTypes.Primary:
                 NewAllianceData.Flag.PrimaryId = id;
                 break;
-            case AllianceFlagIconTypes.Design:
+            case AllianceFlagIconTypes.Secondary:
                 NewAllianceData.Flag.SecondaryId = id;
                 break;
-            case AllianceFlagIconTypes.Logo:
+            case AllianceFlagIconTypes.Tertiary:
                 NewAllianceData.Flag.TertiaryId = id;
                 break;
         }
@@ -431,13 +431,13 @@ public class AllianceSelectionMenu : UI_Menu
 
         switch (CurrentFlagSelectionType)
         {
-            case AllianceFlagIconTypes.Base:
+            case AllianceFlagIconTypes.Primary:
                 NewAllianceData.Flag.PrimaryTint = new float[] { color.r, color.g, color.b, 1f };
                 break;
-            case AllianceFlagIconTypes.Design:
+            case AllianceFlagIconTypes.Secondary:
                 NewAllianceData.Flag.SecondaryTint = new float[] { color.r, color.g, color.b, 1f };
                 break;
-            case AllianceFlagIconTypes.Logo:
+            case AllianceFlagIconTypes.Tertiary:
                 NewAllianceData.Flag.TertiaryTint = new float[] { color.r, color.g, color.b, 1f };
                 break;
         }
@@ -560,9 +560,9 @@ public class AllianceSelectionMenu : UI_Menu
 
     private void RandomizeFlagData()
     {
-        var primaryPool = GameMetadata.AllianceFlagIcons.Values.Cast<AllianceFlagIcon>().Where(i => i.Type == AllianceFlagIconTypes.Base).Select(i => i.Id).ToList();
-        var secondaryPool = GameMetadata.AllianceFlagIcons.Values.Cast<AllianceFlagIcon>().Where(i => i.Type == AllianceFlagIconTypes.Design).Select(i => i.Id).ToList();
-        var tertairyPool = GameMetadata.AllianceFlagIcons.Values.Cast<AllianceFlagIcon>().Where(i => i.Type == AllianceFlagIconTypes.Logo).Select(i => i.Id).ToList();
+        var primaryPool = GameMetadata.AllianceFlagIcons.Values.Cast<AllianceFlagIcon>().Where(i => i.Type == AllianceFlagIconTypes.Primary).Select(i => i.Id).ToList();
+        var secondaryPool = GameMetadata.AllianceFlagIcons.Values.Cast<AllianceFlagIcon>().Where(i => i.Type == AllianceFlagIconTypes.Secondary).Select(i => i.Id).ToList();
+        var tertairyPool = GameMetadata.AllianceFlagIcons.Values.Cast<AllianceFlagIcon>().Where(i => i.Type == AllianceFlagIconTypes.Tertiary).Select(i => i.Id).ToList();
         // GetRandomInt(0, Count) is used as an index, so its upper bound must be exclusive. An
         // empty pool for any layer makes this fail.
         NewAllianceData.Flag.PrimaryId = primaryPool[MathUtils.GetRandomInt(0, primaryPool.Count)];
@@ -751,7 +751,7 @@ public class AllianceSelectionMenu : UI_Menu
     {
         if (!isReady) { return; }
         SoundManager.ExecuteSoundEvent("ModalMenuClick");
-        CurrentFlagSelectionType = AllianceFlagIconTypes.Base;
+        CurrentFlagSelectionType = AllianceFlagIconTypes.Primary;
         ShowDesignPanel_DesignFlag();
     }
 
@@ -759,7 +759,7 @@ public class AllianceSelectionMenu : UI_Menu
     {
         if (!isReady) { return; }
         SoundManager.ExecuteSoundEvent("ModalMenuClick");
-        CurrentFlagSelectionType = AllianceFlagIconTypes.Design;
+        CurrentFlagSelectionType = AllianceFlagIconTypes.Secondary;
         ShowDesignPanel_DesignFlag();
     }
 
@@ -767,7 +767,7 @@ public class AllianceSelectionMenu : UI_Menu
     {
         if (!isReady) { return; }
         SoundManager.ExecuteSoundEvent("ModalMenuClick");
-        CurrentFlagSelectionType = AllianceFlagIconTypes.Logo;
+        CurrentFlagSelectionType = AllianceFlagIconTypes.Tertiary;
         ShowDesignPanel_DesignFlag();
     }
 
@@ -812,7 +812,7 @@ public class AllianceSelectionMenu : UI_Menu
     {
         // Completion is recorded when the dialogue ends, so closing the menu mid-dialogue means
         // the guide plays again on the next visit.
-        Account.ContextualTutorialCompleted(ContextualTutorials.UI_GAMEMENUS_ALLIANCES_SELECTIONMENU);
+        Account.ContextualTutorialCompleted(ContextualTutorials.AllianceSelect_FirstTime);
     }
 
     private void Tutorial_AllianceCreated()

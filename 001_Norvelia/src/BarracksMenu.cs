@@ -417,7 +417,7 @@ public class BarracksMenu : UI_Menu
     {
         // Leaving crate mode here means the same crate type can be picked again later, because
         // SelectCrate ignores repeat selections.
-        activeCrateType = CharacterCrateTypes.NONE;
+        activeCrateType = CharacterCrateTypes.None;
         // Any pending boost is flushed to the previous fighter before the selection changes.
         Account.CommitBoostCharacter();
 
@@ -480,7 +480,7 @@ public class BarracksMenu : UI_Menu
         if(characterData.Level < DataUtils.MaximumCharacterLevel)
         {
             // For example, at level 4 this shows the boost still needed and the target level "5".
-            BoostProgressText.SetText(215, 0, characterData.GetBoostToNextLevel(), (characterData.Level + 1).ToString());
+            BoostProgressText.SetText(215, 0, characterData.BoostToNextLevel, (characterData.Level + 1).ToString());
             BoostProgress.value = characterData.GetBoostRatioToNextLevel();
         }
         else
@@ -607,7 +607,7 @@ public class BarracksMenu : UI_Menu
         target.SetId(ability.ID);
 
         DisplayUtils.SetAbilityIcon(ability, target.GetComponentInChildren<RawImage>());
-        if(ability.AbilityType == TorlaNex. MightAndMayhem.Client.Models.AbilityTypes.PASSIVE)
+        if(ability.AbilityType == TorlaNex. MightAndMayhem.Client.Models.AbilityTypes.Passive)
         {
             target.GetComponentInChildren<LocalizedText>().SetText(205);
         }
@@ -742,11 +742,11 @@ public class BarracksMenu : UI_Menu
 
         if(Account.account.PremiumCharacterCrates > 0)
         {
-            SelectCrate(CharacterCrateTypes.PREMIUM);
+            SelectCrate(CharacterCrateTypes.Premium);
         }
         else
         {
-            SelectCrate(CharacterCrateTypes.STANDARD);
+            SelectCrate(CharacterCrateTypes.Standard);
         }
     }
 
@@ -760,7 +760,7 @@ public class BarracksMenu : UI_Menu
 
         switch (activeCrateType)
         {
-            case CharacterCrateTypes.STANDARD:
+            case CharacterCrateTypes.Standard:
             {
                 CrateType.SetText(2759);
     
@@ -795,7 +795,7 @@ public class BarracksMenu : UI_Menu
                 
                 break;
             }
-            case CharacterCrateTypes.PREMIUM:
+            case CharacterCrateTypes.Premium:
             {
                 CrateType.SetText(2760);
 
@@ -822,7 +822,7 @@ public class BarracksMenu : UI_Menu
 
                 break;
             }
-            case CharacterCrateTypes.ELITE:
+            case CharacterCrateTypes.Elite:
             {
                 CrateType.SetText("<color=#f00001ff>Elite</color>");
 
@@ -1317,7 +1317,7 @@ public class BarracksMenu : UI_Menu
         selectedNode = StandardCratesButton;
         selectedNode.GetComponent<WorkshopMenu_ItemNode>().SetSelected(true);
 
-        SelectCrate(CharacterCrateTypes.STANDARD);
+        SelectCrate(CharacterCrateTypes.Standard);
     }
 
     public void OnPremiumFighterCrateTapped()
@@ -1333,7 +1333,7 @@ public class BarracksMenu : UI_Menu
         selectedNode = PremiumCratesButton;
         selectedNode.GetComponent<WorkshopMenu_ItemNode>().SetSelected(true);
 
-        SelectCrate(CharacterCrateTypes.PREMIUM);
+        SelectCrate(CharacterCrateTypes.Premium);
     }
 
     public void OnEliteFighterCrateTapped()
@@ -1349,7 +1349,7 @@ public class BarracksMenu : UI_Menu
         selectedNode = EliteCratesButton;
         selectedNode.GetComponent<WorkshopMenu_ItemNode>().SetSelected(true);
 
-        SelectCrate(CharacterCrateTypes.ELITE);
+        SelectCrate(CharacterCrateTypes.Elite);
     }
 
     public void OnViewAllTapped()
@@ -1492,7 +1492,7 @@ public class BarracksMenu : UI_Menu
         float amount = 0f;
         while(isBoosting && characterData != null)
         {
-            amount = Mathf.Max(1f, Mathf.Lerp(amount, characterData.GetBoostToNextLevel(), Time.deltaTime));
+            amount = Mathf.Max(1f, Mathf.Lerp(amount, characterData.BoostToNextLevel, Time.deltaTime));
             
             if(Account.BoostCharacter(characterData.CharacterGuid, (int)amount))
             {
@@ -1815,10 +1815,10 @@ public class BarracksMenu : UI_Menu
         string path = "UI/Prefabs/Assets/CharacterCrate_Standard";
         switch(type)
         {
-            case CharacterCrateTypes.PREMIUM:
+            case CharacterCrateTypes.Premium:
                 path = "UI/Prefabs/Assets/CharacterCrate_Premium";
                 break;
-            case CharacterCrateTypes.ELITE:
+            case CharacterCrateTypes.Elite:
                 path = "UI/Prefabs/Assets/CharacterCrate_Elite";
                 break;
         }
@@ -2017,7 +2017,7 @@ public class BarracksMenu : UI_Menu
         var node = GetCharacterNodeForBarracksId(existing.CharacterGuid).GetComponent<BarracksMenu_CharacterNode>();
 
         DefaultCharacterTarget = existing.CharacterGuid;
-        activeCrateType = CharacterCrateTypes.NONE;
+        activeCrateType = CharacterCrateTypes.None;
 
         if(selectedCharacterNode != null)
             selectedCharacterNode.GetComponent<BarracksMenu_CharacterNode>().SetSelected(false);
@@ -2404,15 +2404,15 @@ public class BarracksMenu : UI_Menu
     {
         switch(race)
         {
-            case CharacterRaces.HUMAN:
+            case CharacterRaces.Human:
                 return new Vector3(0f, 90f, 0f);
-            case CharacterRaces.UNDEAD:
+            case CharacterRaces.Undead:
                 return new Vector3(0f, 180f, 0f);
             case CharacterRaces.ELF:
                 return new Vector3(0f, 270f, 0f);
             case CharacterRaces.GOBLIN:
                 return new Vector3(90f, 0f, 0f);
-            case CharacterRaces.ORC:
+            case CharacterRaces.Orc:
                 return new Vector3(-90f, 0f, 0f);
         }
 
@@ -2431,11 +2431,11 @@ public class BarracksMenu : UI_Menu
 
         // Only one tutorial is shown per model load. Boosting comes first, and only when there are
         // enough orbs for the next level.
-        if(!Account.ContextualTutorialHasCompleted(ContextualTutorials.CHARACTER_BOOST) && characterData.BoostToNextLevel <= Account.Orbs && characterData.Level < DataUtils.MaximumCharacterLevel)
+        if(!Account.ContextualTutorialHasCompleted(ContextualTutorials.Barracks_Boosting) && characterData.BoostToNextLevel <= Account.Orbs && characterData.Level < DataUtils.MaximumCharacterLevel)
         {
             Tutorial_Boosting();
         }
-        else if(!Account.ContextualTutorialHasCompleted(ContextualTutorials.EQUIPPING))
+        else if(!Account.ContextualTutorialHasCompleted(ContextualTutorials.Barracks_Equipping))
         {
             if(characterData.EQuippedItems == null || characterData.EQuippedItems.Where(e => e != null && e.ItemGuid != Guid.Empty).Count() < characterData.ItemSlots())
             {
@@ -2453,7 +2453,7 @@ public class BarracksMenu : UI_Menu
     {
         // Marked complete as soon as it is shown, so closing the overlay early does not bring it
         // back.
-        Account.ContextualTutorialCompleted(ContextualTutorials.CHARACTER_BOOST);
+        Account.ContextualTutorialCompleted(ContextualTutorials.Barracks_Boosting);
 
         var textbox = new ModalTutorialOverlay.TutorialTextbox();
         textbox.Anchor = Anchor.Bottom;
@@ -2482,7 +2482,7 @@ public class BarracksMenu : UI_Menu
 
     private void Tutorial_Boosting_2(ModalTutorialOverlay.TutorialOverlayOutput output)
     {
-        Account.ContextualTutorialCompleted(ContextualTutorials.CHARACTER_BOOST);
+        Account.ContextualTutorialCompleted(ContextualTutorials.Barracks_Boosting);
     }
 
     private void Tutorial_Equipping()
@@ -2511,7 +2511,7 @@ public class BarracksMenu : UI_Menu
 
         ModalTutorialOverlay.Show(input);
 
-        Account.ContextualTutorialCompleted(ContextualTutorials.EQUIPPING);
+        Account.ContextualTutorialCompleted(ContextualTutorials.Barracks_Equipping);
     }
 
     private void Tutorial_Equipping_2(ModalTutorialOverlay.TutorialOverlayOutput output)

@@ -55,13 +55,13 @@ public class BattleAbilityEffect_ApplyRandomSENegMin2 : BattleAbilityEffect
                         currentTarget.ApplyEffect(this, EffectTypes.Slow, 5089, 2, Mathf.FloorToInt(System.Math.Min(currentTarget.CachedCharacter.CurrentPower, currentTarget.CachedCharacter.Power) * 0.5f), true, true, true, string.Empty, string.Empty);
                         break;
                     case 2:
-                        currentTarget.ApplyEffect(this, EffectTypes.Weak, 5090, 2, 0.5f, true, true, true, string.Empty, string.Empty);
+                        currentTarget.ApplyEffect(this, EffectTypes.Weaken, 5090, 2, 0.5f, true, true, true, string.Empty, string.Empty);
                         break;
                     case 3:
                         currentTarget.ApplyEffect(this, EffectTypes.Burn, 5091, 4, Potency, true, true, true, string.Empty, string.Empty);
                         break;
                     case 4:
-                        currentTarget.ApplyEffect(this, EffectTypes.Expose, 5092, 1, 0f, true, true, true, string.Empty, string.Empty);
+                        currentTarget.ApplyEffect(this, EffectTypes.Exposed, 5092, 1, 0f, true, true, true, string.Empty, string.Empty);
                         break;
                     case 5:
                         currentTarget.ApplyEffect(this, EffectTypes.Exhaustion, 5093, 2, 0.5f, true, true, true, string.Empty, string.Empty);

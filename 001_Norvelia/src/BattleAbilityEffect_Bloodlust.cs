@@ -88,10 +88,10 @@ public class BattleAbilityEffect_Bloodlust : BattleAbilityEffect
 		happened = false;
 
 		// Remove existing provokes
-		SourceCharacter.RemoveAllEffectsByType(EffectTypes.Provoked);
+		SourceCharacter.RemoveAllEffectsByType(EffectTypes.Provoke);
 
 		// Apply a new instance of provoke
-		SourceCharacter.ApplyEffect(this, EffectTypes.Provoked, 5098, 1, BasePotency);
+		SourceCharacter.ApplyEffect(this, EffectTypes.Provoke, 5098, 1, BasePotency);
 
 		// Make sure we have any AP to regain
 		if (BaseValue == 0)

@@ -36,7 +36,7 @@ public class BattleAbilityEffect_ChargeIfTargetInjured : BattleAbilityEffect
 		}
 
 		// Make sure they are injured
-		if (target.HasStatusEffect(EffectTypes.Injured) == false)
+		if (target.HasStatusEffect(EffectTypes.Injury) == false)
 		{
 			return;
 		}

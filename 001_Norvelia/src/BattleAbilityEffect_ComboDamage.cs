@@ -112,7 +112,7 @@ public class BattleAbilityEffect_ComboDamage : BattleAbilityEffect
                 // Stun needs at least 5 stacks and a positive BaseValue; 4 stacks never stuns.
                 if (num >= 5 && this.BaseValue > 0)
                 {
-                    t.ApplyEffect(this, EffectTypes.STUN, 5095, 2, 0f, true, true);
+                    t.ApplyEffect(this, EffectTypes.Stun, 5095, 2, 0f, true, true);
                 }
             }
         }

@@ -91,7 +91,7 @@ public class BattleAbilityEffect_ComboPoison : BattleAbilityEffect
 
 				// Duration comes from BaseValue cast to int, with fractions dropped; potency is
 				// Potency times stacks, e.g. 5 and 3 stacks give 15.
-				t.ApplyEffect(this, EffectTypes.POISON, 5091, (int)this.BaseValue, this.Potency * num, true, true);
+				t.ApplyEffect(this, EffectTypes.Poison, 5091, (int)this.BaseValue, this.Potency * num, true, true);
 			}
 		}
 

@@ -90,12 +90,12 @@ public class BattleAbilityEffect_CounterCleanseInjury : BattleAbilityEffect
 			return;
 
 		// Bail out if the target doesn't have injury.
-		if (!this.damageSource.HasStatusEffect(EffectTypes.INJURY))
+		if (!this.damageSource.HasStatusEffect(EffectTypes.Injury))
 			return;
 
 		// The Injury is turned into two turns of poison at Potency, and Poison is applied before
 		// Injury is removed.
-		this.damageSource.ApplyEffect(this, EffectTypes.POISON, 5091, 2, this.Potency, true, true);
-		this.damageSource.RemoveAllEffectsByType(EffectTypes.INJURY, null);
+		this.damageSource.ApplyEffect(this, EffectTypes.Poison, 5091, 2, this.Potency, true, true);
+		this.damageSource.RemoveAllEffectsByType(EffectTypes.Injury, null);
 	}
 }

@@ -90,7 +90,7 @@ public class BattleAbilityEffect_CounterCleansePoison : BattleAbilityEffect
 		float num = 0f;
 		foreach (StatusEffect effect in this.damageSource.ActiveEffects)
 		{
-			if (effect.Data.Type != EffectTypes.POISON)
+			if (effect.Data.Type != EffectTypes.Poison)
 				continue;
 
 			// Remaining poison is summed as potency times stacks, e.g. 4 potency with 3 stacks
@@ -101,6 +101,6 @@ public class BattleAbilityEffect_CounterCleansePoison : BattleAbilityEffect
 		// Damage is dealt before poison is cleared, since the sum is read from the active effects.
 		// With no poison this applies 0.
 		this.damageSource.ApplyDamage(this, num, QueuedTextTriggers.Immediate, false, "voidscales");
-		this.damageSource.RemoveAllEffectsByType(EffectTypes.POISON, null);
+		this.damageSource.RemoveAllEffectsByType(EffectTypes.Poison, null);
 	}
 }

@@ -87,6 +87,6 @@ public class BattleAbilityEffect_CounterCleanseStun : BattleAbilityEffect
 		if (this.damageSource == null)
 			return;
 
-		this.damageSource.RemoveAllEffectsByType(EffectTypes.STUN, null);
+		this.damageSource.RemoveAllEffectsByType(EffectTypes.Stun, null);
 	}
 }

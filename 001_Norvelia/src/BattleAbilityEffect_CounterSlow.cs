@@ -94,7 +94,7 @@ public class BattleAbilityEffect_CounterSlow : BattleAbilityEffect
 				continue;
 
 			// Slow duration is BaseValue cast to int, with fractions dropped, and no potency.
-			manager.ApplyEffect(this, EffectTypes.SLOW, 5092, (int)this.BaseValue, 0f, true, true);
+			manager.ApplyEffect(this, EffectTypes.Slow, 5092, (int)this.BaseValue, 0f, true, true);
 		}
 
 		this.targets.Clear();

@@ -35,7 +35,7 @@ public class BattleAbilityEffect_Damnation : BattleAbilityEffect
         // BaseValue is truncated: 3.7 gives 3 stacks.
         battleStatusEffectModel.Stacks = (int)BaseValue;
         battleStatusEffectModel.Target = target.BattleCharacterGuid;
-        battleStatusEffectModel.Type = EffectTypes.Doomed;
+        battleStatusEffectModel.Type = EffectTypes.Doom;
         battleStatusEffectModel.IsDispellable = true;
         battleStatusEffectModel.IsNegative = true;
         battleStatusEffectModel.IsVisible = true;

@@ -77,7 +77,7 @@ public class BattleBoostSelectionNode : MonoBehaviour
 				// The per-boost sale is applied first and the all-boosts sale is applied to its
 				// result, so both can stack.
 				cost = GameMetadata.GetCostAdjustmentForSaleType(SaleTypes.BattleBoostOne, cost, nodeEffect.ID);
-				cost = GameMetadata.GetCostAdjustmentForSaleType(SaleTypes.BattleBoostAll, cost);
+				cost = GameMetadata.GetCostAdjustmentForSaleType(SaleTypes.BATTLE_BOOST_ALL, cost);
 
 				Info.SetText(string.Format("{0}{1}", DisplayUtils.GetCurrencyIcon(nodeEffect.PurchaseCurrencyType), cost));
 				Lock.enabled = false;

@@ -551,7 +551,7 @@ public class BattleManager : MonoBehaviour
             if (BattleSystem.CurrentBattle.BattleData.BattleType == BattleTypes.HordeEncounter &&
                 teamAccount.ID != Account.AccountID)
             {
-                if (Account.HasActiveAllianceBoost(BoostTypes.AscendedCrest_CombatReadiness))
+                if (Account.HasActiveAllianceBoost(BoostData.BoostTypes.AscendedCrest_CombatReadiness))
                 {
                     foreach (var cm in CharacterManagers)
                     {
@@ -561,7 +561,7 @@ public class BattleManager : MonoBehaviour
                         cm.ApplyEffect(null, EffectTypes.CombatReadiness, 5098, 1, cm.CachedCharacter.Power * 0.5f, false, true, true, string.Empty);
                     }
                 }
-                if (Account.HasActiveAllianceBoost(BoostTypes.AscendedCrest_EnduranceTraining))
+                if (Account.HasActiveAllianceBoost(BoostData.BoostTypes.AscendedCrest_EnduranceTraining))
                 {
                     foreach (var cm in CharacterManagers)
                     {

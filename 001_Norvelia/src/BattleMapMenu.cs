@@ -71,19 +71,19 @@ public class BattleMapMenu : UI_Menu
 		yield return new WaitForSeconds( 0.5f);
 		yield return new WaitForSeconds( 0.5f);
 		// Each tutorial modal must call NextSequence before the loop continues.
-		while (UnreadContextualTutorial(ContextualTutorials.X50_PVP_PRIZES))
+		while (!Account.ContextualTutorialHasCompleted(ContextualTutorials.X50_PVP_PRIZES))
 		{
-			ContextualTutorialCompleted(ContextualTutorials.X50_PVP_PRIZES);
-			ModalBasicConfirm.Show(Localization.GetString(100091), Localization.GetString(100094), new System.Action(OnPVPPrizeTutorialClosed), null, Localization.GetString(100070), Localization.GetString(100334));
+			Account.ContextualTutorialCompleted(ContextualTutorials.X50_PVP_PRIZES);
+			ModalAlert.ShowAlert(Localization.GetString(100091), Localization.GetString(100094), new Dictionary<string, System.Action> { { Localization.GetString(100070), NextSequence }, { Localization.GetString(100334), null } });
 			while (!sequenceReady)
 			{
 				yield return null;
 			}
 		}
-		while (UnreadContextualTutorial(ContextualTutorials.CAMPAIGN_HARD))
+		while (!Account.ContextualTutorialHasCompleted(ContextualTutorials.CAMPAIGN_HARD))
 		{
-			ContextualTutorialCompleted(ContextualTutorials.CAMPAIGN_HARD);
-			ModalCampaignDifficultySelect.Show(1, new System.Action(OnCampaignDifficultyTutorialSelected));
+			Account.ContextualTutorialCompleted(ContextualTutorials.CAMPAIGN_HARD);
+			ModalCampaignDifficultySelect.Show(1, new System.Action(NextSequence));
 			while (!sequenceReady)
 			{
 				yield return null;

@@ -114,7 +114,7 @@ public class BattleMenu : UI_Menu
             }
 
             // Show contextual tutorials
-            if (!Account.ContextualTutorialHasCompleted(ContextualTutorials.CampaignUnlocked))
+            if (!Account.ContextualTutorialHasCompleted(ContextualTutorials.BattleMap_CampaignUnlocked))
             {
                 Tutorial_CampaignUnlocked();
             }
@@ -123,18 +123,18 @@ public class BattleMenu : UI_Menu
             {
                 Tutorial_EnterBarracks();
             }
-            else if (!Account.ContextualTutorialHasCompleted(ContextualTutorials.ArenaUnlocked)
+            else if (!Account.ContextualTutorialHasCompleted(ContextualTutorials.BattleMap_ArenaUnlocked)
                 && Account.ArenaAccessible)
             {
                 Tutorial_ArenaUnlocked();
             }
             else if (Account.WorldEventsAccessible
-                && !Account.ContextualTutorialHasCompleted(ContextualTutorials.WorldEventsUnlocked)
+                && !Account.ContextualTutorialHasCompleted(ContextualTutorials.BattleMap_WorldEventsUnlocked)
                 && Account.WorldEventsAccessible)
             {
                 Tutorial_WorldEventsUnlocked();
             }
-            else if (!Account.ContextualTutorialHasCompleted(ContextualTutorials.AlliancesUnlocked)
+            else if (!Account.ContextualTutorialHasCompleted(ContextualTutorials.BattleMap_AlliancesUnlocked)
                 && Account.AlliancesAccessible)
             {
                 Tutorial_AlliancesUnlocked();
@@ -369,7 +369,7 @@ public class BattleMenu : UI_Menu
                 String.Format("{0} {1}", 
                     Localization.GetString(2795), 
                     DisplayUtils.TimespanToLocalizedString(GameMetadata.CurrentWorldEventDowntimeRemaining)), 
-                null);
+                (Action)null);
     }
 
     public void WorldEventLockedButtonPressed()
@@ -438,7 +438,7 @@ public class BattleMenu : UI_Menu
         ModalChest.Show(
             new TreasureChest()
             {
-                ChestType = ChestTypes.Gold,
+                ChestType = ChestTypes.GOLD,
                 Gold = 500,
                 Gems = 100
             },
@@ -615,12 +615,12 @@ public class BattleMenu : UI_Menu
     {
         // This marks the tutorial complete without showing anything, so it only ever blocks the
         // later branches for a single Awake.
-        Account.ContextualTutorialCompleted(ContextualTutorials.CampaignUnlocked);
+        Account.ContextualTutorialCompleted(ContextualTutorials.BattleMap_CampaignUnlocked);
     }
 
     private void Tutorial_CampaignUnlocked_2(ModalTutorialOverlay.TutorialOverlayOutput output)
     {
-        Account.ContextualTutorialCompleted(ContextualTutorials.CampaignUnlocked);
+        Account.ContextualTutorialCompleted(ContextualTutorials.BattleMap_CampaignUnlocked);
         BattleMapMenu.Show();
     }
 
@@ -636,7 +636,7 @@ public class BattleMenu : UI_Menu
 
     private void Tutorial_ArenaUnlocked_2()
     {
-        Account.ContextualTutorialCompleted(ContextualTutorials.ArenaUnlocked);
+        Account.ContextualTutorialCompleted(ContextualTutorials.BattleMap_ArenaUnlocked);
     }
 
     private void Tutorial_EnterBarracks()
@@ -686,7 +686,7 @@ public class BattleMenu : UI_Menu
 
     private void Tutorial_WorldEventsUnlocked_2()
     {
-        Account.ContextualTutorialCompleted(ContextualTutorials.WorldEventsUnlocked);
+        Account.ContextualTutorialCompleted(ContextualTutorials.BattleMap_WorldEventsUnlocked);
     }
 
     private void Tutorial_TournamentUnlocked()
@@ -701,7 +701,7 @@ public class BattleMenu : UI_Menu
 
     private void Tutorial_TournamentUnlocked_2()
     {
-        Account.ContextualTutorialCompleted(ContextualTutorials.TournamentUnlocked);
+        Account.ContextualTutorialCompleted(ContextualTutorials.BattleMap_TournamentUnlocked);
     }
 
     private void Tutorial_AlliancesUnlocked()
@@ -716,7 +716,7 @@ public class BattleMenu : UI_Menu
 
     private void Tutorial_AlliancesUnlocked_2()
     {
-        Account.ContextualTutorialCompleted(ContextualTutorials.AlliancesUnlocked);
+        Account.ContextualTutorialCompleted(ContextualTutorials.BattleMap_AlliancesUnlocked);
     }
     #endregion
 }

@@ -470,7 +470,7 @@ public class BattleResults_Arena : UI_Menu
 			{
 				// Entries with no chest, or with ChestType None, are skipped. They add nothing to
 				// the totals and open no modal.
-				if (reward.RewardChest == null || reward.RewardChest.ChestType == ChestTypes.None)
+				if (reward.RewardChest == null || reward.RewardChest.ChestType == ChestTypes.EMPTY)
 					continue;
 
 				// Check for any orbs or loot, so we can animate it.

@@ -168,7 +168,7 @@ public class BattleResults_Campaign : UI_Menu
         Star3_Filled.enabled = false;
 
         // Any loss at all selects the defeated wording, even after a victory.
-        TroopDetails.SetText(playerModel.Losses.Count > 0 ? Localization.Strings.Results_TroopDetails_Defeated : Localization.Strings.Results_TroopDetails_NoDefeated);
+        TroopDetails.SetText(playerModel.Losses.Count > 0 ? LocalizationKeys.Results_TroopDetails_Defeated : LocalizationKeys.Results_TroopDetails_NoDefeated);
 
         // The starburst is snapped to unit scale and then tweened back to its scale from the
         // editor, giving a short pop over 0.15 seconds.
@@ -181,9 +181,9 @@ public class BattleResults_Campaign : UI_Menu
             Mission mission = GameMetadata.Missions[BattleSystem.CurrentBattle.BattleResults.MissionID];
             string difficultyStr = string.Empty;
             if (BattleSystem.CurrentBattle.BattleResults.Difficulty == 2)
-                difficultyStr = Localization.GetString(Localization.Strings.ModalBattleBoast_Heroic);
+                difficultyStr = Localization.GetString(LocalizationKeys.ModalBattleBoast_Heroic);
             else if (BattleSystem.CurrentBattle.BattleResults.Difficulty == 3)
-                difficultyStr = Localization.GetString(Localization.Strings.ModalBattleBoast_Legendary);
+                difficultyStr = Localization.GetString(LocalizationKeys.ModalBattleBoast_Legendary);
             MissionName.SetText(Localization.GetString(mission.NameId) + difficultyStr);
         }
 
@@ -195,12 +195,12 @@ public class BattleResults_Campaign : UI_Menu
 
         if (playerModel.Victory)
         {
-            MissionStatus.SetText(Localization.Strings.Results_Victory);
+            MissionStatus.SetText(LocalizationKeys.Results_Victory);
             StartCoroutine(VictorySequence());
         }
         else
         {
-            MissionStatus.SetText(Localization.Strings.Results_Stage2_Defeated);
+            MissionStatus.SetText(LocalizationKeys.Results_Stage2_Defeated);
             StartCoroutine(DefeatSequence());
         }
     }
@@ -401,7 +401,7 @@ public class BattleResults_Campaign : UI_Menu
             {
                 // Chests with an Unknown type are skipped entirely and add nothing to the loot
                 // totals.
-                if (reward.RewardChest != null && reward.RewardChest.ChestType != ChestTypes.Unknown)
+                if (reward.RewardChest != null && reward.RewardChest.ChestType != ChestTypes.EMPTY)
                 {
                     goldLooted += reward.RewardChest.Gold;
                     orbsLooted += reward.RewardChest.Orbs;
@@ -702,7 +702,7 @@ public class BattleResults_Campaign : UI_Menu
             if (!AllTroopsReady())
             {
                 // Show alert that user must wait before going into battle
-                ModalAlert.ShowAlert(Localization.GetString(Localization.Strings.CampaignCutScene_7_AlertTitle), Localization.GetString(Localization.Strings.CampaignCutScene_7_AlertBody), null);
+                ModalAlert.ShowAlert(Localization.GetString(LocalizationKeys.CampaignCutScene_7_AlertTitle), Localization.GetString(LocalizationKeys.CampaignCutScene_7_AlertBody), (Action)null);
             }
             else
             {
@@ -979,7 +979,7 @@ public class BattleResults_Campaign : UI_Menu
         if (!AllTroopsReady())
         {
             // Show alert that user must wait before going into battle
-            ModalAlert.ShowAlert(Localization.GetString(Localization.Strings.CampaignCutScene_7_AlertTitle), Localization.GetString(Localization.Strings.CampaignCutScene_7_AlertBody), null);
+            ModalAlert.ShowAlert(Localization.GetString(LocalizationKeys.CampaignCutScene_7_AlertTitle), Localization.GetString(LocalizationKeys.CampaignCutScene_7_AlertBody), (Action)null);
         }
         else
         {

@@ -309,7 +309,7 @@ public class BattleResults_EliteTournament : UI_Menu
             {
                 // Chests of type NONE or missing chests are passed over without showing a modal or
                 // adding loot.
-                if (reward.RewardChest != null && reward.RewardChest.ChestType != ChestTypes.NONE)
+                if (reward.RewardChest != null && reward.RewardChest.ChestType != ChestTypes.EMPTY)
                 {
                     goldLooted += reward.RewardChest.Gold;
                     orbsLooted += reward.RewardChest.Orbs;

@@ -48,22 +48,22 @@ public class BundleShopNode : MonoBehaviour
         {
             switch (product.PurchaseType)
             {
-                case PurchaseType.Purchased:
-                case PurchaseType.PurchasedRepeatable:
+                case ShopProduct.PurchaseTypes.Purchased:
+                case ShopProduct.PurchaseTypes.PurchasedRepeatable:
                     // Repeatable products stay purchasable, so they show a price again; fake
                     // billing shows FREE instead.
-                    Cost.SetText(InAppBilling.BillingAPI == BillingAPIs.FakeBilling ? "FREE" : (product.IsOnSale ? product.LocalizedPrice_Sale : product.LocalizedPrice));
+                    Cost.SetText(InAppBilling.BillingAPI == InAppBilling.BillingAPIs.Emulator ? "FREE" : (product.IsOnSale ? product.LocalizedPrice_Sale : product.LocalizedPrice));
                     Cost.rectTransform.localScale = Vector3.one;
                     Cost.alpha = 1f;
                     break;
 
-                case PurchaseType.PurchasedOnce:
+                case ShopProduct.PurchaseTypes.PurchasedOnce:
                     Cost.SetText(2272);     // Purchased
                     Cost.rectTransform.localScale = Vector3.one;
                     Cost.alpha = 1f;
                     break;
 
-                case PurchaseType.PurchasedOnceSandboxOnly:
+                case ShopProduct.PurchaseTypes.PurchasedOnceSandboxOnly:
                     Cost.SetText(5378);     // Unlocked
                     Cost.rectTransform.localScale = Vector3.one;
                     Cost.alpha = 1f;
@@ -72,7 +72,7 @@ public class BundleShopNode : MonoBehaviour
         }
         else
         {
-            Cost.SetText(InAppBilling.BillingAPI == BillingAPIs.FakeBilling ? "FREE" : (product.IsOnSale ? product.LocalizedPrice_Sale : product.LocalizedPrice));
+            Cost.SetText(InAppBilling.BillingAPI == InAppBilling.BillingAPIs.Emulator ? "FREE" : (product.IsOnSale ? product.LocalizedPrice_Sale : product.LocalizedPrice));
             Cost.rectTransform.localScale = Vector3.one;
             Cost.alpha = 1f;
         }

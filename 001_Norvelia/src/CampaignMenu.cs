@@ -591,7 +591,7 @@ public class CampaignMenu : UI_Menu
 		}
 		else
 		{
-			ModalAlert.ShowAlert(Localization.GetString(112), Localization.GetString(113), null);
+			ModalAlert.ShowAlert(Localization.GetString(112), Localization.GetString(113), (Action)null);
 			CancelBattle();
 		}
 	}

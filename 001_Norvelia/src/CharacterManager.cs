@@ -901,7 +901,7 @@ public class CharacterManager : MonoBehaviour
                 break;
             case EffectTypes.Intensity:
                 break;
-            case EffectTypes.Invigorated:
+            case EffectTypes.Invigorate:
                 break;
             case EffectTypes.Invisibility:
                 break;

@@ -995,19 +995,19 @@ public class ChatMenu : UI_Menu
 			{
 				default:
 					break;
-				case ChatMessageTypes.LinkItem:
+				case ChatMessageTypes.Itemlink:
 					cachedChatLog.Add(m.MessageId);
 					CreateItemLinkMessageNode(m);
 					break;
-				case ChatMessageTypes.LinkCharacter:
+				case ChatMessageTypes.Characterlink:
 					cachedChatLog.Add(m.MessageId);
 					CreateCharacterLinkMessageNode(m);
 					break;
-				case ChatMessageTypes.AccountEvent:
+				case ChatMessageTypes.System:
 					cachedChatLog.Add(m.MessageId);
 					CreateAccountEventMessageNode(m);
 					break;
-				case ChatMessageTypes.Default:
+				case ChatMessageTypes.Player:
 					if (Account.FriendList.ContainsKey(m.SourceId) && Account.FriendList[m.SourceId].FriendshipType == FriendshipTypes.Ignored)
 						continue;
 
@@ -1047,7 +1047,7 @@ public class ChatMenu : UI_Menu
 
 		foreach (ChatMessage m in Account.Alliance.ChatLog)
 		{
-			if (m.MessageType == ChatMessageTypes.Null) continue;
+			if (m.MessageType == ChatMessageTypes.Unknown) continue;
 
 			cachedChatLog.Add(m.MessageId);
 			CreateAllianceMessageNode(m);
@@ -1105,21 +1105,21 @@ public class ChatMenu : UI_Menu
 
 		switch (message.MessageType)
 		{
-			case ChatMessageTypes.Null:
+			case ChatMessageTypes.Unknown:
 				return;
-			case ChatMessageTypes.LinkItem:
+			case ChatMessageTypes.Itemlink:
 				cachedChatLog.Add(message.MessageId);
 				CreateItemLinkMessageNode(message, logInsertionPoint);
 				break;
-			case ChatMessageTypes.LinkCharacter:
+			case ChatMessageTypes.Characterlink:
 				cachedChatLog.Add(message.MessageId);
 				CreateCharacterLinkMessageNode(message, logInsertionPoint);
 				break;
-			case ChatMessageTypes.AccountEvent:
+			case ChatMessageTypes.System:
 				cachedChatLog.Add(message.MessageId);
 				CreateAccountEventMessageNode(message, logInsertionPoint);
 				break;
-			case ChatMessageTypes.Default:
+			case ChatMessageTypes.Player:
 				if (Account.FriendList.ContainsKey(message.SourceId) && Account.FriendList[message.SourceId].FriendshipType == FriendshipTypes.Ignored)
 					return;
 
@@ -1136,7 +1136,7 @@ public class ChatMenu : UI_Menu
 		if (message == null) return;
 		if (cachedChatLog.Contains(message.MessageId)) return;
 
-		if (message.MessageType == ChatMessageTypes.Null) return;
+		if (message.MessageType == ChatMessageTypes.Unknown) return;
 
 		cachedChatLog.Add(message.MessageId);
 		CreateAllianceMessageNode(message, logInsertionPoint);

@@ -52,7 +52,7 @@ public class ChatMenu_Ally : MonoBehaviour
       {
         contextMenuDataList.Add(new iContextMenuData(Localization.GetString(2228, (object[]) Array.Empty<object>()), new Action<object>(this.PromoteMemberPressed), iContextMenuData.Types.Positive));
         // Demote is offered only to officers. Promote and kick are offered to every lower rank.
-        if (this.member.Rank == AllianceRanks.Officer)
+        if (this.member.Rank == AllianceRanks.Captain)
           contextMenuDataList.Add(new iContextMenuData(Localization.GetString(2229, (object[]) Array.Empty<object>()), new Action<object>(this.DemoteMemberPressed), iContextMenuData.Types.Negative));
         contextMenuDataList.Add(new iContextMenuData(Localization.GetString(2230, (object[]) Array.Empty<object>()), new Action<object>(this.KickMemberPressed), iContextMenuData.Types.Negative));
       }
@@ -140,7 +140,7 @@ public class ChatMenu_Ally : MonoBehaviour
     dictionary.Add(Localization.GetString(Localization.CommonStrings.Confirm), new Action(this.OnPromoteConfirmed));
     dictionary.Add(Localization.GetString(Localization.CommonStrings.Cancel), (Action) null);
     // A leader promoting an officer gets a different confirmation text from every other promotion.
-    if (Account.Alliance.Members[Account.AccountID].Rank == AllianceRanks.Leader && this.member.Rank == AllianceRanks.Officer)
+    if (Account.Alliance.Members[Account.AccountID].Rank == AllianceRanks.Leader && this.member.Rank == AllianceRanks.Captain)
       ModalAlert.ShowAlert(Localization.GetString(Localization.CommonStrings.Are_you_sure), Localization.GetString(2235, (object[]) Array.Empty<object>()), dictionary);
     else
       ModalAlert.ShowAlert(Localization.GetString(Localization.CommonStrings.Are_you_sure), Localization.GetString(2236, (object[]) Array.Empty<object>()), dictionary);

@@ -86,7 +86,7 @@ public class CinematicAbility : MonoBehaviour
         Anim = GetComponentInChildren<Animator>();
 
         //Find the slot this ability was stored in so we can reference the BaseAbility component
-        if(AnimationName <= AnimationNames.Ability5)
+        if(AnimationName <= AnimationNames.Ability05)
         {
             // Slot numbers are 1-based, counted in the order CinematicAbility components sit on
             // the character's world object. Abilities past Ability5 keep AbilitySlot at its
@@ -198,7 +198,7 @@ public class CinematicAbility : MonoBehaviour
             
             if(battleBoostAudio != null)
             {
-                battleBoostAudio.PlayAudio((int)AudioEventType.BATTLEBOOST);
+                battleBoostAudio.PlayAudio((int)BQAudioEvent.AudioEventName.BattleBoost12);
             }
         }
 

@@ -21,7 +21,6 @@ using TorlaNex.Social.Models;
 using TorlaNex.Authentication.Client;
 using TorlaNex.Authentication.Client.Models;
 
-using MnMSerializer;
 
 public class Console {
 
@@ -477,7 +476,7 @@ public class Console {
 
         // Defaults
         var level = 1;
-        var type = ChestTypes.MediumChest;
+        var type = ChestTypes.NORMAL;
 
         // More than two tokens is rejected, so the accepted forms are type alone or type followed
         // by level.
@@ -494,23 +493,23 @@ public class Console {
             switch (tokens[0].ToLower())
             {
                 case "locked":
-                    type = ChestTypes.LockedChest;
+                    type = ChestTypes.LOCKED;
                     break;
                 case "boss":
-                    type = ChestTypes.BossChest;
+                    type = ChestTypes.BOSS;
                     break;
                 case "large":
-                    type = ChestTypes.LargeChest;
+                    type = ChestTypes.LARGE;
                     break;
                 case "medium":
                 case "normal":
-                    type = ChestTypes.MediumChest;
+                    type = ChestTypes.NORMAL;
                     break;
                 case "small":
-                    type = ChestTypes.SmallChest;
+                    type = ChestTypes.SMALL;
                     break;
                 case "gift":
-                    type = ChestTypes.TrophyGift;
+                    type = ChestTypes.GIFT_CHEST;
                     break;
                 default:
                     UnityEngine.Debug.LogError("The specified chest type is unknown. Please use one of: locked, boss, large, medium, normal, small");
@@ -1317,7 +1316,7 @@ public class Console {
 			Message = msg,
 			MessageId = sim_msg_id++,
 			MessageLanguageId = Localization.CurrentLanguage,
-			MessageType = ChatMessageTypes.LoggedIn,
+			MessageType = ChatMessageTypes.System,
 			RoomId = 0,
 			SourceId = -1,
 			SourceName = Account.DisplayName,
@@ -1355,34 +1354,34 @@ public class Console {
 			case "locked":
 				// The chest level is half the player level, using integer division, so player
 				// level 1 produces a level-0 chest.
-				GameOperations.HackSendTreasureChest(ChestTypes.LockedChest, (Account.account.PlayerLevel / 2));
+				GameOperations.HackSendTreasureChest(ChestTypes.LOCKED, (Account.account.PlayerLevel / 2));
 				ModalCommandConsole.HideConsole();
 				break;
 
 			case "boss":
-				GameOperations.HackSendTreasureChest(ChestTypes.BossChest, (Account.account.PlayerLevel / 2));
+				GameOperations.HackSendTreasureChest(ChestTypes.BOSS, (Account.account.PlayerLevel / 2));
 				ModalCommandConsole.HideConsole();
 				break;
 
 			case "large":
-				GameOperations.HackSendTreasureChest(ChestTypes.LargeChest, (Account.account.PlayerLevel / 2));
+				GameOperations.HackSendTreasureChest(ChestTypes.LARGE, (Account.account.PlayerLevel / 2));
 				ModalCommandConsole.HideConsole();
 
 				break;
 
 			case "medium":
-				GameOperations.HackSendTreasureChest(ChestTypes.MediumChest, (Account.account.PlayerLevel / 2));
+				GameOperations.HackSendTreasureChest(ChestTypes.NORMAL, (Account.account.PlayerLevel / 2));
 				ModalCommandConsole.HideConsole();
 
 				break;
 
 			case "normal":
-				GameOperations.HackSendTreasureChest(ChestTypes.MediumChest, (Account.account.PlayerLevel / 2));
+				GameOperations.HackSendTreasureChest(ChestTypes.NORMAL, (Account.account.PlayerLevel / 2));
 				ModalCommandConsole.HideConsole();
 				break;
 
 			case "small":
-				GameOperations.HackSendTreasureChest(ChestTypes.SmallChest, (Account.account.PlayerLevel / 2));
+				GameOperations.HackSendTreasureChest(ChestTypes.SMALL, (Account.account.PlayerLevel / 2));
 				ModalCommandConsole.HideConsole();
 				break;
 

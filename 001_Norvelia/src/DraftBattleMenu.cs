@@ -227,7 +227,7 @@ public class DraftBattleMenu : UI_Menu
 			case "Icon":
 				DisplayUtils.SetCharacterIcon(
 					characterId,
-					characterId == 0 ? CharacterDisplayTypes.Empty : GameMetadata.Characters[characterId].IsElite ? CharacterDisplayTypes.Elite : CharacterDisplayTypes.Normal,
+					characterId == 0 ? CharacterData.EvolutionLevel.Spirit : GameMetadata.Characters[characterId].IsElite ? CharacterData.EvolutionLevel.Elite : CharacterData.EvolutionLevel.Base,
 					child.GetComponent<RawImage>(),
 					false
 				);

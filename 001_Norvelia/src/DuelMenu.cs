@@ -416,7 +416,7 @@ public class DuelMenu : UI_Menu
         GameOperations.SubmitTeamForDuel(reqData);
 
         // show the battle queue
-        MultiplayerQueue.Show(BattleTypes.Duel, Localization.GetString(Localization.BattleStrings.Battle_StartingBattle));
+        MultiplayerQueue.Show(BattleTypes.Duel, Localization.GetString(LocalizationKeys.Battle_StartingBattle));
     }
 
     void CancelBattle()

@@ -157,7 +157,7 @@ public static class Game
                     break;
 
                 case "ModalUnableToConnect":
-                    UnableToConnectMenu.Show();
+                    DisconnectedMenu.Show();
                     break;
             }
 
@@ -206,8 +206,8 @@ public static class Game
                 return new Game.StateHandler(GoAllSplodyNetHandler);
                         
             case GameRunningState.NeedUpdateToPlay:
-                ModalAlert.ShowAlert(Localization.GetString(Localization.K.iGameUpdateRequiredHeader, new string[0]),
-                                                Localization.GetString(Localization.K.iGameUpdateRequiredDescription, new string[0]));
+                ModalAlert.ShowAlert(Localization.GetString(LocalizationKeys.iGameUpdateRequiredHeader, new string[0]),
+                                                Localization.GetString(LocalizationKeys.iGameUpdateRequiredDescription, new string[0]));
                 // Null means the loop runs no handler and stays in this state until something else
                 // changes it.
                 return null;
@@ -359,7 +359,7 @@ public static class Game
         if (FB.IsLoggedIn)
         {
             Debug.Log("Requesting username and email from Facebook");
-            ModalWaitScreen.Show(Localization.GetString(Localization.K.iSocialFacebookRequestLogin, new string[0]));
+            ModalWaitScreen.Show(Localization.GetString(LocalizationKeys.iSocialFacebookRequestLogin, new string[0]));
             FB.API("me?fields=username,email", HttpMethod.GET, new FacebookDelegate<IGraphResult>(OnFBUserData), null);
             return;
         }

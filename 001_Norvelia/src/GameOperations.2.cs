@@ -42,24 +42,24 @@ public static partial class GameOperations
         // equipment. If this step is moved above the loops, the unfiltered lists are sent.
         ClientOperationItem clientOperation = new ClientOperationItem()
         {
-            op = GameClientOps.SAVE_SANDBOX_RESULTS,
+            op = GameClientOps.LogBattleResults,
             data = OpSerializer<BattleDataModel>.Serialize(Account.account.SandboxData),
-            priority = GameOpPriorities.HIGH,
+            priority = GameOpPriorities.High,
         };
         GameOperationsManager.EnqueueClient(clientOperation);
     }
 
     /// <summary>
-    /// The dialogue id is sent at medium priority. Sandbox saves use high priority, so they may be
+    /// The dialogue id is sent at Normal priority. Sandbox saves use High priority, so they may be
     /// sent first.
     /// </summary>
     public static void RegisterDialogueCompleted(int id)
     {
         ClientOperationItem clientOperation = new ClientOperationItem()
         {
-            op = GameClientOps.REGISTER_DIALOGUE_COMPLETED,
+            op = GameClientOps.RegisterDialogueCompleted,
             data = OpSerializer<int>.Serialize(id),
-            priority = GameOpPriorities.MED,
+            priority = GameOpPriorities.Normal,
         };
         GameOperationsManager.EnqueueClient(clientOperation);
     }
@@ -68,8 +68,8 @@ public static partial class GameOperations
     {
         ClientOperationItem clientOperation = new ClientOperationItem()
         {
-            op = GameClientOps.REQUEST_PENDING_ACCOUNT_REWARDS,
-            priority = GameOpPriorities.MED,
+            op = GameClientOps.RequestPendingAccountRewards,
+            priority = GameOpPriorities.Normal,
         };
         GameOperationsManager.EnqueueClient(clientOperation);
     }
@@ -81,8 +81,8 @@ public static partial class GameOperations
     {
         ClientOperationItem clientOperation = new ClientOperationItem()
         {
-            op = GameClientOps.REDEEM_REWARD,
-            priority = GameOpPriorities.MED,
+            op = GameClientOps.RedeemAccountReward,
+            priority = GameOpPriorities.Normal,
             data = OpSerializer<long>.Serialize(rewardID),
         };
         GameOperationsManager.EnqueueClient(clientOperation);
@@ -95,8 +95,8 @@ public static partial class GameOperations
     {
         ClientOperationItem clientOperation = new ClientOperationItem()
         {
-            op = GameClientOps.REDEEM_ALL_REWARDS,
-            priority = GameOpPriorities.MED,
+            op = GameClientOps.RedeemAllAccountRewards,
+            priority = GameOpPriorities.Normal,
             data = OpSerializer<long>.Serialize(maxRewardID),
         };
         GameOperationsManager.EnqueueClient(clientOperation);
@@ -119,8 +119,8 @@ public static partial class GameOperations
 
         ClientOperationItem clientOperation = new ClientOperationItem()
         {
-            op = GameClientOps.REDEEM_FB_GEMS,
-            priority = GameOpPriorities.MED,
+            op = GameClientOps.RedeemFacebookGems,
+            priority = GameOpPriorities.Normal,
         };
         GameOperationsManager.EnqueueClient(clientOperation);
     }
@@ -141,9 +141,9 @@ public static partial class GameOperations
     {
         ClientOperationItem clientOperation = new ClientOperationItem()
         {
-            op = GameClientOps.REQUEST_ACHIEVEMENT_REWARD,
+            op = GameClientOps.GetAchievementReward,
             data = OpSerializer<int>.Serialize(achievementId),
-            priority = GameOpPriorities.MED,
+            priority = GameOpPriorities.Normal,
         };
         GameOperationsManager.EnqueueClient(clientOperation);
     }
@@ -312,11 +312,11 @@ public static partial class GameOperations
             AllianceMemberData member = Account.Alliance.Members[transactionEntry.AccountId];
             if (member != null)
             {
-                if (transactionEntry.Currency == CurrencyTypes.GEMS)
+                if (transactionEntry.Currency == CurrencyTypes.Gems)
                 {
                     member.GemContributions += transactionEntry.Amount;
                 }
-                else if (transactionEntry.Currency == CurrencyTypes.GOLD)
+                else if (transactionEntry.Currency == CurrencyTypes.Gold)
                 {
                     member.GoldContributions += transactionEntry.Amount;
                 }
@@ -575,13 +575,13 @@ public static partial class GameOperations
             return;
         }
         int accountId = OpSerializer<int>.Deserialize(sop.data);
-        // Promotion moves up one step: MEMBER to OFFICER, or OFFICER to LEADER. A LEADER stays
+        // Promotion moves up one step: Member to Captain, or Captain to Leader. A Leader stays
         // unchanged. Unknown ids change nothing, but the event still fires.
         if (Account.Alliance.Members.ContainsKey(accountId))
         {
-            if (Account.Alliance.Members[accountId].Rank == AllianceRanks.MEMBER)
+            if (Account.Alliance.Members[accountId].Rank == AllianceRanks.Member)
             {
-                Account.Alliance.Members[accountId].Rank = AllianceRanks.OFFICER;
+                Account.Alliance.Members[accountId].Rank = AllianceRanks.Captain;
                 // The officer promotion alert shows only to the promoted player. It reads the rank
                 // after the update, so it names the new rank.
                 if (accountId == Account.AccountID)
@@ -590,9 +590,9 @@ public static partial class GameOperations
                         Localization.GetString(Account.Alliance.Members[accountId].GetLocalizationKeyForRank())), string.Empty, 0, Account.Alliance.Name, Account.Alliance.NameLanguageId);
                 }
             }
-            else if (Account.Alliance.Members[accountId].Rank == AllianceRanks.OFFICER)
+            else if (Account.Alliance.Members[accountId].Rank == AllianceRanks.Captain)
             {
-                Account.Alliance.Members[accountId].Rank = AllianceRanks.LEADER;
+                Account.Alliance.Members[accountId].Rank = AllianceRanks.Leader;
                 // The leader promotion alert shows to everyone and names the new leader.
                 ModalPushAlert.ShowAlert(Localization.GetString(3314),
                     Account.Alliance.Members[accountId].Name, Account.Alliance.Members[accountId].NameLanguageId,
@@ -616,18 +616,18 @@ public static partial class GameOperations
         int accountId = OpSerializer<int>.Deserialize(sop.data);
         if (Account.Alliance.Members.ContainsKey(accountId))
         {
-            // Demotion moves down one step: LEADER to OFFICER, or OFFICER to MEMBER. A MEMBER
+            // Demotion moves down one step: Leader to Captain, or Captain to Member. A Member
             // stays unchanged.
-            if (Account.Alliance.Members[accountId].Rank == AllianceRanks.LEADER)
+            if (Account.Alliance.Members[accountId].Rank == AllianceRanks.Leader)
             {
-                Account.Alliance.Members[accountId].Rank = AllianceRanks.OFFICER;
+                Account.Alliance.Members[accountId].Rank = AllianceRanks.Captain;
             }
-            else if (Account.Alliance.Members[accountId].Rank == AllianceRanks.OFFICER)
+            else if (Account.Alliance.Members[accountId].Rank == AllianceRanks.Captain)
             {
-                Account.Alliance.Members[accountId].Rank = AllianceRanks.MEMBER;
+                Account.Alliance.Members[accountId].Rank = AllianceRanks.Member;
             }
             // The rank is updated before this check, so the player's own alert names the rank they
-            // now hold. It still shows when a MEMBER's rank did not change.
+            // now hold. It still shows when a Member's rank did not change.
             if (accountId == Account.AccountID)
             {
                 ModalPushAlert.ShowAlert(Localization.GetString(3315,

@@ -60,8 +60,8 @@ public static partial class GameOperations
 
         var co = new ClientOperationItem()
         {
-            op = GameClientOps.CLIENTOP_BOOST_CHARACTER,
-            priority = GameOpPriorities.HIGH,
+            op = GameClientOps.BoostFighter,
+            priority = GameOpPriorities.High,
             data = SerializeOp(model),
         };
 
@@ -72,8 +72,8 @@ public static partial class GameOperations
     {
         var co = new ClientOperationItem()
         {
-            op = GameClientOps.CLIENTOP_TRAIN_CHARACTER,
-            priority = GameOpPriorities.HIGH,
+            op = GameClientOps.TrainFighter,
+            priority = GameOpPriorities.High,
             data = SerializeOp(characterGuid),
         };
 
@@ -90,8 +90,8 @@ public static partial class GameOperations
 
         var co = new ClientOperationItem()
         {
-            op = GameClientOps.CLIENTOP_FINISH_TRAINING,
-            priority = GameOpPriorities.HIGH,
+            op = GameClientOps.FinishTraining,
+            priority = GameOpPriorities.High,
             data = SerializeOp(model),
         };
 
@@ -102,8 +102,8 @@ public static partial class GameOperations
     {
         var co = new ClientOperationItem()
         {
-            op = GameClientOps.CLIENTOP_UPGRADE_CHARACTER,
-            priority = GameOpPriorities.HIGH,
+            op = GameClientOps.UpgradeCharacter,
+            priority = GameOpPriorities.High,
             data = SerializeOp(characterGuid),
         };
 
@@ -114,8 +114,8 @@ public static partial class GameOperations
     {
         var co = new ClientOperationItem
         {
-            op = GameClientOps.CLIENTOP_PURCHASE_CHARACTER,
-            priority = GameOpPriorities.MEDIUM,
+            op = GameClientOps.PurchaseCharacter,
+            priority = GameOpPriorities.Normal,
             data = SerializeOp(characterId)
         };
 
@@ -126,8 +126,8 @@ public static partial class GameOperations
     {
         var co = new ClientOperationItem
         {
-            op = GameClientOps.CLIENTOP_SPECIAL_PURCHASE_CHARACTER,
-            priority = GameOpPriorities.MEDIUM,
+            op = GameClientOps.SpecialPurchaseCharacter,
+            priority = GameOpPriorities.Normal,
             data = SerializeOp(characterId)
         };
 
@@ -138,8 +138,8 @@ public static partial class GameOperations
     {
         var co = new ClientOperationItem
         {
-            op = GameClientOps.CLIENTOP_EARLY_PURCHASE_CHARACTER,
-            priority = GameOpPriorities.MEDIUM,
+            op = GameClientOps.EarlyPurchaseCharacter,
+            priority = GameOpPriorities.Normal,
             data = SerializeOp(characterId)
         };
 
@@ -150,8 +150,8 @@ public static partial class GameOperations
     {
         var co = new ClientOperationItem()
         {
-            op = GameClientOps.CLIENTOP_DESTROY_CHARACTER,
-            priority = GameOpPriorities.HIGH,
+            op = GameClientOps.DestroyCharacter,
+            priority = GameOpPriorities.High,
             data = SerializeOp(characterGuid),
         };
 
@@ -162,8 +162,8 @@ public static partial class GameOperations
     {
         var co = new ClientOperationItem()
         {
-            op = GameClientOps.CLIENTOP_UPGRADE_CASTLE,
-            priority = GameOpPriorities.MEDIUM,
+            op = GameClientOps.PurchaseCastleUpgrade,
+            priority = GameOpPriorities.Normal,
         };
 
         GameOperationsManager.EnqueueClient(co);
@@ -173,8 +173,8 @@ public static partial class GameOperations
     {
         var co = new ClientOperationItem()
         {
-            op = GameClientOps.CLIENTOP_GET_BARRACKS_DATA,
-            priority = GameOpPriorities.MEDIUM,
+            op = GameClientOps.RequestExternalBarracks,
+            priority = GameOpPriorities.Normal,
             data = OpSerializer<int>.Serialize(accountId),
         };
 
@@ -195,8 +195,8 @@ public static partial class GameOperations
 
         var co = new ClientOperationItem()
         {
-            op = GameClientOps.CLIENTOP_SET_ACTIVE_SKIN,
-            priority = GameOpPriorities.MEDIUM,
+            op = GameClientOps.SetActiveSkinPackage,
+            priority = GameOpPriorities.Normal,
             data = OpSerializer<SetActiveSkinRequestModel>.Serialize(model)
         };
 
@@ -213,8 +213,8 @@ public static partial class GameOperations
 
         var co = new ClientOperationItem()
         {
-            op = GameClientOps.CLIENTOP_PURCHASE_SKIN,
-            priority = GameOpPriorities.MEDIUM,
+            op = GameClientOps.PurchaseSkinPackage,
+            priority = GameOpPriorities.Normal,
             data = OpSerializer<PurchaseSkinRequestModel>.Serialize(model)
         };
 
@@ -228,8 +228,8 @@ public static partial class GameOperations
     {
         var co = new ClientOperationItem()
         {
-            op = GameClientOps.CLIENTOP_PURCHASE_CHARACTER_CRATE,
-            priority = GameOpPriorities.MEDIUM,
+            op = GameClientOps.PurchaseCharacterCrate,
+            priority = GameOpPriorities.Normal,
 
             data = OpSerializer<int>.Serialize((int)type)
         };

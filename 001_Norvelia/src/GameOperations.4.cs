@@ -369,8 +369,8 @@ public static partial class GameOperations
         };
         ClientOperationItem opItem = new ClientOperationItem()
         {
-            op = GameClientOps.CLIENT_CMD_ENQUEUE_FOR_MATCH_WITH_BATTLE,
-            priority = GameOpPriorities.MAJOR,
+            op = GameClientOps.QueueForMatch,
+            priority = GameOpPriorities.High,
             data = OpSerializer<StartBattleRequestModel>.Serialize(requestModel)
         };
         GameOperationsManager.EnqueueClient(opItem);
@@ -383,8 +383,8 @@ public static partial class GameOperations
     {
         ClientOperationItem opItem = new ClientOperationItem()
         {
-            op = GameClientOps.CLIENT_CMD_DEQUEUE_FOR_MATCH_WITH_BATTLE,
-            priority = GameOpPriorities.MAJOR
+            op = GameClientOps.DequeueForMatch,
+            priority = GameOpPriorities.High
         };
         GameOperationsManager.EnqueueClient(opItem);
     }
@@ -396,9 +396,9 @@ public static partial class GameOperations
     {
         ClientOperationItem opItem = new ClientOperationItem()
         {
-            op = GameClientOps.CLIENT_CMD_REQUEST_SANDBOX_BATTLE,
+            op = GameClientOps.StartSandboxBattle,
             data = OpSerializer<BattleDataModel>.Serialize(data),
-            priority = GameOpPriorities.MAJOR
+            priority = GameOpPriorities.High
         };
         GameOperationsManager.EnqueueClient(opItem);
     }
@@ -415,9 +415,9 @@ public static partial class GameOperations
         MultiplayerQueue.Show(BattleTypes.Duel, Localization.GetString(3327));
         ClientOperationItem opItem = new ClientOperationItem()
         {
-            op = GameClientOps.CLIENT_CMD_REQUEST_DUEL,
+            op = GameClientOps.RequestDuel,
             data = OpSerializer<DuelRequestModel>.Serialize(duelData),
-            priority = GameOpPriorities.MAJOR
+            priority = GameOpPriorities.High
         };
         GameOperationsManager.EnqueueClient(opItem);
     }
@@ -432,9 +432,9 @@ public static partial class GameOperations
         MultiplayerQueue.Show(BattleTypes.Duel, Localization.GetString(3328));
         ClientOperationItem opItem = new ClientOperationItem()
         {
-            op = GameClientOps.CLIENT_CMD_ACCEPT_DUEL,
+            op = GameClientOps.AcceptDuel,
             data = OpSerializer<DuelRequestModel>.Serialize(duelData),
-            priority = GameOpPriorities.MAJOR
+            priority = GameOpPriorities.High
         };
         GameOperationsManager.EnqueueClient(opItem);
     }
@@ -448,9 +448,9 @@ public static partial class GameOperations
     {
         ClientOperationItem opItem = new ClientOperationItem()
         {
-            op = GameClientOps.CLIENT_CMD_REJECT_DUEL,
+            op = GameClientOps.RejectDuel,
             data = OpSerializer<DuelRequestModel>.Serialize(duelData),
-            priority = GameOpPriorities.MAJOR
+            priority = GameOpPriorities.High
         };
         GameOperationsManager.EnqueueClient(opItem);
     }
@@ -462,8 +462,8 @@ public static partial class GameOperations
     {
         ClientOperationItem opItem = new ClientOperationItem()
         {
-            op = GameClientOps.CLIENT_CMD_CANCEL_DUEL,
-            priority = GameOpPriorities.MAJOR
+            op = GameClientOps.CancelDuel,
+            priority = GameOpPriorities.High
         };
         GameOperationsManager.EnqueueClient(opItem);
     }
@@ -476,9 +476,9 @@ public static partial class GameOperations
     {
         ClientOperationItem opItem = new ClientOperationItem()
         {
-            op = GameClientOps.CLIENT_CMD_SUBMIT_TEAM_FOR_DUEL,
+            op = GameClientOps.DuelPlayerReady,
             data = OpSerializer<StartBattleRequestModel>.Serialize(battleRequestModel),
-            priority = GameOpPriorities.MAJOR
+            priority = GameOpPriorities.High
         };
         GameOperationsManager.EnqueueClient(opItem);
     }
@@ -491,8 +491,8 @@ public static partial class GameOperations
     {
         ClientOperationItem opItem = new ClientOperationItem()
         {
-            op = GameClientOps.CLIENT_CMD_RESUME_SAVED_BATTLE,
-            priority = GameOpPriorities.MAJOR
+            op = GameClientOps.RequestResumeSavedBattle,
+            priority = GameOpPriorities.High
         };
         GameOperationsManager.EnqueueClient(opItem);
     }
@@ -504,8 +504,8 @@ public static partial class GameOperations
     {
         ClientOperationItem opItem = new ClientOperationItem()
         {
-            op = GameClientOps.CLIENT_CMD_FORFEIT_SAVED_BATTLE,
-            priority = GameOpPriorities.MAJOR
+            op = GameClientOps.RequestForfeitSavedBattle,
+            priority = GameOpPriorities.High
         };
         GameOperationsManager.EnqueueClient(opItem);
     }
@@ -518,8 +518,8 @@ public static partial class GameOperations
     {
         ClientOperationItem opItem = new ClientOperationItem()
         {
-            op = GameClientOps.CLIENT_CMD_REQUEST_REMOTE_ACCOUNT_STATUSES,
-            priority = GameOpPriorities.MAJOR
+            op = GameClientOps.RequestRemoteAccountStatuses,
+            priority = GameOpPriorities.High
         };
         GameOperationsManager.EnqueueClient(opItem);
     }
@@ -543,9 +543,9 @@ public static partial class GameOperations
 
         ClientOperationItem opItem = new ClientOperationItem()
         {
-            op = GameClientOps.CLIENT_CMD_ACTIVATE_ABILITY,
+            op = GameClientOps.UseBattleAbility,
             data = OpSerializer<BattleEvent>.Serialize(battleEvent),
-            priority = GameOpPriorities.MAJOR
+            priority = GameOpPriorities.High
         };
         GameOperationsManager.EnqueueClient(opItem);
     }
@@ -569,9 +569,9 @@ public static partial class GameOperations
 
         ClientOperationItem opItem = new ClientOperationItem()
         {
-            op = GameClientOps.CLIENT_CMD_ACTIVATE_BATTLE_BOOST,
+            op = GameClientOps.UseBattleBoost,
             data = OpSerializer<BattleEvent>.Serialize(battleEvent),
-            priority = GameOpPriorities.MAJOR
+            priority = GameOpPriorities.High
         };
         GameOperationsManager.EnqueueClient(opItem);
     }
@@ -583,8 +583,8 @@ public static partial class GameOperations
     {
         ClientOperationItem opItem = new ClientOperationItem()
         {
-            op = GameClientOps.CLIENT_CMD_END_MATCH,
-            priority = GameOpPriorities.MAJOR
+            op = GameClientOps.RequestEndMatch,
+            priority = GameOpPriorities.High
         };
         GameOperationsManager.EnqueueClient(opItem);
     }
@@ -597,8 +597,8 @@ public static partial class GameOperations
     {
         ClientOperationItem opItem = new ClientOperationItem()
         {
-            op = GameClientOps.CLIENT_CMD_END_ROUND,
-            priority = GameOpPriorities.MAJOR
+            op = GameClientOps.RequestEndRound,
+            priority = GameOpPriorities.High
         };
         GameOperationsManager.EnqueueClient(opItem);
     }
@@ -611,8 +611,8 @@ public static partial class GameOperations
     {
         ClientOperationItem opItem = new ClientOperationItem()
         {
-            op = GameClientOps.CLIENT_CMD_FORFEIT_MATCH,
-            priority = GameOpPriorities.MAJOR
+            op = GameClientOps.ForfeitBattle,
+            priority = GameOpPriorities.High
         };
         GameOperationsManager.EnqueueClient(opItem);
     }
@@ -636,7 +636,7 @@ public static partial class GameOperations
         Account.Gems -= amount;
         ClientOperationItem opItem = new ClientOperationItem()
         {
-            op = GameClientOps.CLIENT_CMD_MATCH_WAGER,
+            op = GameClientOps.RequestClientWager,
             data = OpSerializer<int>.Serialize(amount)
         };
         GameOperationsManager.EnqueueClient(opItem);
@@ -653,9 +653,9 @@ public static partial class GameOperations
         // gets them packed into one ActionId, which ReceiveEmote splits back apart.
         ClientOperationItem opItem = new ClientOperationItem()
         {
-            op = GameClientOps.CLIENT_CMD_DISPLAY_EMOTE,
+            op = GameClientOps.DisplayEmote,
             data = OpSerializer<int[]>.Serialize(new int[] { packageId, emoteId }),
-            priority = GameOpPriorities.MAJOR
+            priority = GameOpPriorities.High
         };
         GameOperationsManager.EnqueueClient(opItem);
     }
@@ -668,7 +668,7 @@ public static partial class GameOperations
     {
         ClientOperationItem opItem = new ClientOperationItem()
         {
-            op = GameClientOps.CLIENT_CMD_NOTIFY_CHARACTER_CHARGING_STARTED,
+            op = GameClientOps.CharacterChargingStarted,
             data = OpSerializer<Guid>.Serialize(characterId),
         };
         GameOperationsManager.EnqueueClient(opItem);
@@ -682,7 +682,7 @@ public static partial class GameOperations
     {
         ClientOperationItem opItem = new ClientOperationItem()
         {
-            op = GameClientOps.CLIENT_CMD_NOTIFY_CHARACTER_CHARGING_ENDED,
+            op = GameClientOps.CharacterChargingEnded,
             data = OpSerializer<Guid>.Serialize(characterId),
         };
         GameOperationsManager.EnqueueClient(opItem);
@@ -697,7 +697,7 @@ public static partial class GameOperations
     {
         ClientOperationItem opItem = new ClientOperationItem()
         {
-            op = GameClientOps.CLIENT_CMD_NOTIFY_CHARACTER_CHARGING_COMPLETED,
+            op = GameClientOps.CharacterChargingCompleted,
             data = OpSerializer<Guid>.Serialize(characterId),
         };
         GameOperationsManager.EnqueueClient(opItem);
@@ -710,7 +710,7 @@ public static partial class GameOperations
     {
         ClientOperationItem opItem = new ClientOperationItem()
         {
-            op = GameClientOps.CLIENT_CMD_NOTIFY_PLAYER_ROUND_COMPLETED
+            op = GameClientOps.PlayerRoundCompleted
         };
         GameOperationsManager.EnqueueClient(opItem);
     }
@@ -722,8 +722,8 @@ public static partial class GameOperations
     {
         ClientOperationItem opItem = new ClientOperationItem()
         {
-            op = GameClientOps.CLIENT_CMD_NOTIFY_CLIENT_ASSET_LOAD_COMPLETED,
-            priority = GameOpPriorities.MAJOR
+            op = GameClientOps.PlayerReady,
+            priority = GameOpPriorities.High
         };
         GameOperationsManager.EnqueueClient(opItem);
     }
@@ -736,8 +736,8 @@ public static partial class GameOperations
     {
         ClientOperationItem opItem = new ClientOperationItem()
         {
-            op = GameClientOps.CLIENT_CMD_SEND_BATTLE_DATA,
-            priority = GameOpPriorities.MAJOR,
+            op = GameClientOps.SendBattleData,
+            priority = GameOpPriorities.High,
             data = OpSerializer<BattleDataModel>.Serialize(BattleSystem.CurrentBattle.BattleData)
         };
         GameOperationsManager.EnqueueClient(opItem);
@@ -753,8 +753,8 @@ public static partial class GameOperations
         }
         ClientOperationItem opItem = new ClientOperationItem()
         {
-            op = GameClientOps.CLIENT_CMD_SUBMIT_BATTLE_RESULTS,
-            priority = GameOpPriorities.MAJOR,
+            op = GameClientOps.SendBattleResults,
+            priority = GameOpPriorities.High,
             data = OpSerializer<BattleDataModel>.Serialize(BattleSystem.CurrentBattle.BattleData)
         };
         GameOperationsManager.EnqueueClient(opItem);
@@ -826,7 +826,7 @@ public static partial class GameOperations
                 // handler runs. No request goes to the server.
                 if (Account.Gems < purchaseReviveAndContinueConfirmationCost)
                 {
-                    ModalAlert.ShowAlert(Localization.GetString(2385, LogCharacters.Gem), Localization.GetString(3335, LogCharacters.Gem), null);
+                    ModalAlert.ShowAlert(Localization.GetString(2385, LogCharacters.Gem), Localization.GetString(3335, LogCharacters.Gem), (Action)null);
                     if (purchaseReviveAndContinueConfirmationFailed != null)
                     {
                         purchaseReviveAndContinueConfirmationFailed();
@@ -863,7 +863,7 @@ public static partial class GameOperations
             case BattleTypes.AllianceArena:
                 if (Account.Gems < purchaseReviveAndContinueConfirmationCost)
                 {
-                    ModalAlert.ShowAlert(Localization.GetString(2385, LogCharacters.Gem), Localization.GetString(3335, LogCharacters.Gem), null);
+                    ModalAlert.ShowAlert(Localization.GetString(2385, LogCharacters.Gem), Localization.GetString(3335, LogCharacters.Gem), (Action)null);
                     if (purchaseReviveAndContinueConfirmationFailed != null)
                     {
                         purchaseReviveAndContinueConfirmationFailed();
@@ -899,8 +899,8 @@ public static partial class GameOperations
         // mission revive at cost 25 sends { (int)Mission, 25, (int)role }.
         ClientOperationItem opItem = new ClientOperationItem()
         {
-            op = GameClientOps.CLIENT_CMD_PURCHASE_REVIVE_AND_CONTINUE,
-            priority = GameOpPriorities.MAJOR,
+            op = GameClientOps.PurchaseReviveAndContinue,
+            priority = GameOpPriorities.High,
             data = OpSerializer<int[]>.Serialize(new int[] { (int)BattleSystem.CurrentBattle.BattleData.BattleType, purchaseReviveAndContinueConfirmationCost, (int)BattleSystem.CurrentBattle.BattleData.GetPlayerAccount().Team.Role })
         };
         GameOperationsManager.EnqueueClient(opItem);
@@ -910,8 +910,8 @@ public static partial class GameOperations
     {
         ClientOperationItem opItem = new ClientOperationItem()
         {
-            op = GameClientOps.CLIENT_CMD_REFRESH_PERSISTED_CHARACTER_HEALTH_MODIFIER,
-            priority = GameOpPriorities.MAJOR,
+            op = GameClientOps.PersistedCharacterHealthModified,
+            priority = GameOpPriorities.High,
             data = OpSerializer<PersistedCharacterHealthModification>.Serialize(data)
         };
         GameOperationsManager.EnqueueClient(opItem);
@@ -921,8 +921,8 @@ public static partial class GameOperations
     {
         ClientOperationItem opItem = new ClientOperationItem()
         {
-            op = GameClientOps.CLIENT_CMD_CHARACTER_DEFEATED_IN_HORDE,
-            priority = GameOpPriorities.MAJOR
+            op = GameClientOps.HordeCharacterDefeated,
+            priority = GameOpPriorities.High
         };
         GameOperationsManager.EnqueueClient(opItem);
     }
@@ -937,13 +937,13 @@ public static partial class GameOperations
             BattleBoostID = boostId,
             Team = characters
         };
-        // Mission starts use NORMAL priority, unlike the MAJOR priority used by the battle
+        // Mission starts use Normal priority, unlike the High priority used by the battle
         // requests above.
         ClientOperationItem opItem = new ClientOperationItem()
         {
-            op = GameClientOps.CLIENT_CMD_START_MISSION,
+            op = GameClientOps.StartMission,
             data = SerializeOp(requestModel),
-            priority = GameOpPriorities.NORMAL
+            priority = GameOpPriorities.Normal
         };
         GameOperationsManager.EnqueueClient(opItem);
     }
@@ -1025,9 +1025,9 @@ public static partial class GameOperations
 
         ClientOperationItem opItem = new ClientOperationItem()
         {
-            op = GameClientOps.CLIENT_CMD_EQUIP_ITEM,
+            op = GameClientOps.EquipItem,
             data = OpSerializer<EquipItemRequestModel>.Serialize(requestModel),
-            priority = GameOpPriorities.NORMAL
+            priority = GameOpPriorities.Normal
         };
         GameOperationsManager.EnqueueClient(opItem);
     }

@@ -24,7 +24,7 @@ public static partial class GameOperations
         // priority, handed to EnqueueClient. Nothing is sent on the spot.
         var op = new ClientOperationItem
         {
-            op = GameClientOps.RequestUnequipItem,
+            op = GameClientOps.UnequipItem,
             data = OpSerializer<UnequipItemRequestModel>.Serialize(data),
             priority = GameOpPriorities.Normal,
         };
@@ -39,7 +39,7 @@ public static partial class GameOperations
     {
         var op = new ClientOperationItem
         {
-            op = GameClientOps.RequestSellItem,
+            op = GameClientOps.SellItem,
             data = OpSerializer<System.Guid>.Serialize(itemGuid),
             priority = GameOpPriorities.Normal,
         };
@@ -54,7 +54,7 @@ public static partial class GameOperations
     {
         var op = new ClientOperationItem
         {
-            op = GameClientOps.RequestMassSellItems,
+            op = GameClientOps.MassSellItem,
             data = OpSerializer<List<Guid>>.Serialize(itemGuids),
             priority = GameOpPriorities.Normal,
         };
@@ -66,7 +66,7 @@ public static partial class GameOperations
     {
         var op = new ClientOperationItem
         {
-            op = GameClientOps.RequestUpgradeItem,
+            op = GameClientOps.UpgradeItem,
             data = OpSerializer<System.Guid>.Serialize(itemGuid),
             priority = GameOpPriorities.Normal,
         };
@@ -80,7 +80,7 @@ public static partial class GameOperations
         // the link with the server.
         var op = new ClientOperationItem
         {
-            op = GameClientOps.RequestPurchaseItemCrate,
+            op = GameClientOps.PurchaseItemCrate,
             data = OpSerializer<int>.Serialize((int) type),
             priority = GameOpPriorities.Normal,
         };
@@ -182,7 +182,7 @@ public static partial class GameOperations
 		/// </summary>
 		public static void RequestPurchaseGold(float amount) {
 			ClientOperationItem op = new ClientOperationItem{
-				op = GameClientOps.RequestPurchaseGold,
+				op = GameClientOps.PurchaseGold,
 				data = SerializeOp<float>(amount),
 				priority = GameOpPriorities.High,
 			};
@@ -282,7 +282,7 @@ public static partial class GameOperations
             case CurrencyTypes.Orbs:
                 Account.Orbs += quest.RewardValue;
                 break;
-            case CurrencyTypes.Token:
+            case CurrencyTypes.Tokens:
                 Account.Tokens += quest.RewardValue;
                 break;
         }
@@ -443,7 +443,7 @@ public static partial class GameOperations
     {
         var requestOp = new ClientOperationItem()
         {
-            op = GameClientOps.GameDataLoad,
+            op = GameClientOps.LoadGameMetadata,
             priority = GameOpPriorities.High,
         };
 
@@ -454,7 +454,7 @@ public static partial class GameOperations
     {
         var requestOp = new ClientOperationItem()
         {
-            op = GameClientOps.AccountDataLoad,
+            op = GameClientOps.ReloadAccountData,
             priority = GameOpPriorities.High,
         };
 
@@ -650,7 +650,7 @@ public static partial class GameOperations
         };
         var op = new ClientOperationItem
         {
-            op = GameClientOps.RequestBattleStart,
+            op = GameClientOps.StartMission,
             data = OpSerializer<StartBattleRequestModel>.Serialize(m),
             priority = GameOpPriorities.High,
         };
@@ -658,7 +658,7 @@ public static partial class GameOperations
     }
 
 
-    public static void HackSendTreasureChest(ChestTypes chestType = ChestTypes.Chest, int chestLvl = 1)
+    public static void HackSendTreasureChest(ChestTypes chestType = ChestTypes.NORMAL, int chestLvl = 1)
     {
         // The server reads the ints by position: chest type as an int, then chest level.
         int[] c = { (int)chestType, chestLvl };
@@ -700,7 +700,7 @@ public static partial class GameOperations
     {
         var op = new ClientOperationItem
         {
-            op = GameClientOps.HackResetAcountData,
+            op = GameClientOps.HackResetAccount,
             priority = GameOpPriorities.High,
             data = new byte[] { },
         };
@@ -712,7 +712,7 @@ public static partial class GameOperations
     {
         var op = new ClientOperationItem
         {
-            op = GameClientOps.HackEndAllActiveBattles,
+            op = GameClientOps.HackEndAllBattles,
             priority = GameOpPriorities.High,
         };
 
@@ -735,7 +735,7 @@ public static partial class GameOperations
     {
         var op = new ClientOperationItem
         {
-            op = GameClientOps.HackResetDailyRewards,
+            op = GameClientOps.HackResetDailyReward,
             priority = GameOpPriorities.High,
         };
 
@@ -771,7 +771,7 @@ public static partial class GameOperations
     {
         var op = new ClientOperationItem
         {
-            op = GameClientOps.HackSendServerTime,
+            op = GameClientOps.HackDebugTime,
             priority = GameOpPriorities.High,
         };
 
@@ -782,7 +782,7 @@ public static partial class GameOperations
     {
         var op = new ClientOperationItem
         {
-            op = GameClientOps.RequestLogClientError,
+            op = GameClientOps.LogClientError,
             data = OpSerializer<TorlaNex.Authentication.Client.Models.ClientErrorLogModel>.Serialize(data),
             priority = GameOpPriorities.High,
         };
@@ -830,7 +830,7 @@ public static partial class GameOperations
     {
         var op = new ClientOperationItem
         {
-            op = GameClientOps.HackCompleteRaidEncounter,
+            op = GameClientOps.HackCompleteActiveRaidEncounter,
             priority = GameOpPriorities.High,
         };
 
@@ -904,7 +904,7 @@ public static partial class GameOperations
     {
         var op = new ClientOperationItem
         {
-            op = GameClientOps.HackFinishCampaign,
+            op = GameClientOps.HackCompleteCampaign,
             priority = GameOpPriorities.High,
         };
 
@@ -1004,7 +1004,7 @@ public static partial class GameOperations
 
         var op = new ClientOperationItem
         {
-            op = GameClientOps.RequestQueueForDraftBattle,
+            op = GameClientOps.RequestQueueForEliteTournamentBattle,
             priority = GameOpPriorities.High,
             data = OpSerializer<StartDraftBattleRequestModel>.Serialize(request),
         };

@@ -67,7 +67,7 @@ public static partial class GameOperations
     {
         var op = new ClientOperationItem()
         {
-            op = GameClientOps.RequestTranslations,
+            op = GameClientOps.RequestLanguageData,
             data = OpSerializer<int>.Serialize(languageId),
             priority = GameOpPriorities.High
         };
@@ -140,11 +140,11 @@ public static partial class GameOperations
             case LeaderboardTypes.ArenaElite:
             case LeaderboardTypes.ArenaEliteCharMetric:
             case LeaderboardTypes.ArenaEliteFractionMaxTrophies:
-                op = GameClientOps.RequestArenaEliteLeaderboard;
+                op = GameClientOps.GetArenaEliteLeaderboardData;
                 break;
 
 	        default:
-	            op = GameClientOps.RequestLeaderboard;
+	            op = GameClientOps.GetLeaderboardData;
 	            break;
 	    }
         
@@ -164,7 +164,7 @@ public static partial class GameOperations
     {
         var op = new ClientOperationItem()
         {
-            op = GameClientOps.RequestTournamentInfo,
+            op = GameClientOps.GetTournamentInfo,
             priority = GameOpPriorities.High
         };
 
@@ -178,7 +178,7 @@ public static partial class GameOperations
     {
         var op = new ClientOperationItem()
         {
-            op = GameClientOps.RequestActivateTitle,
+            op = GameClientOps.ActivateTitle,
             data = SerializeOp<int>(titleId),
             priority = GameOpPriorities.High
         };
@@ -190,7 +190,7 @@ public static partial class GameOperations
     {
         var opItem = new ClientOperationItem()
         {
-            op = GameClientOps.ClaimArenaTournamentReward,
+            op = GameClientOps.RequestArenaTournamentReward,
             data = SerializeOp(rank),
             priority = GameOpPriorities.High
         };
@@ -202,7 +202,7 @@ public static partial class GameOperations
     {
         var opItem = new ClientOperationItem()
         {
-            op = GameClientOps.ClaimArenaTournamentSeasonReward,
+            op = GameClientOps.RequestArenaTournamentSeasonReward,
             priority = GameOpPriorities.High
         };
 
@@ -278,7 +278,7 @@ public static partial class GameOperations
     {
         var op = new ClientOperationItem()
         {
-            op = GameClientOps.RequestOpenMapChest,
+            op = GameClientOps.MapChestOpened,
             data = OpSerializer<bool>.Serialize(wasLocked),
             priority = GameOpPriorities.Normal
         };
@@ -289,7 +289,7 @@ public static partial class GameOperations
     {
         var op = new ClientOperationItem()
         {
-            op = GameClientOps.RequestOpenCampaignChest,
+            op = GameClientOps.CampaignChestOpened,
             data = OpSerializer<int>.Serialize(missionId),
             priority = GameOpPriorities.Normal
         };
@@ -342,10 +342,10 @@ public static partial class GameOperations
             return;
         }
 
-        // A Default chest carries at most one kind of content. The first positive field wins, in
+        // An EMPTY-type chest carries at most one kind of content. The first positive field wins, in
         // the order battle boost, gems, gold, orbs, item. After the popup is dismissed, the
         // received crates are shown.
-        if (rewards.Chest.ChestType == ChestTypes.Default)
+        if (rewards.Chest.ChestType == ChestTypes.EMPTY)
         {
             if (rewards.Chest.BattleBoost > 0)
             {
@@ -588,7 +588,7 @@ public static partial class GameOperations
     {
         var op = new ClientOperationItem()
         {
-            op = GameClientOps.RequestStartPurchase,
+            op = GameClientOps.BeginPurchase,
             data = OpSerializer<int>.Serialize(ProductID),
             priority = GameOpPriorities.Normal
         };
@@ -599,7 +599,7 @@ public static partial class GameOperations
     {
         var op = new ClientOperationItem()
         {
-            op = GameClientOps.RequestProcessFacebookPurchase,
+            op = GameClientOps.VerifyFacebookPurchase,
             data = SerializeOp<FacebookPurchase>(data),
             priority = GameOpPriorities.Normal
         };
@@ -610,7 +610,7 @@ public static partial class GameOperations
     {
         var op = new ClientOperationItem()
         {
-            op = GameClientOps.RequestProcessSteamPurchase,
+            op = GameClientOps.ProcessSteamPurchase,
             data = SerializeOp<SteamPurchase>(data),
             priority = GameOpPriorities.Normal
         };
@@ -621,7 +621,7 @@ public static partial class GameOperations
     {
         var op = new ClientOperationItem()
         {
-            op = GameClientOps.RequestVerifySteamPurchase,
+            op = GameClientOps.VerifySteamPurchase,
             data = SerializeOp<SteamPurchase>(data),
             priority = GameOpPriorities.Normal
         };
@@ -632,7 +632,7 @@ public static partial class GameOperations
     {
         var op = new ClientOperationItem()
         {
-            op = GameClientOps.RequestVerifyGooglePurchase,
+            op = GameClientOps.VerifyGooglePurchase,
             data = SerializeOp<GooglePurchase>(info),
             priority = GameOpPriorities.Normal
         };
@@ -643,7 +643,7 @@ public static partial class GameOperations
     {
         var op = new ClientOperationItem()
         {
-            op = GameClientOps.RequestVerifyAmazonPurchase,
+            op = GameClientOps.VerifyAmazonPurchase,
             data = SerializeOp<AmazonPurchase>(data),
             priority = GameOpPriorities.Normal
         };
@@ -654,7 +654,7 @@ public static partial class GameOperations
     {
         var op = new ClientOperationItem()
         {
-            op = GameClientOps.RequestActivateBattleFlag,
+            op = GameClientOps.ActivateBattleFlag,
             data = SerializeOp<int>(battleFlagID),
             priority = GameOpPriorities.Normal
         };
@@ -668,7 +668,7 @@ public static partial class GameOperations
         int[] data = new int[2] { battleBoostId, quantity};
         var op = new ClientOperationItem()
         {
-            op = GameClientOps.RequestPurchaseBattleBoost,
+            op = GameClientOps.PurchaseBattleBoost,
             data = SerializeOp<int[]>(data),
             priority = GameOpPriorities.Normal
         };
@@ -680,7 +680,7 @@ public static partial class GameOperations
         int data = battleFlagId;
         var op = new ClientOperationItem()
         {
-            op = GameClientOps.RequestPurchaseBattleFlag,
+            op = GameClientOps.PurchaseBattleFlag,
             priority = GameOpPriorities.Normal,
             data = SerializeOp<int>(data)
         };

@@ -77,8 +77,8 @@ public static partial class GameOperations {
 		// Requests with no payload leave data unset; the op code alone identifies what the server
 		// should return.
 		ClientOperationItem opModel = new ClientOperationItem ();
-		opModel.op = GameClientOps.ClientOpRequestChatLog;
-		opModel.priority = GameOpPriorities.Highest;
+		opModel.op = GameClientOps.GetChatLog;
+		opModel.priority = GameOpPriorities.Immediate;
 		GameOperationsManager.EnqueueClient (opModel);
 	}
 
@@ -88,9 +88,9 @@ public static partial class GameOperations {
 	public static void RequestSendChatMessage(ChatMessage msg)
 	{
 		ClientOperationItem opModel = new ClientOperationItem ();
-		opModel.op = GameClientOps.ClientOpRequestAddChatMessage;
+		opModel.op = GameClientOps.SendChatMessage;
 		opModel.data = SerializeOp<ChatMessage>(msg);
-		opModel.priority = GameOpPriorities.Highest;
+		opModel.priority = GameOpPriorities.Immediate;
 		GameOperationsManager.EnqueueClient (opModel);
 	}
 
@@ -100,8 +100,8 @@ public static partial class GameOperations {
 	public static void RequestChatInbox()
 	{
 		ClientOperationItem opModel = new ClientOperationItem ();
-		opModel.op = GameClientOps.ClientOpRequestChatInbox;
-		opModel.priority = GameOpPriorities.Highest;
+		opModel.op = GameClientOps.GetChatInbox;
+		opModel.priority = GameOpPriorities.Immediate;
 		GameOperationsManager.EnqueueClient (opModel);
 	}
 
@@ -119,9 +119,9 @@ public static partial class GameOperations {
         msg.MessageType = MessageTypes.PrivateMessage;
 
         ClientOperationItem opModel = new ClientOperationItem ();
-		opModel.op = GameClientOps.ClientOpRequestSendPrivateMessage;
+		opModel.op = GameClientOps.SendPrivateMessage;
 		opModel.data = SerializeOp<GameMessage>(msg);
-		opModel.priority = GameOpPriorities.Highest;
+		opModel.priority = GameOpPriorities.Immediate;
 		GameOperationsManager.EnqueueClient (opModel);
     }
 
@@ -131,10 +131,10 @@ public static partial class GameOperations {
     public static void RequestMarkPrivateMessageAsRead(string messageId)
     {
         ClientOperationItem opModel = new ClientOperationItem ();
-		opModel.op = GameClientOps.ClientOpRequestMarkPrivateMessageAsRead;
+		opModel.op = GameClientOps.MarkPrivateMessageRead;
 		// The message id is sent as a serialized string, matching the id form used when deleting.
 		opModel.data = SerializeOp<string>(messageId);
-		opModel.priority = GameOpPriorities.Highest;
+		opModel.priority = GameOpPriorities.Immediate;
 		GameOperationsManager.EnqueueClient (opModel);
     }
 
@@ -144,9 +144,9 @@ public static partial class GameOperations {
     public static void RequestDeletePrivateMessage(string messageId)
     {
         ClientOperationItem opModel = new ClientOperationItem ();
-		opModel.op = GameClientOps.ClientOpRequestDeletePrivateMessage;
+		opModel.op = GameClientOps.DeletePrivateMessage;
 		opModel.data = SerializeOp<string>(messageId);
-		opModel.priority = GameOpPriorities.Highest;
+		opModel.priority = GameOpPriorities.Immediate;
 		GameOperationsManager.EnqueueClient (opModel);
     }
 
@@ -160,11 +160,11 @@ public static partial class GameOperations {
     public static void RequestSendFriendRequest(int accountId)
     {
         ClientOperationItem opModel = new ClientOperationItem ();
-		opModel.op = GameClientOps.ClientOpRequestSendFriendRequest;
+		opModel.op = GameClientOps.SendFriendRequest;
         // This takes an account id, while the accept, reject, cancel, remove, ignore and report
         // requests take an account reference id; the two are not interchangeable.
         opModel.data = SerializeOp<int>(accountId);
-		opModel.priority = GameOpPriorities.Highest;
+		opModel.priority = GameOpPriorities.Immediate;
 		GameOperationsManager.EnqueueClient (opModel);
     }
 
@@ -176,9 +176,9 @@ public static partial class GameOperations {
         // Every friend action below shares this shape, differing only in op code, with the
         // reference id as the sole payload.
         ClientOperationItem opModel = new ClientOperationItem ();
-		opModel.op = GameClientOps.ClientOpRequestAcceptFriendRequest;
+		opModel.op = GameClientOps.AcceptFriendRequest;
         opModel.data = SerializeOp<int>(accountRefId);
-		opModel.priority = GameOpPriorities.Highest;
+		opModel.priority = GameOpPriorities.Immediate;
 		GameOperationsManager.EnqueueClient (opModel);
     }
 
@@ -188,9 +188,9 @@ public static partial class GameOperations {
     public static void RequestRejectFriendRequest(int accountRefId)
     {
         ClientOperationItem opModel = new ClientOperationItem ();
-		opModel.op = GameClientOps.ClientOpRequestRejectFriendRequest;
+		opModel.op = GameClientOps.RejectFriendRequest;
         opModel.data = SerializeOp<int>(accountRefId);
-		opModel.priority = GameOpPriorities.Highest;
+		opModel.priority = GameOpPriorities.Immediate;
 		GameOperationsManager.EnqueueClient (opModel);
     }
 
@@ -200,9 +200,9 @@ public static partial class GameOperations {
     public static void RequestCancelFriendRequest(int accountRefId)
     {
         ClientOperationItem opModel = new ClientOperationItem ();
-		opModel.op = GameClientOps.ClientOpRequestCancelFriendRequest;
+		opModel.op = GameClientOps.CancelFriendRequest;
         opModel.data = SerializeOp<int>(accountRefId);
-		opModel.priority = GameOpPriorities.Highest;
+		opModel.priority = GameOpPriorities.Immediate;
 		GameOperationsManager.EnqueueClient (opModel);
     }
 
@@ -212,9 +212,9 @@ public static partial class GameOperations {
     public static void RequestRemoveFriend(int accountRefId)
     {
         ClientOperationItem opModel = new ClientOperationItem ();
-		opModel.op = GameClientOps.ClientOpRequestRemoveFriend;
+		opModel.op = GameClientOps.RemoveFriend;
         opModel.data = SerializeOp<int>(accountRefId);
-		opModel.priority = GameOpPriorities.Highest;
+		opModel.priority = GameOpPriorities.Immediate;
 		GameOperationsManager.EnqueueClient (opModel);
     }
 
@@ -224,9 +224,9 @@ public static partial class GameOperations {
     public static void RequestStopIgnoringAccount(int accountRefId)
     {
         ClientOperationItem opModel = new ClientOperationItem ();
-		opModel.op = GameClientOps.ClientOpRequestStopIgnoringAccount;
+		opModel.op = GameClientOps.StopIgnoringPlayer;
         opModel.data = SerializeOp<int>(accountRefId);
-		opModel.priority = GameOpPriorities.Highest;
+		opModel.priority = GameOpPriorities.Immediate;
 		GameOperationsManager.EnqueueClient (opModel);
     }
 
@@ -236,9 +236,9 @@ public static partial class GameOperations {
     public static void RequestReportAbuse(int accountRefId)
     {
         ClientOperationItem opModel = new ClientOperationItem ();
-		opModel.op = GameClientOps.ClientOpRequestReportAbuse;
+		opModel.op = GameClientOps.ReportAbuse;
         opModel.data = SerializeOp<int>(accountRefId);
-		opModel.priority = GameOpPriorities.Highest;
+		opModel.priority = GameOpPriorities.Immediate;
 		GameOperationsManager.EnqueueClient (opModel);
     }
 
@@ -248,8 +248,8 @@ public static partial class GameOperations {
     public static void RequestFriendList()
     {
         ClientOperationItem opModel = new ClientOperationItem ();
-		opModel.op = GameClientOps.ClientOpRequestFriendList;
-		opModel.priority = GameOpPriorities.Highest;
+		opModel.op = GameClientOps.GetFriendList;
+		opModel.priority = GameOpPriorities.Immediate;
 		GameOperationsManager.EnqueueClient (opModel);
     }
 
@@ -263,8 +263,8 @@ public static partial class GameOperations {
     public static void RequestPendingGiftChests()
     {
         ClientOperationItem opModel = new ClientOperationItem ();
-		opModel.op = GameClientOps.ClientOpRequestPendingGiftChests;
-		opModel.priority = GameOpPriorities.Highest;
+		opModel.op = GameClientOps.RequestPendingDailyGifts;
+		opModel.priority = GameOpPriorities.Immediate;
 		GameOperationsManager.EnqueueClient (opModel);
     }
 
@@ -274,8 +274,8 @@ public static partial class GameOperations {
     public static void RequestSendGiftChest(int targetAccountID)
     {
         ClientOperationItem opModel = new ClientOperationItem ();
-        opModel.op = GameClientOps.ClientOpRequestSendGiftChest;
-		opModel.priority = GameOpPriorities.Highest;
+        opModel.op = GameClientOps.SendGiftChest;
+		opModel.priority = GameOpPriorities.Immediate;
         // This uses OpSerializer directly instead of SerializeOp; a maintainer changing
         // serialization should check both paths.
         opModel.data = OpSerializer<int>.Serialize(targetAccountID);
@@ -288,8 +288,8 @@ public static partial class GameOperations {
     public static void RequestSendAdminChest(AdminChestData data)
     {
         ClientOperationItem opModel = new ClientOperationItem ();
-        opModel.op = GameClientOps.ClientOpRequestSendAdminChest;
-		opModel.priority = GameOpPriorities.Highest;
+        opModel.op = GameClientOps.SendAdminChest;
+		opModel.priority = GameOpPriorities.Immediate;
         opModel.data = OpSerializer<AdminChestData>.Serialize(data);
 		GameOperationsManager.EnqueueClient (opModel);
     }
@@ -303,8 +303,8 @@ public static partial class GameOperations {
         // before the first reply, both chests use the second caller's callback.
         onGiftChestRedeemedHandler = callbackHandler;
         ClientOperationItem opModel = new ClientOperationItem ();
-        opModel.op = GameClientOps.ClientOpRequestRedeemDailyGift;
-		opModel.priority = GameOpPriorities.Highest;
+        opModel.op = GameClientOps.RedeemDailyGift;
+		opModel.priority = GameOpPriorities.Immediate;
         opModel.data = OpSerializer<long>.Serialize(giftID);
 		GameOperationsManager.EnqueueClient (opModel);
     }
@@ -315,8 +315,8 @@ public static partial class GameOperations {
     public static void RequestRedeemAllDailyGifts(long maxGiftID)
     {
         ClientOperationItem opModel = new ClientOperationItem ();
-        opModel.op = GameClientOps.ClientOpRequestRedeemAllDailyGifts;
-		opModel.priority = GameOpPriorities.Highest;
+        opModel.op = GameClientOps.RedeemAllDailyGifts;
+		opModel.priority = GameOpPriorities.Immediate;
         // The highest gift id bounds which gifts the redeem-all request covers, so passing an id
         // from an older list leaves newer gifts unredeemed.
         opModel.data = OpSerializer<long>.Serialize(maxGiftID);
@@ -329,12 +329,12 @@ public static partial class GameOperations {
     public static void SubmitReferAFriendAccount(string code)
     {
         ClientOperationItem opModel = new ClientOperationItem ();
-        opModel.op = GameClientOps.ClientOpSubmitReferAFriend;
+        opModel.op = GameClientOps.ReferAFriendSubmitted;
         // Submitting a code is the first step; the server's reply goes to
         // ReferAFriendRequestResponseServerOp, and ConfirmReferAFriendAccount is then sent with
         // the same code.
         opModel.data = SerializeOp<string>(code);
-		opModel.priority = GameOpPriorities.Highest;
+		opModel.priority = GameOpPriorities.Immediate;
 		GameOperationsManager.EnqueueClient (opModel);
     }
 
@@ -344,9 +344,9 @@ public static partial class GameOperations {
     public static void ConfirmReferAFriendAccount(string code)
     {
         ClientOperationItem opModel = new ClientOperationItem ();
-        opModel.op = GameClientOps.ClientOpConfirmReferAFriend;
+        opModel.op = GameClientOps.ReferAFriendSubmissionConfirmed;
         opModel.data = SerializeOp<string>(code);
-		opModel.priority = GameOpPriorities.Highest;
+		opModel.priority = GameOpPriorities.Immediate;
 		GameOperationsManager.EnqueueClient (opModel);
     }
     #endregion
@@ -380,8 +380,8 @@ public static partial class GameOperations {
     public static void SetTutorialProgress(int progress)
     {
         ClientOperationItem opModel = new ClientOperationItem ();
-		opModel.op = GameClientOps.ClientOpSetTutorialProgress;
-		opModel.priority = GameOpPriorities.Highest;
+		opModel.op = GameClientOps.SetTutorialProgress;
+		opModel.priority = GameOpPriorities.Immediate;
 		// The progress value is sent as given; no range or ordering check is made here, so a lower
 		// value is passed through unchanged.
 		opModel.data = SerializeOp<int>(progress);
@@ -396,9 +396,9 @@ public static partial class GameOperations {
         // The whole battle model is serialized into the request, so fields added to it are sent as
         // well.
         ClientOperationItem opModel = new ClientOperationItem ();
-        opModel.op = GameClientOps.ClientOpStartTutorialBattle;
+        opModel.op = GameClientOps.StartTutorialBattle;
         opModel.data = SerializeOp<BattleDataModel>(data);
-        opModel.priority = GameOpPriorities.Highest;
+        opModel.priority = GameOpPriorities.Immediate;
         GameOperationsManager.EnqueueClient(opModel);
     }
 
@@ -409,8 +409,8 @@ public static partial class GameOperations {
     public static void SetContextualTutorialCompleted(ContextualTutorials id)
     {
         ClientOperationItem opModel = new ClientOperationItem();
-        opModel.op = GameClientOps.ClientOpSetContextualTutorialCompleted;
-        opModel.priority = GameOpPriorities.Highest;
+        opModel.op = GameClientOps.SetContextualTutorialCompleted;
+        opModel.priority = GameOpPriorities.Immediate;
         // The enum value is serialized as the payload, so renumbering ContextualTutorials changes
         // what the server receives.
         opModel.data = SerializeOp<ContextualTutorials>(id);
@@ -423,8 +423,8 @@ public static partial class GameOperations {
     public static void ResetContextualTutorials()
     {
         ClientOperationItem opModel = new ClientOperationItem();
-        opModel.op = GameClientOps.ClientOpResetContextualTutorials;
-        opModel.priority = GameOpPriorities.Highest;
+        opModel.op = GameClientOps.ResetContextualTutorials;
+        opModel.priority = GameOpPriorities.Immediate;
         GameOperationsManager.EnqueueClient (opModel);
     }
 
@@ -435,8 +435,8 @@ public static partial class GameOperations {
     public static void SetStartingCharacters(string type)
     {
         ClientOperationItem opModel = new ClientOperationItem();
-        opModel.op = GameClientOps.ClientOpSetStartingCharacters;
-        opModel.priority = GameOpPriorities.Highest;
+        opModel.op = GameClientOps.SetStartingCharacters;
+        opModel.priority = GameOpPriorities.Immediate;
         // The type string is forwarded unchecked; the resulting characters arrive later through
         // StartingCharactersSetServerOp.
         opModel.data = SerializeOp<string>(type);
@@ -462,8 +462,8 @@ public static partial class GameOperations {
     {
         ClientOperationItem opModel = new ClientOperationItem ();
         // Starting and continuing a wave send no payload; the server decides which wave applies.
-        opModel.op = GameClientOps.ClientOpRequestStartWorldEventWave;
-        opModel.priority = GameOpPriorities.Highest;
+        opModel.op = GameClientOps.StartWorldEventWave;
+        opModel.priority = GameOpPriorities.Immediate;
 
         GameOperationsManager.EnqueueClient (opModel);
     }
@@ -471,8 +471,8 @@ public static partial class GameOperations {
     public static void RequestContinueWorldEventWave()
     {
         ClientOperationItem opModel = new ClientOperationItem ();
-        opModel.op = GameClientOps.ClientOpRequestContinueWorldEventWave;
-        opModel.priority = GameOpPriorities.Highest;
+        opModel.op = GameClientOps.ContinueWorldEventWave;
+        opModel.priority = GameOpPriorities.Immediate;
 
         GameOperationsManager.EnqueueClient (opModel);
     }
@@ -489,8 +489,8 @@ public static partial class GameOperations {
         };
 
         ClientOperationItem opModel = new ClientOperationItem ();
-        opModel.op = GameClientOps.ClientOpRequestStartWorldEventBattle;
-        opModel.priority = GameOpPriorities.Highest;
+        opModel.op = GameClientOps.StartWorldEventBattle;
+        opModel.priority = GameOpPriorities.Immediate;
         opModel.data = SerializeOp<StartBattleRequestModel>(data);
 
         GameOperationsManager.EnqueueClient (opModel);

@@ -66,7 +66,7 @@ public static partial class GameOperations
 
             // A chest with no type gets the alliance crate type, so a chest made only of merged
             // crates still has a type. An explicit server type is kept.
-            if (alliance_reward.Chest.ChestType == ChestTypes.None)
+            if (alliance_reward.Chest.ChestType == ChestTypes.EMPTY)
                 alliance_reward.Chest.ChestType = ChestTypes.AllianceRewardCrate;
         }
 
@@ -92,9 +92,9 @@ public static partial class GameOperations
         // interpret.
         var clientOp = new ClientOperationItem()
         {
-            op = GameClientOps.ALLIANCE_LIST_REQUEST,
+            op = GameClientOps.RequestAllianceList,
             data = OpSerializer<string>.Serialize(filter),
-            priority = GameOpPriorities.NORMAL
+            priority = GameOpPriorities.Normal
         };
 
         GameOperationsManager.EnqueueClient(clientOp);
@@ -103,9 +103,9 @@ public static partial class GameOperations
     {
         var clientOp = new ClientOperationItem()
         {
-            op = GameClientOps.ALLIANCE_LEADERBOARD_REQUEST,
+            op = GameClientOps.RequestAllianceLeaderboard,
             data = OpSerializer<LeaderboardTypes>.Serialize(type),
-            priority = GameOpPriorities.NORMAL
+            priority = GameOpPriorities.Normal
         };
 
         GameOperationsManager.EnqueueClient(clientOp);
@@ -114,8 +114,8 @@ public static partial class GameOperations
     {
         var clientOp = new ClientOperationItem()
         {
-            op = GameClientOps.REQUEST_ALLIANCE_DATA,
-            priority = GameOpPriorities.NORMAL
+            op = GameClientOps.RequestAllianceData,
+            priority = GameOpPriorities.Normal
         };
 
         GameOperationsManager.EnqueueClient(clientOp);
@@ -125,9 +125,9 @@ public static partial class GameOperations
     {
         var clientOp = new ClientOperationItem()
         {
-            op = GameClientOps.CREATE_ALLIANCE,
+            op = GameClientOps.RequestCreateAlliance,
             data = OpSerializer<NewAllianceModel>.Serialize(model),
-            priority = GameOpPriorities.NORMAL
+            priority = GameOpPriorities.Normal
         };
 
         GameOperationsManager.EnqueueClient(clientOp);
@@ -142,9 +142,9 @@ public static partial class GameOperations
 
         var clientOp = new ClientOperationItem()
         {
-            op = GameClientOps.REQUEST_ALLIANCE_MEMBERSHIP,
+            op = GameClientOps.RequestAllianceMembership,
             data = OpSerializer<AllianceMembershipRequestModel>.Serialize(model),
-            priority = GameOpPriorities.NORMAL
+            priority = GameOpPriorities.Normal
         };
 
         GameOperationsManager.EnqueueClient(clientOp);
@@ -162,8 +162,8 @@ public static partial class GameOperations
 
         var clientOp = new ClientOperationItem()
         {
-            op = GameClientOps.REQUEST_ALLIANCE_MEMBER_CANCEL,
-            priority = GameOpPriorities.NORMAL
+            op = GameClientOps.RequestCancelAllianceMembershipRequest,
+            priority = GameOpPriorities.Normal
         };
 
         GameOperationsManager.EnqueueClient(clientOp);
@@ -175,9 +175,9 @@ public static partial class GameOperations
     {
         var clientOp = new ClientOperationItem()
         {
-            op = GameClientOps.ACCEPT_ALLIANCE_MEMBER,
+            op = GameClientOps.RequestAcceptAllianceMembershipRequest,
             data = OpSerializer<int>.Serialize(accountId),
-            priority = GameOpPriorities.NORMAL
+            priority = GameOpPriorities.Normal
         };
 
         GameOperationsManager.EnqueueClient(clientOp);
@@ -186,9 +186,9 @@ public static partial class GameOperations
     {
         var clientOp = new ClientOperationItem()
         {
-            op = GameClientOps.REJECT_ALLIANCE_MEMBER,
+            op = GameClientOps.RequestRejectAllianceMembershipRequest,
             data = OpSerializer<int>.Serialize(accountId),
-            priority = GameOpPriorities.NORMAL
+            priority = GameOpPriorities.Normal
         };
 
         GameOperationsManager.EnqueueClient(clientOp);
@@ -206,8 +206,8 @@ public static partial class GameOperations
         
         var clientOp = new ClientOperationItem()
         {
-            op = GameClientOps.REQUEST_ALLIANCE_LEAVE,
-            priority = GameOpPriorities.NORMAL
+            op = GameClientOps.RequestLeaveAlliance,
+            priority = GameOpPriorities.Normal
         };
 
         GameOperationsManager.EnqueueClient(clientOp);
@@ -220,9 +220,9 @@ public static partial class GameOperations
     {
         var clientOp = new ClientOperationItem()
         {
-            op = GameClientOps.REQUEST_ALLIANCE_PROMOTE,
+            op = GameClientOps.RequestPromoteAllianceMember,
             data = OpSerializer<int>.Serialize(memberId),
-            priority = GameOpPriorities.NORMAL
+            priority = GameOpPriorities.Normal
         };
 
         GameOperationsManager.EnqueueClient(clientOp);
@@ -231,9 +231,9 @@ public static partial class GameOperations
     {
         var clientOp = new ClientOperationItem()
         {
-            op = GameClientOps.REQUEST_ALLIANCE_DEMOTE,
+            op = GameClientOps.RequestDemoteAllianceMember,
             data = OpSerializer<int>.Serialize(memberId),
-            priority = GameOpPriorities.NORMAL
+            priority = GameOpPriorities.Normal
         };
 
         GameOperationsManager.EnqueueClient(clientOp);
@@ -242,9 +242,9 @@ public static partial class GameOperations
     {
         var clientOp = new ClientOperationItem()
         {
-            op = GameClientOps.REQUEST_ALLIANCE_KICK_MEMBER,
+            op = GameClientOps.RequestKickAllianceMember,
             data = OpSerializer<int>.Serialize(memberId),
-            priority = GameOpPriorities.NORMAL
+            priority = GameOpPriorities.Normal
         };
 
         GameOperationsManager.EnqueueClient(clientOp);
@@ -253,9 +253,9 @@ public static partial class GameOperations
     {
         var clientOp = new ClientOperationItem()
         {
-            op = GameClientOps.SUBMIT_ALLIANCE_MESSGE,
+            op = GameClientOps.SubmitAllianceChatMessage,
             data = OpSerializer<string>.Serialize(message),
-            priority = GameOpPriorities.NORMAL
+            priority = GameOpPriorities.Normal
         };
 
         GameOperationsManager.EnqueueClient(clientOp);
@@ -272,9 +272,9 @@ public static partial class GameOperations
 
         var clientOp = new ClientOperationItem()
         {
-            op = GameClientOps.EDIT_ALLIANCE_ANNOUNCE,
+            op = GameClientOps.EditAllianceAnnouncement,
             data = OpSerializer<EditAllianceAnnouncementModel>.Serialize(model),
-            priority = GameOpPriorities.NORMAL
+            priority = GameOpPriorities.Normal
         };
 
         GameOperationsManager.EnqueueClient(clientOp);
@@ -283,9 +283,9 @@ public static partial class GameOperations
     {
         var clientOp = new ClientOperationItem()
         {
-            op = GameClientOps.ALLIANCE_GEM_DEPOSIT,
+            op = GameClientOps.RequestAllianceGemDeposit,
             data = OpSerializer<int>.Serialize(amount),
-            priority = GameOpPriorities.NORMAL
+            priority = GameOpPriorities.Normal
         };
 
         GameOperationsManager.EnqueueClient(clientOp);
@@ -294,9 +294,9 @@ public static partial class GameOperations
     {
         var clientOp = new ClientOperationItem()
         {
-            op = GameClientOps.ALLIANCE_GOLD_DEPOSIT,
+            op = GameClientOps.RequestAllianceGoldDeposit,
             data = OpSerializer<int>.Serialize(amount),
-            priority = GameOpPriorities.NORMAL
+            priority = GameOpPriorities.Normal
         };
 
         GameOperationsManager.EnqueueClient(clientOp);
@@ -305,9 +305,9 @@ public static partial class GameOperations
     {
         var clientOp = new ClientOperationItem()
         {
-            op = GameClientOps.REQUES_PURCHASE_ALLIANCE_BOOST,
+            op = GameClientOps.RequestPurchaseAllianceBoost,
             data = OpSerializer<int>.Serialize(boostId),
-            priority = GameOpPriorities.NORMAL
+            priority = GameOpPriorities.Normal
         };
 
         GameOperationsManager.EnqueueClient(clientOp);
@@ -316,8 +316,8 @@ public static partial class GameOperations
     {
         var clientOp = new ClientOperationItem()
         {
-            op = GameClientOps.REQUES_PURCHASE_ALLIANCE_UPGRADE,
-            priority = GameOpPriorities.NORMAL
+            op = GameClientOps.RequestPurchaseAllianceUpgrade,
+            priority = GameOpPriorities.Normal
         };
 
         GameOperationsManager.EnqueueClient(clientOp);
@@ -330,9 +330,9 @@ public static partial class GameOperations
     {
         var clientOp = new ClientOperationItem()
         {
-            op = GameClientOps.REQUEST_BEGIN_ALLIANCE_RAID,
+            op = GameClientOps.RequestBeginAllianceRaid,
             data = OpSerializer<int[]>.Serialize(new int[] { raidId, difficulty }),
-            priority = GameOpPriorities.NORMAL
+            priority = GameOpPriorities.Normal
         };
 
         GameOperationsManager.EnqueueClient(clientOp);
@@ -341,9 +341,9 @@ public static partial class GameOperations
     {
         var clientOp = new ClientOperationItem()
         {
-            op = GameClientOps.REQUEST_BEGIN_ALLIANCE_RAID_ENCOUNTER,
+            op = GameClientOps.RequestBeginNextAllianceRaidEncounter,
             data = OpSerializer<int>.Serialize(encounterId),
-            priority = GameOpPriorities.NORMAL
+            priority = GameOpPriorities.Normal
         };
 
         GameOperationsManager.EnqueueClient(clientOp);
@@ -352,7 +352,7 @@ public static partial class GameOperations
     /// A BattleBoostID of -1 is the default when no boost is chosen. The team list is sent in the
     /// order given.
     /// </summary>
-    public static void RequestStartAllianceRaidEncounterBattle(System.Collections.Generic.List<Guid> characters, int BattleBoostID = -1, TeamRoles role = TeamRoles.Attack)
+    public static void RequestStartAllianceRaidEncounterBattle(System.Collections.Generic.List<Guid> characters, int BattleBoostID = -1, TeamRoles role = TeamRoles.Attacker)
     {
         var request = new StartBattleRequestModel()
         {
@@ -361,12 +361,12 @@ public static partial class GameOperations
             Role = role
         };
 
-        // Battle start and resume use FORCE_COMPLETE rather than NORMAL, unlike the other alliance
+        // Battle start and resume use Immediate rather than Normal, unlike the other alliance
         // requests.
         var clientOp = new ClientOperationItem()
         {
-            op = GameClientOps.REQUEST_START_ALLIANCE_RAID_ENCOUNTER_BATTLE,
-            priority = GameOpPriorities.FORCE_COMPLETE,
+            op = GameClientOps.RequestStartAllianceRaidEncounterBattle,
+            priority = GameOpPriorities.Immediate,
             data = OpSerializer<StartBattleRequestModel>.Serialize(request)
         };
 
@@ -376,8 +376,8 @@ public static partial class GameOperations
     {
         var clientOp = new ClientOperationItem()
         {
-            op = GameClientOps.REQUEST_RESUME_ALLIANCE_RAID_ENCOUNTER_BATTLE,
-            priority = GameOpPriorities.FORCE_COMPLETE
+            op = GameClientOps.RequestResumeAllianceRaidEncounterBattle,
+            priority = GameOpPriorities.Immediate
         };
 
         GameOperationsManager.EnqueueClient(clientOp);
@@ -387,8 +387,8 @@ public static partial class GameOperations
     {
         var clientOp = new ClientOperationItem()
         {
-            op = GameClientOps.ALLIANCE_REWARD_REQUEST,
-            priority = GameOpPriorities.NORMAL
+            op = GameClientOps.RequestAllianceReward,
+            priority = GameOpPriorities.Normal
         };
 
         GameOperationsManager.EnqueueClient(clientOp);
@@ -397,8 +397,8 @@ public static partial class GameOperations
     {
         var clientOp = new ClientOperationItem()
         {
-            op = GameClientOps.CLAIM_ALLIANCE_REWARD,
-            priority = GameOpPriorities.NORMAL
+            op = GameClientOps.NotifyAllianceRewardClaimed,
+            priority = GameOpPriorities.Normal
         };
 
         GameOperationsManager.EnqueueClient(clientOp);

@@ -158,7 +158,7 @@ public static partial class GameOperations
             var error = OpSerializer<AuthErrorResponseModel>.Deserialize(sop.data);
             switch (error.ErrorCode)
             {
-                case AccountServerResponseCode.ACCOUNT_LOCKED:
+                case AccountServerResponseCode.AccountLocked:
                     LockedAccountMenu.Show();
                     break;
                 case AccountServerResponseCode.INVALID_SESSION_ID:
@@ -225,9 +225,9 @@ public static partial class GameOperations
 
         var clientOp = new ClientOperationItem()
         {
-            op = GameClientOps.VALIDATE_GAME,
+            op = GameClientOps.GameValidation,
             data = OpSerializer<ValidateGameRequestModel>.Serialize(request),
-            priority = GameOpPriorities.FORCE_COMPLETE
+            priority = GameOpPriorities.Immediate
         };
 
         GameOperationsManager.EnqueueClient(clientOp);
@@ -256,8 +256,8 @@ public static partial class GameOperations
 
         var clientOp = new ClientOperationItem()
         {
-            op = GameClientOps.REGISTER_DEVICE,
-            priority = GameOpPriorities.FORCE_COMPLETE,
+            op = GameClientOps.RegisterDevice,
+            priority = GameOpPriorities.Immediate,
             data = OpSerializer<DeviceRegistrationRequestModel>.Serialize(request),
         };
 
@@ -282,7 +282,7 @@ public static partial class GameOperations
 
         var clientOp = new ClientOperationItem()
         {
-            op = GameClientOps.AUTHENTICATE_USER,
+            op = GameClientOps.AuthenticateUser,
             data = OpSerializer<AuthenticateUserRequestModel>.Serialize(request),
         };
 
@@ -305,9 +305,9 @@ public static partial class GameOperations
 
         var clientOp = new ClientOperationItem()
         {
-            op = GameClientOps.AUTHENTICATE_USER,
+            op = GameClientOps.AuthenticateUser,
             data = OpSerializer<AuthenticateUserRequestModel>.Serialize(request),
-            priority = GameOpPriorities.FORCE_COMPLETE
+            priority = GameOpPriorities.Immediate
         };
 
         GameOperationsManager.EnqueueClient(clientOp);
@@ -316,7 +316,7 @@ public static partial class GameOperations
     {
         switch (provider)
         {
-            case SocialNetworkProviders.Facebok:
+            case SocialNetworkProviders.Facebook:
                 // Nothing is sent when Facebook is not logged in, and no failure is reported to
                 // the caller. Other providers are ignored in the same way.
                 if (FB.IsLoggedIn)
@@ -326,16 +326,16 @@ public static partial class GameOperations
                     {
                         ApplicationGuid = AuthManager.ApplicationGuid,
                         DeviceGuid = AuthManager.deviceGuid,
-                        SocialProvider = SocialNetworkProviders.Facebok,
+                        SocialProvider = SocialNetworkProviders.Facebook,
                         SocialAccountID = AccessToken.CurrentAccessToken.UserId,
                         SocialNetworkToken = AccessToken.CurrentAccessToken.TokenString
                     };
 
                     var clientOp = new ClientOperationItem()
                     {
-                        op = GameClientOps.AUTHENTICATE_USER,
+                        op = GameClientOps.AuthenticateUser,
                         data = OpSerializer<AuthenticateUserRequestModel>.Serialize(request),
-                        priority = GameOpPriorities.FORCE_COMPLETE
+                        priority = GameOpPriorities.Immediate
                     };
 
                     GameOperationsManager.EnqueueClient(clientOp);
@@ -350,7 +350,7 @@ public static partial class GameOperations
 
         switch (provider)
         {
-            case SocialNetworkProviders.Facebok:
+            case SocialNetworkProviders.Facebook:
                 if (FB.IsLoggedIn)
                 {
 
@@ -366,9 +366,9 @@ public static partial class GameOperations
 
                     var clientOp = new ClientOperationItem()
                     {
-                        op = GameClientOps.SOCIAL_BIND_TOKEN,
+                        op = GameClientOps.ConnectToFaceBook,
                         data = OpSerializer<BindSocialTokenRequest>.Serialize(request),
-                        priority = GameOpPriorities.FORCE_COMPLETE
+                        priority = GameOpPriorities.Immediate
                     };
 
                     GameOperationsManager.EnqueueClient(clientOp);
@@ -391,9 +391,9 @@ public static partial class GameOperations
 
         var clientOp = new ClientOperationItem()
         {
-            op = GameClientOps.REGISTER_USER,
+            op = GameClientOps.RegisterUser,
             data = OpSerializer<RegisterUserRequestModel>.Serialize(request),
-            priority = GameOpPriorities.FORCE_COMPLETE
+            priority = GameOpPriorities.Immediate
         };
 
         GameOperationsManager.EnqueueClient(clientOp);
@@ -402,7 +402,7 @@ public static partial class GameOperations
     {
         switch (provider)
         {
-            case SocialNetworkProviders.Facebok:
+            case SocialNetworkProviders.Facebook:
                 if (FB.IsLoggedIn)
                 {
                     RegisterUserRequestModel request = new RegisterUserRequestModel()
@@ -420,9 +420,9 @@ public static partial class GameOperations
 
                     var clientOp = new ClientOperationItem()
                     {
-                        op = GameClientOps.REGISTER_USER,
+                        op = GameClientOps.RegisterUser,
                         data = OpSerializer<RegisterUserRequestModel>.Serialize(request),
-                        priority = GameOpPriorities.FORCE_COMPLETE
+                        priority = GameOpPriorities.Immediate
                     };
 
                     GameOperationsManager.EnqueueClient(clientOp);
@@ -444,9 +444,9 @@ public static partial class GameOperations
 
         var clientOp = new ClientOperationItem()
         {
-            op = GameClientOps.VALIDATE_SESSION,
+            op = GameClientOps.SetSessionID,
             data = OpSerializer<ValidateSessionRequestModel>.Serialize(request),
-            priority = GameOpPriorities.FORCE_COMPLETE
+            priority = GameOpPriorities.Immediate
         };
 
         GameOperationsManager.EnqueueClient(clientOp);

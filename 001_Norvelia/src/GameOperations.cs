@@ -84,7 +84,7 @@ public static partial class GameOperations
         ModalAlert.ShowAlert(
             notice.TitleId == 0 ? notice.Title : Localization.GetString(notice.TitleId),
             notice.MessageId == 0 ? notice.Message : Localization.GetString(notice.MessageId),
-            null);
+            (Action)null);
     }
 
     public static void SystemMailboxReceivedServerOp(ServerOperationItemModel sOp)
@@ -147,9 +147,9 @@ public static partial class GameOperations
         // count, an item id, or a crate count. Check the case before reading it.
         switch (reward.RewardType)
         {
-            case AccountRewardTypes.Battleboost:
+            case AccountRewardTypes.BattleBoost:
                 {
-                    var chest = new TreasureChest() {BattleBoost = reward.ObjectId, ChestType = ChestTypes.Reward};
+                    var chest = new TreasureChest() {BattleBoost = reward.ObjectId, ChestType = ChestTypes.RewardMedium};
                     // OnAccountRewardClaimed clears MainMenu.WaitingForReward when the dialog
                     // closes. Cases that pass null to ModalReceivedCrates leave that flag as it
                     // was.
@@ -157,7 +157,7 @@ public static partial class GameOperations
                 }
                 break;
             case AccountRewardTypes.Experience: break;
-            case AccountRewardTypes.GameCharacter:
+            case AccountRewardTypes.Character:
                 {
                     // GameMetadata.Characters is indexed by the server-sent id, so an id missing
                     // from local metadata fails here, before the dialog is shown.
@@ -169,7 +169,7 @@ public static partial class GameOperations
                 break;
             case AccountRewardTypes.Gems:
                 {
-                    var chest = new TreasureChest() {Gems = reward.ObjectId, ChestType = ChestTypes.Reward};
+                    var chest = new TreasureChest() {Gems = reward.ObjectId, ChestType = ChestTypes.RewardMedium};
                     ModalChest.Show(chest, true, OnAccountRewardClaimed);
                 }
                 break;
@@ -185,18 +185,18 @@ public static partial class GameOperations
                     ModalCrateBundle.Show(list, OnAccountRewardClaimed);
                 }
                 break;
-            case AccountRewardTypes.StandardCharacterCrate:
+            case AccountRewardTypes.StandardCharacterCrates:
                 ModalReceivedCrates.Show(new CrateRewardModel() { StandardCharacterCrates = reward.ObjectId }, null);
                 break;
-            case AccountRewardTypes.PremiumCharacterCrate:
+            case AccountRewardTypes.PremiumCharacterCrates:
 
                 ModalReceivedCrates.Show(new CrateRewardModel() { PremiumCharacterCrates = reward.ObjectId }, null);
                 break;
-            case AccountRewardTypes.StandardItemCrate:
+            case AccountRewardTypes.StandardItemCrates:
 
                 ModalReceivedCrates.Show(new CrateRewardModel() { StandardItemCrates = reward.ObjectId }, null);
                 break;
-            case AccountRewardTypes.PremiumItemCrate:
+            case AccountRewardTypes.PremiumItemCrates:
                 ModalReceivedCrates.Show(new CrateRewardModel() { PremiumItemCrates = reward.ObjectId }, null);
                 break;
         }
@@ -221,8 +221,8 @@ public static partial class GameOperations
         SystemAnnouncementRequested = true;
         var op = new ClientOperationItem()
         {
-            op = GameClientOps.System_GetSystemAnnouncement,
-            priority = GameOpPriorities.Startup
+            op = GameClientOps.GetSystemAnnouncement,
+            priority = GameOpPriorities.Background
         };
 
         GameOperationsManager.EnqueueClient(op);
@@ -240,8 +240,8 @@ public static partial class GameOperations
         SystemMailboxRequested = true;
         var op = new ClientOperationItem()
         {
-            op = GameClientOps.System_GetSystemMailbox,
-            priority = GameOpPriorities.Startup
+            op = GameClientOps.GetSystemMailbox,
+            priority = GameOpPriorities.Background
         };
 
         GameOperationsManager.EnqueueClient(op);
@@ -251,9 +251,9 @@ public static partial class GameOperations
     {
         var op = new ClientOperationItem()
         {
-            op = GameClientOps.System_MarkSystemMessageAsRead,
+            op = GameClientOps.MarkSystemMessageRead,
             data = SerializeOp(messageid),
-            priority = GameOpPriorities.Startup
+            priority = GameOpPriorities.Background
         };
 
         GameOperationsManager.EnqueueClient(op);
@@ -263,7 +263,7 @@ public static partial class GameOperations
     {
         var op = new ClientOperationItem()
         {
-            op = GameClientOps.System_OpenSystemMessage,
+            op = GameClientOps.OpenSystemMessage,
             data = SerializeOp(messageid),
             priority = GameOpPriorities.Normal
         };
@@ -280,8 +280,8 @@ public static partial class GameOperations
 
         var op = new ClientOperationItem()
         {
-            op = GameClientOps.Profile_RequestChangeDisplayName,
-            priority = GameOpPriorities.Startup,
+            op = GameClientOps.SetDisplayName,
+            priority = GameOpPriorities.Background,
             data = OpSerializer<SetDisplayNameRequestModel>.Serialize(request)
         };
         GameOperationsManager.EnqueueClient(op);
@@ -297,7 +297,7 @@ public static partial class GameOperations
         var op = new ClientOperationItem()
         {
             op = GameClientOps.ChangeEmail,
-            priority = GameOpPriorities.Startup,
+            priority = GameOpPriorities.Background,
             data = SerializeOp(newEmail)
         };
 
@@ -309,7 +309,7 @@ public static partial class GameOperations
         var op = new ClientOperationItem()
         {
             op = GameClientOps.ResetPassword,
-            priority = GameOpPriorities.Startup,
+            priority = GameOpPriorities.Background,
             data = SerializeOp(email)
         };
 
@@ -321,7 +321,7 @@ public static partial class GameOperations
         var op = new ClientOperationItem()
         {
             op = GameClientOps.ChangePassword,
-            priority = GameOpPriorities.Startup,
+            priority = GameOpPriorities.Background,
             data = SerializeOp(newPassword)
         };
 
@@ -347,7 +347,7 @@ public static partial class GameOperations
     {
         var op = new ClientOperationItem()
         {
-            op = GameClientOps.EnterRedemptionCode,
+            op = GameClientOps.RequestRedeemPromoCode,
             priority = GameOpPriorities.Normal,
             data = GameOperations.SerializeOp(code)
         };
@@ -403,8 +403,8 @@ public static partial class GameOperations
 			var entry = new KeyValuePair<string, string>(key, value);
 			var op = new ClientOperationItem()
 			{
-				op = GameClientOps.AddOrUpdateProfileLocalization,
-				priority = GameOpPriorities.Startup,
+				op = GameClientOps.AddOrUpdateProfileItem,
+				priority = GameOpPriorities.Background,
 				data = OpSerializer<KeyValuePair<string, string>>.Serialize(entry)
 			};
 			GameOperationsManager.EnqueueClient(op);
@@ -417,8 +417,8 @@ public static partial class GameOperations
 		{
 			var op = new ClientOperationItem()
 			{
-				op = GameClientOps.DeleteProfileLocalization,
-				priority = GameOpPriorities.Startup,
+				op = GameClientOps.DeleteProfileItem,
+				priority = GameOpPriorities.Background,
 				data = OpSerializer<string>.Serialize(key)
 			};
 			GameOperationsManager.EnqueueClient(op);

@@ -274,7 +274,7 @@ public class GameOperationsManager : MonoBehaviour {
                             // resets either way, so no burst of heartbeats follows a pause.
                             if(Game.gameState == GameRunningState.Running) {
                                 ClientOperationItem item = new ClientOperationItem {
-                                    op = GameClientOps.HEARTBEAT,
+                                    op = GameClientOps.AccountHeartbeat,
                                     priority = GameOpPriorities.Normal
                                 };
                                 EnqueueClient(item);

@@ -61,8 +61,8 @@ public class HSO_Alliance : HomeSceneObject
         if (num > 0)
         {
             MapObjectContextMenu.Show(HomeSceneManager.ActiveSceneCamera, this.cachedTransform.parent,
-                Localization.GetString(Localization.K.iHomeAllianceHeader, new string[0]),
-                new Action(this.EnterAlliance), Localization.GetString(Localization.K.iMenuEnter, new string[0]),
+                Localization.GetString(LocalizationKeys.iHomeAllianceHeader, new string[0]),
+                new Action(this.EnterAlliance), Localization.GetString(LocalizationKeys.iMenuEnter, new string[0]),
                 string.Empty, string.Empty, 150f, true);
         }
         else if (Account.account.PlayerLevel >= 30)
@@ -70,12 +70,12 @@ public class HSO_Alliance : HomeSceneObject
             Camera activeSceneCamera = HomeSceneManager.ActiveSceneCamera;
             Transform parent = this.cachedTransform.parent;
             Dictionary<string, Action> dictionary = new Dictionary<string, Action>();
-            dictionary.Add(Localization.GetString(Localization.K.iHUDMenuJoin, new string[0]), new Action(this.JoinAlliance));
-            dictionary.Add(Localization.GetString(Localization.K.iHomeAllianceCreate, new string[0]), new Action(this.CreateAlliance));
+            dictionary.Add(Localization.GetString(LocalizationKeys.iHUDMenuJoin, new string[0]), new Action(this.JoinAlliance));
+            dictionary.Add(Localization.GetString(LocalizationKeys.iHomeAllianceCreate, new string[0]), new Action(this.CreateAlliance));
             // Players with no alliance at level 30 or above choose between join and create; lower
             // levels see a teaser.
             MapObjectContextMenu.Show(activeSceneCamera, parent, dictionary,
-                Localization.GetString(Localization.K.iSceneActionAlliance, new string[0]),
+                Localization.GetString(LocalizationKeys.iSceneActionAlliance, new string[0]),
                 string.Empty, string.Empty, 150f, true);
         }
         else

@@ -26,7 +26,10 @@ public class InAppBilling : MonoBehaviour {
 		Amazon = 2,
 		Apple = 3,
 		Facebook = 4,
-		Steam = 5
+		Steam = 5,
+		Emulator = 6,
+		Promotional = 7,
+		UnityIAB = 8
 	};
 	
 	// ********** Member Variables **********
@@ -110,7 +113,7 @@ public class InAppBilling : MonoBehaviour {
 		// to the game server.
 		if( instance.BillingActive == false && BillingAPI != BillingAPIs.None ) {
 			Debug.LogError("InAppBilling.PurchaseProduct: Billing has not yet been activated on this device.");
-			ModalAlert.ShowAlert(Localization.GetString(3365), Localization.GetString(3366), null);
+			ModalAlert.ShowAlert(Localization.GetString(3365), Localization.GetString(3366), (Action)null);
 			if (failedHandler != null) { failedHandler(productId); }
 			return;
 		}
@@ -125,14 +128,14 @@ public class InAppBilling : MonoBehaviour {
 		// The window is inclusive: a time equal to StartDate or EndDate is still allowed.
 		if (ServerTime.Now < product.StartDate || ServerTime.Now > product.EndDate) {
 			Debug.LogError("InAppBilling.PurchaseProduct: Product is no longer available.");
-			ModalAlert.ShowAlert(Localization.GetString(3367), Localization.GetString(3368, Localization.GetString(product.TitleId)), null);
+			ModalAlert.ShowAlert(Localization.GetString(3367), Localization.GetString(3368, Localization.GetString(product.TitleId)), (Action)null);
 			if (failedHandler != null) { failedHandler(productId); }
 			return;
 		}
 		
 		if (instance.PurchaseCompletedHandlers.ContainsKey(productId) == true) {
 			Debug.LogError("InAppBilling.PurchaseProduct: ProductId[" + productId +"] has not yet completed.");
-			ModalAlert.ShowAlert(Localization.GetString(3369), Localization.GetString(3370, Localization.GetString(product.TitleId)), null);
+			ModalAlert.ShowAlert(Localization.GetString(3369), Localization.GetString(3370, Localization.GetString(product.TitleId)), (Action)null);
 			if (failedHandler != null) { failedHandler(productId); }
 			return;
 		}
@@ -141,7 +144,7 @@ public class InAppBilling : MonoBehaviour {
 		ModalWaitScreen.Show(Localization.GetString(3371, Localization.GetString(product.TitleId)));
 		
 		// Both handlers are registered before the server request, so any later outcome, including
-		// ErrorForceClose, can find and remove them.
+		// Closed, can find and remove them.
 		instance.PurchaseCompletedHandlers.Add(productId, completionHandler);
 		instance.PurchaseFailedHandlers.Add(productId, failedHandler);
 		
@@ -377,7 +380,7 @@ public class InAppBilling : MonoBehaviour {
 		LastActiveOrderToken = orderStatus.Token;
 	
 		switch(orderStatus.StatusCode) {
-		case (OrderStatusCodes.NowAllowed):
+		case (OrderStatusCodes.Pending):
 			if (BillingAPI == BillingAPIs.Google) {
 				// *** Android ***
 				Prime31.GoogleIAB.purchaseProduct(product.SKU, orderStatus.Token);
@@ -391,8 +394,8 @@ public class InAppBilling : MonoBehaviour {
 			// Returns before the Hide at the end, so the wait screen stays up while the store flow
 			// runs.
 			return;
-		case(OrderStatusCodes.ErrorForceClose):
-			ModalAlert.ShowAlert(Localization.GetString(3372), Localization.GetString(3373), null);
+		case(OrderStatusCodes.Closed):
+			ModalAlert.ShowAlert(Localization.GetString(3372), Localization.GetString(3373), (Action)null);
 			if (instance.PurchaseCompletedHandlers.ContainsKey(orderStatus.ProductID) == true) { instance.PurchaseCompletedHandlers.Remove(orderStatus.ProductID); }
 			if (instance.PurchaseFailedHandlers.ContainsKey(orderStatus.ProductID) == true) {
 				if (instance.PurchaseFailedHandlers[orderStatus.ProductID] != null) { instance.PurchaseFailedHandlers[orderStatus.ProductID](orderStatus.ProductID); }
@@ -420,10 +423,10 @@ public class InAppBilling : MonoBehaviour {
 		ShopProduct product = GameMetadata.ShopProducts[orderStatus.ProductID];
 		
 		switch(orderStatus.StatusCode) {
-		case(OrderStatusCodes.PurchasePending):
+		case(OrderStatusCodes.Verified):
 			// *** Android ***
 			if (BillingAPI == BillingAPIs.Google) {
-				// Consumption happens only after the server reports the order as pending, never
+				// Consumption happens only after the server reports the order as verified, never
 				// straight from the store's success event.
 				Prime31.GoogleIAB.consumeProduct( product.SKU );
 			}
@@ -446,12 +449,12 @@ public class InAppBilling : MonoBehaviour {
 				PurchaseFailedHandlers.Remove(product.ProductID);
 			}
 			break;
-		case(OrderStatusCodes.PurchaseFailed):	// Android only
+		case(OrderStatusCodes.Failed):	// Android only
 			// Android fails and can still fail, but can still consume.
 			Prime31.GoogleIAB.consumeProduct( product.SKU );
 			break;
-		case (OrderStatusCodes.ErrorForceClose):
-			ModalAlert.ShowAlert(Localization.GetString(3372), Localization.GetString(3373), null);
+		case (OrderStatusCodes.Closed):
+			ModalAlert.ShowAlert(Localization.GetString(3372), Localization.GetString(3373), (Action)null);
 			if (instance.PurchaseCompletedHandlers.ContainsKey(orderStatus.ProductID) == true) { instance.PurchaseCompletedHandlers.Remove(orderStatus.ProductID); }
 			if (instance.PurchaseFailedHandlers.ContainsKey(orderStatus.ProductID) == true) {
 				if (instance.PurchaseFailedHandlers[orderStatus.ProductID] != null) { instance.PurchaseFailedHandlers[orderStatus.ProductID](orderStatus.ProductID); }

@@ -126,7 +126,7 @@ public class LeaderboardsMenu : UI_Menu
         var counter = 0;
         for (var i = 1; i <= ArenaTournament.MaxTrophyRank; ++i)
         {
-            if (ArenaTournament.GetTrophyRankReward(i) == ArenaTournamentRewardTypes.None) continue;
+            if (ArenaTournament.GetTrophyRankReward(i) == ArenaTournamentRewardTypes.NONE) continue;
             if (Account.account.ArenaTournamentRewardsClaimed.Contains(i)) continue;
             if (Account.Trophies < ArenaTournament.GetTrophyRankRequirement(i)) continue;
             counter++;
@@ -247,7 +247,7 @@ public class LeaderboardsMenu : UI_Menu
         {
             if (count > 1)
             {
-                ModalAlert.ShowAlert(Localization.GetString(3790), Localization.GetString(3791), null);
+                ModalAlert.ShowAlert(Localization.GetString(3790), Localization.GetString(3791), (Action)null);
                 count = 0;
                 Loading.SetActive(false);
                 return true;
@@ -293,7 +293,7 @@ public class LeaderboardsMenu : UI_Menu
         {
             if (count > 1)
             {
-                ModalAlert.ShowAlert(Localization.GetString(3790), Localization.GetString(3791), null);
+                ModalAlert.ShowAlert(Localization.GetString(3790), Localization.GetString(3791), (Action)null);
                 count = 0;
                 Loading.SetActive(false);
                 return true;

@@ -60,7 +60,7 @@ public class LeaderboardsMenu_TrophyReward : MonoBehaviour {
 		}
 
 
-		if(ArenaTournament.GetTrophyRankReward(rank) == ArenaTournamentRewardTypes.None)
+		if(ArenaTournament.GetTrophyRankReward(rank) == ArenaTournamentRewardTypes.NONE)
 		{
 			ClaimReward.SetActive(false);
 			ClaimComplete.SetActive(false);

@@ -182,12 +182,12 @@ public class LoginMenu : UI_Menu
         // Ensure values are valid.
         if (email.Length == 0)
         {
-            ModalAlert.ShowAlert(Localization.GetString(3691, new object[0]), Localization.GetString(3692, new object[0]), null);
+            ModalAlert.ShowAlert(Localization.GetString(3691, new object[0]), Localization.GetString(3692, new object[0]), (Action)null);
             return;
         }
         if (password.Length == 0)
         {
-            ModalAlert.ShowAlert(Localization.GetString(3691, new object[0]), Localization.GetString(3693, new object[0]), null);
+            ModalAlert.ShowAlert(Localization.GetString(3691, new object[0]), Localization.GetString(3693, new object[0]), (Action)null);
             return;
         }
 
@@ -232,62 +232,62 @@ public class LoginMenu : UI_Menu
         {
             case AccountServerResponseCode.InvalidLoginCredentials:
                 {
-                    ModalAlert.ShowAlert(Localization.GetString(3694), Localization.GetString(3695), null);
+                    ModalAlert.ShowAlert(Localization.GetString(3694), Localization.GetString(3695), (Action)null);
                     break;
                 }
             case AccountServerResponseCode.InvalidEmailAddress:
                 {
-                    ModalAlert.ShowAlert(Localization.GetString(3694), Localization.GetString(3696), null);
+                    ModalAlert.ShowAlert(Localization.GetString(3694), Localization.GetString(3696), (Action)null);
                     break;
                 }
             case AccountServerResponseCode.AccountNotRegistered:
                 {
-                    ModalAlert.ShowAlert(Localization.GetString(3694), Localization.GetString(3697), null);
+                    ModalAlert.ShowAlert(Localization.GetString(3694), Localization.GetString(3697), (Action)null);
                     break;
                 }
             case AccountServerResponseCode.AccountBanned:
                 {
-                    ModalAlert.ShowAlert(Localization.GetString(3694), Localization.GetString(3698), null);
+                    ModalAlert.ShowAlert(Localization.GetString(3694), Localization.GetString(3698), (Action)null);
                     break;
                 }
             case AccountServerResponseCode.AccountSuspended:
                 {
-                    ModalAlert.ShowAlert(Localization.GetString(3694), Localization.GetString(3699), null);
+                    ModalAlert.ShowAlert(Localization.GetString(3694), Localization.GetString(3699), (Action)null);
                     break;
                 }
             case AccountServerResponseCode.AccountNotActivated:
                 {
-                    ModalAlert.ShowAlert(Localization.GetString(3694), Localization.GetString(3700), null);
+                    ModalAlert.ShowAlert(Localization.GetString(3694), Localization.GetString(3700), (Action)null);
                     break;
                 }
             case AccountServerResponseCode.AccountLocked:
                 {
-                    ModalAlert.ShowAlert(Localization.GetString(3694), Localization.GetString(3701), null);
+                    ModalAlert.ShowAlert(Localization.GetString(3694), Localization.GetString(3701), (Action)null);
                     break;
                 }
             case AccountServerResponseCode.InvalidResetCode:
                 {
-                    ModalAlert.ShowAlert(Localization.GetString(3694), Localization.GetString(3702), null);
+                    ModalAlert.ShowAlert(Localization.GetString(3694), Localization.GetString(3702), (Action)null);
                     break;
                 }
             case AccountServerResponseCode.ExpiredResetCode:
                 {
-                    ModalAlert.ShowAlert(Localization.GetString(3694), Localization.GetString(3703), null);
+                    ModalAlert.ShowAlert(Localization.GetString(3694), Localization.GetString(3703), (Action)null);
                     break;
                 }
             case AccountServerResponseCode.UsedResetCode:
                 {
-                    ModalAlert.ShowAlert(Localization.GetString(3694), Localization.GetString(3704), null);
+                    ModalAlert.ShowAlert(Localization.GetString(3694), Localization.GetString(3704), (Action)null);
                     break;
                 }
             case AccountServerResponseCode.AccountNotFound:
                 {
-                    ModalAlert.ShowAlert(Localization.GetString(3694), Localization.GetString(3705), null);
+                    ModalAlert.ShowAlert(Localization.GetString(3694), Localization.GetString(3705), (Action)null);
                     break;
                 }
             case AccountServerResponseCode.DuplicateRegisterAttempt:
                 {
-                    ModalAlert.ShowAlert(Localization.GetString(3694), Localization.GetString(3706), null);
+                    ModalAlert.ShowAlert(Localization.GetString(3694), Localization.GetString(3706), (Action)null);
                     break;
                 }
             // Success arriving on the failure path shows no alert, but the code after the switch
@@ -300,7 +300,7 @@ public class LoginMenu : UI_Menu
             case AccountServerResponseCode.MissingKey:
                 {
                     // Do not allow play; explain to the player.
-                    ModalAlert.ShowAlert(Localization.GetString(3694), Localization.GetString(3715), null);
+                    ModalAlert.ShowAlert(Localization.GetString(3694), Localization.GetString(3715), (Action)null);
                     // Logged as an error here; the check after the switch skips the warning for
                     // this code so it is not logged twice. InvalidKey has no such exclusion and is
                     // logged both as an error and as a warning.
@@ -311,7 +311,7 @@ public class LoginMenu : UI_Menu
                 {
                     // Do not allow play; explain to the player.
                     ModalAlert.ShowAlert(Localization.GetString(3711), Localization
-                        .GetString(3712), null);
+                        .GetString(3712), (Action)null);
                     SystemLogger.LogError(error, "AUTH");
 
                     break;
@@ -320,7 +320,7 @@ public class LoginMenu : UI_Menu
             case AccountServerResponseCode.ForceLogout:
                 {
                     // Move immediately to the login screen.
-                    ModalAlert.ShowAlert(Localization.GetString(3713), Localization.GetString(3714), null);
+                    ModalAlert.ShowAlert(Localization.GetString(3713), Localization.GetString(3714), (Action)null);
                     break;
                 }
             case AccountServerResponseCode.FacebookUserUnauthorized:
@@ -338,23 +338,23 @@ public class LoginMenu : UI_Menu
                     else
                     {
                         // Forcefully send the player to the login menu.
-                        ModalAlert.ShowAlert(Localization.GetString(3694), Localization.GetString(3710), null);
+                        ModalAlert.ShowAlert(Localization.GetString(3694), Localization.GetString(3710), (Action)null);
                     }
                     break;
                 }
             case AccountServerResponseCode.BetaRestriction_InsufficientLevel:
                 {
-                    ModalAlert.ShowAlert(Localization.GetString(3694), Localization.GetString(3707), null);
+                    ModalAlert.ShowAlert(Localization.GetString(3694), Localization.GetString(3707), (Action)null);
                     break;
                 }
             case AccountServerResponseCode.BetaRestriction_InsufficientGold:
                 {
-                    ModalAlert.ShowAlert(Localization.GetString(3694), Localization.GetString(3708), null);
+                    ModalAlert.ShowAlert(Localization.GetString(3694), Localization.GetString(3708), (Action)null);
                     break;
                 }
             case AccountServerResponseCode.MissingDeviceID:
                 {
-                    ModalAlert.ShowAlert(Localization.GetString(3694), Localization.GetString(3709), null);
+                    ModalAlert.ShowAlert(Localization.GetString(3694), Localization.GetString(3709), (Action)null);
                     break;
                 }
         }
@@ -382,7 +382,7 @@ public class LoginMenu : UI_Menu
         switch (errorCode)
         {
             default:
-                ModalAlert.ShowAlert(Localization.GetString(3691), Localization.GetString(3716, errorCode), null);
+                ModalAlert.ShowAlert(Localization.GetString(3691), Localization.GetString(3716, errorCode), (Action)null);
                 break;
         }
     }
@@ -450,7 +450,7 @@ public class LoginMenu : UI_Menu
             Debug.Log(string.Format("OnFBLogin [Error is not null] Error: {0}, Text: {1}", (result.Error == null ? "Error is NULL" : result.Error), (result.RawResult == null ? "Text is NULL" : result.RawResult)));
 
             // Error.
-            ModalAlert.ShowAlert(Localization.GetString(3718), result.Error, null);
+            ModalAlert.ShowAlert(Localization.GetString(3718), result.Error, (Action)null);
             return;
         }
 
@@ -467,7 +467,7 @@ public class LoginMenu : UI_Menu
                 Debug.Log(string.Format("OnFBLogin [Not logged in] Error: {0}, Text: {1}", (result.Error == null ? "Error is NULL" : result.Error), (result.RawResult == null ? "Text is NULL" : result.RawResult)));
 
                 // The message is a literal, not localized, unlike the other alerts in this class.
-                ModalAlert.ShowAlert(Localization.GetString(3718), "Account is not logged in to Facebook.", null);
+                ModalAlert.ShowAlert(Localization.GetString(3718), "Account is not logged in to Facebook.", (Action)null);
             }
         }
         catch (Exception e)
@@ -476,7 +476,7 @@ public class LoginMenu : UI_Menu
             // through ToString, stack trace included.
             Debug.Log(string.Format("OnFBLogin [Exception Caught] Error [{0}], Text [{1}] Exception [{2}]", (result.Error == null ? "Error is NULL" : result.Error), (result.RawResult == null ? "Text is NULL" : result.RawResult), e.ToString()));
 
-            ModalAlert.ShowAlert(Localization.GetString(3718), e.ToString(), null);
+            ModalAlert.ShowAlert(Localization.GetString(3718), e.ToString(), (Action)null);
         }
     }
 

@@ -563,7 +563,7 @@ public class MainMenu : UI_Menu
     private void RebuildSales()
     {
         // Clear existing generated buttons
-        MainMenu.DestroyImmediateChildren(this.SalesGrid);
+        DestroyImmediateChildren(this.SalesGrid);
 
         // Generate and show a maximum of five sales
         List<Transform> templates = new List<Transform>();

@@ -185,7 +185,7 @@ public class ManagerInit : MonoBehaviour
             if (timeout > 10.0f)
             {
                 Debug.LogError("Failed to connect to server routing host.");
-                UnableToConnectMenu.Show();
+                DisconnectedMenu.Show();
                 yield break;
             }
         }
@@ -241,9 +241,9 @@ public class ManagerInit : MonoBehaviour
 
         var errLog = new ClientOperationItem
         {
-            op = GameClientOps.ClientErrorLog,
+            op = GameClientOps.LogClientError,
             data = OpSerializer<ClientErrorLogModel>.Serialize(clientErrorLogModel),
-            priority = GameOpPriorities.CRITICAL
+            priority = GameOpPriorities.Immediate
         };
 
         GameOperationsManager.ins.FlushClient(errLog);

@@ -75,7 +75,7 @@ public class ModalAdminChest : UI_Menu {
 		BattleBoostTemplate.SetActive(false);
 
 		// The target id is read here, so Show must have set it before Display builds the dialog.
-		Info.SetText(Localization.CommonStrings.EnterChestDetails, 0, TargetAccountId);
+		Info.SetText(LocalizationKeys.EnterChestDetails, 0, TargetAccountId);
 		ShowMain();
 
 		DisplayUtils.SetUIObjectOpacity(Background, 0f);
@@ -128,7 +128,7 @@ public class ModalAdminChest : UI_Menu {
 		bool parsed = false;
 		parsed = int.TryParse(GemsInput.text, out n);
 		if (parsed == false) {
-		    ModalPushAlert.ShowAlert(Localization.GetString(Localization.CommonStrings.InvalidInputGems), 
+		    ModalPushAlert.ShowAlert(Localization.GetString(LocalizationKeys.InvalidInputGems), 
                 string.Empty);
 			// The field is set to a single space rather than emptied; a later add tap then fails
 			// int.Parse on it.
@@ -137,7 +137,7 @@ public class ModalAdminChest : UI_Menu {
 		}
 
 		if (n < 0) {
-		    ModalPushAlert.ShowAlert(Localization.GetString(Localization.CommonStrings.InvalidSelectValueGems),
+		    ModalPushAlert.ShowAlert(Localization.GetString(LocalizationKeys.InvalidSelectValueGems),
                 string.Empty);
 			GemsInput.text = " ";
 			return false;
@@ -145,14 +145,14 @@ public class ModalAdminChest : UI_Menu {
 
 		parsed = int.TryParse(GoldInput.text, out n);
 		if (parsed == false) {
-		    ModalPushAlert.ShowAlert(Localization.GetString(Localization.CommonStrings.InvalidInputGold), 
+		    ModalPushAlert.ShowAlert(Localization.GetString(LocalizationKeys.InvalidInputGold), 
                 string.Empty);
 			GoldInput.text = " ";
 			return false;
 		}
 
 		if (n < 0) {
-		    ModalPushAlert.ShowAlert(Localization.GetString(Localization.CommonStrings.InvalidSelectValueGold),
+		    ModalPushAlert.ShowAlert(Localization.GetString(LocalizationKeys.InvalidSelectValueGold),
                 string.Empty);
 			GoldInput.text = " ";
 			return false;
@@ -160,14 +160,14 @@ public class ModalAdminChest : UI_Menu {
 
 		parsed = int.TryParse(OrbsInput.text, out n);
 		if (parsed == false) {
-		    ModalPushAlert.ShowAlert(Localization.GetString(Localization.CommonStrings.InvalidInputOrbs), 
+		    ModalPushAlert.ShowAlert(Localization.GetString(LocalizationKeys.InvalidInputOrbs), 
                 string.Empty);
 			OrbsInput.text = " ";
 			return false;
 		}
 
 		if (n < 0) {
-		    ModalPushAlert.ShowAlert(Localization.GetString(Localization.CommonStrings.InvalidSelectValueOrbs),
+		    ModalPushAlert.ShowAlert(Localization.GetString(LocalizationKeys.InvalidSelectValueOrbs),
                 string.Empty);
 			OrbsInput.text = " ";
 			return false;
@@ -175,14 +175,14 @@ public class ModalAdminChest : UI_Menu {
 
 		parsed = int.TryParse(TokensInput.text, out n);
 		if (parsed == false) {
-		    ModalPushAlert.ShowAlert(Localization.GetString(Localization.CommonStrings.InvalidInputTokens), 
+		    ModalPushAlert.ShowAlert(Localization.GetString(LocalizationKeys.InvalidInputTokens), 
                 string.Empty);
 		    TokensInput.text = " ";
             return false;
 		}
 
 		if (n < 0) {
-		    ModalPushAlert.ShowAlert(Localization.GetString(Localization.CommonStrings.InvalidSelectValueTokens),
+		    ModalPushAlert.ShowAlert(Localization.GetString(LocalizationKeys.InvalidSelectValueTokens),
                 string.Empty);
 		    TokensInput.text = " ";
             return false;
@@ -470,7 +470,7 @@ public class ModalAdminChest : UI_Menu {
 
 		// The success alert is shown before the request is made; it does not wait for a server
 		// reply.
-		ModalPushAlert.ShowAlert(Localization.GetString(Localization.CommonStrings.SuccessAdminChestSend, TargetAccountId), string.Empty);
+		ModalPushAlert.ShowAlert(Localization.GetString(LocalizationKeys.SuccessAdminChestSend, TargetAccountId), string.Empty);
 
 		AdminChestData chestData = new AdminChestData();
 		chestData.TargetAccountId = TargetAccountId;

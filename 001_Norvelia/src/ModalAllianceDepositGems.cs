@@ -41,7 +41,7 @@ public class ModalAllianceDepositGems : UI_Menu {
 
 		AmountInput.text = string.Empty;
 		// The owned count shown is taken once when the dialog opens and is not refreshed.
-		GemsOwned.SetText(Localization.CommonStrings.AssetsOwned, 0, LogCharacters.Gem, Account.Gems.ToString());
+		GemsOwned.SetText(LocalizationKeys.AssetsOwned, 0, LogCharacters.Gem, Account.Gems.ToString());
 
 		DisplayUtils.SetUIObjectOpacity(Background, 0f);
 		Content.transform.localPosition = Vector3.up * (Screen.height * 2);
@@ -81,7 +81,7 @@ public class ModalAllianceDepositGems : UI_Menu {
 		int value;
 		bool parsed = int.TryParse(AmountInput.text, out value);
 		if (parsed == false) {
-		    ModalPushAlert.ShowAlert(Localization.GetString(Localization.CommonStrings.InvalidInputDeposit), 
+		    ModalPushAlert.ShowAlert(Localization.GetString(LocalizationKeys.InvalidInputDeposit), 
                 string.Empty);
 			AmountInput.text = string.Empty;
 			return;
@@ -89,7 +89,7 @@ public class ModalAllianceDepositGems : UI_Menu {
 
 		// Zero is rejected as well as negatives, unlike the admin chest where zero is allowed.
 		if (value <= 0) {
-		    ModalPushAlert.ShowAlert(Localization.GetString(Localization.CommonStrings.InvalidSelectValueDeposit),
+		    ModalPushAlert.ShowAlert(Localization.GetString(LocalizationKeys.InvalidSelectValueDeposit),
 				string.Empty);
 			AmountInput.text = string.Empty;
 			return;
@@ -98,7 +98,7 @@ public class ModalAllianceDepositGems : UI_Menu {
 		// The balance is checked against Account.account, but the amount is taken from
 		// Account.Gems.
 		if (Account.account.Gems < value) {
-		    ModalPushAlert.ShowAlert(Localization.GetString(Localization.CommonStrings.NotEnoughAssets, LogCharacters.Gem),
+		    ModalPushAlert.ShowAlert(Localization.GetString(LocalizationKeys.NotEnoughAssets, LogCharacters.Gem),
 				string.Empty);
 			return;
 		}

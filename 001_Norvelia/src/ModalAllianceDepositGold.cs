@@ -41,7 +41,7 @@ public class ModalAllianceDepositGold : UI_Menu {
 
 		AmountInput.text = string.Empty;
 		// The owned amount is taken once at open and not refreshed.
-		GoldOwned.SetText(Localization.CommonStrings.AssetsOwned, 0, LogCharacters.Gold, Account.Gold.ToString());
+		GoldOwned.SetText(LocalizationKeys.AssetsOwned, 0, LogCharacters.Gold, Account.Gold.ToString());
 
 		DisplayUtils.SetUIObjectOpacity(Background, 0f);
 		Content.transform.localPosition = Vector3.up * (Screen.height * 2);
@@ -81,7 +81,7 @@ public class ModalAllianceDepositGold : UI_Menu {
 		int value;
 		bool parsed = int.TryParse(AmountInput.text, out value);
 		if (parsed == false) {
-		    ModalPushAlert.ShowAlert(Localization.GetString(Localization.CommonStrings.InvalidInputDeposit), 
+		    ModalPushAlert.ShowAlert(Localization.GetString(LocalizationKeys.InvalidInputDeposit), 
                 string.Empty);
 			AmountInput.text = string.Empty;
 			return;
@@ -89,7 +89,7 @@ public class ModalAllianceDepositGold : UI_Menu {
 
 		// Zero or a negative amount is rejected, and the field is cleared for a new entry.
 		if (value <= 0) {
-		    ModalPushAlert.ShowAlert(Localization.GetString(Localization.CommonStrings.InvalidSelectValueDeposit),
+		    ModalPushAlert.ShowAlert(Localization.GetString(LocalizationKeys.InvalidSelectValueDeposit),
 			    string.Empty);
 			AmountInput.text = string.Empty;
 			return;
@@ -97,7 +97,7 @@ public class ModalAllianceDepositGold : UI_Menu {
 
 		// The check reads Account.account.Gold, while the deduction below changes Account.Gold.
 		if (Account.account.Gold < value) {
-		    ModalPushAlert.ShowAlert(Localization.GetString(Localization.CommonStrings.NotEnoughAssets, LogCharacters.Gold),
+		    ModalPushAlert.ShowAlert(Localization.GetString(LocalizationKeys.NotEnoughAssets, LogCharacters.Gold),
 				string.Empty);
 			return;
 		}

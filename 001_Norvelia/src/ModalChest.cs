@@ -64,7 +64,7 @@ public class ModalChest : UI_Menu
     /// </summary>
     public static void Show(TreasureChest theChest, bool asModal = false, System.Action completionCallback = null, bool isFake = false)
     {
-        if (theChest == null || theChest.ChestType == TorlaNex.MightAndMayhem.Client.Data.ChestTypes.None)
+        if (theChest == null || theChest.ChestType == TorlaNex.MightAndMayhem.Client.Data.ChestTypes.EMPTY)
         {
             if (completionCallback != null)
                 completionCallback();
@@ -136,7 +136,7 @@ public class ModalChest : UI_Menu
         
         // Gift chests show the sender's name as the title; all other types show a fixed string and
         // the chest's display name.
-        if(chest.ChestType == ChestTypes.Gift)
+        if(chest.ChestType == ChestTypes.GIFT_CHEST)
         {
             Title.SetText(chestSource, chestSourceLanguageId);
             Subject.SetText(4978);
@@ -216,7 +216,7 @@ public class ModalChest : UI_Menu
         
         switch (chest.ChestType)
         {
-            case ChestTypes.Boss:
+            case ChestTypes.BOSS:
                 SoundManager.ExecuteSoundEvent("ChestDrop_Large");
                 // The offset lifts reward popups above the chest. It is smaller when modal, where
                 // the chest is drawn into ChestRenderer, than when it is shown in world space.
@@ -233,12 +233,12 @@ public class ModalChest : UI_Menu
                 
                 break;
 
-            case ChestTypes.Crate:
+            case ChestTypes.CRATE:
                 chestObject = GameObject.Instantiate((GameObject)Resources.Load("UI/Prefabs/Assets/TreasureChest_Crate", typeof(GameObject))) as GameObject;
                 DisplayUtils.AttachParticle("Battle_ChestLarge_Impact", chestObject.transform, isModalChest);
                 break;
             
-            case ChestTypes.Large:
+            case ChestTypes.LARGE:
                 SoundManager.ExecuteSoundEvent("ChestDrop_Large");
                 chestOffset = new Vector3(0, (isModalChest ? 8 : 55) , 0);
                 chestObject = GameObject.Instantiate((GameObject)Resources.Load("UI/Prefabs/Assets/TreasureChest_Large", typeof(GameObject))) as GameObject;
@@ -251,7 +251,7 @@ public class ModalChest : UI_Menu
                 
                 break;
             
-            case ChestTypes.Locked:
+            case ChestTypes.LOCKED:
                 SoundManager.ExecuteSoundEvent("ChestDrop_Large");
                 chestOffset = new Vector3(0, (isModalChest ? 8 : 55) , 0);
                 chestObject = GameObject.Instantiate((GameObject)Resources.Load("UI/Prefabs/Assets/TreasureChest_Locked", typeof(GameObject))) as GameObject;
@@ -264,7 +264,7 @@ public class ModalChest : UI_Menu
                 
                 break;
 
-            case ChestTypes.Medium:
+            case ChestTypes.NORMAL:
                 SoundManager.ExecuteSoundEvent("ChestDrop_Medium");
                 chestOffset = new Vector3(0, (isModalChest ? -16 : 35) , 0);
                 chestObject = GameObject.Instantiate((GameObject)Resources.Load("UI/Prefabs/Assets/TreasureChest_Medium", typeof(GameObject))) as GameObject;
@@ -275,14 +275,14 @@ public class ModalChest : UI_Menu
                 
                 break;
 
-            case ChestTypes.Small:
+            case ChestTypes.SMALL:
                 SoundManager.ExecuteSoundEvent("ChestDrop_Small");
                 chestOffset = new Vector3(0, (isModalChest ? -36 : 20) , 0);
                 chestObject = GameObject.Instantiate((GameObject)Resources.Load("UI/Prefabs/Assets/TreasureChest_Small", typeof(GameObject))) as GameObject;
                 DisplayUtils.AttachParticle("Battle_ChestSmall_Impact", chestObject.transform, isModalChest);
                 break;
 
-            case ChestTypes.Gift:
+            case ChestTypes.GIFT_CHEST:
                 SoundManager.ExecuteSoundEvent("ChestDrop_Small");
                 chestOffset = new Vector3(0, (isModalChest ? -36 : 20) , 0);
                 chestObject = GameObject.Instantiate((GameObject)Resources.Load("UI/Prefabs/Assets/TreasureChest_Gift", typeof(GameObject))) as GameObject;
@@ -407,27 +407,27 @@ public class ModalChest : UI_Menu
 
         switch (chest.ChestType)
         {
-            case ChestTypes.Boss:
+            case ChestTypes.BOSS:
                 // Particles are placed 150 units toward the camera from the chest so they draw in
                 // front of it.
                 DisplayUtils.AttachParticle("Battle_ChestBoss_Open", chestTransform, isModalChest).transform.localPosition = chestTransform.localPosition + Vector3.back * 150;
                 DisplayUtils.AttachParticle("Battle_ChestBoss_OpenFlash", chestTransform, isModalChest).transform.localPosition = chestTransform.localPosition + Vector3.back * 150;
                 break;
             
-            case ChestTypes.Large:
-            case ChestTypes.Locked:
-            case ChestTypes.Crate:
+            case ChestTypes.LARGE:
+            case ChestTypes.LOCKED:
+            case ChestTypes.CRATE:
                 DisplayUtils.AttachParticle("Battle_ChestLarge_Open", chestTransform, isModalChest).transform.localPosition = chestTransform.localPosition + Vector3.back * 150;
                 
                 break;
 
-            case ChestTypes.Medium:
+            case ChestTypes.NORMAL:
             case ChestTypes.RewardMedium:
                 DisplayUtils.AttachParticle("Battle_ChestMedium_Open", chestTransform, isModalChest).transform.localPosition = chestTransform.localPosition + Vector3.back * 150;
                 break;
 
-            case ChestTypes.Small:
-            case ChestTypes.Gift:
+            case ChestTypes.SMALL:
+            case ChestTypes.GIFT_CHEST:
                 DisplayUtils.AttachParticle("Battle_ChestSmall_Open", chestTransform, isModalChest).transform.localPosition = chestTransform.localPosition + Vector3.back * 150;
                 break;
 

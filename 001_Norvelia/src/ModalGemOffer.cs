@@ -94,7 +94,7 @@ public class ModalGemOffer : UI_Menu
         Icon.SetNativeSize();
 
         // Under UnityIAB the description is shown without a price and the cost label reads "FREE".
-        if (InAppBilling.BillingAPI == BillingAPITypes.UnityIAB)
+        if (InAppBilling.BillingAPI == InAppBilling.BillingAPIs.UnityIAB)
         {
             Description.SetText(product.DescriptionId);
             PurchaseCost.SetText("FREE");
@@ -152,9 +152,9 @@ public class ModalGemOffer : UI_Menu
 
     private void OnPurchaseCompleted(OrderStatus order)
     {
-        // Only a Valid status counts as success; any other status goes to the failure callback
+        // Only a Verified status counts as success; any other status goes to the failure callback
         // with the order's product id.
-        if (order.StatusCode == OrderStatusCodes.Valid)
+        if (order.StatusCode == OrderStatusCodes.Verified)
         {
             SoundManager.ExecuteSoundEvent("OnPurchase");
             if (purchaseCompletionCallback != null)

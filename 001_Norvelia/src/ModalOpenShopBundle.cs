@@ -134,7 +134,7 @@ ItemCrateDataModel ic = new ItemCrateDataModel();
 switch (i.ChestType)
 {
 case ChestTypes.ITEM_CRATES:
-ic.Type = ItemCrateTypes.Normal;
+ic.Type = ItemCrateTypes.Standard;
 break;
 case ChestTypes.PREMIUM_ITEM_CRATES:
 ic.Type = ItemCrateTypes.Premium;

@@ -85,7 +85,7 @@ public class ModalRegisterAccount : UI_Menu
         GameOperations.OnAccountRegistered += OnAccountRegistered;
         GameOperations.OnAccountRegistrationFailed += OnAccountRegistrationResponse;
 
-        Message.SetText((int)Languages.StringIds.REGISTER_WITH_EMAIL, (int)Languages.TextTableIds.WORDS);
+        Message.SetText(LocalizationKeys.REGISTER_WITH_EMAIL, 0);
 
         EmailError.SetActive(false);
         EmailConfirmError.SetActive(false);
@@ -162,7 +162,7 @@ public class ModalRegisterAccount : UI_Menu
         // Only checks that the text contains "@". For example, "a@" passes.
         if (!EmailInput.text.Contains("@"))
         {
-            Message.SetText((int)Languages.StringIds.ERROR_EMAIL_INCORRECT, (int)Languages.TextTableIds.WORDS);
+            Message.SetText(LocalizationKeys.ERROR_EMAIL_INCORRECT, 0);
             Message.GetComponent<Text>().color = errorColor;
             EmailError.SetActive(true);
             return;
@@ -170,7 +170,7 @@ public class ModalRegisterAccount : UI_Menu
 
         if (EmailInput.text != EmailConfirmInput.text)
         {
-            Message.SetText((int)Languages.StringIds.ERROR_EMAIL_MATCH, (int)Languages.TextTableIds.WORDS);
+            Message.SetText(LocalizationKeys.ERROR_EMAIL_MATCH, 0);
             Message.GetComponent<Text>().color = errorColor;
             EmailConfirmError.SetActive(true);
             return;
@@ -180,7 +180,7 @@ public class ModalRegisterAccount : UI_Menu
         // 17-character password reports too long before any character check runs.
         if (PasswordInput.text.Length < 8)
         {
-            Message.SetText((int)Languages.StringIds.ERROR_PASSWORD_TOO_SHORT, (int)Languages.TextTableIds.WORDS);
+            Message.SetText(LocalizationKeys.ERROR_PASSWORD_TOO_SHORT, 0);
             Message.GetComponent<Text>().color = errorColor;
             PasswordError.SetActive(true);
             return;
@@ -188,7 +188,7 @@ public class ModalRegisterAccount : UI_Menu
 
         if (PasswordInput.text.Length > 16)
         {
-            Message.SetText((int)Languages.StringIds.ERROR_PASSWORD_TOO_LONG, (int)Languages.TextTableIds.WORDS);
+            Message.SetText(LocalizationKeys.ERROR_PASSWORD_TOO_LONG, 0);
             Message.GetComponent<Text>().color = errorColor;
             PasswordError.SetActive(true);
             return;
@@ -198,7 +198,7 @@ public class ModalRegisterAccount : UI_Menu
         // it.
         if (!Regex.IsMatch(PasswordInput.text, "^[a-zA-Z0-9]+$"))
         {
-            Message.SetText((int)Languages.StringIds.ERROR_PASSWORD_PERMISSIONS, (int)Languages.TextTableIds.WORDS);
+            Message.SetText(LocalizationKeys.ERROR_PASSWORD_PERMISSIONS, 0);
             Message.GetComponent<Text>().color = errorColor;
             PasswordError.SetActive(true);
             return;
@@ -206,7 +206,7 @@ public class ModalRegisterAccount : UI_Menu
 
         if (PasswordInput.text != PasswordConfirmInput.text)
         {
-            Message.SetText((int)Languages.StringIds.ERROR_PASSWORD_MATCH, (int)Languages.TextTableIds.WORDS);
+            Message.SetText(LocalizationKeys.ERROR_PASSWORD_MATCH, 0);
             Message.GetComponent<Text>().color = errorColor;
             PasswordConfirmError.SetActive(true);
             return;
@@ -215,7 +215,7 @@ public class ModalRegisterAccount : UI_Menu
         // The result comes back through the OnAccountRegistered or OnAccountRegistrationFailed
         // events. The wait screen stays up until one of them hides it.
         AuthManager.RegisterUserAccount(EmailInput.text, Account.DisplayName, PasswordInput.text);
-        ModalWaitScreen.Show(Localization.GetString((int)Languages.StringIds.REQUEST_PROCESSING), true);
+        ModalWaitScreen.Show(Localization.GetString(LocalizationKeys.REQUEST_PROCESSING), true);
     }
 
     void OnAccountRegistered()
@@ -247,7 +247,7 @@ public class ModalRegisterAccount : UI_Menu
     void RegistrationCompleted()
     {
         wasCompleted = true;
-        ModalAlert.ShowAlert(Localization.GetString((int)Languages.StringIds.REGISTRATION_SUCCESSFUL), Localization.GetString((int)Languages.StringIds.REGISTRATION_REFER_FRIEND), SubmitReferAFriend);
+        ModalAlert.ShowAlert(Localization.GetString(LocalizationKeys.REGISTRATION_SUCCESSFUL), Localization.GetString(LocalizationKeys.REGISTRATION_REFER_FRIEND), SubmitReferAFriend);
     }
 
     void SubmitReferAFriend()
@@ -276,13 +276,13 @@ public class ModalRegisterAccount : UI_Menu
         {
             case AccountServerResponseCode.ErrorAccountExists:
                 {
-                    ModalAlert.ShowAlert(Localization.GetString((int)Languages.StringIds.REGISTER_FAILED), Localization.GetString((int)Languages.StringIds.ERROR_EMAIL_EXISTS));
+                    ModalAlert.ShowAlert(Localization.GetString(LocalizationKeys.REGISTER_FAILED), Localization.GetString(LocalizationKeys.ERROR_EMAIL_EXISTS));
                     break;
                 }
 
             case AccountServerResponseCode.ErrorSteamIDExists:
                 {
-                    ModalAlert.ShowAlert(Localization.GetString((int)Languages.StringIds.REGISTER_FAILED), Localization.GetString((int)Languages.StringIds.ERROR_STEAM_USER_EXISTS), SkipConfirmed);
+                    ModalAlert.ShowAlert(Localization.GetString(LocalizationKeys.REGISTER_FAILED), Localization.GetString(LocalizationKeys.ERROR_STEAM_USER_EXISTS), SkipConfirmed);
                     break;
                 }
 
@@ -294,13 +294,13 @@ public class ModalRegisterAccount : UI_Menu
 
             case AccountServerResponseCode.ErrorFacebookIDExists:
                 {
-                    ModalAlert.ShowAlert(Localization.GetString((int)Languages.StringIds.REGISTER_FAILED), Localization.GetString((int)Languages.StringIds.ERROR_FACEBOOK_USER_EXISTS), SkipConfirmed);
+                    ModalAlert.ShowAlert(Localization.GetString(LocalizationKeys.REGISTER_FAILED), Localization.GetString(LocalizationKeys.ERROR_FACEBOOK_USER_EXISTS), SkipConfirmed);
                     break;
                 }
 
             case AccountServerResponseCode.Developer1:
                 {
-                    ModalAlert.ShowAlert(Localization.GetString((int)Languages.StringIds.REGISTER_FAILED), Localization.GetString((int)Languages.StringIds.ERROR_RESERVED_ACCOUNT));
+                    ModalAlert.ShowAlert(Localization.GetString(LocalizationKeys.REGISTER_FAILED), Localization.GetString(LocalizationKeys.ERROR_RESERVED_ACCOUNT));
                     break;
                 }
 
@@ -312,7 +312,7 @@ public class ModalRegisterAccount : UI_Menu
 
             case AccountServerResponseCode.ErrorInvalidArgument:
                 {
-                    ModalAlert.ShowAlert(Localization.GetString((int)Languages.StringIds.REGISTER_FAILED), Localization.GetString((int)Languages.StringIds.NAME_NOT_AVAILABLE));
+                    ModalAlert.ShowAlert(Localization.GetString(LocalizationKeys.REGISTER_FAILED), Localization.GetString(LocalizationKeys.NAME_NOT_AVAILABLE));
                     // Logs out of Facebook so the next Facebook attempt starts a fresh login.
                     if (FB.IsLoggedIn)
                         FB.LogOut();
@@ -323,7 +323,7 @@ public class ModalRegisterAccount : UI_Menu
                 {
                     // Shows the raw code and server message, then closes the dialog as if skipped
                     // once the alert is acknowledged.
-                    ModalAlert.ShowAlert(Localization.GetString((int)Languages.StringIds.REGISTER_FAILED), Localization.GetString((int)Languages.StringIds.GENERIC_SERVER_ERROR, new object[] { errorCode.ToString(), msg }), SkipConfirmed);
+                    ModalAlert.ShowAlert(Localization.GetString(LocalizationKeys.REGISTER_FAILED), Localization.GetString(LocalizationKeys.GENERIC_SERVER_ERROR, new object[] { errorCode.ToString(), msg }), SkipConfirmed);
                     break;
                 }
         }
@@ -338,7 +338,7 @@ public class ModalRegisterAccount : UI_Menu
             { Localization.GetString(Localization.CommonStrings.No), null }
         };
 
-        ModalAlert.ShowAlert(Localization.GetString((int)Languages.StringIds.SKIP_REGISTRATION), Localization.GetString((int)Languages.StringIds.CONFIRM_SKIP_STATUS), actions);
+        ModalAlert.ShowAlert(Localization.GetString(LocalizationKeys.SKIP_REGISTRATION), Localization.GetString(LocalizationKeys.CONFIRM_SKIP_STATUS), actions);
     }
 
     void SkipConfirmed()
@@ -372,12 +372,12 @@ public class ModalRegisterAccount : UI_Menu
         if (result == null)
         {
             Debug.Log(String.Format("OnFBLogin Error: Result is null."));
-            ModalAlert.ShowAlert(Localization.GetString((int)Languages.StringIds.FACEBOOK_LOGIN_FAILED), Localization.GetString((int)Languages.StringIds.FACEBOOK_LOGIN_ISSUE));
+            ModalAlert.ShowAlert(Localization.GetString(LocalizationKeys.FACEBOOK_LOGIN_FAILED), Localization.GetString(LocalizationKeys.FACEBOOK_LOGIN_ISSUE));
         }
         else if (result.Error != null && result.Error != "")
         {
             Debug.Log(String.Format("OnFBLogin [Error is not null] Error: {0}, Text: {1}", result.Error, (result.RawResult == null) ? "Text is NULL" : result.RawResult));
-            ModalAlert.ShowAlert(Localization.GetString((int)Languages.StringIds.FACEBOOK_LOGIN_FAILED), result.Error);
+            ModalAlert.ShowAlert(Localization.GetString(LocalizationKeys.FACEBOOK_LOGIN_FAILED), result.Error);
         }
         else
         {

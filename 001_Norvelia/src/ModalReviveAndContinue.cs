@@ -78,13 +78,13 @@ public class ModalReviveAndContinue : UI_Menu
         {
             Gem.SetActive(false);
             AllianceGem.SetActive(true);
-            Info.SetText((int)Languages.StringIds.REVIVE_DESC_ALLIANCE_GEMS, (int)Languages.TextTableIds.WORDS, new object[]{ LogCharacters.Gem, ReviveCost });
+            Info.SetText(LocalizationKeys.REVIVE_DESC_ALLIANCE_GEMS, 0, new object[]{ LogCharacters.Gem, ReviveCost });
         }
         else
         {
             Gem.SetActive(true);
             AllianceGem.SetActive(false);
-            Info.SetText((int)Languages.StringIds.REVIVE_DESC_GEMS, (int)Languages.TextTableIds.WORDS, new object[]{ LogCharacters.Gem, ReviveCost });
+            Info.SetText(LocalizationKeys.REVIVE_DESC_GEMS, 0, new object[]{ LogCharacters.Gem, ReviveCost });
         }
 
         Cost.SetText(ReviveCost.ToString());

@@ -69,15 +69,15 @@ public class ModalSaleNotice : UI_Menu
         // when the pop-up opens.
         if(cachedSale.StartDate > ServerTime.Now)
         {
-            DateRange.SetText((int)Languages.StringIds.SALE_STARTS_IN, (int)Languages.TextTableIds.WORDS, new object[]{DisplayUtils.TimespanToLocalizedString(cachedSale.StartDate - ServerTime.Now)});
+            DateRange.SetText(LocalizationKeys.SALE_STARTS_IN, 0, new object[]{DisplayUtils.TimespanToLocalizedString(cachedSale.StartDate - ServerTime.Now)});
         }
         else if(cachedSale.EndDate > ServerTime.Now)
         {
-            DateRange.SetText((int)Languages.StringIds.SALE_ENDS_IN, (int)Languages.TextTableIds.WORDS, new object[]{DisplayUtils.TimespanToLocalizedString(cachedSale.EndDate - ServerTime.Now)});
+            DateRange.SetText(LocalizationKeys.SALE_ENDS_IN, 0, new object[]{DisplayUtils.TimespanToLocalizedString(cachedSale.EndDate - ServerTime.Now)});
         }
         else
         {
-            DateRange.SetText((int)Languages.StringIds.SALE_HAS_ENDED);
+            DateRange.SetText(LocalizationKeys.SALE_HAS_ENDED);
         }
 
         // The banner material is loaded by id, for example BannerId 3 gives

@@ -114,7 +114,7 @@ public class ModalSelectBattleRole : UI_Menu
 
 		// The tutorial starts only after the slide-in has finished. It is marked complete only
 		// when its dialogue finishes, so it repeats if closed early.
-		if (!Account.ContextualTutorialHasCompleted(ContextualTutorials.InLobby_TeamRoleSelection))
+		if (!Account.ContextualTutorialHasCompleted(ContextualTutorials.Alliance_FirstRoles))
 		{
 			Tutorial_FirstTime();
 		}
@@ -411,7 +411,7 @@ public class ModalSelectBattleRole : UI_Menu
 	private void Tutorial_FirstTime_2()
 	{
 		// Marked complete only from the dialogue's completion callback.
-		Account.ContextualTutorialCompleted(ContextualTutorials.InLobby_TeamRoleSelection);
+		Account.ContextualTutorialCompleted(ContextualTutorials.Alliance_FirstRoles);
 	}
 	#endregion
 }

@@ -151,7 +151,7 @@ public class ModalUpgradeCastle : UI_Menu
         from.localScale = to.localScale;
 
         // Elite characters use icon variant 2, all others variant 1.
-        DisplayUtils.SetCharacterIcon(character.CharacterID, character.Rarity == ItemQuality.Elite ? 2 : 1, unlock.GetComponentInChildren<RawImage>());
+        DisplayUtils.SetCharacterIcon(character.CharacterID, character.Rarity == CharacterRarity.Legendary ? 2 : 1, unlock.GetComponentInChildren<RawImage>());
 
         unlock.SetId(character.CharacterID);
     }

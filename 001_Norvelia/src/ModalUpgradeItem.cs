@@ -126,7 +126,7 @@ public class ModalUpgradeItem : UI_Menu
         Content.transform.localPosition = ( Vector3.up * ( Screen.height * 2 ) );
 
         // Set Upgrade Button visible
-        UpgradeButton.SetActive( CurrentItem.ItemLevel < 10 && item.Quality != (int)ItemQuality.Exalted );        
+        UpgradeButton.SetActive( CurrentItem.ItemLevel < 10 && item.Quality != ItemQualities.EXALTED );        
 
         // Item Model
         activeModel = GameObject.Instantiate( UnityResources.Load( string.Format( "Asset Bundles/Items/I1/Item_{0}/prefabs/Item_{0}", item.ID ), typeof( GameObject ) ) ) as GameObject;

@@ -47,7 +47,7 @@ public class MultiplayerMenu : UI_Menu
         // duplicate check.
         if (!Account.ArenaAccessible)
         {
-            ModalAlert.ShowAlert(Localization.GetString(142), Localization.GetString(2611), null);
+            ModalAlert.ShowAlert(Localization.GetString(142), Localization.GetString(2611), (Action)null);
             return false;
         }
 

@@ -129,8 +129,8 @@ public class ShopConfirmation_Gems : UI_Menu {
 	// EVENT HANDLING: ------------------------------------------------------
 
     void OnPurchaseCompleted(OrderStatus order) {
-        // Only a Validated order counts as success; any other status goes to the failure callback.
-        if(order.StatusCode == OrderStatusCodes.Validated) {
+        // Only a Verified order counts as success; any other status goes to the failure callback.
+        if(order.StatusCode == OrderStatusCodes.Verified) {
             SoundManager.ExecuteSoundEvent("OnPurchase");
 
             if (cachedCompletionCallback != null) {

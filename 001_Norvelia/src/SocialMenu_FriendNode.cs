@@ -54,11 +54,11 @@ public class SocialMenu_FriendNode : MonoBehaviour {
 				break;
 
 		case FriendshipTypes.Ignored:
-				StatusText.SetText(Localization.StringIDs.Ignored);
+				StatusText.SetText(LocalizationKeys.Ignored);
 				break;
 
 			case FriendshipTypes.Unknown:
-				StatusText.SetText(Localization.StringIDs.Unknown);
+				StatusText.SetText(LocalizationKeys.Unknown);
 				break;
 
 			case FriendshipTypes.Friend:
@@ -67,20 +67,20 @@ public class SocialMenu_FriendNode : MonoBehaviour {
 				// players see only Offline.
 				if(AuthManager.IsModOrAdmin) {
 					if(friend.IsOnline)
-						StatusText.SetText(Localization.StringIDs.Online);
+						StatusText.SetText(LocalizationKeys.Online);
 					else
-						StatusText.SetText(Localization.StringIDs.Last_online,
+						StatusText.SetText(LocalizationKeys.Last_online,
 							TorlaNex.MightAndMayhem.Client.Data.DataUtils.DaysElapsedString(friend.Stats.LastUpdate));
 				} else {
 					if(friend.IsOnline)
-						StatusText.SetText(Localization.StringIDs.Online);
+						StatusText.SetText(LocalizationKeys.Online);
 					else
-						StatusText.SetText(Localization.StringIDs.Offline);
+						StatusText.SetText(LocalizationKeys.Offline);
 				}
 				break;
 
 			case FriendshipTypes.PendingRequest:
-				StatusText.SetText(Localization.StringIDs.Pending_request);
+				StatusText.SetText(LocalizationKeys.Pending_request);
 				break;
 		}
 	}
@@ -100,43 +100,43 @@ public class SocialMenu_FriendNode : MonoBehaviour {
 		// The options follow the type captured in Set, not the current entry's type.
 		if(friendType == FriendshipTypes.Friend) {
 			if(AuthManager.IsModOrAdmin)
-				menu_options.Add(new iContextMenuData(Localization.GetString(Localization.StringIDs.Send_Admin_Gift),
+				menu_options.Add(new iContextMenuData(Localization.GetString(LocalizationKeys.Send_Admin_Gift),
 					(target) => SendAdminChest(target)));
 
-			menu_options.Add(new iContextMenuData(Localization.GetString(Localization.StringIDs.Send_Message),
+			menu_options.Add(new iContextMenuData(Localization.GetString(LocalizationKeys.Send_Message),
 				(target) => SendMessagePressed(target)));
 			// The gift option is always listed; without an available chest it is shown as Locked
 			// rather than hidden.
-			menu_options.Add(new iContextMenuData(Localization.GetString(Localization.StringIDs.SEND_GIFT_CHEST),
+			menu_options.Add(new iContextMenuData(Localization.GetString(LocalizationKeys.SEND_GIFT_CHEST),
 				(target) => SendGiftChest(target), Account.account.GiftChestAvailable ? iContextMenuData.Types.Positive : iContextMenuData.Types.Locked));
 
 			// A duel is offered only while the friend is online and no battle is running.
 			if(friend.IsOnline && BattleManager.Instance == null)
-				menu_options.Add(new iContextMenuData(Localization.GetString(Localization.StringIDs.Request_Duel),
+				menu_options.Add(new iContextMenuData(Localization.GetString(LocalizationKeys.Request_Duel),
 					(target) => RequestDuelPressed(target)));
 
-			menu_options.Add(new iContextMenuData(Localization.GetString(Localization.StringIDs.Remove_Friend),
+			menu_options.Add(new iContextMenuData(Localization.GetString(LocalizationKeys.Remove_Friend),
 				(target) => RemoveFriendPressed(target), iContextMenuData.Types.Negative));
 		} else if(friendType == FriendshipTypes.Admin) {
 			if(AuthManager.IsModOrAdmin)
-				menu_options.Add(new iContextMenuData(Localization.GetString(Localization.StringIDs.Send_Admin_Gift),
+				menu_options.Add(new iContextMenuData(Localization.GetString(LocalizationKeys.Send_Admin_Gift),
 					(target) => SendAdminChest(target)));
 
-			menu_options.Add(new iContextMenuData(Localization.GetString(Localization.StringIDs.Send_Message),
+			menu_options.Add(new iContextMenuData(Localization.GetString(LocalizationKeys.Send_Message),
 				(target) => SendMessagePressed(target)));
-			menu_options.Add(new iContextMenuData(Localization.GetString(Localization.StringIDs.SEND_GIFT_CHEST),
+			menu_options.Add(new iContextMenuData(Localization.GetString(LocalizationKeys.SEND_GIFT_CHEST),
 				(target) => SendGiftChest(target), Account.account.GiftChestAvailable ? iContextMenuData.Types.Positive : iContextMenuData.Types.Locked));
 
 			if(friend.IsOnline && BattleManager.Instance == null)
-				menu_options.Add(new iContextMenuData(Localization.GetString(Localization.StringIDs.Request_Duel),
+				menu_options.Add(new iContextMenuData(Localization.GetString(LocalizationKeys.Request_Duel),
 					(target) => RequestDuelPressed(target)));
 		} else if(friendType == FriendshipTypes.Ignored) {
-			menu_options.Add(new iContextMenuData(Localization.GetString(Localization.StringIDs.Stop_Ignoring),
+			menu_options.Add(new iContextMenuData(Localization.GetString(LocalizationKeys.Stop_Ignoring),
 				(target) => StopIgnoringPressed(target)));
 		} else if(friendType == FriendshipTypes.PendingRequest) {
-			menu_options.Add(new iContextMenuData(Localization.GetString(Localization.StringIDs.Accept_Friend),
+			menu_options.Add(new iContextMenuData(Localization.GetString(LocalizationKeys.Accept_Friend),
 				(target) => AcceptPendingRequestPressed(target)));
-			menu_options.Add(new iContextMenuData(Localization.GetString(Localization.StringIDs.Reject_Friend),
+			menu_options.Add(new iContextMenuData(Localization.GetString(LocalizationKeys.Reject_Friend),
 				(target) => RejectPendingRequestPressed(target), iContextMenuData.Types.Negative));
 		} else if(friendType == FriendshipTypes.Unknown) {
 			// The only option for an Unknown entry cancels the pending request.
@@ -169,8 +169,8 @@ public class SocialMenu_FriendNode : MonoBehaviour {
 		options.Add(Localization.GetString(Localization.CommonStrings.Send), PrivateMessageTextSubmitted);
 		options.Add(Localization.GetString(Localization.CommonStrings.Cancel), null);
 
-		TextInputDialogue.ShowTextInputDialogue(Localization.GetString(Localization.StringIDs.Enter_Message),
-			Localization.GetString(Localization.StringIDs.unused_213),
+		TextInputDialogue.ShowTextInputDialogue(Localization.GetString(LocalizationKeys.Enter_Message),
+			Localization.GetString(LocalizationKeys.unused_213),
 			options);
 	}
 
@@ -217,7 +217,7 @@ public class SocialMenu_FriendNode : MonoBehaviour {
 		options.Add(Localization.GetString(Localization.CommonStrings.No), null);
 
 		ModalAlert.ShowAlert(Localization.GetString(Localization.CommonStrings.Are_you_sure),
-			Localization.GetString(Localization.StringIDs.Are_you_sure_REMOVE_FRIEND),
+			Localization.GetString(LocalizationKeys.Are_you_sure_REMOVE_FRIEND),
 							 options);
 	}
 

@@ -60,8 +60,8 @@ public class StartupScreen : UI_Menu
     StartupScreen.CurrentProgressValue = 0.0f;
     StartupScreen.TargetProgressValue = 0.0f;
     this.ProgressBar.value = 0.0f;
-    // Opening the screen while idle starts the server connection.
-    if (Game.gameState == GameRunningState.Idle)
+    // Opening the screen in the Startup state starts the server connection.
+    if (Game.gameState == GameRunningState.Startup)
       Game.TransitionGameState(GameRunningState.GameServerConnecting);
   }
 

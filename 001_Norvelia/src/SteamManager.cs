@@ -222,7 +222,7 @@ public class SteamManager : MonoBehaviour
 
 		var op = new ClientOperationItem()
 		{
-			op = TorlaNex.MightAndMayhem.Client.Models.GameClientOps.op_auth_Register,
+			op = TorlaNex.MightAndMayhem.Client.Models.GameClientOps.RegisterUser,
 			data = OpSerializer<TorlaNex.Authentication.Client.Models.RegisterUserRequestModel>.Serialize(request),
 			priority = TorlaNex.MightAndMayhem.Client.Models.GameOpPriorities.High
 		};
@@ -247,7 +247,7 @@ public class SteamManager : MonoBehaviour
 
 		var op = new ClientOperationItem()
 		{
-			op = TorlaNex.MightAndMayhem.Client.Models.GameClientOps.op_auth_Login,
+			op = TorlaNex.MightAndMayhem.Client.Models.GameClientOps.AuthenticateUser,
 			data = OpSerializer<TorlaNex.Authentication.Client.Models.AuthenticateUserRequestModel>.Serialize(request),
 			priority = TorlaNex.MightAndMayhem.Client.Models.GameOpPriorities.High
 		};
@@ -269,7 +269,7 @@ public class SteamManager : MonoBehaviour
 		};
 		var op = new ClientOperationItem()
 		{
-			op = TorlaNex.MightAndMayhem.Client.Models.GameClientOps.op_auth_BindSocial,
+			op = TorlaNex.MightAndMayhem.Client.Models.GameClientOps.ConnectToFaceBook,
 			data = OpSerializer<TorlaNex.Social.Models.BindSocialTokenRequest>.Serialize(request),
 			priority = TorlaNex.MightAndMayhem.Client.Models.GameOpPriorities.High
 		};

@@ -508,15 +508,15 @@ public class WorkshopMenu : UI_Menu
         if (activeItem.ItemLevel < 10 && mdItem.Quality <= 5)
         { //displays the upgrade button for every item that is leveling up normally
             UpgradeButton.SetActive(true);
-            BaseInfo_1.SetText(Localization.Key.DESC_UPGRADE_ITEM);
+            BaseInfo_1.SetText(LocalizationKeys.DESC_UPGRADE_ITEM);
         }
         else //hides the upgrade button for items that are level 10 or of the highest quality
         {
             UpgradeButton.SetActive(false);
-            BaseInfo_1.SetText(Localization.Key.DESC_BONUS_UPGRADE_ITEM);
+            BaseInfo_1.SetText(LocalizationKeys.DESC_BONUS_UPGRADE_ITEM);
         }
 
-        BaseInfo_2.SetText (Localization.Key.DESC_RECYCLE_ITEM);
+        BaseInfo_2.SetText (LocalizationKeys.DESC_RECYCLE_ITEM);
 
         SellValue.SetText ("+{0}", mdItem.GetSellValue (activeItem.ItemLevel).ToString());
         UpgradeCost.SetText (mdItem.GetUpgradeCost (activeItem.ItemLevel).ToString());
@@ -876,10 +876,10 @@ public class WorkshopMenu : UI_Menu
         // The cost is shown only when no crate of this type is owned, since an owned crate opens
         // for free.
         CrateCostContainer.SetActive (Account.account.StandardItemCrates <= 0);
-        CrateCost.SetText (GameMetadata.GetCostAdjustmentForSaleType (SaleTypes.Standard_Crate, DataUtils.GetItemCrateCost (ItemCrateTypes.Standard)).ToString());
-        CrateTitle.SetText (Localization.Key.ITEM_CRATE_STANDARD);
+        CrateCost.SetText (GameMetadata.GetCostAdjustmentForSaleType (SaleTypes.STANDARD_CRATE, DataUtils.GetItemCrateCost (ItemCrateTypes.Standard)).ToString());
+        CrateTitle.SetText (LocalizationKeys.ITEM_CRATE_STANDARD);
 
-        SaleTag.SetActive (GameMetadata.GetSaleForSaleType (SaleTypes.Standard_Crate) != null);
+        SaleTag.SetActive (GameMetadata.GetSaleForSaleType (SaleTypes.STANDARD_CRATE) != null);
 
         SetCratePanelState (true, true);
         SetSelectionPanelState (false, true);
@@ -931,10 +931,10 @@ public class WorkshopMenu : UI_Menu
         PremiumCrateIcons.SetActive (true);
 
         CrateCostContainer.SetActive (Account.account.PremiumItemCrates <= 0);
-        CrateCost.SetText (GameMetadata.GetCostAdjustmentForSaleType (SaleTypes.Premium_Crate, DataUtils.GetItemCrateCost (ItemCrateTypes.Premium)).ToString());
-        CrateTitle.SetText (Localization.Key.ITEM_CRATE_PREMIUM);
+        CrateCost.SetText (GameMetadata.GetCostAdjustmentForSaleType (SaleTypes.PREMIUM_CRATE, DataUtils.GetItemCrateCost (ItemCrateTypes.Premium)).ToString());
+        CrateTitle.SetText (LocalizationKeys.ITEM_CRATE_PREMIUM);
 
-        SaleTag.SetActive (GameMetadata.GetSaleForSaleType (SaleTypes.Premium_Crate) != null);
+        SaleTag.SetActive (GameMetadata.GetSaleForSaleType (SaleTypes.PREMIUM_CRATE) != null);
 
         SetCratePanelState (true, true);
         SetSelectionPanelState (false, true);
@@ -1079,7 +1079,7 @@ public class WorkshopMenu : UI_Menu
         LevelUpText.cachedTransform.localScale = textScale * 0.01f;
         LevelUpText.color = new Color (0.65f, 1f, 1f);
         LevelUpText.alpha = 0f;
-        LevelUpText.SetText (Localization.Key.LABEL_ANIM_LEVEL_UP);
+        LevelUpText.SetText (LocalizationKeys.LABEL_ANIM_LEVEL_UP);
 
         //hide the item buttons
         bool showUpgradeButton = UpgradeButton.activeInHierarchy;
@@ -1144,12 +1144,12 @@ public class WorkshopMenu : UI_Menu
         LevelUpText.cachedTransform.localScale = textScale * 0.01f;
         LevelUpText.color = new Color (0.65f, 1f, 1f);
         LevelUpText.alpha = 0f;
-        LevelUpText.SetText (Localization.Key.LABEL_ANIM_LEVEL_UP);
+        LevelUpText.SetText (LocalizationKeys.LABEL_ANIM_LEVEL_UP);
 
         BonusText.cachedTransform.localScale = bonusScale * 0.01f;
         BonusText.color = new Color(0.65f, 1f, 1f);
         BonusText.alpha = 0f;
-        BonusText.SetText(Localization.Key.LABEL_ANIM_BONUS_EXCLAIM);
+        BonusText.SetText(LocalizationKeys.LABEL_ANIM_BONUS_EXCLAIM);
 
         //hide the item buttons
         bool showUpgradeButton = UpgradeButton.activeInHierarchy;
@@ -1223,12 +1223,12 @@ public class WorkshopMenu : UI_Menu
         LevelUpText.cachedTransform.localScale = textScale * 0.01f;
         LevelUpText.color = new Color(1f, 0.65f, 0.65f);
         LevelUpText.alpha = 0f;
-        LevelUpText.SetText(Localization.Key.LABEL_ANIM_UPGRADE_FAIL);
+        LevelUpText.SetText(LocalizationKeys.LABEL_ANIM_UPGRADE_FAIL);
 
         BonusText.cachedTransform.localScale = bonusScale * 0.01f;
         BonusText.color = new Color(1f, 0.65f, 0.65f);
         BonusText.alpha = 0f;
-        BonusText.SetText(Localization.Key.LABEL_ANIM_BONUS_FAIL);
+        BonusText.SetText(LocalizationKeys.LABEL_ANIM_BONUS_FAIL);
 
         //hide the item buttons
         bool showUpgradeButton = UpgradeButton.activeInHierarchy;
@@ -1444,12 +1444,12 @@ public class WorkshopMenu : UI_Menu
 
         // Closing the gate blocks menu input while the first dialogue is open.
         readyToLoad = false;
-        ModalCharacterDialogue.Show (new CharacterDialogue[] { new CharacterDialogue (DialogueCharacters.Priestess, new string[] { Localization.GetString (Localization.Key.MODAL_FIRST_WORKSHOP), Localization.GetString (Localization.Key.MODAL_FIRST_WORKSHOP_b) }, Alignment.LEFT) }, FirstTimeReward_PostDialogue, false);
+        ModalCharacterDialogue.Show (new CharacterDialogue[] { new CharacterDialogue (DialogueCharacters.Priestess, new string[] { Localization.GetString (LocalizationKeys.MODAL_FIRST_WORKSHOP), Localization.GetString (LocalizationKeys.MODAL_FIRST_WORKSHOP_b) }, Alignment.LEFT) }, FirstTimeReward_PostDialogue, false);
         while (!readyToLoad) {
             yield return null;
         }
 
-        ModalCharacterDialogue.Show (new CharacterDialogue[] { new CharacterDialogue (DialogueCharacters.Priestess, new string[] { Localization.GetString (Localization.Key.MODAL_FIRST_WORKSHOP_c), Localization.GetString (Localization.Key.MODAL_FIRST_WORKSHOP_d) }, Alignment.LEFT) }, null, false);
+        ModalCharacterDialogue.Show (new CharacterDialogue[] { new CharacterDialogue (DialogueCharacters.Priestess, new string[] { Localization.GetString (LocalizationKeys.MODAL_FIRST_WORKSHOP_c), Localization.GetString (LocalizationKeys.MODAL_FIRST_WORKSHOP_d) }, Alignment.LEFT) }, null, false);
     }
 
     private void FirstTimeReward_PostDialogue ()

@@ -71,7 +71,7 @@ public class WorldEventMenu : UI_Menu
         if (!Account.WorldEventsAccessible)
         {
             Debug.LogFormat("World events not accessible.");
-            ModalAlert.ShowAlert(Localization.GetString(Localization.SharedStrings.Not_Yet), Localization.GetString(Localization.ChallengesStrings.World_Event_First_Chapter_Unlock_Requirement), null);
+            ModalAlert.ShowAlert(Localization.GetString(LocalizationKeys.Not_Yet), Localization.GetString(LocalizationKeys.World_Event_First_Chapter_Unlock_Requirement), (Action)null);
             return false;
         }
 
@@ -446,7 +446,7 @@ public class WorldEventMenu : UI_Menu
                 OnCooldownText.gameObject.SetActive(true);
                 CooldownTimerText.gameObject.SetActive(true);
 
-                EventCompletedText.SetText(Localization.SharedStrings.Coming_Soon);
+                EventCompletedText.SetText(LocalizationKeys.Coming_Soon);
                 break;
 
             case TorlaNex.MightAndMayhem.Client.Models.WorldEventWaveStates.WorldEventOnCooldown:
@@ -458,7 +458,7 @@ public class WorldEventMenu : UI_Menu
                 OnCooldownText.gameObject.SetActive(true);
                 CooldownTimerText.gameObject.SetActive(true);
 
-                EventCompletedText.SetText(Localization.ChallengesStrings.World_Event_Completed);
+                EventCompletedText.SetText(LocalizationKeys.World_Event_Completed);
                 break;
 
             case TorlaNex.MightAndMayhem.Client.Models.WorldEventWaveStates.WorldEventInProgress:
@@ -567,7 +567,7 @@ public class WorldEventMenu : UI_Menu
 
         if (!successful)
         {
-            ModalPushAlert.ShowAlert(Localization.GetString(Localization.ChallengesStrings.Challenge_Start_Failed), string.Empty);
+            ModalPushAlert.ShowAlert(Localization.GetString(LocalizationKeys.Challenge_Start_Failed), string.Empty);
             Hide();
         }
     }

@@ -95,11 +95,11 @@ public class WorldEventShop : UI_Menu
         // Handle the event status
         if (GameMetadata.CurrentWorldEventActive)
         {
-            EventTip.SetText(Localization.ChallengesStrings.World_Event_Shop_Announcement_Available);
+            EventTip.SetText(LocalizationKeys.World_Event_Shop_Announcement_Available);
         }
         else
         {
-            EventTip.SetText(Localization.ChallengesStrings.World_Event_Shop_Announcement_Unavailable, 0, DisplayUtils.TimespanToLocalizedString(GameMetadata.CurrentWorldEventDowntimeRemaining));
+            EventTip.SetText(LocalizationKeys.World_Event_Shop_Announcement_Unavailable, 0, DisplayUtils.TimespanToLocalizedString(GameMetadata.CurrentWorldEventDowntimeRemaining));
         }
 
         RebuildShop();
@@ -200,11 +200,11 @@ public class WorldEventShop : UI_Menu
         {
             if (GameMetadata.CurrentWorldEventActive)
             {
-                EventTip.SetText(Localization.ChallengesStrings.World_Event_Shop_Announcement_Available);
+                EventTip.SetText(LocalizationKeys.World_Event_Shop_Announcement_Available);
             }
             else
             {
-                EventTip.SetText(Localization.ChallengesStrings.World_Event_Shop_Announcement_Unavailable, 0, DisplayUtils.TimespanToLocalizedString(GameMetadata.CurrentWorldEventDowntimeRemaining));
+                EventTip.SetText(LocalizationKeys.World_Event_Shop_Announcement_Unavailable, 0, DisplayUtils.TimespanToLocalizedString(GameMetadata.CurrentWorldEventDowntimeRemaining));
             }
 
             yield return new WaitForSeconds(1f);

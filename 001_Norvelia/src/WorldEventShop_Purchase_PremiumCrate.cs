@@ -57,7 +57,7 @@ public class WorldEventShop_Purchase_PremiumCrate : UI_Menu
 
         // The base price of 250 goes through the sale adjustment, so the label shows the
         // discounted cost when a sale applies.
-        int cost = GameMetadata.GetCostAdjustmentForSaleType(SaleTypes.WorldEventPremiumCrate, 250, 0);
+        int cost = GameMetadata.GetCostAdjustmentForSaleType(SaleTypes.WORLDEVENT_PREMIUM_CRATE, 250, 0);
         
         PurchaseCost.SetText(cost.ToString());
         // The background starts fully transparent and the content two screen heights above.

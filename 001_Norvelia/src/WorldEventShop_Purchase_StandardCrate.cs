@@ -56,7 +56,7 @@ public class WorldEventShop_Purchase_StandardCrate : UI_Menu
         ActiveInstance = this;
 
         // The base price of 25 is passed through the sale adjustment before it is displayed.
-        int cost = GameMetadata.GetCostAdjustmentForSaleType(SaleTypes.WorldEventStandardCrate, 25, 0);
+        int cost = GameMetadata.GetCostAdjustmentForSaleType(SaleTypes.WORLDEVENT_STANDARD_CRATE, 25, 0);
         
         PurchaseCost.SetText(cost.ToString());
         // Starts transparent, with the content two screen heights up, ready for OpenSequence.
