@@ -6,6 +6,26 @@ namespace TorlaNex.MightAndMayhem.Client.Models
         /// Active is 1 and Passive is 2. The value 0 names no type.
         /// </summary>
         Active = 1,
-        Passive
+        Passive,
+        Assist,
+        Action,
+        Corrupt,
+        Counter,
+        BasicAttack,
+        Trigger,
+        NormalAttack,
+        Pursue,
+        Magic,
+        Item,
+        Damage,
+        Skill,
+        ActionMeterBoost,
+        BaseAbility,
+        Escort,
+        Reaction,
+        Collateral,
+        AI,
+        DoTDamage,
+        Shifter,
     }
 }

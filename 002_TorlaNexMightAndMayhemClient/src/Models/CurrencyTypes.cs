@@ -9,6 +9,11 @@ namespace TorlaNex.MightAndMayhem.Client.Models
         Gold,
         Gems,
         Dust,
-        Tokens
+        Tokens,
+        Tickets,
+        Coins,
+        Essence,
+        Influence,
+        Trophies,
     }
 }

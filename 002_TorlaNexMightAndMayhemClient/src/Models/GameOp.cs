@@ -276,6 +276,8 @@ namespace TorlaNex.MightAndMayhem.Client.Models
         HackSendCharacterCrate,
         HackSendItemCrate,
         HackCompleteCampaign,
+        RequestEndMatch,
+        GetArenaEliteLeaderboardData,
     }
 
     /// <summary>
