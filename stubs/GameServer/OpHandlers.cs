@@ -1,0 +1,350 @@
+// Part of the game's server stand-in (stubs/GameServer): one method per client op, each answering with the server op and model the client's handler reads.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using ProtoBuf;
+using TorlaNex.Authentication.Client.Models;
+using TorlaNex.MightAndMayhem.Client.Auth;
+using TorlaNex.MightAndMayhem.Client.Data;
+using TorlaNex.MightAndMayhem.Client.Models;
+using TorlaNex.Network.Models;
+using TorlaNex.Social.Models;
+
+namespace GameServer
+{
+    /// <summary>
+    /// Adding an op is one method and one line in the table. Ops run one at a time under one lock,
+    /// so the handlers share the account store without further locking.
+    /// </summary>
+    public class OpHandlers
+    {
+        private delegate void Handler(Connection connection, ClientOperationItemModel op, List<ServerOperationItemModel> answers);
+
+        private readonly Dictionary<GameClientOps, Handler> _handlers;
+        private readonly GameData _gameData;
+        private readonly AccountStore _accounts = new AccountStore();
+        private readonly object _lock = new object();
+
+        public OpHandlers(GameData gameData)
+        {
+            _gameData = gameData;
+            _handlers = new Dictionary<GameClientOps, Handler>
+            {
+                { GameClientOps.GameValidation, GameValidation },
+                { GameClientOps.RegisterDevice, RegisterDevice },
+                { GameClientOps.AuthenticateUser, AuthenticateUser },
+                { GameClientOps.RegisterUser, RegisterUser },
+                { GameClientOps.SetSessionID, ValidateSession },
+                { GameClientOps.LoadGameMetadata, LoadGameMetadata },
+                { GameClientOps.RequestLanguageData, RequestLanguageData },
+                { GameClientOps.SetLanguage, SetLanguage },
+                { GameClientOps.ReloadAccountData, ReloadAccountData },
+                { GameClientOps.AccountHeartbeat, AccountHeartbeat },
+                { GameClientOps.LogClientError, LogClientError },
+                { GameClientOps.UpdateEUAgreements, UpdateEUAgreements },
+                { GameClientOps.SetTutorialProgress, SetTutorialProgress },
+                { GameClientOps.SetContextualTutorialCompleted, SetContextualTutorialCompleted },
+                { GameClientOps.GetChatLog, GetChatLog },
+                { GameClientOps.GetChatInbox, GetChatInbox },
+                { GameClientOps.GetSystemMailbox, GetSystemMailbox },
+                { GameClientOps.RequestPendingDailyGifts, RequestPendingDailyGifts },
+                { GameClientOps.RequestPendingAccountRewards, RequestPendingAccountRewards },
+            };
+        }
+
+        /// <summary>
+        /// The routing host's answer (ServerInfo's key=value lines), pointing the client at this
+        /// server. The relay (the client's IPv6 fallback) names ::1, where nothing listens: the
+        /// stand-in serves 127.0.0.1 only.
+        /// </summary>
+        public string RoutingAnswer(int port)
+        {
+            return "instanceServer=127.0.0.1\n"
+                + "instancePort=" + port + "\n"
+                + "relayServer=::1\n"
+                + "relayPort=" + port + "\n"
+                + "assetServer=http://127.0.0.1:" + port + "\n";
+        }
+
+        public ServerOpResponseModel Handle(Connection connection, GameOpRequestModel request)
+        {
+            var response = new ServerOpResponseModel();
+            lock (_lock)
+            {
+                foreach (ClientOperationItemModel op in request.Ops)
+                {
+                    var answers = new List<ServerOperationItemModel>();
+                    Handler handler;
+                    if (_handlers.TryGetValue(op.op, out handler))
+                    {
+                        handler(connection, op, answers);
+                    }
+
+                    string answered = handler == null ? "(no handler)"
+                        : answers.Count == 0 ? "(no answer)"
+                        : string.Join(", ", answers.Select(a => a.op.ToString()));
+                    Console.WriteLine("[conn {0}] <- {1} #{2} -> {3}", connection.Id, op.op, op.sequence, answered);
+                    response.Ops.AddRange(answers);
+                }
+            }
+            return response;
+        }
+
+        private static void Answer<T>(List<ServerOperationItemModel> answers, ClientOperationItemModel op, GameServerOps serverOp, T model)
+        {
+            answers.Add(new ServerOperationItemModel
+            {
+                op = serverOp,
+                sequence = op.sequence,
+                data = StandInServer.Serialize(model),
+            });
+        }
+
+        private static T Read<T>(ClientOperationItemModel op)
+        {
+            return Serializer.Deserialize<T>(new MemoryStream(op.data ?? new byte[0]));
+        }
+
+        private static AuthErrorResponseModel Error(AccountServerResponseCode code, string message)
+        {
+            return new AuthErrorResponseModel { ErrorCode = code, ResponseMessage = message };
+        }
+
+        #region System and authentication
+        private void GameValidation(Connection connection, ClientOperationItemModel op, List<ServerOperationItemModel> answers)
+        {
+            Answer(answers, op, GameServerOps.GameValidation, new ValidateGameResponseModel
+            {
+                GameVersion = _gameData.Server.GameVersion,
+                MetadataVersion = _gameData.Metadata.Version,
+                ServerBuild = _gameData.Server.ServerBuild,
+                MetadataHash = _gameData.MetadataHash,
+                SystemOffline = _gameData.Server.SystemOffline,
+            });
+        }
+
+        /// <summary>
+        /// A new device gets a new guest account and a session. The client handles the answer as a
+        /// completed session validation (DeviceRegisteredServerOp shares that path).
+        /// </summary>
+        private void RegisterDevice(Connection connection, ClientOperationItemModel op, List<ServerOperationItemModel> answers)
+        {
+            var request = Read<DeviceRegistrationRequestModel>(op);
+            StandInAccount account = NewAccount(request.DeviceGuid == Guid.Empty ? Guid.NewGuid() : request.DeviceGuid);
+            connection.Account = account;
+            Answer(answers, op, GameServerOps.SessionValidationCompleted, _accounts.OpenSession(account));
+        }
+
+        /// <summary>
+        /// With an e-mail: checks it and the password. Without one: a device login by account guid,
+        /// which only the device the account belongs to may make.
+        /// </summary>
+        private void AuthenticateUser(Connection connection, ClientOperationItemModel op, List<ServerOperationItemModel> answers)
+        {
+            var request = Read<AuthenticateUserRequestModel>(op);
+            StandInAccount account;
+            if (!string.IsNullOrEmpty(request.Email))
+            {
+                account = _accounts.ByEmail(request.Email);
+                if (account == null)
+                {
+                    Answer(answers, op, GameServerOps.AccountAuthenticationFailed, Error(AccountServerResponseCode.AccountNotFound, "No account uses this e-mail address."));
+                    return;
+                }
+                if (account.Password != request.Password)
+                {
+                    Answer(answers, op, GameServerOps.AccountAuthenticationFailed, Error(AccountServerResponseCode.InvalidLoginCredentials, "Wrong password."));
+                    return;
+                }
+                if (request.DeviceGuid != Guid.Empty)
+                    account.DeviceGuid = request.DeviceGuid;
+            }
+            else
+            {
+                account = _accounts.ByGuid(request.AccountGuid);
+                if (account == null || account.DeviceGuid != request.DeviceGuid)
+                {
+                    Answer(answers, op, GameServerOps.AccountAuthenticationFailed, Error(AccountServerResponseCode.AccountNotFound, "Unknown account or device."));
+                    return;
+                }
+            }
+
+            connection.Account = account;
+            Answer(answers, op, GameServerOps.AccountAuthenticated, _accounts.OpenSession(account));
+        }
+
+        /// <summary>
+        /// Gives the session's guest account an e-mail, password and display name.
+        /// </summary>
+        private void RegisterUser(Connection connection, ClientOperationItemModel op, List<ServerOperationItemModel> answers)
+        {
+            var request = Read<RegisterUserRequestModel>(op);
+            StandInAccount account = _accounts.BySession(request.SessionGuid) ?? _accounts.ByGuid(request.AccountGuid);
+            if (account == null)
+            {
+                Answer(answers, op, GameServerOps.AccountRegistrationFailed, Error(AccountServerResponseCode.ErrorInvalidAccountInfo, "Unknown session."));
+                return;
+            }
+            StandInAccount holder = _accounts.ByEmail(request.Email);
+            if (holder != null && holder != account)
+            {
+                Answer(answers, op, GameServerOps.AccountRegistrationFailed, Error(AccountServerResponseCode.ErrorAccountExists, "This e-mail address is already registered."));
+                return;
+            }
+
+            account.Email = request.Email.Trim();
+            account.Password = request.Password;
+            account.IsRegistered = true;
+            if (!string.IsNullOrWhiteSpace(request.DisplayName))
+            {
+                account.Data.account.DisplayName = request.DisplayName;
+                account.Data.account.DisplayNameLanguageId = request.DisplayNameLanguageId;
+            }
+            connection.Account = account;
+            Answer(answers, op, GameServerOps.AccountRegistered, _accounts.OpenSession(account));
+        }
+
+        private void ValidateSession(Connection connection, ClientOperationItemModel op, List<ServerOperationItemModel> answers)
+        {
+            var request = Read<ValidateSessionRequestModel>(op);
+            StandInAccount account = _accounts.BySession(request.SessionGuid);
+            if (account == null)
+            {
+                Answer(answers, op, GameServerOps.SessionValidationFailed, Error(AccountServerResponseCode.INVALID_SESSION_ID, "Unknown session."));
+                return;
+            }
+            connection.Account = account;
+            Answer(answers, op, GameServerOps.SessionValidationCompleted, _accounts.SessionInfo(account, request.SessionGuid));
+        }
+
+        private StandInAccount NewAccount(Guid deviceGuid)
+        {
+            NewAccountSettings settings = _gameData.NewAccount;
+            var account = _accounts.Add(new StandInAccount
+            {
+                AccountGuid = Guid.NewGuid(),
+                DeviceGuid = deviceGuid,
+                Data = new FullAccountData(),
+            });
+
+            AccountData data = account.Data.account;
+            data.AccountGuid = account.AccountGuid;
+            data.AccountID = account.AccountID;
+            data.DisplayName = "Player" + account.AccountID;
+            data.Gold = settings.Gold;
+            data.Gems = settings.Gems;
+            data.Orbs = settings.Orbs;
+            data.Dust = settings.Dust;
+            data.Tokens = settings.Tokens;
+            data.PlayerLevel = settings.PlayerLevel;
+            data.AccountCreationTimestamp = DateTime.UtcNow;
+            foreach (CharacterData start in settings.StartingCharacters)
+            {
+                data.CHaracters.Add(new CharacterData(start.CharacterId, start.Level, start.Evolution));
+            }
+            return account;
+        }
+        #endregion
+
+        #region Game data and account data
+        private void LoadGameMetadata(Connection connection, ClientOperationItemModel op, List<ServerOperationItemModel> answers)
+        {
+            answers.Add(new ServerOperationItemModel
+            {
+                op = GameServerOps.GameMetadataLoaded,
+                sequence = op.sequence,
+                data = _gameData.CompressedMetadata,
+            });
+        }
+
+        private void RequestLanguageData(Connection connection, ClientOperationItemModel op, List<ServerOperationItemModel> answers)
+        {
+            int languageId = Read<int>(op);
+            byte[] table;
+            if (!_gameData.CompressedStrings.TryGetValue(languageId, out table))
+            {
+                // A language without a table gets the first one, under the id asked for.
+                table = _gameData.CompressedStrings.Values.First();
+            }
+            Answer(answers, op, GameServerOps.LanguageDataReceived, new LanguageData { Id = languageId, Data = table });
+        }
+
+        private void SetLanguage(Connection connection, ClientOperationItemModel op, List<ServerOperationItemModel> answers)
+        {
+            if (connection.Account != null)
+                connection.Account.Data.account.ActiveLanguageId = Read<int>(op);
+        }
+
+        private void ReloadAccountData(Connection connection, ClientOperationItemModel op, List<ServerOperationItemModel> answers)
+        {
+            if (connection.Account == null)
+                return;
+            connection.Account.Data.account.CurrentServerTime = DateTime.UtcNow;
+            Answer(answers, op, GameServerOps.AccountDataLoaded, connection.Account.Data);
+        }
+
+        private void AccountHeartbeat(Connection connection, ClientOperationItemModel op, List<ServerOperationItemModel> answers)
+        {
+        }
+
+        private void LogClientError(Connection connection, ClientOperationItemModel op, List<ServerOperationItemModel> answers)
+        {
+            var error = Read<ClientErrorLogModel>(op);
+            Console.WriteLine("[conn {0}] client error: {1}", connection.Id, error.ErrorMessage);
+        }
+
+        /// <summary>
+        /// The payload is bool[] { terms of service, privacy }.
+        /// </summary>
+        private void UpdateEUAgreements(Connection connection, ClientOperationItemModel op, List<ServerOperationItemModel> answers)
+        {
+            bool[] agreements = Read<bool[]>(op);
+            if (connection.Account == null || agreements == null || agreements.Length < 2)
+                return;
+            connection.Account.Data.account.EUToSAgreement = agreements[0];
+            connection.Account.Data.account.EUPrivacyAgreement = agreements[1];
+        }
+
+        private void SetTutorialProgress(Connection connection, ClientOperationItemModel op, List<ServerOperationItemModel> answers)
+        {
+            if (connection.Account != null)
+                connection.Account.Data.account.TutorialProgress = Read<int>(op);
+        }
+
+        private void SetContextualTutorialCompleted(Connection connection, ClientOperationItemModel op, List<ServerOperationItemModel> answers)
+        {
+            var tutorial = Read<ContextualTutorials>(op);
+            if (connection.Account != null && !connection.Account.Data.account.ContextualTutorials.Contains(tutorial))
+                connection.Account.Data.account.ContextualTutorials.Add(tutorial);
+        }
+        #endregion
+
+        #region Chat, mail, gifts and rewards (nothing is kept yet: every list is empty)
+        private void GetChatLog(Connection connection, ClientOperationItemModel op, List<ServerOperationItemModel> answers)
+        {
+            Answer(answers, op, GameServerOps.ChatRoomLogModified, new List<ChatMessage>());
+        }
+
+        private void GetChatInbox(Connection connection, ClientOperationItemModel op, List<ServerOperationItemModel> answers)
+        {
+            Answer(answers, op, GameServerOps.ChatInboxModified, new List<GameMessage>());
+        }
+
+        private void GetSystemMailbox(Connection connection, ClientOperationItemModel op, List<ServerOperationItemModel> answers)
+        {
+            Answer(answers, op, GameServerOps.SystemMailboxReceived, new List<SystemMessage>());
+        }
+
+        private void RequestPendingDailyGifts(Connection connection, ClientOperationItemModel op, List<ServerOperationItemModel> answers)
+        {
+            Answer(answers, op, GameServerOps.DailyGiftsReceived, new List<DailyGiftItem>());
+        }
+
+        private void RequestPendingAccountRewards(Connection connection, ClientOperationItemModel op, List<ServerOperationItemModel> answers)
+        {
+            Answer(answers, op, GameServerOps.AccountRewardsReceived, new List<AccountReward>());
+        }
+        #endregion
+    }
+}
