@@ -4,7 +4,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
-using TorlaNex.MightAndMayhem.Client.Models.Extensions;
 using System;
 using ProtoBuf;
 

@@ -3,15 +3,11 @@ using System.Linq;
 using System.Collections.Generic;
 using UnityEngine;
 using TorlaNex.Authentication.Client.Models;
-using AssetLoaderCore.Client;
 using TorlaNex.AppUtilities;
 using TorlaNex.AppUtilities.Models;
-using TorlaNex.Authentication.Client.Managers;
 using TorlaNex.MightAndMayhem.Client;
 using TorlaNex.MightAndMayhem.Client.Data;
 using TorlaNex.MightAndMayhem.Client.Models;
-using TorlaNex.Sales.Client.Models;
-using TorlaNex.Social.Client.Models;
 using TorlaNex.Social.Models;
 using ProtoBuf;
 

@@ -1,5 +1,4 @@
 using TorlaNex.MightAndMayhem.Client.Data;
-using TorlaNex.MightAndMayhem.Client.IO;
 using TorlaNex.MightAndMayhem.Client.Models;
 using System;
 using System.Collections.Generic;

@@ -2,9 +2,7 @@ using System.Collections.Generic;
 
 using Debug = UnityEngine.Debug;
 
-using TorlaNex.MightAndMayhem.ClientLib;
 using TorlaNex.Network;
-using MThree;
 using System;
 using Newtonsoft.Json.Linq;
 using System.Linq;

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
-using TorlaNex.MightAndMayhem.Models;
 using TorlaNex.MightAndMayhem.Client;
 using TorlaNex.AppUtilities;
 

@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using TorlaNex.Authentication.Client;
 using TorlaNex.Network.Models;
 
-using MnM;
 
 using UnityEngine;
 
@@ -21,7 +20,7 @@ public partial class Account
         {
             Localization.GetString(LocalizationKeys.DIALOGUE_QUEST_BOT_9_MISSION_3_PT1_KEY),
             Localization.GetString(LocalizationKeys.DIALOGUE_QUEST_BOT_9_MISSION_3_PT2_KEY)
-        }, ModalCharacterDialogue.Alignment.RIGHT),
+        }, Alignment.RIGHT),
     }, CachedCallback, true);
     
     // Repeats CachedCallback, which Account.cs declares for the whole partial class; stays out of the build.
@@ -45,7 +44,7 @@ public partial class Account
             Localization.GetString(LocalizationKeys.DIALOGUE_QUEST_BOT_1_WOLF_BOSS_PT1_KEY),
             Localization.GetString(LocalizationKeys.DIALOGUE_QUEST_BOT_1_WOLF_BOSS_PT2_KEY),
             Localization.GetString(LocalizationKeys.DIALOGUE_QUEST_BOT_1_WOLF_BOSS_PT3_KEY)
-        }, ModalCharacterDialogue.Alignment.RIGHT)
+        }, Alignment.RIGHT)
     }, CachedCallback, true);
     
     private static void Dialogue_WolfEvent_2_FirstWaveStart() => ModalCharacterDialogue.Show(new CharacterDialogue[]
@@ -55,12 +54,12 @@ public partial class Account
             Localization.GetString(LocalizationKeys.DIALOGUE_LORCAN_1_WOLF_BOSS_PT1_KEY),
             Localization.GetString(LocalizationKeys.DIALOGUE_LORCAN_1_WOLF_BOSS_PT2_KEY),
             Localization.GetString(LocalizationKeys.DIALOGUE_LORCAN_1_WOLF_BOSS_PT3_KEY),
-        }, ModalCharacterDialogue.Alignment.RIGHT),
+        }, Alignment.RIGHT),
         new CharacterDialogue(DialogueCharacters.QuestBot, new string[]
         {
             Localization.GetString(LocalizationKeys.DIALOGUE_QUEST_BOT_2_WOLF_BOSS_PT1_KEY),
             Localization.GetString(LocalizationKeys.DIALOGUE_QUEST_BOT_2_WOLF_BOSS_PT2_KEY)
-        }, ModalCharacterDialogue.Alignment.RIGHT)
+        }, Alignment.RIGHT)
     }, CachedCallback, true);
 
     /// <summary>
@@ -78,22 +77,22 @@ public partial class Account
             {
                 Localization.GetString(LocalizationKeys.DIALOGUE_LORCAN_2_WOLF_BOSS_PT1_KEY),
                 Localization.GetString(LocalizationKeys.DIALOGUE_LORCAN_2_WOLF_BOSS_PT2_KEY)
-            }, ModalCharacterDialogue.Alignment.RIGHT),
+            }, Alignment.RIGHT),
             new CharacterDialogue(DialogueCharacters.Lorcan, new string[]
             {
                 Localization.GetString(LocalizationKeys.DIALOGUE_LORCAN_3_WOLF_BOSS_PT1_KEY),
                 Localization.GetString(LocalizationKeys.DIALOGUE_LORCAN_3_WOLF_BOSS_PT2_KEY)
-            }, ModalCharacterDialogue.Alignment.RIGHT),
+            }, Alignment.RIGHT),
             new CharacterDialogue(DialogueCharacters.Lorcan, new string[]
             {
                 Localization.GetString(LocalizationKeys.DIALOGUE_LORCAN_4_WOLF_BOSS_PT1_KEY),
                 Localization.GetString(LocalizationKeys.DIALOGUE_LORCAN_4_WOLF_BOSS_PT2_KEY)
-            }, ModalCharacterDialogue.Alignment.RIGHT),
+            }, Alignment.RIGHT),
             new CharacterDialogue(DialogueCharacters.Lorcan, new string[]
             {
                 Localization.GetString(LocalizationKeys.DIALOGUE_LORCAN_5_WOLF_BOSS_PT1_KEY),
                 Localization.GetString(LocalizationKeys.DIALOGUE_LORCAN_5_WOLF_BOSS_PT2_KEY)
-            }, ModalCharacterDialogue.Alignment.RIGHT)
+            }, Alignment.RIGHT)
         }[MathUtils.GetRandomInt(0, 4)]
     }, CachedCallback, true);
     
@@ -112,37 +111,37 @@ public partial class Account
             {
                 Localization.GetString(LocalizationKeys.DIALOGUE_LORCAN_6_WOLF_BOSS_PT1_KEY),
                 Localization.GetString(LocalizationKeys.DIALOGUE_LORCAN_6_WOLF_BOSS_PT2_KEY)
-            }, ModalCharacterDialogue.Alignment.RIGHT),
+            }, Alignment.RIGHT),
             new CharacterDialogue(DialogueCharacters.Lorcan, new string[]
             {
                 Localization.GetString(LocalizationKeys.DIALOGUE_LORCAN_7_WOLF_BOSS_PT1_KEY),
                 Localization.GetString(LocalizationKeys.DIALOGUE_LORCAN_7_WOLF_BOSS_PT2_KEY)
-            }, ModalCharacterDialogue.Alignment.RIGHT),
+            }, Alignment.RIGHT),
             new CharacterDialogue(DialogueCharacters.Lorcan, new string[]
             {
                 Localization.GetString(LocalizationKeys.DIALOGUE_LORCAN_8_WOLF_BOSS_PT1_KEY),
                 Localization.GetString(LocalizationKeys.DIALOGUE_LORCAN_8_WOLF_BOSS_PT2_KEY)
-            }, ModalCharacterDialogue.Alignment.RIGHT),
+            }, Alignment.RIGHT),
             new CharacterDialogue(DialogueCharacters.Lorcan, new string[]
             {
                 Localization.GetString(LocalizationKeys.DIALOGUE_LORCAN_9_WOLF_BOSS_PT1_KEY),
                 Localization.GetString(LocalizationKeys.DIALOGUE_LORCAN_9_WOLF_BOSS_PT2_KEY)
-            }, ModalCharacterDialogue.Alignment.RIGHT),
+            }, Alignment.RIGHT),
             new CharacterDialogue(DialogueCharacters.QuestBot, new string[]
             {
                 Localization.GetString(LocalizationKeys.DIALOGUE_QUEST_BOT_3_WOLF_BOSS_PT1_KEY),
                 Localization.GetString(LocalizationKeys.DIALOGUE_QUEST_BOT_3_WOLF_BOSS_PT2_KEY)
-            }, ModalCharacterDialogue.Alignment.RIGHT),
+            }, Alignment.RIGHT),
             new CharacterDialogue(DialogueCharacters.QuestBot, new string[]
             {
                 Localization.GetString(LocalizationKeys.DIALOGUE_QUEST_BOT_4_WOLF_BOSS_PT1_KEY),
                 Localization.GetString(LocalizationKeys.DIALOGUE_QUEST_BOT_4_WOLF_BOSS_PT2_KEY)
-            }, ModalCharacterDialogue.Alignment.RIGHT),
+            }, Alignment.RIGHT),
             new CharacterDialogue(DialogueCharacters.QuestBot, new string[]
             {
                 Localization.GetString(LocalizationKeys.DIALOGUE_QUEST_BOT_5_WOLF_BOSS_PT1_KEY),
                 Localization.GetString(LocalizationKeys.DIALOGUE_QUEST_BOT_5_WOLF_BOSS_PT2_KEY)
-            }, ModalCharacterDialogue.Alignment.RIGHT)
+            }, Alignment.RIGHT)
         }[MathUtils.GetRandomInt(0, 7)]
     }, CachedCallback, true);
 
@@ -160,37 +159,37 @@ public partial class Account
             {
                 Localization.GetString(LocalizationKeys.DIALOGUE_LORCAN_10_WOLF_BOSS_PT1_KEY),
                 Localization.GetString(LocalizationKeys.DIALOGUE_LORCAN_10_WOLF_BOSS_PT2_KEY)
-            }, ModalCharacterDialogue.Alignment.RIGHT),
+            }, Alignment.RIGHT),
             new CharacterDialogue(DialogueCharacters.Lorcan, new string[]
             {
                 Localization.GetString(LocalizationKeys.DIALOGUE_LORCAN_11_WOLF_BOSS_PT1_KEY),
                 Localization.GetString(LocalizationKeys.DIALOGUE_LORCAN_11_WOLF_BOSS_PT2_KEY)
-            }, ModalCharacterDialogue.Alignment.RIGHT),
+            }, Alignment.RIGHT),
             new CharacterDialogue(DialogueCharacters.Lorcan, new string[]
             {
                 Localization.GetString(LocalizationKeys.DIALOGUE_LORCAN_12_WOLF_BOSS_PT1_KEY),
                 Localization.GetString(LocalizationKeys.DIALOGUE_LORCAN_12_WOLF_BOSS_PT2_KEY)
-            }, ModalCharacterDialogue.Alignment.RIGHT),
+            }, Alignment.RIGHT),
             new CharacterDialogue(DialogueCharacters.Lorcan, new string[]
             {
                 Localization.GetString(LocalizationKeys.DIALOGUE_LORCAN_13_WOLF_BOSS_PT1_KEY),
                 Localization.GetString(LocalizationKeys.DIALOGUE_LORCAN_13_WOLF_BOSS_PT2_KEY)
-            }, ModalCharacterDialogue.Alignment.RIGHT),
+            }, Alignment.RIGHT),
             new CharacterDialogue(DialogueCharacters.QuestBot, new string[]
             {
                 Localization.GetString(LocalizationKeys.DIALOGUE_QUEST_BOT_6_WOLF_BOSS_PT1_KEY),
                 Localization.GetString(LocalizationKeys.DIALOGUE_QUEST_BOT_6_WOLF_BOSS_PT2_KEY)
-            }, ModalCharacterDialogue.Alignment.RIGHT),
+            }, Alignment.RIGHT),
             new CharacterDialogue(DialogueCharacters.QuestBot, new string[]
             {
                 Localization.GetString(LocalizationKeys.DIALOGUE_QUEST_BOT_7_WOLF_BOSS_PT1_KEY),
                 Localization.GetString(LocalizationKeys.DIALOGUE_QUEST_BOT_7_WOLF_BOSS_PT2_KEY)
-            }, ModalCharacterDialogue.Alignment.RIGHT),
+            }, Alignment.RIGHT),
             new CharacterDialogue(DialogueCharacters.QuestBot, new string[]
             {
                 Localization.GetString(LocalizationKeys.DIALOGUE_QUEST_BOT_8_WOLF_BOSS_PT1_KEY),
                 Localization.GetString(LocalizationKeys.DIALOGUE_QUEST_BOT_8_WOLF_BOSS_PT2_KEY)
-            }, ModalCharacterDialogue.Alignment.RIGHT)
+            }, Alignment.RIGHT)
         }[MathUtils.GetRandomInt(0, 7)]
     }, CachedCallback, true);
 
@@ -204,7 +203,7 @@ public partial class Account
             Localization.GetString(LocalizationKeys.DIALOGUE_QUEST_BOT_1_ORC_BOSS_PT1_KEY),
             Localization.GetString(LocalizationKeys.DIALOGUE_QUEST_BOT_1_ORC_BOSS_PT2_KEY),
             Localization.GetString(LocalizationKeys.DIALOGUE_QUEST_BOT_1_ORC_BOSS_PT3_KEY)
-        }, ModalCharacterDialogue.Alignment.RIGHT)
+        }, Alignment.RIGHT)
     }, CachedCallback, true);
     
     /// <summary>
@@ -218,13 +217,13 @@ public partial class Account
             Localization.GetString(LocalizationKeys.DIALOGUE_REALMCRUSH_1_ORC_BOSS_PT1_KEY),
             Localization.GetString(LocalizationKeys.DIALOGUE_REALMCRUSH_1_ORC_BOSS_PT2_KEY),
             Localization.GetString(LocalizationKeys.DIALOGUE_REALMCRUSH_1_ORC_BOSS_PT3_KEY)
-        }, ModalCharacterDialogue.Alignment.RIGHT),
+        }, Alignment.RIGHT),
         new CharacterDialogue(DialogueCharacters.QuestBot, new string[]
         {
             Localization.GetString(LocalizationKeys.DIALOGUE_QUEST_BOT_2_ORC_BOSS_PT1_KEY),
             Localization.GetString(LocalizationKeys.DIALOGUE_QUEST_BOT_2_ORC_BOSS_PT2_KEY),
             Localization.GetString(LocalizationKeys.DIALOGUE_QUEST_BOT_2_ORC_BOSS_PT3_KEY)
-        }, ModalCharacterDialogue.Alignment.RIGHT)
+        }, Alignment.RIGHT)
     }, CachedCallback, true);
 
     /// <summary>
@@ -240,22 +239,22 @@ public partial class Account
             {
                 Localization.GetString(LocalizationKeys.DIALOGUE_REALMCRUSH_2_ORC_BOSS_PT1_KEY),
                 Localization.GetString(LocalizationKeys.DIALOGUE_REALMCRUSH_2_ORC_BOSS_PT2_KEY)
-            }, ModalCharacterDialogue.Alignment.RIGHT),
+            }, Alignment.RIGHT),
             new CharacterDialogue(DialogueCharacters.Realmcrush, new string[]
             {
                 Localization.GetString(LocalizationKeys.DIALOGUE_REALMCRUSH_3_ORC_BOSS_PT1_KEY),
                 Localization.GetString(LocalizationKeys.DIALOGUE_REALMCRUSH_3_ORC_BOSS_PT2_KEY)
-            }, ModalCharacterDialogue.Alignment.RIGHT),
+            }, Alignment.RIGHT),
             new CharacterDialogue(DialogueCharacters.Realmcrush, new string[]
             {
                 Localization.GetString(LocalizationKeys.DIALOGUE_REALMCRUSH_4_ORC_BOSS_PT1_KEY),
                 Localization.GetString(LocalizationKeys.DIALOGUE_REALMCRUSH_4_ORC_BOSS_PT2_KEY)
-            }, ModalCharacterDialogue.Alignment.RIGHT),
+            }, Alignment.RIGHT),
             new CharacterDialogue(DialogueCharacters.Realmcrush, new string[]
             {
                 Localization.GetString(LocalizationKeys.DIALOGUE_REALMCRUSH_5_ORC_BOSS_PT1_KEY),
                 Localization.GetString(LocalizationKeys.DIALOGUE_REALMCRUSH_5_ORC_BOSS_PT2_KEY)
-            }, ModalCharacterDialogue.Alignment.RIGHT)
+            }, Alignment.RIGHT)
         }[MathUtils.GetRandomInt(0, 4)]
     }, CachedCallback, true);
     
@@ -272,42 +271,42 @@ public partial class Account
             {
                 Localization.GetString(LocalizationKeys.DIALOGUE_REALMCRUSH_6_ORC_BOSS_PT1_KEY),
                 Localization.GetString(LocalizationKeys.DIALOGUE_REALMCRUSH_6_ORC_BOSS_PT2_KEY)
-            }, ModalCharacterDialogue.Alignment.RIGHT),
+            }, Alignment.RIGHT),
             new CharacterDialogue(DialogueCharacters.Realmcrush, new string[]
             {
                 Localization.GetString(LocalizationKeys.DIALOGUE_REALMCRUSH_7_ORC_BOSS_PT1_KEY),
                 Localization.GetString(LocalizationKeys.DIALOGUE_REALMCRUSH_7_ORC_BOSS_PT2_KEY)
-            }, ModalCharacterDialogue.Alignment.RIGHT),
+            }, Alignment.RIGHT),
             new CharacterDialogue(DialogueCharacters.Realmcrush, new string[]
             {
                 Localization.GetString(LocalizationKeys.DIALOGUE_REALMCRUSH_8_ORC_BOSS_PT1_KEY),
                 Localization.GetString(LocalizationKeys.DIALOGUE_REALMCRUSH_8_ORC_BOSS_PT2_KEY)
-            }, ModalCharacterDialogue.Alignment.RIGHT),
+            }, Alignment.RIGHT),
             new CharacterDialogue(DialogueCharacters.Realmcrush, new string[]
             {
                 Localization.GetString(LocalizationKeys.DIALOGUE_REALMCRUSH_9_ORC_BOSS_PT1_KEY),
                 Localization.GetString(LocalizationKeys.DIALOGUE_REALMCRUSH_9_ORC_BOSS_PT2_KEY)
-            }, ModalCharacterDialogue.Alignment.RIGHT),
+            }, Alignment.RIGHT),
             new CharacterDialogue(DialogueCharacters.QuestBot, new string[]
             {
                 Localization.GetString(LocalizationKeys.DIALOGUE_QUEST_BOT_3_ORC_BOSS_PT1_KEY),
                 Localization.GetString(LocalizationKeys.DIALOGUE_QUEST_BOT_3_ORC_BOSS_PT2_KEY)
-            }, ModalCharacterDialogue.Alignment.RIGHT),
+            }, Alignment.RIGHT),
             new CharacterDialogue(DialogueCharacters.QuestBot, new string[]
             {
                 Localization.GetString(LocalizationKeys.DIALOGUE_QUEST_BOT_4_ORC_BOSS_PT1_KEY),
                 Localization.GetString(LocalizationKeys.DIALOGUE_QUEST_BOT_4_ORC_BOSS_PT2_KEY)
-            }, ModalCharacterDialogue.Alignment.RIGHT),
+            }, Alignment.RIGHT),
             new CharacterDialogue(DialogueCharacters.QuestBot, new string[]
             {
                 Localization.GetString(LocalizationKeys.DIALOGUE_QUEST_BOT_5_ORC_BOSS_PT1_KEY),
                 Localization.GetString(LocalizationKeys.DIALOGUE_QUEST_BOT_5_ORC_BOSS_PT2_KEY)
-            }, ModalCharacterDialogue.Alignment.RIGHT),
+            }, Alignment.RIGHT),
             new CharacterDialogue(DialogueCharacters.QuestBot, new string[]
             {
                 Localization.GetString(LocalizationKeys.DIALOGUE_QUEST_BOT_6_ORC_BOSS_PT1_KEY),
                 Localization.GetString(LocalizationKeys.DIALOGUE_QUEST_BOT_6_ORC_BOSS_PT2_KEY)
-            }, ModalCharacterDialogue.Alignment.RIGHT)
+            }, Alignment.RIGHT)
         }[MathUtils.GetRandomInt(0, 8)]
     }, CachedCallback, true);
 
@@ -325,43 +324,43 @@ public partial class Account
             {
                 Localization.GetString(4361),
                 Localization.GetString(4376)
-            }, ModalCharacterDialogue.Alignment.RIGHT),
+            }, Alignment.RIGHT),
             new CharacterDialogue(DialogueCharacters.Realmcrush, new string[]
             {
                 Localization.GetString(LocalizationKeys.DIALOGUE_REALMCRUSH_10_ORC_BOSS_PT1_KEY),
                 Localization.GetString(LocalizationKeys.DIALOGUE_REALMCRUSH_10_ORC_BOSS_PT2_KEY)
-            }, ModalCharacterDialogue.Alignment.RIGHT),
+            }, Alignment.RIGHT),
             new CharacterDialogue(DialogueCharacters.Realmcrush, new string[]
             {
                 Localization.GetString(LocalizationKeys.DIALOGUE_REALMCRUSH_11_ORC_BOSS_PT1_KEY),
                 Localization.GetString(LocalizationKeys.DIALOGUE_REALMCRUSH_11_ORC_BOSS_PT2_KEY)
-            }, ModalCharacterDialogue.Alignment.RIGHT),
+            }, Alignment.RIGHT),
             new CharacterDialogue(DialogueCharacters.Realmcrush, new string[]
             {
                 Localization.GetString(LocalizationKeys.DIALOGUE_REALMCRUSH_12_ORC_BOSS_PT1_KEY),
                 Localization.GetString(LocalizationKeys.DIALOGUE_REALMCRUSH_12_ORC_BOSS_PT2_KEY),
                 Localization.GetString(LocalizationKeys.DIALOGUE_REALMCRUSH_12_ORC_BOSS_PT3_KEY)
-            }, ModalCharacterDialogue.Alignment.RIGHT),
+            }, Alignment.RIGHT),
             new CharacterDialogue(DialogueCharacters.QuestBot, new string[]
             {
                 Localization.GetString(LocalizationKeys.DIALOGUE_QUEST_BOT_7_ORC_BOSS_PT1_KEY),
                 Localization.GetString(LocalizationKeys.DIALOGUE_QUEST_BOT_7_ORC_BOSS_PT2_KEY)
-            }, ModalCharacterDialogue.Alignment.RIGHT),
+            }, Alignment.RIGHT),
             new CharacterDialogue(DialogueCharacters.QuestBot, new string[]
             {
                 Localization.GetString(LocalizationKeys.DIALOGUE_QUEST_BOT_8_ORC_BOSS_PT1_KEY),
                 Localization.GetString(LocalizationKeys.DIALOGUE_QUEST_BOT_8_ORC_BOSS_PT2_KEY)
-            }, ModalCharacterDialogue.Alignment.RIGHT),
+            }, Alignment.RIGHT),
             new CharacterDialogue(DialogueCharacters.QuestBot, new string[]
             {
                 Localization.GetString(LocalizationKeys.DIALOGUE_QUEST_BOT_9_ORC_BOSS_PT1_KEY),
                 Localization.GetString(LocalizationKeys.DIALOGUE_QUEST_BOT_9_ORC_BOSS_PT2_KEY)
-            }, ModalCharacterDialogue.Alignment.RIGHT),
+            }, Alignment.RIGHT),
             new CharacterDialogue(DialogueCharacters.QuestBot, new string[]
             {
                 Localization.GetString(LocalizationKeys.DIALOGUE_QUEST_BOT_10_ORC_BOSS_PT1_KEY),
                 Localization.GetString(LocalizationKeys.DIALOGUE_QUEST_BOT_10_ORC_BOSS_PT2_KEY)
-            }, ModalCharacterDialogue.Alignment.RIGHT)
+            }, Alignment.RIGHT)
         }[MathUtils.GetRandomInt(0, 8)]
     }, CachedCallback, true);
 
@@ -375,7 +374,7 @@ public partial class Account
             Localization.GetString(LocalizationKeys.DIALOGUE_QUEST_BOT_1_ROBOT_BOSS_PT1_KEY),
             Localization.GetString(LocalizationKeys.DIALOGUE_QUEST_BOT_1_ROBOT_BOSS_PT2_KEY),
             Localization.GetString(LocalizationKeys.DIALOGUE_QUEST_BOT_1_ROBOT_BOSS_PT3_KEY)
-        }, ModalCharacterDialogue.Alignment.RIGHT)
+        }, Alignment.RIGHT)
     }, CachedCallback, true);
     
     /// <summary>
@@ -389,13 +388,13 @@ public partial class Account
             Localization.GetString(LocalizationKeys.DIALOGUE_SOLO_1_ROBOT_BOSS_PT1_KEY),
             Localization.GetString(LocalizationKeys.DIALOGUE_SOLO_1_ROBOT_BOSS_PT2_KEY),
             Localization.GetString(LocalizationKeys.DIALOGUE_SOLO_1_ROBOT_BOSS_PT3_KEY)
-        }, ModalCharacterDialogue.Alignment.RIGHT),
+        }, Alignment.RIGHT),
         new CharacterDialogue(DialogueCharacters.QuestBot, new string[]
         {
             Localization.GetString(LocalizationKeys.DIALOGUE_QUEST_BOT_2_ROBOT_BOSS_PT1_KEY),
             Localization.GetString(LocalizationKeys.DIALOGUE_QUEST_BOT_2_ROBOT_BOSS_PT2_KEY),
             Localization.GetString(LocalizationKeys.DIALOGUE_QUEST_BOT_2_ROBOT_BOSS_PT3_KEY)
-        }, ModalCharacterDialogue.Alignment.RIGHT)
+        }, Alignment.RIGHT)
     }, CachedCallback, true);
 
     /// <summary>
@@ -411,22 +410,22 @@ public partial class Account
             {
                 Localization.GetString(LocalizationKeys.DIALOGUE_SOLO_2_ROBOT_BOSS_PT1_KEY),
                 Localization.GetString(LocalizationKeys.DIALOGUE_SOLO_2_ROBOT_BOSS_PT2_KEY)
-            }, ModalCharacterDialogue.Alignment.RIGHT),
+            }, Alignment.RIGHT),
             new CharacterDialogue(DialogueCharacters.SOLO, new string[]
             {
                 Localization.GetString(LocalizationKeys.DIALOGUE_SOLO_3_ROBOT_BOSS_PT1_KEY),
                 Localization.GetString(LocalizationKeys.DIALOGUE_SOLO_3_ROBOT_BOSS_PT2_KEY)
-            }, ModalCharacterDialogue.Alignment.RIGHT),
+            }, Alignment.RIGHT),
             new CharacterDialogue(DialogueCharacters.SOLO, new string[]
             {
                 Localization.GetString(LocalizationKeys.DIALOGUE_SOLO_4_ROBOT_BOSS_PT1_KEY),
                 Localization.GetString(LocalizationKeys.DIALOGUE_SOLO_4_ROBOT_BOSS_PT2_KEY)
-            }, ModalCharacterDialogue.Alignment.RIGHT),
+            }, Alignment.RIGHT),
             new CharacterDialogue(DialogueCharacters.SOLO, new string[]
             {
                 Localization.GetString(LocalizationKeys.DIALOGUE_SOLO_5_ROBOT_BOSS_PT1_KEY),
                 Localization.GetString(LocalizationKeys.DIALOGUE_SOLO_5_ROBOT_BOSS_PT2_KEY)
-            }, ModalCharacterDialogue.Alignment.RIGHT)
+            }, Alignment.RIGHT)
         }[MathUtils.GetRandomInt(0, 4)]
     }, CachedCallback, true);
     
@@ -443,32 +442,32 @@ public partial class Account
             {
                 Localization.GetString(LocalizationKeys.DIALOGUE_SOLO_6_ROBOT_BOSS_PT1_KEY),
                 Localization.GetString(LocalizationKeys.DIALOGUE_SOLO_6_ROBOT_BOSS_PT2_KEY)
-            }, ModalCharacterDialogue.Alignment.RIGHT),
+            }, Alignment.RIGHT),
             new CharacterDialogue(DialogueCharacters.SOLO, new string[]
             {
                 Localization.GetString(LocalizationKeys.DIALOGUE_SOLO_7_ROBOT_BOSS_PT1_KEY),
                 Localization.GetString(LocalizationKeys.DIALOGUE_SOLO_7_ROBOT_BOSS_PT2_KEY)
-            }, ModalCharacterDialogue.Alignment.RIGHT),
+            }, Alignment.RIGHT),
             new CharacterDialogue(DialogueCharacters.SOLO, new string[]
             {
                 Localization.GetString(LocalizationKeys.DIALOGUE_SOLO_8_ROBOT_BOSS_PT1_KEY),
                 Localization.GetString(LocalizationKeys.DIALOGUE_SOLO_8_ROBOT_BOSS_PT2_KEY)
-            }, ModalCharacterDialogue.Alignment.RIGHT),
+            }, Alignment.RIGHT),
             new CharacterDialogue(DialogueCharacters.QuestBot, new string[]
             {
                 Localization.GetString(LocalizationKeys.DIALOGUE_QUEST_BOT_3_ROBOT_BOSS_PT1_KEY),
                 Localization.GetString(LocalizationKeys.DIALOGUE_QUEST_BOT_3_ROBOT_BOSS_PT2_KEY)
-            }, ModalCharacterDialogue.Alignment.RIGHT),
+            }, Alignment.RIGHT),
             new CharacterDialogue(DialogueCharacters.QuestBot, new string[]
             {
                 Localization.GetString(LocalizationKeys.DIALOGUE_QUEST_BOT_4_ROBOT_BOSS_PT1_KEY),
                 Localization.GetString(LocalizationKeys.DIALOGUE_QUEST_BOT_4_ROBOT_BOSS_PT2_KEY)
-            }, ModalCharacterDialogue.Alignment.RIGHT),
+            }, Alignment.RIGHT),
             new CharacterDialogue(DialogueCharacters.QuestBot, new string[]
             {
                 Localization.GetString(LocalizationKeys.DIALOGUE_QUEST_BOT_5_ROBOT_BOSS_PT1_KEY),
                 Localization.GetString(LocalizationKeys.DIALOGUE_QUEST_BOT_5_ROBOT_BOSS_PT2_KEY)
-            }, ModalCharacterDialogue.Alignment.RIGHT)
+            }, Alignment.RIGHT)
         }[MathUtils.GetRandomInt(0, 6)]
     }, CachedCallback, true);
 
@@ -484,37 +483,37 @@ public partial class Account
             {
                 Localization.GetString(LocalizationKeys.DIALOGUE_SOLO_9_ROBOT_BOSS_PT1_KEY),
                 Localization.GetString(LocalizationKeys.DIALOGUE_SOLO_9_ROBOT_BOSS_PT2_KEY)
-            }, ModalCharacterDialogue.Alignment.RIGHT),
+            }, Alignment.RIGHT),
             new CharacterDialogue(DialogueCharacters.SOLO, new string[]
             {
                 Localization.GetString(LocalizationKeys.DIALOGUE_SOLO_10_ROBOT_BOSS_PT1_KEY),
                 Localization.GetString(LocalizationKeys.DIALOGUE_SOLO_10_ROBOT_BOSS_PT2_KEY)
-            }, ModalCharacterDialogue.Alignment.RIGHT),
+            }, Alignment.RIGHT),
             new CharacterDialogue(DialogueCharacters.SOLO, new string[]
             {
                 Localization.GetString(LocalizationKeys.DIALOGUE_SOLO_11_ROBOT_BOSS_PT1_KEY),
                 Localization.GetString(LocalizationKeys.DIALOGUE_SOLO_11_ROBOT_BOSS_PT2_KEY)
-            }, ModalCharacterDialogue.Alignment.RIGHT),
+            }, Alignment.RIGHT),
             new CharacterDialogue(DialogueCharacters.QuestBot, new string[]
             {
                 Localization.GetString(LocalizationKeys.DIALOGUE_QUEST_BOT_6_ROBOT_BOSS_PT1_KEY),
                 Localization.GetString(LocalizationKeys.DIALOGUE_QUEST_BOT_6_ROBOT_BOSS_PT2_KEY)
-            }, ModalCharacterDialogue.Alignment.RIGHT),
+            }, Alignment.RIGHT),
             new CharacterDialogue(DialogueCharacters.QuestBot, new string[]
             {
                 Localization.GetString(LocalizationKeys.DIALOGUE_QUEST_BOT_7_ROBOT_BOSS_PT1_KEY),
                 Localization.GetString(LocalizationKeys.DIALOGUE_QUEST_BOT_7_ROBOT_BOSS_PT2_KEY)
-            }, ModalCharacterDialogue.Alignment.RIGHT),
+            }, Alignment.RIGHT),
             new CharacterDialogue(DialogueCharacters.QuestBot, new string[]
             {
                 Localization.GetString(LocalizationKeys.DIALOGUE_QUEST_BOT_8_ROBOT_BOSS_PT1_KEY),
                 Localization.GetString(LocalizationKeys.DIALOGUE_QUEST_BOT_8_ROBOT_BOSS_PT2_KEY)
-            }, ModalCharacterDialogue.Alignment.RIGHT),
+            }, Alignment.RIGHT),
             new CharacterDialogue(DialogueCharacters.QuestBot, new string[]
             {
                 Localization.GetString(LocalizationKeys.DIALOGUE_QUEST_BOT_9_ROBOT_BOSS_PT1_KEY),
                 Localization.GetString(LocalizationKeys.DIALOGUE_QUEST_BOT_9_ROBOT_BOSS_PT2_KEY)
-            }, ModalCharacterDialogue.Alignment.RIGHT)
+            }, Alignment.RIGHT)
         }[MathUtils.GetRandomInt(0, 7)]
     }, CachedCallback, true);
 
@@ -527,7 +526,7 @@ public partial class Account
         {
             Localization.GetString(LocalizationKeys.DIALOGUE_QUEST_BOT_1_DRAGON_BOSS_PT1_KEY),
             Localization.GetString(LocalizationKeys.DIALOGUE_QUEST_BOT_1_DRAGON_BOSS_PT2_KEY)
-        }, ModalCharacterDialogue.Alignment.RIGHT)
+        }, Alignment.RIGHT)
     }, CachedCallback, true);
     
     /// <summary>
@@ -540,20 +539,20 @@ public partial class Account
         new CharacterDialogue(DialogueCharacters.Corrodus, new string[]
         {
             Localization.GetString(LocalizationKeys.DIALOGUE_CORRODUS_1_DRAGON_BOSS_PT1_KEY)
-        }, ModalCharacterDialogue.Alignment.LEFT),
+        }, Alignment.LEFT),
         new CharacterDialogue(DialogueCharacters.Infernus, new string[]
         {
             Localization.GetString(LocalizationKeys.DIALOGUE_INFERNUS_1_DRAGON_BOSS_PT1_KEY)
-        }, ModalCharacterDialogue.Alignment.RIGHT),
+        }, Alignment.RIGHT),
         new CharacterDialogue(DialogueCharacters.Corrodus, new string[]
         {
             Localization.GetString(LocalizationKeys.DIALOGUE_CORRODUS_2_DRAGON_BOSS_PT1_KEY)
-        }, ModalCharacterDialogue.Alignment.LEFT),
+        }, Alignment.LEFT),
         new CharacterDialogue(DialogueCharacters.QuestBot, new string[]
         {
             Localization.GetString(LocalizationKeys.DIALOGUE_QUEST_BOT_2_DRAGON_BOSS_PT1_KEY),
             Localization.GetString(LocalizationKeys.DIALOGUE_QUEST_BOT_2_DRAGON_BOSS_PT2_KEY)
-        }, ModalCharacterDialogue.Alignment.RIGHT)
+        }, Alignment.RIGHT)
     }, CachedCallback, true);
 
     /// <summary>
@@ -570,22 +569,22 @@ public partial class Account
             {
                 Localization.GetString(LocalizationKeys.DIALOGUE_INFERNUS_2_DRAGON_BOSS_PT1_KEY),
                 Localization.GetString(LocalizationKeys.DIALOGUE_INFERNUS_2_DRAGON_BOSS_PT2_KEY)
-            }, ModalCharacterDialogue.Alignment.RIGHT),
+            }, Alignment.RIGHT),
             new CharacterDialogue(DialogueCharacters.Infernus, new string[]
             {
                 Localization.GetString(LocalizationKeys.DIALOGUE_INFERNUS_3_DRAGON_BOSS_PT1_KEY),
                 Localization.GetString(LocalizationKeys.DIALOGUE_INFERNUS_3_DRAGON_BOSS_PT2_KEY)
-            }, ModalCharacterDialogue.Alignment.RIGHT),
+            }, Alignment.RIGHT),
             new CharacterDialogue(DialogueCharacters.Corrodus, new string[]
             {
                 Localization.GetString(LocalizationKeys.DIALOGUE_CORRODUS_3_DRAGON_BOSS_PT1_KEY),
                 Localization.GetString(LocalizationKeys.DIALOGUE_CORRODUS_3_DRAGON_BOSS_PT2_KEY)
-            }, ModalCharacterDialogue.Alignment.RIGHT),
+            }, Alignment.RIGHT),
             new CharacterDialogue(DialogueCharacters.Corrodus, new string[]
             {
                 Localization.GetString(LocalizationKeys.DIALOGUE_CORRODUS_4_DRAGON_BOSS_PT1_KEY),
                 Localization.GetString(LocalizationKeys.DIALOGUE_CORRODUS_4_DRAGON_BOSS_PT2_KEY)
-            }, ModalCharacterDialogue.Alignment.RIGHT)
+            }, Alignment.RIGHT)
         }[MathUtils.GetRandomInt(0, 4)]
     }, CachedCallback, true);
     
@@ -601,32 +600,32 @@ public partial class Account
             {
                 Localization.GetString(LocalizationKeys.DIALOGUE_INFERNUS_4_DRAGON_BOSS_PT1_KEY),
                 Localization.GetString(LocalizationKeys.DIALOGUE_INFERNUS_4_DRAGON_BOSS_PT2_KEY)
-            }, ModalCharacterDialogue.Alignment.RIGHT),
+            }, Alignment.RIGHT),
             new CharacterDialogue(DialogueCharacters.Infernus, new string[]
             {
                 Localization.GetString(LocalizationKeys.DIALOGUE_INFERNUS_5_DRAGON_BOSS_PT1_KEY),
                 Localization.GetString(LocalizationKeys.DIALOGUE_INFERNUS_5_DRAGON_BOSS_PT2_KEY)
-            }, ModalCharacterDialogue.Alignment.RIGHT),
+            }, Alignment.RIGHT),
             new CharacterDialogue(DialogueCharacters.Corrodus, new string[]
             {
                 Localization.GetString(LocalizationKeys.DIALOGUE_CORRODUS_5_DRAGON_BOSS_PT1_KEY),
                 Localization.GetString(LocalizationKeys.DIALOGUE_CORRODUS_5_DRAGON_BOSS_PT2_KEY)
-            }, ModalCharacterDialogue.Alignment.RIGHT),
+            }, Alignment.RIGHT),
             new CharacterDialogue(DialogueCharacters.Corrodus, new string[]
             {
                 Localization.GetString(LocalizationKeys.DIALOGUE_CORRODUS_6_DRAGON_BOSS_PT1_KEY),
                 Localization.GetString(LocalizationKeys.DIALOGUE_CORRODUS_6_DRAGON_BOSS_PT2_KEY)
-            }, ModalCharacterDialogue.Alignment.RIGHT),
+            }, Alignment.RIGHT),
             new CharacterDialogue(DialogueCharacters.QuestBot, new string[]
             {
                 Localization.GetString(LocalizationKeys.DIALOGUE_QUEST_BOT_3_DRAGON_BOSS_PT1_KEY),
                 Localization.GetString(LocalizationKeys.DIALOGUE_QUEST_BOT_3_DRAGON_BOSS_PT2_KEY)
-            }, ModalCharacterDialogue.Alignment.RIGHT),
+            }, Alignment.RIGHT),
             new CharacterDialogue(DialogueCharacters.QuestBot, new string[]
             {
                 Localization.GetString(LocalizationKeys.DIALOGUE_QUEST_BOT_4_DRAGON_BOSS_PT1_KEY),
                 Localization.GetString(LocalizationKeys.DIALOGUE_QUEST_BOT_4_DRAGON_BOSS_PT2_KEY)
-            }, ModalCharacterDialogue.Alignment.RIGHT)
+            }, Alignment.RIGHT)
         }[MathUtils.GetRandomInt(0, 6)]
     }, CachedCallback, true);
 
@@ -644,32 +643,32 @@ public partial class Account
             {
                 Localization.GetString(LocalizationKeys.DIALOGUE_INFERNUS_6_DRAGON_BOSS_PT1_KEY),
                 Localization.GetString(LocalizationKeys.DIALOGUE_INFERNUS_6_DRAGON_BOSS_PT2_KEY)
-            }, ModalCharacterDialogue.Alignment.RIGHT),
+            }, Alignment.RIGHT),
             new CharacterDialogue(DialogueCharacters.Infernus, new string[]
             {
                 Localization.GetString(LocalizationKeys.DIALOGUE_INFERNUS_7_DRAGON_BOSS_PT1_KEY),
                 Localization.GetString(LocalizationKeys.DIALOGUE_INFERNUS_7_DRAGON_BOSS_PT2_KEY)
-            }, ModalCharacterDialogue.Alignment.RIGHT),
+            }, Alignment.RIGHT),
             new CharacterDialogue(DialogueCharacters.Corrodus, new string[]
             {
                 Localization.GetString(LocalizationKeys.DIALOGUE_CORRODUS_7_DRAGON_BOSS_PT1_KEY),
                 Localization.GetString(LocalizationKeys.DIALOGUE_CORRODUS_7_DRAGON_BOSS_PT2_KEY)
-            }, ModalCharacterDialogue.Alignment.RIGHT),
+            }, Alignment.RIGHT),
             new CharacterDialogue(DialogueCharacters.Corrodus, new string[]
             {
                 Localization.GetString(LocalizationKeys.DIALOGUE_CORRODUS_8_DRAGON_BOSS_PT1_KEY),
                 Localization.GetString(LocalizationKeys.DIALOGUE_CORRODUS_8_DRAGON_BOSS_PT2_KEY)
-            }, ModalCharacterDialogue.Alignment.RIGHT),
+            }, Alignment.RIGHT),
             new CharacterDialogue(DialogueCharacters.QuestBot, new string[]
             {
                 Localization.GetString(LocalizationKeys.DIALOGUE_QUEST_BOT_5_DRAGON_BOSS_PT1_KEY),
                 Localization.GetString(LocalizationKeys.DIALOGUE_QUEST_BOT_5_DRAGON_BOSS_PT2_KEY)
-            }, ModalCharacterDialogue.Alignment.RIGHT),
+            }, Alignment.RIGHT),
             new CharacterDialogue(DialogueCharacters.QuestBot, new string[]
             {
                 Localization.GetString(LocalizationKeys.DIALOGUE_QUEST_BOT_6_DRAGON_BOSS_PT1_KEY),
                 Localization.GetString(LocalizationKeys.DIALOGUE_QUEST_BOT_6_DRAGON_BOSS_PT2_KEY)
-            }, ModalCharacterDialogue.Alignment.RIGHT)
+            }, Alignment.RIGHT)
         }[MathUtils.GetRandomInt(0, 6)]
     }, CachedCallback, true);
 
@@ -683,7 +682,7 @@ public partial class Account
             Localization.GetString(LocalizationKeys.DIALOGUE_QUEST_BOT_1_VOID_BOSS_PT1_KEY),
             Localization.GetString(LocalizationKeys.DIALOGUE_QUEST_BOT_1_VOID_BOSS_PT2_KEY),
             Localization.GetString(LocalizationKeys.DIALOGUE_QUEST_BOT_1_VOID_BOSS_PT3_KEY)
-        }, ModalCharacterDialogue.Alignment.RIGHT)
+        }, Alignment.RIGHT)
     }, CachedCallback, true);
     
     /// <summary>
@@ -696,13 +695,13 @@ public partial class Account
             Localization.GetString(LocalizationKeys.DIALOGUE_TRAAKK_1_VOID_BOSS_PT1_KEY),
             Localization.GetString(LocalizationKeys.DIALOGUE_TRAAKK_1_VOID_BOSS_PT2_KEY),
             Localization.GetString(LocalizationKeys.DIALOGUE_TRAAKK_1_VOID_BOSS_PT3_KEY)
-        }, ModalCharacterDialogue.Alignment.RIGHT),
+        }, Alignment.RIGHT),
         new CharacterDialogue(DialogueCharacters.QuestBot, new string[]
         {
             Localization.GetString(LocalizationKeys.DIALOGUE_QUEST_BOT_2_VOID_BOSS_PT1_KEY),
             Localization.GetString(LocalizationKeys.DIALOGUE_QUEST_BOT_2_VOID_BOSS_PT2_KEY),
             Localization.GetString(LocalizationKeys.DIALOGUE_QUEST_BOT_2_VOID_BOSS_PT3_KEY)
-        }, ModalCharacterDialogue.Alignment.RIGHT)
+        }, Alignment.RIGHT)
     }, CachedCallback, true);
 
     /// <summary>
@@ -717,17 +716,17 @@ public partial class Account
             {
                 Localization.GetString(LocalizationKeys.DIALOGUE_TRAAKK_2_VOID_BOSS_PT1_KEY),
                 Localization.GetString(LocalizationKeys.DIALOGUE_TRAAKK_2_VOID_BOSS_PT2_KEY)
-            }, ModalCharacterDialogue.Alignment.RIGHT),
+            }, Alignment.RIGHT),
             new CharacterDialogue(DialogueCharacters.Traakk, new string[]
             {
                 Localization.GetString(LocalizationKeys.DIALOGUE_TRAAKK_3_VOID_BOSS_PT1_KEY),
                 Localization.GetString(LocalizationKeys.DIALOGUE_TRAAKK_3_VOID_BOSS_PT2_KEY)
-            }, ModalCharacterDialogue.Alignment.RIGHT),
+            }, Alignment.RIGHT),
             new CharacterDialogue(DialogueCharacters.Traakk, new string[]
             {
                 Localization.GetString(LocalizationKeys.DIALOGUE_TRAAKK_4_VOID_BOSS_PT1_KEY),
                 Localization.GetString(LocalizationKeys.DIALOGUE_TRAAKK_4_VOID_BOSS_PT2_KEY)
-            }, ModalCharacterDialogue.Alignment.RIGHT)
+            }, Alignment.RIGHT)
         }[MathUtils.GetRandomInt(0, 3)]
     }, CachedCallback, true);
     
@@ -743,32 +742,32 @@ public partial class Account
             {
                 Localization.GetString(LocalizationKeys.DIALOGUE_TRAAKK_5_VOID_BOSS_PT1_KEY),
                 Localization.GetString(LocalizationKeys.DIALOGUE_TRAAKK_5_VOID_BOSS_PT2_KEY)
-            }, ModalCharacterDialogue.Alignment.RIGHT),
+            }, Alignment.RIGHT),
             new CharacterDialogue(DialogueCharacters.Traakk, new string[]
             {
                 Localization.GetString(LocalizationKeys.DIALOGUE_TRAAKK_6_VOID_BOSS_PT1_KEY),
                 Localization.GetString(LocalizationKeys.DIALOGUE_TRAAKK_6_VOID_BOSS_PT2_KEY)
-            }, ModalCharacterDialogue.Alignment.RIGHT),
+            }, Alignment.RIGHT),
             new CharacterDialogue(DialogueCharacters.Traakk, new string[]
             {
                 Localization.GetString(LocalizationKeys.DIALOGUE_TRAAKK_7_VOID_BOSS_PT1_KEY),
                 Localization.GetString(LocalizationKeys.DIALOGUE_TRAAKK_7_VOID_BOSS_PT2_KEY)
-            }, ModalCharacterDialogue.Alignment.RIGHT),
+            }, Alignment.RIGHT),
             new CharacterDialogue(DialogueCharacters.QuestBot, new string[]
             {
                 Localization.GetString(LocalizationKeys.DIALOGUE_QUEST_BOT_3_VOID_BOSS_PT1_KEY),
                 Localization.GetString(LocalizationKeys.DIALOGUE_QUEST_BOT_3_VOID_BOSS_PT2_KEY)
-            }, ModalCharacterDialogue.Alignment.RIGHT),
+            }, Alignment.RIGHT),
             new CharacterDialogue(DialogueCharacters.QuestBot, new string[]
             {
                 Localization.GetString(LocalizationKeys.DIALOGUE_QUEST_BOT_4_VOID_BOSS_PT1_KEY),
                 Localization.GetString(LocalizationKeys.DIALOGUE_QUEST_BOT_4_VOID_BOSS_PT2_KEY)
-            }, ModalCharacterDialogue.Alignment.RIGHT),
+            }, Alignment.RIGHT),
             new CharacterDialogue(DialogueCharacters.QuestBot, new string[]
             {
                 Localization.GetString(LocalizationKeys.DIALOGUE_QUEST_BOT_5_VOID_BOSS_PT1_KEY),
                 Localization.GetString(LocalizationKeys.DIALOGUE_QUEST_BOT_5_VOID_BOSS_PT2_KEY)
-            }, ModalCharacterDialogue.Alignment.RIGHT)
+            }, Alignment.RIGHT)
         }[MathUtils.GetRandomInt(0, 6)]
     }, CachedCallback, true);
 
@@ -785,28 +784,28 @@ public partial class Account
             {
                 Localization.GetString(LocalizationKeys.DIALOGUE_TRAAKK_8_VOID_BOSS_PT1_KEY),
                 Localization.GetString(LocalizationKeys.DIALOGUE_TRAAKK_8_VOID_BOSS_PT2_KEY)
-            }, ModalCharacterDialogue.Alignment.RIGHT),
+            }, Alignment.RIGHT),
             new CharacterDialogue(DialogueCharacters.Traakk, new string[]
             {
                 Localization.GetString(LocalizationKeys.DIALOGUE_TRAAKK_9_VOID_BOSS_PT1_KEY),
                 Localization.GetString(LocalizationKeys.DIALOGUE_TRAAKK_9_VOID_BOSS_PT2_KEY)
-            }, ModalCharacterDialogue.Alignment.RIGHT),
+            }, Alignment.RIGHT),
             new CharacterDialogue(DialogueCharacters.Traakk, new string[]
             {
                 Localization.GetString(LocalizationKeys.DIALOGUE_TRAAKK_10_VOID_BOSS_PT1_KEY),
                 Localization.GetString(LocalizationKeys.DIALOGUE_TRAAKK_10_VOID_BOSS_PT2_KEY)
-            }, ModalCharacterDialogue.Alignment.RIGHT),
+            }, Alignment.RIGHT),
             new CharacterDialogue(DialogueCharacters.QuestBot, new string[]
             {
                 Localization.GetString(LocalizationKeys.DIALOGUE_QUEST_BOT_6_VOID_BOSS_PT1_KEY),
                 Localization.GetString(LocalizationKeys.DIALOGUE_QUEST_BOT_6_VOID_BOSS_PT2_KEY)
-            }, ModalCharacterDialogue.Alignment.RIGHT),
+            }, Alignment.RIGHT),
             new CharacterDialogue(DialogueCharacters.QuestBot, new string[]
             {
                 Localization.GetString(LocalizationKeys.DIALOGUE_QUEST_BOT_7_VOID_BOSS_PT1_KEY),
                 Localization.GetString(LocalizationKeys.DIALOGUE_QUEST_BOT_7_VOID_BOSS_PT2_KEY),
                 Localization.GetString(LocalizationKeys.DIALOGUE_QUEST_BOT_7_VOID_BOSS_PT3_KEY)
-            }, ModalCharacterDialogue.Alignment.RIGHT)
+            }, Alignment.RIGHT)
         }[MathUtils.GetRandomInt(0, 5)]
     }, CachedCallback, true);
 
@@ -820,7 +819,7 @@ public partial class Account
             Localization.GetString(LocalizationKeys.DIALOGUE_QUEST_BOT_1_BEAST_BOSS_PT1_KEY),
             Localization.GetString(LocalizationKeys.DIALOGUE_QUEST_BOT_1_BEAST_BOSS_PT2_KEY),
             Localization.GetString(LocalizationKeys.DIALOGUE_QUEST_BOT_1_BEAST_BOSS_PT3_KEY)
-        }, ModalCharacterDialogue.Alignment.RIGHT)
+        }, Alignment.RIGHT)
     }, CachedCallback, true);
     
     /// <summary>
@@ -835,13 +834,13 @@ public partial class Account
             Localization.GetString(LocalizationKeys.DIALOGUE_SHAMAN_KOH_1_BEAST_BOSS_PT2_KEY),
             Localization.GetString(LocalizationKeys.DIALOGUE_SHAMAN_KOH_1_BEAST_BOSS_PT3_KEY),
             Localization.GetString(LocalizationKeys.DIALOGUE_SHAMAN_KOH_1_BEAST_BOSS_PT4_KEY)
-        }, ModalCharacterDialogue.Alignment.RIGHT),
+        }, Alignment.RIGHT),
         new CharacterDialogue(DialogueCharacters.QuestBot, new string[]
         {
             Localization.GetString(LocalizationKeys.DIALOGUE_QUEST_BOT_2_BEAST_BOSS_PT1_KEY),
             Localization.GetString(LocalizationKeys.DIALOGUE_QUEST_BOT_2_BEAST_BOSS_PT2_KEY),
             Localization.GetString(LocalizationKeys.DIALOGUE_QUEST_BOT_2_BEAST_BOSS_PT3_KEY)
-        }, ModalCharacterDialogue.Alignment.RIGHT)
+        }, Alignment.RIGHT)
     }, CachedCallback, true);
 
     /// <summary>
@@ -856,17 +855,17 @@ public partial class Account
             {
                 Localization.GetString(LocalizationKeys.DIALOGUE_SHAMAN_KOH_2_BEAST_BOSS_PT1_KEY),
                 Localization.GetString(LocalizationKeys.DIALOGUE_SHAMAN_KOH_2_BEAST_BOSS_PT2_KEY)
-            }, ModalCharacterDialogue.Alignment.RIGHT),
+            }, Alignment.RIGHT),
             new CharacterDialogue(DialogueCharacters.Shaman_Koh, new string[]
             {
                 Localization.GetString(LocalizationKeys.DIALOGUE_SHAMAN_KOH_3_BEAST_BOSS_PT1_KEY),
                 Localization.GetString(LocalizationKeys.DIALOGUE_SHAMAN_KOH_3_BEAST_BOSS_PT2_KEY)
-            }, ModalCharacterDialogue.Alignment.RIGHT),
+            }, Alignment.RIGHT),
             new CharacterDialogue(DialogueCharacters.Shaman_Koh, new string[]
             {
                 Localization.GetString(LocalizationKeys.DIALOGUE_SHAMAN_KOH_4_BEAST_BOSS_PT1_KEY),
                 Localization.GetString(LocalizationKeys.DIALOGUE_SHAMAN_KOH_4_BEAST_BOSS_PT2_KEY)
-            }, ModalCharacterDialogue.Alignment.RIGHT)
+            }, Alignment.RIGHT)
         }[MathUtils.GetRandomInt(0, 3)]
     }, CachedCallback, true);
     
@@ -882,32 +881,32 @@ public partial class Account
             {
                 Localization.GetString(LocalizationKeys.DIALOGUE_SHAMAN_KOH_5_BEAST_BOSS_PT1_KEY),
                 Localization.GetString(LocalizationKeys.DIALOGUE_SHAMAN_KOH_5_BEAST_BOSS_PT2_KEY)
-            }, ModalCharacterDialogue.Alignment.RIGHT),
+            }, Alignment.RIGHT),
             new CharacterDialogue(DialogueCharacters.Shaman_Koh, new string[]
             {
                 Localization.GetString(LocalizationKeys.DIALOGUE_SHAMAN_KOH_6_BEAST_BOSS_PT1_KEY),
                 Localization.GetString(LocalizationKeys.DIALOGUE_SHAMAN_KOH_6_BEAST_BOSS_PT2_KEY)
-            }, ModalCharacterDialogue.Alignment.RIGHT),
+            }, Alignment.RIGHT),
             new CharacterDialogue(DialogueCharacters.Shaman_Koh, new string[]
             {
                 Localization.GetString(LocalizationKeys.DIALOGUE_SHAMAN_KOH_7_BEAST_BOSS_PT1_KEY),
                 Localization.GetString(LocalizationKeys.DIALOGUE_SHAMAN_KOH_7_BEAST_BOSS_PT2_KEY)
-            }, ModalCharacterDialogue.Alignment.RIGHT),
+            }, Alignment.RIGHT),
             new CharacterDialogue(DialogueCharacters.QuestBot, new string[]
             {
                 Localization.GetString(LocalizationKeys.DIALOGUE_QUEST_BOT_3_BEAST_BOSS_PT1_KEY),
                 Localization.GetString(LocalizationKeys.DIALOGUE_QUEST_BOT_3_BEAST_BOSS_PT2_KEY)
-            }, ModalCharacterDialogue.Alignment.RIGHT),
+            }, Alignment.RIGHT),
             new CharacterDialogue(DialogueCharacters.QuestBot, new string[]
             {
                 Localization.GetString(LocalizationKeys.DIALOGUE_QUEST_BOT_4_BEAST_BOSS_PT1_KEY),
                 Localization.GetString(LocalizationKeys.DIALOGUE_QUEST_BOT_4_BEAST_BOSS_PT2_KEY)
-            }, ModalCharacterDialogue.Alignment.RIGHT),
+            }, Alignment.RIGHT),
             new CharacterDialogue(DialogueCharacters.QuestBot, new string[]
             {
                 Localization.GetString(LocalizationKeys.DIALOGUE_QUEST_BOT_5_BEAST_BOSS_PT1_KEY),
                 Localization.GetString(LocalizationKeys.DIALOGUE_QUEST_BOT_5_BEAST_BOSS_PT2_KEY)
-            }, ModalCharacterDialogue.Alignment.RIGHT)
+            }, Alignment.RIGHT)
         }[MathUtils.GetRandomInt(0, 6)]
     }, CachedCallback, true);
 
@@ -925,33 +924,33 @@ public partial class Account
             {
                 Localization.GetString(LocalizationKeys.DIALOGUE_SHAMAN_KOH_8_BEAST_BOSS_PT1_KEY),
                 Localization.GetString(LocalizationKeys.DIALOGUE_SHAMAN_KOH_8_BEAST_BOSS_PT2_KEY)
-            }, ModalCharacterDialogue.Alignment.RIGHT),
+            }, Alignment.RIGHT),
             new CharacterDialogue(DialogueCharacters.Shaman_Koh, new string[]
             {
                 Localization.GetString(LocalizationKeys.DIALOGUE_SHAMAN_KOH_9_BEAST_BOSS_PT1_KEY),
                 Localization.GetString(LocalizationKeys.DIALOGUE_SHAMAN_KOH_9_BEAST_BOSS_PT2_KEY)
-            }, ModalCharacterDialogue.Alignment.RIGHT),
+            }, Alignment.RIGHT),
             new CharacterDialogue(DialogueCharacters.Shaman_Koh, new string[]
             {
                 Localization.GetString(LocalizationKeys.DIALOGUE_SHAMAN_KOH_10_BEAST_BOSS_PT1_KEY),
                 Localization.GetString(LocalizationKeys.DIALOGUE_SHAMAN_KOH_10_BEAST_BOSS_PT2_KEY),
                 Localization.GetString(LocalizationKeys.DIALOGUE_SHAMAN_KOH_10_BEAST_BOSS_PT3_KEY)
-            }, ModalCharacterDialogue.Alignment.RIGHT),
+            }, Alignment.RIGHT),
             new CharacterDialogue(DialogueCharacters.QuestBot, new string[]
             {
                 Localization.GetString(LocalizationKeys.DIALOGUE_QUEST_BOT_6_BEAST_BOSS_PT1_KEY),
                 Localization.GetString(LocalizationKeys.DIALOGUE_QUEST_BOT_6_BEAST_BOSS_PT2_KEY)
-            }, ModalCharacterDialogue.Alignment.RIGHT),
+            }, Alignment.RIGHT),
             new CharacterDialogue(DialogueCharacters.QuestBot, new string[]
             {
                 Localization.GetString(LocalizationKeys.DIALOGUE_QUEST_BOT_7_BEAST_BOSS_PT1_KEY),
                 Localization.GetString(LocalizationKeys.DIALOGUE_QUEST_BOT_7_BEAST_BOSS_PT2_KEY)
-            }, ModalCharacterDialogue.Alignment.RIGHT),
+            }, Alignment.RIGHT),
             new CharacterDialogue(DialogueCharacters.QuestBot, new string[]
             {
                 Localization.GetString(LocalizationKeys.DIALOGUE_QUEST_BOT_8_BEAST_BOSS_PT1_KEY),
                 Localization.GetString(LocalizationKeys.DIALOGUE_QUEST_BOT_8_BEAST_BOSS_PT2_KEY)
-            }, ModalCharacterDialogue.Alignment.RIGHT)
+            }, Alignment.RIGHT)
         }[MathUtils.GetRandomInt(0, 6)]
     }, CachedCallback, true);
 
@@ -965,6 +964,6 @@ public partial class Account
             Localization.GetString(LocalizationKeys.DIALOGUE_QUEST_BOT_1_HALLOWEEN_BOSS_PT1_KEY),
             Localization.GetString(LocalizationKeys.DIALOGUE_QUEST_BOT_1_HALLOWEEN_BOSS_PT2_KEY),
             Localization.GetString(LocalizationKeys.DIALOGUE_QUEST_BOT_1_HALLOWEEN_BOSS_PT3_KEY)
-        }, ModalCharacterDialogue.Alignment.RIGHT)
+        }, Alignment.RIGHT)
     }, CachedCallback, true);
 }

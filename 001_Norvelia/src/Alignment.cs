@@ -4,7 +4,6 @@ using UnityEngine.Events;
 using Norvelia.Core.Shared.Utilities;
 
 using TorlaNex.AppUtilities;
-using TorlaNex.MightAndMayhem.Client.Unity.Assets;
 
 public enum Alignment
 {

@@ -3,7 +3,6 @@ using UnityEngine.UI;
 
 using System;
 
-using TorlaNex.MightAndMayhem.Localization;
 using TorlaNex.MightAndMayhem.Client.Data;
 
 /// <summary>

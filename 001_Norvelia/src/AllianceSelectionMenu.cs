@@ -1,5 +1,4 @@
 using TorlaNex.MightAndMayhem.Client.Data;
-using SelrolinUISystemTest;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;

@@ -1,12 +1,8 @@
 using UnityEngine;
-using TorlaNex.MightAndMayhem.Client.Models.CharacterItems;
 using TorlaNex.MightAndMayhem.Client.Models;
 using TorlaNex.MightAndMayhem.Client.Models.BattleSystem;
-using TorlaNex.MightAndMayhem.Client.Models.BattleSystem.Results;
-using TorlaNex.MightAndMayhem.Common;
 using System.Collections.Generic;
 using TorlaNex.MightAndMayhem.Client.Data;
-using TorlaNex.MightAndMayhem.Client.Models.Characters;
 
 /// <summary>
 /// Raises the owner's damage by Multiplier for each negative status effect on the target.

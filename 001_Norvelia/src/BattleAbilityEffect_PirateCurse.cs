@@ -1,12 +1,8 @@
 using UnityEngine;
-using TorlaNex.MightAndMayhem.Client.Models.CharacterItems;
 using TorlaNex.MightAndMayhem.Client.Models;
 using TorlaNex.MightAndMayhem.Client.Models.BattleSystem;
-using TorlaNex.MightAndMayhem.Client.Models.BattleSystem.Results;
-using TorlaNex.MightAndMayhem.Common;
 using System.Collections.Generic;
 using TorlaNex.MightAndMayhem.Client.Data;
-using TorlaNex.MightAndMayhem.Client.Models.Characters;
 
 /// <summary>
 /// Poisons every target of the race Pirate at the ability's visual impact and shows the floating

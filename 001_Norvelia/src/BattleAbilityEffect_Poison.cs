@@ -1,12 +1,8 @@
 using UnityEngine;
-using TorlaNex.MightAndMayhem.Client.Models.CharacterItems;
 using TorlaNex.MightAndMayhem.Client.Models;
 using TorlaNex.MightAndMayhem.Client.Models.BattleSystem;
-using TorlaNex.MightAndMayhem.Client.Models.BattleSystem.Results;
-using TorlaNex.MightAndMayhem.Common;
 using System.Collections.Generic;
 using TorlaNex.MightAndMayhem.Client.Data;
-using TorlaNex.MightAndMayhem.Client.Models.Characters;
 
 /// <summary>
 /// Queues each target once and poisons them all when this ability's visual impact arrives.

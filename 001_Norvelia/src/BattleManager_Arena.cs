@@ -1,4 +1,3 @@
-using TorlaNex.MightAndMayhem.Data;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -1,8 +1,5 @@
 using TorlaNex.MightAndMayhem.Client.Models;
 using TorlaNex.MightAndMayhem.Client.Models.BattleSystem;
-using TorlaNex.MightAndMayhem.Client.Models.BattleSystem.Net;
-using TorlaNex.MightAndMayhem.Client.Models.BattleSystem.Operations;
-using TorlaNex.MightAndMayhem.Data;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;

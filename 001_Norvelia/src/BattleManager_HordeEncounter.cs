@@ -1,7 +1,4 @@
 using TorlaNex.MightAndMayhem.Client.Models;
-using TorlaNex.MightAndMayhem.Client.Models.BattleSystem.Net;
-using TorlaNex.MightAndMayhem.Client.Models.BattleSystem.Operations;
-using TorlaNex.MightAndMayhem.Data;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -1,7 +1,5 @@
 using TorlaNex.MightAndMayhem.Client.Models;
 using TorlaNex.MightAndMayhem.Client.Models.BattleSystem;
-using TorlaNex.MightAndMayhem.Client.Models.BattleSystem.Operations;
-using TorlaNex.MightAndMayhem.Data;
 using UnityEngine;
 using UnityEngine.UI;
 

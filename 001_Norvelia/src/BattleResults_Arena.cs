@@ -1,6 +1,4 @@
 using TorlaNex.MightAndMayhem.Client.Data;
-using TorlaNex.MightAndMayhem.Client.Differences;
-using TorlaNex.MightAndMayhem.Client.Logic.Characters;
 using TorlaNex.MightAndMayhem.Client.Models.BattleSystem;
 using System;
 using System.Collections;

@@ -1,6 +1,5 @@
 using UnityEngine;
 
-using Localization_Assets.Scripts.MnMCustom;
 using TorlaNex.AppUtilities;
 using TorlaNex.MightAndMayhem.Client.Models;
 using TorlaNex.MightAndMayhem.Client.Models.BattleSystem;

@@ -233,14 +233,14 @@ public class BattleResults_Campaign : UI_Menu
         LeanTween.scale(Intro_Star3.gameObject, is3t.localScale, 0.2f).setFrom(is3t.localScale * 0.1f).setEase(LeanTweenType.easeOutBack);
         yield return new WaitForSeconds(0.1f);
 
-        SoundManager.ExecuteSoundEvent(SoundManager.Events.OnResults);
+        SoundManager.ExecuteSoundEvent("OnResults");
         LeanTween.alpha(Intro_Victory.gameObject, 1, 0.2f);
         LeanTween.scale(Intro_Victory.gameObject, Intro_Victory.cachedTransform.localScale, 0.2f).setFrom(Intro_Victory.cachedTransform.localScale * 10);
 
         if (player.Losses.Count == 0)
         {
             yield return new WaitForSeconds(0.1f);
-            SoundManager.ExecuteSoundEvent(SoundManager.Events.OnResults);
+            SoundManager.ExecuteSoundEvent("OnResults");
             LeanTween.alpha(Intro_Flawless.gameObject, 1, 0.2f);
             LeanTween.scale(Intro_Flawless.gameObject, Intro_Flawless.cachedTransform.localScale, 0.2f).setFrom(Intro_Flawless.cachedTransform.localScale * 10);
         }
@@ -252,7 +252,7 @@ public class BattleResults_Campaign : UI_Menu
         // the third.
         if (player.Losses.Count < 3)
         {
-            SoundManager.ExecuteSoundEvent(SoundManager.Events.OnStar);
+            SoundManager.ExecuteSoundEvent("OnStar");
             Intro_Star1_Filled.enabled = true;
             Star1_Filled.enabled = true;
             // The intro and main star images are filled together, so the main panel shows the same
@@ -266,7 +266,7 @@ public class BattleResults_Campaign : UI_Menu
 
         if (player.Losses.Count < 2)
         {
-            SoundManager.ExecuteSoundEvent(SoundManager.Events.OnStar);
+            SoundManager.ExecuteSoundEvent("OnStar");
             Intro_Star2_Filled.enabled = true;
             Star2_Filled.enabled = true;
             DisplayUtils.LoadUIParticle("Menu_Results_Stars", Intro_Star2_Filled.transform);
@@ -275,7 +275,7 @@ public class BattleResults_Campaign : UI_Menu
 
         if (player.Losses.Count < 1)
         {
-            SoundManager.ExecuteSoundEvent(SoundManager.Events.OnStar);
+            SoundManager.ExecuteSoundEvent("OnStar");
             Intro_Star3_Filled.enabled = true;
             Star3_Filled.enabled = true;
             var ps3 = DisplayUtils.LoadUIParticle("Menu_Results_Stars", Intro_Star3_Filled.transform);
@@ -470,12 +470,12 @@ public class BattleResults_Campaign : UI_Menu
             LeanTween.alpha(Victory.gameObject, 1, 0.25f);
             LeanTween.scale(Victory.gameObject, Victory.cachedTransform.localScale, 0.25f).setFrom(Victory.cachedTransform.localScale * 5);
 
-            SoundManager.ExecuteSoundEvent(SoundManager.Events.OnResults);
+            SoundManager.ExecuteSoundEvent("OnResults");
 
             if (player.Losses.Count == 0)
             {
                 yield return new WaitForSeconds(0.1f);
-                SoundManager.ExecuteSoundEvent(SoundManager.Events.OnResults);
+                SoundManager.ExecuteSoundEvent("OnResults");
                 LeanTween.alpha(Flawless.gameObject, 1, 0.2f);
                 LeanTween.scale(Flawless.gameObject, Flawless.cachedTransform.localScale, 0.2f).setFrom(Flawless.cachedTransform.localScale * 5);
             }
@@ -640,7 +640,7 @@ public class BattleResults_Campaign : UI_Menu
 
         // The revive sound plays before ReviveCharacter is called, so it is heard even when that
         // call fails.
-        SoundManager.ExecuteSoundEvent(SoundManager.Events.OnRevive);
+        SoundManager.ExecuteSoundEvent("OnRevive");
 
         if (!Account.ReviveCharacter(guid))
         {
@@ -944,7 +944,7 @@ public class BattleResults_Campaign : UI_Menu
 
     public void OnContinueTapped()
     {
-        SoundManager.ExecuteSoundEvent(SoundManager.Events.MenuClick);
+        SoundManager.ExecuteSoundEvent("MenuClick");
         ContinueButton.SetActive(false);
         NextButton.SetActive(false);
         RetryButton.SetActive(false);
@@ -954,7 +954,7 @@ public class BattleResults_Campaign : UI_Menu
 
     public void OnBattleMapTapped()
     {
-        SoundManager.ExecuteSoundEvent(SoundManager.Events.MenuClick);
+        SoundManager.ExecuteSoundEvent("MenuClick");
         MapButton.SetActive(false);
         NextButton.SetActive(false);
         RetryButton.SetActive(false);
@@ -964,13 +964,13 @@ public class BattleResults_Campaign : UI_Menu
 
     public void OnNextMissionTapped()
     {
-        SoundManager.ExecuteSoundEvent(SoundManager.Events.MenuClick);
+        SoundManager.ExecuteSoundEvent("MenuClick");
         StartNextMission();
     }
 
     public void OnReplayMissionTapped()
     {
-        SoundManager.ExecuteSoundEvent(SoundManager.Events.MenuClick);
+        SoundManager.ExecuteSoundEvent("MenuClick");
         ReplayMission();
     }
 

@@ -6,7 +6,6 @@ using TorlaNex.AppUtilities;
 using TorlaNex.MightAndMayhem.Client.Models;
 using TorlaNex.MightAndMayhem.Client.Models.BattleSystem;
 using TorlaNex.MightAndMayhem.Client.Data;
-using TorlaNex.MightAndMayhem.Client.Data.Characters;
 using UnityEngine;
 using UnityEngine.UI;
 

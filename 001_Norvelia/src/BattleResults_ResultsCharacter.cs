@@ -3,7 +3,6 @@ using UnityEngine.UI;
 using System.Collections;
 
 using TorlaNex.MightAndMayhem.Client.Models;
-using TorlaNex.MightAndMayhem.Client.Models.Battles;
 
 /// <summary>
 /// One character tile on the battle results screen; it fades in, may animate experience gain and

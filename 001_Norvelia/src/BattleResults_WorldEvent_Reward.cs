@@ -5,7 +5,6 @@ using System.Collections;
 using TorlaNex.MightAndMayhem.Client.Data;
 using TorlaNex.MightAndMayhem.Client.Models;
 using TorlaNex.MightAndMayhem.Client.Models.BattleSystem;
-using TorlaNex.MightAndMayhem.Client.Models.Shops;
 
 /// <summary>
 /// A world-event reward slot that reveals loot, pulses until tapped, then opens a chest modal and

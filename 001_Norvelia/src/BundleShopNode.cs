@@ -3,7 +3,6 @@ using UnityEngine.UI;
 
 using TorlaNex.MightAndMayhem.Client.Data;
 using TorlaNex.MightAndMayhem.Client.Models;
-using TorlaNex.MightAndMayhem.Client.Models.Shops;
 
 /// <summary>
 /// Shop entry for a bundle showing its price, a sale tag, or an ownership label.
@@ -53,19 +52,19 @@ public class BundleShopNode : MonoBehaviour
                     // Repeatable products stay purchasable, so they show a price again; fake
                     // billing shows FREE instead.
                     Cost.SetText(InAppBilling.BillingAPI == InAppBilling.BillingAPIs.Emulator ? "FREE" : (product.IsOnSale ? product.LocalizedPrice_Sale : product.LocalizedPrice));
-                    Cost.rectTransform.localScale = Vector3.one;
+                    Cost.cachedTransform.localScale = Vector3.one;
                     Cost.alpha = 1f;
                     break;
 
                 case ShopProduct.PurchaseTypes.PurchasedOnce:
                     Cost.SetText(2272);     // Purchased
-                    Cost.rectTransform.localScale = Vector3.one;
+                    Cost.cachedTransform.localScale = Vector3.one;
                     Cost.alpha = 1f;
                     break;
 
                 case ShopProduct.PurchaseTypes.PurchasedOnceSandboxOnly:
                     Cost.SetText(5378);     // Unlocked
-                    Cost.rectTransform.localScale = Vector3.one;
+                    Cost.cachedTransform.localScale = Vector3.one;
                     Cost.alpha = 1f;
                     break;
             }
@@ -73,7 +72,7 @@ public class BundleShopNode : MonoBehaviour
         else
         {
             Cost.SetText(InAppBilling.BillingAPI == InAppBilling.BillingAPIs.Emulator ? "FREE" : (product.IsOnSale ? product.LocalizedPrice_Sale : product.LocalizedPrice));
-            Cost.rectTransform.localScale = Vector3.one;
+            Cost.cachedTransform.localScale = Vector3.one;
             Cost.alpha = 1f;
         }
 

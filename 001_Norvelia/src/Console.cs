@@ -10,12 +10,10 @@ using TorlaNex.MightAndMayhem;
 using TorlaNex.MightAndMayhem.Client;
 using TorlaNex.MightAndMayhem.Client.Data;
 using TorlaNex.MightAndMayhem.Client.Models;
-using TorlaNex.MightAndMayhem.Client.Models.Authentication;
 
 using TorlaNex.Network.Models;
 using TorlaNex.AppUtilities.BinaryExtensions;
 
-using TorlaNex.Social.Client;
 using TorlaNex.Social.Models;
 
 using TorlaNex.Authentication.Client;

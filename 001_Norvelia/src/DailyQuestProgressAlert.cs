@@ -1,5 +1,4 @@
 using TorlaNex.MightAndMayhem.Client.Data;
-using TorlaNex.UI;
 using UnityEngine;
 
 /// <summary>

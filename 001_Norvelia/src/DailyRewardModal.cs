@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using TorlaNex.MightAndMayhem.Client.Models;
 using TorlaNex.MightAndMayhem.Client.Models.BattleSystem;
-using TorlaNex.UI;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -1,4 +1,3 @@
-using TorlaNex.UI;
 using UnityEngine;
 
 /// <summary>

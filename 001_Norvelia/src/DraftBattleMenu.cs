@@ -1,8 +1,6 @@
 using System.Collections.Generic;
 using TorlaNex.MightAndMayhem.Client.Data;
 using TorlaNex.MightAndMayhem.Client.Models.BattleSystem;
-using MightAndMayhem.Diagnostics;
-using TorlaNex.UI;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -1,5 +1,4 @@
 using UnityEngine;
-using UI;
 
 /// <summary>
 /// Screen-space bar that follows one fighter's charge. It stays hidden while charge is 0 and hides

@@ -1,5 +1,4 @@
 using UnityEngine;
-using UI;
 
 /// <summary>
 /// Health bar over one fighter. It appears on each health event and tweens to the new fraction over

@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections;
-using UI;
 
 /// <summary>
 /// Popup that fades in, grows and rises 150 units over one duration, then fades out and resets for

@@ -1,13 +1,10 @@
-using Assets.Scripts.Models;
 
 using Facebook.Unity;
 
 using TorlaNex.MightAndMayhem.Client;
 using TorlaNex.MightAndMayhem.Client.Data;
 using TorlaNex.MightAndMayhem.Client.Models;
-using TorlaNex.MightAndMayhem.Client.Models.Auth;
 using TorlaNex.MightAndMayhem.Client.Models.BattleSystem;
-using TorlaNex.MightAndMayhem.Client.Models.Social;
 using TorlaNex.Network.Models;
 
 using System;

@@ -6,8 +6,6 @@ using System.Text;
 using TorlaNex.MightAndMayhem.Client.Data;
 using TorlaNex.MightAndMayhem.Client.Models;
 using TorlaNex.MightAndMayhem.Client.Models.BattleSystem;
-using TorlaNex.MightAndMayhem.Client.Models.SocialGaming;
-using TorlaNex.MightAndMayhem.Client.Operations;
 
 public static partial class GameOperations
 {

@@ -1,5 +1,4 @@
 using UnityEngine;
-using Logic;
 using System.Linq;
 
 public class HelpOverlay_BattleHUD : UI_Menu

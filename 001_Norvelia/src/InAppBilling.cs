@@ -27,9 +27,7 @@ public class InAppBilling : MonoBehaviour {
 		Apple = 3,
 		Facebook = 4,
 		Steam = 5,
-		Emulator = 6,
-		Promotional = 7,
-		UnityIAB = 8
+		Emulator = 6
 	};
 	
 	// ********** Member Variables **********

@@ -1,5 +1,4 @@
 using TorlaNex.MightAndMayhem.Client.Data;
-using TorlaNex.MightAndMayhem.Client.Extensions;
 using System.Collections;
 using UnityEngine;
 

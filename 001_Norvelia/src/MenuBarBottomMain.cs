@@ -1,9 +1,7 @@
 using UnityEngine;
 using TorlaNex.MightAndMayhem.Client.Data;
-using Norvelia.Unity.Converted;
 using TorlaNex.AppUtilities;
 using TorlaNex.MightAndMayhem.Client;
-using Norvelia.Core.Client.Utilities;
 
 /// <summary>
 /// Bottom bar with currency counters, badges and navigation buttons; one instance at a time is

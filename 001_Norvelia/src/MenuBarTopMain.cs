@@ -6,7 +6,6 @@ using System.Collections;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
-using Norvelia.Core.Client.Utilities;
 
 /// <summary>
 /// Top menu bar singleton; its layout and back-button target follow the static State, which can be

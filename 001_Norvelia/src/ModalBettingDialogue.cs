@@ -1,7 +1,6 @@
 using System;
 using System.Collections;
 using UnityEngine;
-using Norvelia.Core.Client.Utilities;
 using TorlaNex.MightAndMayhem.Client.Data;
 
 /// <summary>

@@ -1,6 +1,5 @@
 using System.Collections;
 using UnityEngine;
-using Norvelia.Core.Client.Utilities;
 using TorlaNex.MightAndMayhem.Client.Data;
 
 /// <summary>

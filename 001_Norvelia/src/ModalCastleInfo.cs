@@ -2,9 +2,7 @@ using System;
 using System.Collections;
 using UnityEngine;
 using UnityEngine.UI;
-using Norvelia.Core.Client.Utilities;
 using TorlaNex.MightAndMayhem.Client.Data;
-using TorlaNex.MightAndMayhem.Client.Interactions;
 
 /// <summary>
 /// Castle profile: player level, castle and flag icons, next level reward, and statistic rows.

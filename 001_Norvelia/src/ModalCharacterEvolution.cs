@@ -159,7 +159,7 @@ public class ModalCharacterEvolution : UI_Menu
             ModelContainer,
             CurrentCharacter.CharacterId,
             next.EvolutionNumber,
-            level: 1, 
+            skinPackage: 1, 
             uniformScale: 1f,
             showEvolution: false,
             evolveAnimation: "unlock",

@@ -204,7 +204,7 @@ public class iContextMenuData
     public string Title;
     public Action<object> Action;
 
-    public iContextMenuData(string title, Action<object> action,iContextMenuData.Types type)
+    public iContextMenuData(string title, Action<object> action,iContextMenuData.Types type = iContextMenuData.Types.Positive)
     {
         Title = title;
         Type = type;

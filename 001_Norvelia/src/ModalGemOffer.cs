@@ -94,7 +94,7 @@ public class ModalGemOffer : UI_Menu
         Icon.SetNativeSize();
 
         // Under UnityIAB the description is shown without a price and the cost label reads "FREE".
-        if (InAppBilling.BillingAPI == InAppBilling.BillingAPIs.UnityIAB)
+        if (InAppBilling.BillingAPI == InAppBilling.BillingAPIs.Emulator)
         {
             Description.SetText(product.DescriptionId);
             PurchaseCost.SetText("FREE");

@@ -4,7 +4,6 @@ using UnityEngine;
 
 using TorlaNex.MightAndMayhem.Client;
 using TorlaNex.MightAndMayhem.Client.Data;
-using TorlaNex.MightAndMayhem.Client.Matches;
 
 using UnityEngine.UI;
 

@@ -67,22 +67,22 @@ public class ModalTextPopup : UI_Menu
 
         // A particle effect plays for each currency whose icon's first character appears in the
         // subject text, so several can play at once.
-        if (Subject.text.Contains(DisplayUtils.GetCurrencyIcon(TorlaNex.MightAndMayhem.Client.Models.CurrencyTypes.Gems)[0]))
+        if (Subject.text.text.Contains(DisplayUtils.GetCurrencyIcon(TorlaNex.MightAndMayhem.Client.Models.CurrencyTypes.Gems)[0]))
         {
             DisplayUtils.LoadUIParticle("Chest_Drop_Gems", Subject.cachedTransform.parent, new Vector2(CachedOffset.x,CachedOffset.y));
         }
 
-        if (Subject.text.Contains(DisplayUtils.GetCurrencyIcon(TorlaNex.MightAndMayhem.Client.Models.CurrencyTypes.Trophies)[0]))
+        if (Subject.text.text.Contains(DisplayUtils.GetCurrencyIcon(TorlaNex.MightAndMayhem.Client.Models.CurrencyTypes.Trophies)[0]))
         {
             DisplayUtils.LoadUIParticle("Chest_Drop_Orbs", Subject.cachedTransform.parent, new Vector2(CachedOffset.x, CachedOffset.y));
         }
 
-        if (Subject.text.Contains(DisplayUtils.GetCurrencyIcon(TorlaNex.MightAndMayhem.Client.Models.CurrencyTypes.Gold)[0]))
+        if (Subject.text.text.Contains(DisplayUtils.GetCurrencyIcon(TorlaNex.MightAndMayhem.Client.Models.CurrencyTypes.Gold)[0]))
         {
             DisplayUtils.LoadUIParticle("Chest_Drop_Gold", Subject.cachedTransform.parent, new Vector2(CachedOffset.x, CachedOffset.y));
         }
 
-        if (Subject.text.Contains(DisplayUtils.GetCurrencyIcon(TorlaNex.MightAndMayhem.Client.Models.CurrencyTypes.Dust)[0]))
+        if (Subject.text.text.Contains(DisplayUtils.GetCurrencyIcon(TorlaNex.MightAndMayhem.Client.Models.CurrencyTypes.Dust)[0]))
         {
             DisplayUtils.LoadUIParticle("Chest_Drop_Dust", Subject.cachedTransform.parent, new Vector2(CachedOffset.x, CachedOffset.y));
         }

@@ -1,6 +1,5 @@
 using TorlaNex.MightAndMayhem.Client;
 using TorlaNex.MightAndMayhem.Client.Data;
-using TorlaNex.MightAndMayhem.Common;
 using System;
 using System.Collections;
 using System.Collections.Generic;

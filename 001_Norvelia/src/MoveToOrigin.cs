@@ -1,5 +1,4 @@
 using UnityEngine;
-using TorlaNex.MightAndMayhem.Client.CustomDataTypes;
 
 public class MoveToOrigin : MonoBehaviour {
 	

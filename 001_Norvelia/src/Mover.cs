@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections;
-using TorlaNex.MightAndMayhem.Client.CustomDataTypes;
 
 /// <summary>
 /// Moves localPosition from its Awake value towards that value plus Offset. Sine wins over

@@ -16,7 +16,6 @@ using TorlaNex.Authentication.Client.Models;
 using TorlaNex.MightAndMayhem.Client.Data;
 using TorlaNex.AppUtilities;
 using TorlaNex.Social.Models;
-using TorlaNex.MightAndMayhem.Client.Game.ControllerOps;
 
 /// <summary>
 /// Network manager.

@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections;
-using TorlaNex.MightAndMayhem.Client.CustomDataTypes;
 
 [AddComponentMenu("Custom/Object Spawner")]
 public class ObjectSpawner : MonoBehaviour {

@@ -75,7 +75,7 @@ public class PurchaseBundleConfirmation : UI_Menu
         Description.SetText(product.DescriptionId);
 
         // FREE-BILLING
-        if(InAppBilling.BillingAPI == InAppBilling.APIAvailable.Free)
+        if(InAppBilling.BillingAPI == InAppBilling.BillingAPIs.Emulator)
         {
             Cost.SetText("FREE");
         }

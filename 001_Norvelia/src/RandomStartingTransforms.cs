@@ -1,5 +1,4 @@
 using UnityEngine;
-using TorlaNex.MightAndMayhem.Client.CustomDataTypes;
 
 /// <summary>
 /// Randomises the transform once at Start. Each enabled axis draws separately from the shared

@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections;
-using TorlaNex.MightAndMayhem.Client.CustomDataTypes;
 
 public class RingFader : MonoBehaviour {
     public float StartScale = 1;

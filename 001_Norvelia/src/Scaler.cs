@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections;
-using TorlaNex.MightAndMayhem.Client.CustomDataTypes;
 
 public class Scaler : MonoBehaviour {
     public float Size = 1.2f;

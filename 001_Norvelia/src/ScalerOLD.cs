@@ -1,5 +1,4 @@
 using UnityEngine;
-using TorlaNex.MightAndMayhem.Client.CustomDataTypes;
 
 public class ScalerOLD : MonoBehaviour {
     public Vector3 StartScale;

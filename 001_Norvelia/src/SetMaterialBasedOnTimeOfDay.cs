@@ -1,6 +1,5 @@
 using UnityEngine;
 using System;
-using TorlaNex.MightAndMayhem.Client.CustomDataTypes;
 
 public class SetMaterialBasedOnTimeOfDay : MonoBehaviour {
     /// <summary>

@@ -6,7 +6,6 @@ using UnityEngine.UI;
 using TorlaNex.MightAndMayhem.Client;
 using TorlaNex.MightAndMayhem.Client.Models;
 using TorlaNex.MightAndMayhem.Client.Data;
-using TorlaNex.MightAndMayhem.Client.Data.GameSeasons;
 
 /// <summary>
 /// Confirmation dialog for buying one or more battle boosts. Show stores its arguments in statics

@@ -6,7 +6,6 @@ using UnityEngine.UI;
 using TorlaNex.MightAndMayhem.Client;
 using TorlaNex.MightAndMayhem.Client.Models;
 using TorlaNex.MightAndMayhem.Client.Data;
-using TorlaNex.MightAndMayhem.Client.Data.GameSeasons;
 
 /// <summary>
 /// Confirmation dialog for a battle flag. The currency decides which sale discounts apply to the

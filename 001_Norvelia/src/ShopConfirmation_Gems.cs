@@ -85,7 +85,7 @@ public class ShopConfirmation_Gems : UI_Menu {
         PackName.SetText(product.TitleId);
 
         // The promotional billing mode shows FREE in place of any store price.
-        if (InAppBilling.BillingAPI == InAppBilling.BillingAPIs.Promotional) {
+        if (InAppBilling.BillingAPI == InAppBilling.BillingAPIs.Emulator) {
             PurchaseCost.SetText("FREE");
         } else {
 			PurchaseCost.SetText(product.IsOnSale ? product.LocalizedPrice_Sale : product.LocalizedPrice);

@@ -3,8 +3,6 @@ using System.Collections.Generic;
 using TorlaNex.MightAndMayhem;
 using TorlaNex.MightAndMayhem.Client;
 using TorlaNex.MightAndMayhem.Client.Data;
-using TorlaNex.MightAndMayhem.Items;
-using TorlaNex.Inventory;
 using TorlaNex.Social.Models;
 using TorlaNex.MightAndMayhem.Client.Models.BattleSystem;
 
@@ -105,10 +103,10 @@ public class SocialMenu_FriendNode : MonoBehaviour {
 
 			menu_options.Add(new iContextMenuData(Localization.GetString(LocalizationKeys.Send_Message),
 				(target) => SendMessagePressed(target)));
-			// The gift option is always listed; without an available chest it is shown as Locked
+			// The gift option is always listed; without an available chest it is shown as Disabled
 			// rather than hidden.
 			menu_options.Add(new iContextMenuData(Localization.GetString(LocalizationKeys.SEND_GIFT_CHEST),
-				(target) => SendGiftChest(target), Account.account.GiftChestAvailable ? iContextMenuData.Types.Positive : iContextMenuData.Types.Locked));
+				(target) => SendGiftChest(target), Account.account.GiftChestAvailable ? iContextMenuData.Types.Positive : iContextMenuData.Types.Disabled));
 
 			// A duel is offered only while the friend is online and no battle is running.
 			if(friend.IsOnline && BattleManager.Instance == null)
@@ -125,7 +123,7 @@ public class SocialMenu_FriendNode : MonoBehaviour {
 			menu_options.Add(new iContextMenuData(Localization.GetString(LocalizationKeys.Send_Message),
 				(target) => SendMessagePressed(target)));
 			menu_options.Add(new iContextMenuData(Localization.GetString(LocalizationKeys.SEND_GIFT_CHEST),
-				(target) => SendGiftChest(target), Account.account.GiftChestAvailable ? iContextMenuData.Types.Positive : iContextMenuData.Types.Locked));
+				(target) => SendGiftChest(target), Account.account.GiftChestAvailable ? iContextMenuData.Types.Positive : iContextMenuData.Types.Disabled));
 
 			if(friend.IsOnline && BattleManager.Instance == null)
 				menu_options.Add(new iContextMenuData(Localization.GetString(LocalizationKeys.Request_Duel),

@@ -1,5 +1,4 @@
 using UnityEngine;
-using TorlaNex.MightAndMayhem.Client.CustomDataTypes;
 
 [AddComponentMenu("Custom/Spinner")]
 public class Spinner : MonoBehaviour {

@@ -1,6 +1,5 @@
 using TorlaNex.MightAndMayhem.Client.Models;
 using TorlaNex.MightAndMayhem.Client.Models.BattleSystem;
-using Norvelia.Core.Client.Utilities;
 using UnityEngine;
 
 /// <summary>
@@ -92,7 +91,7 @@ public class StatusEffect_MarkedForDeath : StatusEffect
 				{
 					foreach (var effect in ability.BattleAbilityEffects)
 					{
-						if (effect.EffectType == BattleAbilityEffectTypes.MarkedForDeath)
+						if (effect.EffectType == EffectTypes.MarkedForDeath)
 						{
 							sourceEffect = effect;
 

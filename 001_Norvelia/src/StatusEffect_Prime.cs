@@ -1,5 +1,6 @@
 using UnityEngine;
 using TorlaNex.MightAndMayhem.Client.Models.BattleSystem;
+using TorlaNex.MightAndMayhem.Client.Models;
 
 /// <summary>
 /// Bonus power until the bearer uses another ability; repeat applications stack into this effect.

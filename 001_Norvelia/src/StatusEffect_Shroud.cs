@@ -1,7 +1,6 @@
 using System;
 using TorlaNex.MightAndMayhem.Client.Models;
 using TorlaNex.MightAndMayhem.Client.Models.BattleSystem;
-using TorlaNex.MightAndMayhem.Client.Models.CharacterSystem;
 using UnityEngine;
 
 /// <summary>

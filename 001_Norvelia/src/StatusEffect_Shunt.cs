@@ -1,6 +1,5 @@
 using TorlaNex.MightAndMayhem.Client.Models;
 using TorlaNex.MightAndMayhem.Client.Models.BattleSystem;
-using TorlaNex.MightAndMayhem.Client.Models.CharacterSystem;
 
 public class StatusEffect_Shunt : StatusEffect {
 	public override void Init () {

@@ -1,6 +1,5 @@
 using TorlaNex.MightAndMayhem.Client.Models;
 using TorlaNex.MightAndMayhem.Client.Models.BattleSystem;
-using TorlaNex.MightAndMayhem.Client.Models.CharacterSystem;
 using UnityEngine;
 
 public class StatusEffect_Slow : StatusEffect {

@@ -5,7 +5,6 @@ using System.Linq;
 using System.Text;
 using TorlaNex.MightAndMayhem.Client.Models;
 using TorlaNex.MightAndMayhem.Client.Models.BattleSystem;
-using TorlaNex.MightAndMayhem.Client.TimedEvents;
 using UnityEngine;
 
 /// <summary>

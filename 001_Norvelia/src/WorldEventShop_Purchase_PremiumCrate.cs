@@ -1,4 +1,3 @@
-using Kingdoms.Scripts.Views.Map;
 using TorlaNex.MightAndMayhem.Client.Data;
 using System;
 using System.Collections;

@@ -1,4 +1,3 @@
-using Kingdoms.Scripts.Views.Map;
 using TorlaNex.MightAndMayhem.Client.Data;
 using TorlaNex.MightAndMayhem.Client.Models;
 using System.Collections;
