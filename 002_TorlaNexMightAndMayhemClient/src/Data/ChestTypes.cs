@@ -15,6 +15,13 @@ namespace TorlaNex.MightAndMayhem.Client.Data
         CRATE,
         PREMIUM_CRATE,
         GIFT_CHEST,
-        EVENT_CHEST
+        EVENT_CHEST,
+        AllianceRewardCrate,
+        Cache,
+        Loot,
+        CHARACTER_BOOSTS,
+        ITEM_CRATES,
+        PREMIUM_ITEM_CRATES,
+        Dungeon,
     }
 }

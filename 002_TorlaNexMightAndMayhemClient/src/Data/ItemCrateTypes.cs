@@ -7,6 +7,9 @@ namespace TorlaNex.MightAndMayhem.Client.Data
         /// </summary>
         None = 0,
         Standard = 1,
-        Premium = 2
+        Premium = 2,
+        AllianceCache,
+        SuperSpecial,
+        Prestige,
     }
 }

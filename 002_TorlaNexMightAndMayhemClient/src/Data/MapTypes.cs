@@ -9,6 +9,9 @@ namespace TorlaNex.MightAndMayhem.Client.Data
         HORIZONTAL, //Ranking/Leaderboards
         FREE, //Supermap
         LOCKED, //On Ratings
-        DISABLED //Admin
+        DISABLED, //Admin
+        Arena,
+        TournamentWorld,
+        EVENTS,
     }
 }

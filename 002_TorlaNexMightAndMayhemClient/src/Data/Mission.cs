@@ -72,6 +72,7 @@ namespace TorlaNex.MightAndMayhem.Client.Data
         Battle = 0,
         Story,
         HeroEvent,
+        Elite,
     }
 
     /// <summary>

@@ -11,6 +11,12 @@ namespace TorlaNex.MightAndMayhem.Client.Data
         QA,
         DeprecatedProduction,
         Production,
-        Steam
+        Steam,
+        BattleServerSim,
+        Development,
+        InstanceServer,
+        CPR,
+        PRD_GOOG,
+        Alpha,
     }
 }

@@ -67,10 +67,10 @@ namespace TorlaNex.MightAndMayhem.Client.Data
         public bool DisplayInShop { get; set; }
 
         /// <summary>
-        /// How often the product can be bought; 4 means once only.
+        /// How the product is bought and how often.
         /// </summary>
         [ProtoMember(15)]
-        public int PurchaseType { get; set; }
+        public PurchaseTypes PurchaseType { get; set; }
 
         [ProtoIgnore]
         public string LocalizedPrice { get; set; }
@@ -80,6 +80,23 @@ namespace TorlaNex.MightAndMayhem.Client.Data
 
         [ProtoIgnore]
         public string LocalizedCurrencySymbol { get; set; }
+
+        /// <summary>
+        /// PurchasedOnce (4) products can be bought a single time; PurchasedRepeatable ones again
+        /// and again. Cash, Gems, Points and Stamina name what the product is paid with.
+        /// </summary>
+        public enum PurchaseTypes
+        {
+            None = 0,
+            Purchased = 1,
+            PurchasedRepeatable = 2,
+            PurchasedOnceSandboxOnly = 3,
+            PurchasedOnce = 4,
+            Cash = 5,
+            Gems = 6,
+            Points = 7,
+            Stamina = 8,
+        }
     }
 
     /// <summary>

@@ -46,7 +46,25 @@ namespace TorlaNex.MightAndMayhem.Client.Data
 
         EventItem5,
 
-        EventItem6
-        
+        EventItem6,
+        Boost_Skill_Level4,
+        Item_Equipment_Common,
+        Item_Equipment_Rare,
+        Item_Equipment_Epic,
+        Item_Equipment_Legendary,
+        Item_Equipment_Mythic,
+        Item_Equipment_Eternal,
+        Boost_UnitBonus,
+        Boost_MythicContract,
+        Boost_CoinBonus,
+        Boost_Morale,
+        Boost_DPS,
+        Boost_UDamage,
+        Item_Bonus_Unit,
+        Item_Bonus_Skill,
+        Item_Bonus_Equipment,
+        Item_Bonus_Mythic,
+        Item_Bonus_Eternal,
+        Loot,
     }
 }

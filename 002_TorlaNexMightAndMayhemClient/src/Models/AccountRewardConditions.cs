@@ -9,6 +9,11 @@ namespace TorlaNex.MightAndMayhem.Client.Models
         RAF_Castle5,
         RAF_Castle7,
         RAF_Castle9,
-        ArenaSeasonReward
+        ArenaSeasonReward,
+        OverallLeaderboardRank,
+        BrutalLeaderboardRank,
+        LegendaryLeaderboardRank,
+        MythicLeaderboardRank,
+        Immediate,
     }
 }

@@ -13,6 +13,7 @@ namespace TorlaNex.MightAndMayhem.Client.Models
         StandardCharacterCrates,
         PremiumCharacterCrates,
         StandardItemCrates,
-        PremiumItemCrates
+        PremiumItemCrates,
+        Experience,
     }
 }

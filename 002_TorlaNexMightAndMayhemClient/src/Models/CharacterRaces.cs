@@ -14,6 +14,15 @@ namespace TorlaNex.MightAndMayhem.Client.Models
         Magical,
         Undefined2,
         Undefined3,
-        Undefined4
+        Undefined4,
+        Pirate,
+        Undead,
+        ELF,
+        GOBLIN,
+        Dwarf,
+        HighWarden,
+        Halfling,
+        Gnome,
+        HellIsDark_Imp,
     }
 }
