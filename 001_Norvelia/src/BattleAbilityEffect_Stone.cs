@@ -66,7 +66,7 @@ public class BattleAbilityEffect_Stone : BattleAbilityEffect
 		if(SourceCharacter == null)
 			return;
 
-		SourceCharacter.ApplyEffect(this, EffectTypes.Stoneform, 5139, (int)BaseValue, 0.0f);
+		SourceCharacter.ApplyEffect(this, EffectTypes.StoneForm, 5139, (int)BaseValue, 0.0f);
 	}
 
 	#endregion

@@ -88,11 +88,11 @@ public class BattleCharacterTooltip : UI_Menu {
 
 		AbilityTemplate.SetActive(false);
 
-		Name.SetText(targetCharacter.CachedCharacter.GetName(), false);
+		Name.SetText(targetCharacter.CachedCharacter.GetName(), 0);
 		// Levels above 100 show localized string 253 instead of the number.
-		Level.SetText(targetCharacter.CachedCharacter.Level <= 100 ? targetCharacter.CachedCharacter.Level.ToString() : Localization.GetString(253), false);
-		Health.SetText("{0} / {1}", false, targetCharacter.CachedCharacter.CurrentHealth, targetCharacter.CachedCharacter.Health);
-		Power.SetText("{0}", false, targetCharacter.CachedCharacter.CurrentPower);
+		Level.SetText(targetCharacter.CachedCharacter.Level <= 100 ? targetCharacter.CachedCharacter.Level.ToString() : Localization.GetString(253), 0);
+		Health.SetText("{0} / {1}", 0, targetCharacter.CachedCharacter.CurrentHealth, targetCharacter.CachedCharacter.Health);
+		Power.SetText("{0}", 0, targetCharacter.CachedCharacter.CurrentPower);
 		DisplayUtils.SetCharacterIcon(targetCharacter.CachedCharacter.CharacterID, targetCharacter.CachedCharacter.Evolution, Icon, false, false);
 		DisplayUtils.SetCharacterRaceIcon(targetCharacter.CachedCharacter.CharacterID, RaceIcon);
 
@@ -137,9 +137,9 @@ public class BattleCharacterTooltip : UI_Menu {
 		foreach(Transform child in GetImmediateChildren(node)) {
 			if(child.name == "Level") {
 				if(equip)
-					child.GetComponent<LocalizedText>().SetText(targetCharacter.CachedCharacter.GetEquippedItemByGuid(ba.ItemGuid).GetIconDisplayItemLevel(), false);
+					child.GetComponent<LocalizedText>().SetText(targetCharacter.CachedCharacter.GetEquippedItemByGuid(ba.ItemGuid).GetIconDisplayItemLevel(), 0);
 				else
-					child.GetComponent<LocalizedText>().SetText(" ", false);
+					child.GetComponent<LocalizedText>().SetText(" ", 0);
 			}
 
 			if(child.name == "LevelBG") {

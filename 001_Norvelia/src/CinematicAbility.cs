@@ -574,7 +574,7 @@ public class CinematicAbility : MonoBehaviour
 
         // For self-targeting boosts every target plays Hit. Otherwise only targets whose
         // CinematicAbility belongs to another team do, and targets without one are skipped.
-        if(SourceAbility.AbilityData.EffectList[0].TargetingMethod == TargetingMethods.SELF)
+        if(SourceAbility.AbilityData.EffectList[0].TargetingMethod == TargetingMethods.Self)
         {
             foreach(CharacterManager cm in GetTargets())
             {

@@ -128,6 +128,16 @@ public class LocalizedText : MonoBehaviour
 		DoSetText(val, 0, languageOverride, args);
 	}
 
+	public void SetText(int key, params object[] args)
+	{
+		DoSetText(string.Empty, key, 0, args);
+	}
+
+	public void SetText(string val, params object[] args)
+	{
+		DoSetText(val, 0, 0, args);
+	}
+
 	private void DoSetText(string val, int key, int languageOverride = 0, params object[] args)
 	{
 		// The lambda is stored and re-run on every language change, so key lookup, formatting and

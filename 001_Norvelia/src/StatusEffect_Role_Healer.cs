@@ -68,7 +68,7 @@ public class StatusEffect_Role_Healer : StatusEffect
 			{
 				// With alliance boost 2 active, each applied heal also grants a shield worth half
 				// of it, floored, e.g. a 75 heal gives 37.
-				bool flag3 = !this.Account.HasActiveAllianceBoost(2);
+				bool flag3 = !Account.HasActiveAllianceBoost(2);
 				if (!flag3)
 				{
 					base.TargetCharacter.ApplyEffect(null, EffectTypes.ShieldHealth, 5150, (int)Mathf.FloorToInt(amount / 2f), 0f, false, true, true, "iS54", "AllyShield");
