@@ -4,14 +4,12 @@ using System.Collections.Generic;
 using UnityEngine;
 using TorlaNex.Authentication.Client.Models;
 using TorlaNex.AppUtilities;
-using TorlaNex.AppUtilities.Models;
 using TorlaNex.MightAndMayhem.Client;
 using TorlaNex.MightAndMayhem.Client.Data;
 using TorlaNex.MightAndMayhem.Client.Models;
 using TorlaNex.Social.Models;
 using ProtoBuf;
 
-using Workflow = TorlaNex.AppUtilities.Models.AppWorkflows;
 /// <summary>
 /// Defines a class that stores data related to a user's game account.
 /// </summary>

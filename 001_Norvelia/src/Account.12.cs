@@ -9,7 +9,6 @@ using Facebook.Unity;
 using TorlaNex.Network.Models;
 using UnityEngine.UI;
 
-using Social = TorlaNex.AppUtilities.Social;
 
 public partial class Account
 {

@@ -12,7 +12,6 @@ using TorlaNex.MightAndMayhem.Client.Data;
 using TorlaNex.MightAndMayhem.Client.Models;
 
 using TorlaNex.Network.Models;
-using TorlaNex.AppUtilities.BinaryExtensions;
 
 using TorlaNex.Social.Models;
 
