@@ -342,7 +342,7 @@ public class AI_Smart: AI
 							charBaseScore *= charManager.CachedCharacter.NumStatusEffect(EffectTypes.DoT);
 						}
 
-						if(effect.EffectType == EffectTypes.Link && !targetManag.HasStatusEffect(EffectTypes.Linked) && !targetManag.HasAbilityWithEffect(EffectTypes.SidekickCanBeSelected) && !targetManag.HasAbilityWithEffect(EffectTypes.BoondoggleCanBeSelected))
+						if(effect.EffectType == EffectTypes.Link && !targetManag.HasStatusEffect(EffectTypes.Link) && !targetManag.HasAbilityWithEffect(EffectTypes.SidekickCanBeSelected) && !targetManag.HasAbilityWithEffect(EffectTypes.BoondoggleCanBeSelected))
 						{
 							charBaseScore *= 10f;
 						}

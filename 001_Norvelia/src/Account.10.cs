@@ -259,12 +259,12 @@ public partial class Account
 	public static bool PurchaseGold(float ratio)
 	{
 		// The gold granted is derived from the storage ratio. The gem price is then converted from
-		// that amount and adjusted by the Gold sale type, so the price follows the ratio.
+		// that amount and adjusted by the GOLD_FILL sale type, so the price follows the ratio.
 		int goldAmount = account.GetGoldStorageAmount(ratio);
 
         int cost = DataUtils.ConvertGoldToGems(goldAmount, false);
 
-        cost = GameMetadata.GetCostAdjustmentForSaleType(SaleTypes.Gold, cost);
+        cost = GameMetadata.GetCostAdjustmentForSaleType(SaleTypes.GOLD_FILL, cost);
 
         if (cost > 0)
 		{

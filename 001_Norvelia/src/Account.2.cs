@@ -889,7 +889,7 @@ public partial class Account
 
 		// Apply training, adjusting the time, registering for completion callback
 		int trainingTime = characterData.TrainingTimeCost;
-		trainingTime = GameMetadata.GetCostAdjustmentForSaleType(SaleTypes.TrainingTime, trainingTime, 0);
+		trainingTime = GameMetadata.GetCostAdjustmentForSaleType(SaleTypes.REVIVE_TIME, trainingTime, 0);
 		// The completion time is based on server time so that it matches the server's timer, not
 		// the device clock.
 		characterData.CompletionTime = ServerTime.Now.AddSeconds(trainingTime);
@@ -938,7 +938,7 @@ public partial class Account
 		// takes no arguments. Only one confirmation can be pending at a time; a second call
 		// replaces the first.
 		finishTrainingConfirmationId = characterGuid;
-		int finishTrainingCost = GameMetadata.GetCostAdjustmentForSaleType(SaleTypes.FinishTrainingCost, characterData.FinishTrainingCost, 0);
+		int finishTrainingCost = GameMetadata.GetCostAdjustmentForSaleType(SaleTypes.FINISH_TRAINING, characterData.FinishTrainingCost, 0);
 
 		// When the adjusted cost is 0 or less, training finishes with no prompt and no gem check.
 		if (finishTrainingCost > 0) {
@@ -986,7 +986,7 @@ public partial class Account
 		}
 
 		// Check if gem cost is met
-		int finishTrainingCost = GameMetadata.GetCostAdjustmentForSaleType(SaleTypes.FinishTrainingCost, characterData.FinishTrainingCost, 0);
+		int finishTrainingCost = GameMetadata.GetCostAdjustmentForSaleType(SaleTypes.FINISH_TRAINING, characterData.FinishTrainingCost, 0);
 		if (finishTrainingCost > 0) {
             if (Gems < finishTrainingCost)
             {

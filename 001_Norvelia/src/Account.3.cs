@@ -25,11 +25,11 @@ public partial class Account : MonoBehaviour
 		{
 			int trainingTimeCost = character.TrainingTimeCost;
 
-			trainingTimeCost = GameMetadata.GetCostAdjustmentForSaleType(SaleTypes.CharacterTrainingTime, trainingTimeCost);
+			trainingTimeCost = GameMetadata.GetCostAdjustmentForSaleType(SaleTypes.REVIVE_TIME, trainingTimeCost);
 			character.CompletionTime = ServerTime.Now.AddSeconds(trainingTimeCost);
 		}
 
-		int revivalCost = GameMetadata.GetCostAdjustmentForSaleType(SaleTypes.CharacterFinishRevive, character.FinishTrainingCost);
+		int revivalCost = GameMetadata.GetCostAdjustmentForSaleType(SaleTypes.REVIVE_FINISH, character.FinishTrainingCost);
 		if (Gems < revivalCost)
 		{
 			ModalGemOffer.Show(revivalCost);
@@ -462,7 +462,7 @@ public partial class Account : MonoBehaviour
 		switch (type)
 		{
 			case CharacterCrateTypes.Standard:
-				cost = GameMetadata.GetCostAdjustmentForSaleType(SaleTypes.CharacterCrate_Standard, DataUtils.GetCharacterCrateCost(type));
+				cost = GameMetadata.GetCostAdjustmentForSaleType(SaleTypes.FIGHTER_CRATE, DataUtils.GetCharacterCrateCost(type));
 				if (account.StandardCharacterCrates > 0)
 				{
 					account.StandardCharacterCrates--;
@@ -561,8 +561,8 @@ public partial class Account : MonoBehaviour
 
 		CharacterSkin skinData = metaData.Skins[skinId];
 
-		int cost = GameMetadata.GetCostAdjustmentForSaleType(SaleTypes.CharacterSkin, skinData.Cost);
-		cost = GameMetadata.GetCostAdjustmentForSaleType(SaleTypes.CharacterSkin_SpecificSkin, cost, skinData.SkinId); // call again with specific sale type or skin id
+		int cost = GameMetadata.GetCostAdjustmentForSaleType(SaleTypes.SKIN_ALL, skinData.Cost);
+		cost = GameMetadata.GetCostAdjustmentForSaleType(SaleTypes.SKIN_ID, cost, skinData.SkinId); // call again with specific sale type or skin id
 
 		if (!ins.CanPurchase(skinData.CurrencyType, cost))
 		{

@@ -170,7 +170,7 @@ public partial class Account
 
     Item item = GameMetadata.Items[itemData.ItemId];
     // The upgrade price depends on the item's current level, and a weekend sale can reduce it.
-    int cost = GameMetadata.GetCostAdjustmentForSaleType(SaleTypes.Weekend_Item_Upgrades, item.GetUpgradeCost(itemData.ItemLevel));
+    int cost = GameMetadata.GetCostAdjustmentForSaleType(SaleTypes.ITEM_UPGRADE, item.GetUpgradeCost(itemData.ItemLevel));
 
     if (Gold < cost)
     {
@@ -401,7 +401,7 @@ public partial class Account
 
     Item removedItem = GameMetadata.Items[characterData.EQuippedItems[itemSlot].ItemId];
     // The gem cost is only checked here. Nothing is charged until the player confirms.
-    int cost = GameMetadata.GetCostAdjustmentForSaleType(SaleTypes.Weekend_Unequip, removedItem.UnequipCost);
+    int cost = GameMetadata.GetCostAdjustmentForSaleType(SaleTypes.ITEM_UNEQUIP, removedItem.UnequipCost);
 
     if (Gems < cost)
     {
@@ -452,7 +452,7 @@ public partial class Account
     }
 
     Item removedItem = GameMetadata.Items[characterData.EQuippedItems[confirmUnequip_ItemSlot].ItemId];
-    int cost = GameMetadata.GetCostAdjustmentForSaleType(SaleTypes.Weekend_Unequip, removedItem.UnequipCost);
+    int cost = GameMetadata.GetCostAdjustmentForSaleType(SaleTypes.ITEM_UNEQUIP, removedItem.UnequipCost);
 
     if (Gems < cost)
     {
@@ -505,10 +505,10 @@ public partial class Account
       switch (type)
       {
         case ItemCrateTypes.Standard:
-          crateCost = GameMetadata.GetCostAdjustmentForSaleType(SaleTypes.Weekend_Standard_Crate, crateCost);
+          crateCost = GameMetadata.GetCostAdjustmentForSaleType(SaleTypes.STANDARD_CRATE, crateCost);
           break;
         case ItemCrateTypes.Premium:
-          crateCost = GameMetadata.GetCostAdjustmentForSaleType(SaleTypes.Weekend_Premium_Crate, crateCost);
+          crateCost = GameMetadata.GetCostAdjustmentForSaleType(SaleTypes.PREMIUM_CRATE, crateCost);
           break;
       }
 

@@ -78,7 +78,7 @@ public partial class Account
 				characterDialogues[MathUtils.GetRandomInt(0, characterDialogues.Count)],
 			},
 			CachedCallback,
-			canBackButtonClose: true
+			true
 		);
 	}
 
@@ -104,7 +104,7 @@ public partial class Account
 				)
 			},
 			CachedCallback,
-			canBackButtonClose: true
+			true
 		);
 	}
 
@@ -130,7 +130,7 @@ public partial class Account
 				),
 			},
 			CachedCallback,
-			canBackButtonClose: true
+			true
 		);
 	}
 
@@ -189,7 +189,7 @@ public partial class Account
 				characterDialogues[MathUtils.GetRandomInt(0, characterDialogues.Count)],
 			},
 			CachedCallback,
-			canBackButtonClose: true
+			true
 		);
 	}
 
@@ -248,7 +248,7 @@ public partial class Account
 				characterDialogues[MathUtils.GetRandomInt(0, characterDialogues.Count)],
 			},
 			CachedCallback,
-			canBackButtonClose: true
+			true
 		);
 	}
 
@@ -272,7 +272,7 @@ public partial class Account
 				)
 			},
 			CachedCallback,
-			canBackButtonClose: true
+			true
 		);
 	}
 
@@ -297,7 +297,7 @@ public partial class Account
 				),
 			},
 			CachedCallback,
-			canBackButtonClose: true
+			true
 		);
 	}
 
@@ -349,7 +349,7 @@ public partial class Account
 				characterDialogues[MathUtils.GetRandomInt(0, characterDialogues.Count)],
 			},
 			CachedCallback,
-			canBackButtonClose: true
+			true
 		);
 	}
 
@@ -425,7 +425,7 @@ public partial class Account
 				characterDialogues[MathUtils.GetRandomInt(0, characterDialogues.Count)],
 			},
 			CachedCallback,
-			canBackButtonClose: true
+			true
 		);
 	}
 
@@ -449,7 +449,7 @@ public partial class Account
 				)
 			},
 			CachedCallback,
-			canBackButtonClose: true
+			true
 		);
 	}
 
@@ -475,7 +475,7 @@ public partial class Account
 				),
 			},
 			CachedCallback,
-			canBackButtonClose: true
+			true
 		);
 	}
 
@@ -525,7 +525,7 @@ public partial class Account
 				characterDialogues[MathUtils.GetRandomInt(0, characterDialogues.Count)],
 			},
 			CachedCallback,
-			canBackButtonClose: true
+			true
 		);
 	}
 
@@ -596,7 +596,7 @@ public partial class Account
 				characterDialogues[MathUtils.GetRandomInt(0, characterDialogues.Count)],
 			},
 			CachedCallback,
-			canBackButtonClose: true
+			true
 		);
 	}
 
@@ -621,7 +621,7 @@ public partial class Account
 				)
 			},
 			CachedCallback,
-			canBackButtonClose: true
+			true
 		);
 	}
 
@@ -647,7 +647,7 @@ public partial class Account
 				)
 			},
 			CachedCallback,
-			canBackButtonClose: true
+			true
 		);
 	}
 
@@ -704,7 +704,7 @@ public partial class Account
 				characterDialogues[MathUtils.GetRandomInt(0, characterDialogues.Count)],
 			},
 			CachedCallback,
-			canBackButtonClose: true
+			true
 		);
 	}
 
@@ -772,7 +772,7 @@ public partial class Account
 				characterDialogues[MathUtils.GetRandomInt(0, characterDialogues.Count)],
 			},
 			CachedCallback,
-			canBackButtonClose: true
+			true
 		);
 	}
 
@@ -797,7 +797,7 @@ public partial class Account
 				),
 			},
 			CachedCallback,
-			canBackButtonClose: true
+			true
 		);
 	}
 
@@ -838,7 +838,7 @@ public partial class Account
 				),
 			},
 			CachedCallback,
-			canBackButtonClose: true
+			true
 		);
 	}
 
@@ -863,7 +863,7 @@ public partial class Account
 				),
 			},
 			CachedCallback,
-			canBackButtonClose: true
+			true
 		);
 	}
 
@@ -934,7 +934,7 @@ public partial class Account
 				characterDialogues[MathUtils.GetRandomInt(0, characterDialogues.Count)],
 			},
 			CachedCallback,
-			canBackButtonClose: true
+			true
 		);
 	}
 
@@ -992,7 +992,7 @@ public partial class Account
 				characterDialogues[MathUtils.GetRandomInt(0, characterDialogues.Count)],
 			},
 			CachedCallback,
-			canBackButtonClose: true
+			true
 		);
 	}
 
@@ -1017,7 +1017,7 @@ public partial class Account
 				),
 			},
 			CachedCallback,
-			canBackButtonClose: true
+			true
 		);
 	}
 
@@ -1054,7 +1054,7 @@ public partial class Account
 				),
 			},
 			CachedCallback,
-			canBackButtonClose: true
+			true
 		);
 	}
 
@@ -1080,7 +1080,7 @@ public partial class Account
 				),
 			},
 			CachedCallback,
-			canBackButtonClose: true
+			true
 		);
 	}
 
@@ -1128,7 +1128,7 @@ public partial class Account
 				characterDialogues[MathUtils.GetRandomInt(0, characterDialogues.Count)],
 			},
 			CachedCallback,
-			canBackButtonClose: true
+			true
 		);
 	}
 
@@ -1176,7 +1176,7 @@ public partial class Account
 				characterDialogues[MathUtils.GetRandomInt(0, characterDialogues.Count)],
 			},
 			CachedCallback,
-			canBackButtonClose: true
+			true
 		);
 	}
 
@@ -1213,7 +1213,7 @@ public partial class Account
 				),
 			},
 			CachedCallback,
-			canBackButtonClose: true
+			true
 		);
 	}
 
@@ -1251,7 +1251,7 @@ public partial class Account
 				),
 			},
 			CachedCallback,
-			canBackButtonClose: true
+			true
 		);
 	}
 
@@ -1314,7 +1314,7 @@ public partial class Account
 				characterDialogues[MathUtils.GetRandomInt(0, characterDialogues.Count)],
 			},
 			CachedCallback,
-			canBackButtonClose: true
+			true
 		);
 	}
 
@@ -1385,7 +1385,7 @@ public partial class Account
 				characterDialogues[MathUtils.GetRandomInt(0, characterDialogues.Count)],
 			},
 			CachedCallback,
-			canBackButtonClose: true
+			true
 		);
 	}
 
@@ -1412,7 +1412,7 @@ public partial class Account
 				)
 			},
 			CachedCallback,
-			canBackButtonClose: true
+			true
 		);
 	}
 
@@ -1447,7 +1447,7 @@ public partial class Account
 				),
 			},
 			CachedCallback,
-			canBackButtonClose: true
+			true
 		);
 	}
 
@@ -1508,7 +1508,7 @@ public partial class Account
 				characterDialogues[MathUtils.GetRandomInt(0, characterDialogues.Count)],
 			},
 			CachedCallback,
-			canBackButtonClose: true
+			true
 		);
 	}
 
@@ -1578,7 +1578,7 @@ public partial class Account
 				characterDialogues[MathUtils.GetRandomInt(0, characterDialogues.Count)],
 			},
 			CachedCallback,
-			canBackButtonClose: true
+			true
 		);
 	}
 
@@ -1603,7 +1603,7 @@ public partial class Account
 				)
 			},
 			CachedCallback,
-			canBackButtonClose: true
+			true
 		);
 	}
 
@@ -1650,7 +1650,7 @@ public partial class Account
 				),
 			},
 			CachedCallback,
-			canBackButtonClose: true
+			true
 		);
 	}
 
@@ -1712,7 +1712,7 @@ public partial class Account
 				characterDialogues[MathUtils.GetRandomInt(0, characterDialogues.Count)],
 			},
 			CachedCallback,
-			canBackButtonClose: true
+			true
 		);
 	}
 
@@ -1774,7 +1774,7 @@ public partial class Account
 				characterDialogues[MathUtils.GetRandomInt(0, characterDialogues.Count)],
 			},
 			CachedCallback,
-			canBackButtonClose: true
+			true
 		);
 	}
 
@@ -1800,7 +1800,7 @@ public partial class Account
 				),
 			},
 			CachedCallback,
-			canBackButtonClose: true
+			true
 		);
 	}
 
@@ -1828,7 +1828,7 @@ public partial class Account
 				)
 			},
 			CachedCallback,
-			canBackButtonClose: true
+			true
 		);
 	}
 
@@ -1854,7 +1854,7 @@ public partial class Account
 				)
 			},
 			CachedCallback,
-			canBackButtonClose: true
+			true
 		);
 	}
 
@@ -1880,7 +1880,7 @@ public partial class Account
 				)
 			},
 			CachedCallback,
-			canBackButtonClose: true
+			true
 		);
 	}
 
@@ -1906,7 +1906,7 @@ public partial class Account
 				)
 			},
 			CachedCallback,
-			canBackButtonClose: true
+			true
 		);
 	}
 
@@ -1932,7 +1932,7 @@ public partial class Account
 				)
 			},
 			CachedCallback,
-			canBackButtonClose: true
+			true
 		);
 	}
 
@@ -1958,7 +1958,7 @@ public partial class Account
 				)
 			},
 			CachedCallback,
-			canBackButtonClose: true
+			true
 		);
 	}
 
@@ -1988,7 +1988,7 @@ public partial class Account
 				)
 			},
 			CachedCallback,
-			canBackButtonClose: true
+			true
 		);
 	}
 
@@ -2016,7 +2016,7 @@ public partial class Account
 				)
 			},
 			CachedCallback,
-			canBackButtonClose: true
+			true
 		);
 	}
 }

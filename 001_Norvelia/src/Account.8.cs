@@ -23,7 +23,7 @@ public partial class Account
     {
         ModalCharacterDialogue.Show(new CharacterDialogue[]
         {
-            new CharacterDialogue(DialogueCharacters.QuestBot, new string[] { Localization.GetString(4556), Localization.GetString(4557), Localization.GetString(4558) })
+            new CharacterDialogue(DialogueCharacters.QuestBot, new string[] { Localization.GetString(4556), Localization.GetString(4557), Localization.GetString(4558) }, Alignment.RIGHT)
         },
         CachedCallback);
     }
@@ -45,9 +45,9 @@ public partial class Account
     {
         List<CharacterDialogue> halloweenPlayerDefeatDialogues = new List<CharacterDialogue>
         {
-            new CharacterDialogue(DialogueCharacters.QuestBot, new string[] { Localization.GetString(4565), Localization.GetString(4566) }),
-            new CharacterDialogue(DialogueCharacters.QuestBot, new string[] { Localization.GetString(4567), Localization.GetString(4568), Localization.GetString(4569)  }),
-            new CharacterDialogue(DialogueCharacters.QuestBot, new string[] { Localization.GetString(4570), Localization.GetString(4571) })
+            new CharacterDialogue(DialogueCharacters.QuestBot, new string[] { Localization.GetString(4565), Localization.GetString(4566) }, Alignment.RIGHT),
+            new CharacterDialogue(DialogueCharacters.QuestBot, new string[] { Localization.GetString(4567), Localization.GetString(4568), Localization.GetString(4569)  }, Alignment.RIGHT),
+            new CharacterDialogue(DialogueCharacters.QuestBot, new string[] { Localization.GetString(4570), Localization.GetString(4571) }, Alignment.RIGHT)
         };
 
         ModalCharacterDialogue.Show(new CharacterDialogue[]
@@ -60,9 +60,9 @@ public partial class Account
     {
         List<CharacterDialogue> halloweenPlayerVictoryDialogues = new List<CharacterDialogue>
         {
-            new CharacterDialogue(DialogueCharacters.QuestBot, new string[] { Localization.GetString(4572), Localization.GetString(4573) }),
-            new CharacterDialogue(DialogueCharacters.QuestBot, new string[] { Localization.GetString(4574), Localization.GetString(4575), Localization.GetString(4576)  }),
-            new CharacterDialogue(DialogueCharacters.QuestBot, new string[] { Localization.GetString(4577), Localization.GetString(4578), Localization.GetString(4579) })
+            new CharacterDialogue(DialogueCharacters.QuestBot, new string[] { Localization.GetString(4572), Localization.GetString(4573) }, Alignment.RIGHT),
+            new CharacterDialogue(DialogueCharacters.QuestBot, new string[] { Localization.GetString(4574), Localization.GetString(4575), Localization.GetString(4576)  }, Alignment.RIGHT),
+            new CharacterDialogue(DialogueCharacters.QuestBot, new string[] { Localization.GetString(4577), Localization.GetString(4578), Localization.GetString(4579) }, Alignment.RIGHT)
         };
 
         ModalCharacterDialogue.Show(new CharacterDialogue[]
@@ -78,7 +78,7 @@ public partial class Account
     {
         ModalCharacterDialogue.Show(new CharacterDialogue[]
         {
-            new CharacterDialogue(DialogueCharacters.QuestBot, new string[] { Localization.GetString(5262), Localization.GetString(5263), Localization.GetString(5264), Localization.GetString(5265) })
+            new CharacterDialogue(DialogueCharacters.QuestBot, new string[] { Localization.GetString(5262), Localization.GetString(5263), Localization.GetString(5264), Localization.GetString(5265) }, Alignment.RIGHT)
         },
         CachedCallback);
     }
@@ -87,7 +87,7 @@ public partial class Account
         ModalCharacterDialogue.Show(new CharacterDialogue[]
         {
             new CharacterDialogue(DialogueCharacters.Black_Beard, new string[] { Localization.GetString(5266), Localization.GetString(5267), Localization.GetString(5268), Localization.GetString(5269) }, Alignment.RIGHT),
-            new CharacterDialogue(DialogueCharacters.QuestBot, new string[] { Localization.GetString(5270), Localization.GetString(5271), Localization.GetString(5272), Localization.GetString(5273), Localization.GetString(5274) })
+            new CharacterDialogue(DialogueCharacters.QuestBot, new string[] { Localization.GetString(5270), Localization.GetString(5271), Localization.GetString(5272), Localization.GetString(5273), Localization.GetString(5274) }, Alignment.RIGHT)
         },
         CachedCallback);
     }
@@ -110,11 +110,11 @@ public partial class Account
         List<CharacterDialogue> piratesPlayerDefeatDialogues = new List<CharacterDialogue>
         {
             new CharacterDialogue(DialogueCharacters.Black_Beard, new string[] { Localization.GetString(5282), Localization.GetString(5285), Localization.GetString(5286) },Alignment.RIGHT),
-            new CharacterDialogue(DialogueCharacters.Black_Beard, new string[] { Localization.GetString(5287), Localization.GetString(5288) }),
-            new CharacterDialogue(DialogueCharacters.Black_Beard, new string[] { Localization.GetString(5289), Localization.GetString(5290) }),
-            new CharacterDialogue(DialogueCharacters.QuestBot, new string[] { Localization.GetString(5291), Localization.GetString(5292), Localization.GetString(5293) }),
-            new CharacterDialogue(DialogueCharacters.QuestBot, new string[] { Localization.GetString(5294), Localization.GetString(5295) }),
-            new CharacterDialogue(DialogueCharacters.QuestBot, new string[] { Localization.GetString(5296), Localization.GetString(5297) })
+            new CharacterDialogue(DialogueCharacters.Black_Beard, new string[] { Localization.GetString(5287), Localization.GetString(5288) }, Alignment.RIGHT),
+            new CharacterDialogue(DialogueCharacters.Black_Beard, new string[] { Localization.GetString(5289), Localization.GetString(5290) }, Alignment.RIGHT),
+            new CharacterDialogue(DialogueCharacters.QuestBot, new string[] { Localization.GetString(5291), Localization.GetString(5292), Localization.GetString(5293) }, Alignment.RIGHT),
+            new CharacterDialogue(DialogueCharacters.QuestBot, new string[] { Localization.GetString(5294), Localization.GetString(5295) }, Alignment.RIGHT),
+            new CharacterDialogue(DialogueCharacters.QuestBot, new string[] { Localization.GetString(5296), Localization.GetString(5297) }, Alignment.RIGHT)
         };
 
         ModalCharacterDialogue.Show(new CharacterDialogue[]
@@ -130,9 +130,9 @@ public partial class Account
             new CharacterDialogue(DialogueCharacters.Black_Beard, new string[] { Localization.GetString(5298), Localization.GetString(5299), Localization.GetString(5300) },Alignment.RIGHT),
             new CharacterDialogue(DialogueCharacters.Black_Beard, new string[] { Localization.GetString(5301), Localization.GetString(5302) },Alignment.RIGHT),
             new CharacterDialogue(DialogueCharacters.Black_Beard, new string[] { Localization.GetString(5303), Localization.GetString(5304), Localization.GetString(5305) },Alignment.RIGHT),
-            new CharacterDialogue(DialogueCharacters.QuestBot, new string[] { Localization.GetString(5306), Localization.GetString(5307), Localization.GetString(5308) }),
-            new CharacterDialogue(DialogueCharacters.QuestBot, new string[] { Localization.GetString(5309), Localization.GetString(5310) }),
-            new CharacterDialogue(DialogueCharacters.QuestBot, new string[] { Localization.GetString(5311), Localization.GetString(5312) ,Localization.GetString(5316) })
+            new CharacterDialogue(DialogueCharacters.QuestBot, new string[] { Localization.GetString(5306), Localization.GetString(5307), Localization.GetString(5308) }, Alignment.RIGHT),
+            new CharacterDialogue(DialogueCharacters.QuestBot, new string[] { Localization.GetString(5309), Localization.GetString(5310) }, Alignment.RIGHT),
+            new CharacterDialogue(DialogueCharacters.QuestBot, new string[] { Localization.GetString(5311), Localization.GetString(5312) ,Localization.GetString(5316) }, Alignment.RIGHT)
         };
 
         ModalCharacterDialogue.Show(new CharacterDialogue[]
@@ -162,7 +162,7 @@ public partial class Account
         {
             ModalCharacterDialogue.Show(new CharacterDialogue[]
             {
-                new CharacterDialogue( DialogueCharacters.Priestess, new string[] { Localization.GetString(5430) })
+                new CharacterDialogue( DialogueCharacters.Priestess, new string[] { Localization.GetString(5430) }, Alignment.LEFT)
             },
             CachedCallback, false);
         }
@@ -400,7 +400,7 @@ public partial class Account
         {
             // The free entry is used up before any cost is applied. After it, the entry fee goes
             // through the sale-type adjustment for the elite tournament.
-            int cost = GameMetadata.GetCostAdjustmentForSaleType(SaleTypes.EliteTournament, EliteTournament.EntryFee, 0);
+            int cost = GameMetadata.GetCostAdjustmentForSaleType(SaleTypes.ELITE_TOURNAMENT_ENTRY_FEE, EliteTournament.EntryFee, 0);
             if (Gems < cost)
             {
                 // When there are not enough gems, the gem offer is shown and nothing is spent or

@@ -1110,7 +1110,7 @@ public class AllianceMenu : UI_Menu
         SelectedRaidLevel.SetText(GameMetadata.AllianceRaids[SelectedRaid].GetRaidLevel(difficulty).ToString());
         // The label shows the sale-adjusted gold cost of the raid at the chosen difficulty.
         // BeginRaid checks the vault gold against this same figure.
-        int gems = GameMetadata.GetCostAdjustmentForSaleType(SaleTypes.AllianceRaid, GameMetadata.AllianceRaids[SelectedRaid].GetGoldCost(difficulty));
+        int gems = GameMetadata.GetCostAdjustmentForSaleType(SaleTypes.ALLIANCE_RAID_COST, GameMetadata.AllianceRaids[SelectedRaid].GetGoldCost(difficulty));
         SelectedRaidCost.SetText(gems.ToString());
     }
 
@@ -1136,7 +1136,7 @@ public class AllianceMenu : UI_Menu
             return;
         }
 
-        int cost = GameMetadata.GetCostAdjustmentForSaleType(SaleTypes.AllianceRaid, GameMetadata.AllianceRaids[SelectedRaid].GetGoldCost(SelectedRaidDifficulty));
+        int cost = GameMetadata.GetCostAdjustmentForSaleType(SaleTypes.ALLIANCE_RAID_COST, GameMetadata.AllianceRaids[SelectedRaid].GetGoldCost(SelectedRaidDifficulty));
         if ( Account.Alliance.StoredGold < cost )
         {
             ModalPushAlert.ShowAlert(Localization.GetString(LocalizationKeys.Alliance_NotEnoughResource, LogCharacters.Gold));
@@ -1221,7 +1221,7 @@ public class AllianceMenu : UI_Menu
 
         // Two sale adjustments are applied in sequence: first the per-boost sale for alliance
         // boosts, then the vault deal adjustment on the result.
-        int gemCost = GameMetadata.GetCostAdjustmentForSaleType(SaleTypes.AllianceBoost, boost.Cost, boost.Id);
+        int gemCost = GameMetadata.GetCostAdjustmentForSaleType(SaleTypes.ALLIANCE_BOOST_ID, boost.Cost, boost.Id);
         gemCost = GameMetadata.GetCostAdjustmentForSaleType(SaleTypes.AllianceVaultDeal, gemCost);
 
         if ( Account.Alliance.StoredGems < gemCost )
@@ -1264,7 +1264,7 @@ public class AllianceMenu : UI_Menu
         }
         AllianceBoost boost = GameMetadata.AllianceBoosts[purchaseAllianceBoostConfirmationId];
 
-        int gemCost = GameMetadata.GetCostAdjustmentForSaleType(SaleTypes.AllianceBoost, boost.Cost, boost.Id);
+        int gemCost = GameMetadata.GetCostAdjustmentForSaleType(SaleTypes.ALLIANCE_BOOST_ID, boost.Cost, boost.Id);
         gemCost = GameMetadata.GetCostAdjustmentForSaleType(SaleTypes.AllianceVaultDeal, gemCost);
 
         if ( Account.Alliance.StoredGems < gemCost )
@@ -1620,7 +1620,7 @@ public class AllianceMenu : UI_Menu
             TimeSpan elapsed = ServerTime.Now - Account.Alliance.RaidCooldowns[raid.Id];
             // The cooldown length is sale-adjusted in the same way as a cost. For example, an
             // adjusted value of 3600 with 3000 seconds elapsed shows 10 minutes remaining.
-            int cooldownTime = GameMetadata.GetCostAdjustmentForSaleType(SaleTypes.AllianceCooldown, raid.CooldownTime);
+            int cooldownTime = GameMetadata.GetCostAdjustmentForSaleType(SaleTypes.ALLIANCE_RAID_COOLDOWN, raid.CooldownTime);
             if ( elapsed.TotalSeconds > cooldownTime )
             {
                 // Once the cooldown is over, the difficulty is reapplied so the begin button

@@ -150,7 +150,7 @@ public class AllianceMenu_AllianceBoostNode : MonoBehaviour
             }
             // The displayed cost is the sale-adjusted figure for the alliance boost sale type, not
             // the raw cost from the duration lookup.
-            gemCost = GameMetadata.GetCostAdjustmentForSaleType(SaleTypes.AllianceBoost, gemCost);
+            gemCost = GameMetadata.GetCostAdjustmentForSaleType(SaleTypes.ALLIANCE_BOOST_ALL, gemCost);
             cost = gemCost.ToString();
         }
         else

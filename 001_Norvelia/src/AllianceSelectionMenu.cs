@@ -177,7 +177,7 @@ public class AllianceSelectionMenu : UI_Menu
         
         // The displayed cost uses the same sale adjustment as the gem checks, so the label matches
         // what is deducted.
-        Label_Base_Create_CreationCost.SetText("{0}", 0, GameMetadata.GetCostAdjustmentForSaleType(SaleTypes.AllianceCreationDiscount, AllianceData.CreationCost));
+        Label_Base_Create_CreationCost.SetText("{0}", 0, GameMetadata.GetCostAdjustmentForSaleType(SaleTypes.ALLIANCE_CREATION_COST, AllianceData.CreationCost));
     }
 
     private void ShowJoinPanel()
@@ -489,7 +489,7 @@ public class AllianceSelectionMenu : UI_Menu
     {
         // This checks gems before any naming or design work starts, so a player who cannot afford
         // creation goes straight to the gem offer.
-        var creationCost = GameMetadata.GetCostAdjustmentForSaleType(SaleTypes.AllianceCreationDiscount, AllianceData.CreationCost);
+        var creationCost = GameMetadata.GetCostAdjustmentForSaleType(SaleTypes.ALLIANCE_CREATION_COST, AllianceData.CreationCost);
         if (Account.account.Gems < creationCost)
         {
             ModalGemOffer.Show(creationCost);
@@ -583,7 +583,7 @@ public class AllianceSelectionMenu : UI_Menu
     {
         // The gem check is repeated here because the balance can change while the player names and
         // designs the flag after the check in CreateAlliance.
-        var creationCost = GameMetadata.GetCostAdjustmentForSaleType(SaleTypes.AllianceCreationDiscount, AllianceData.CreationCost);
+        var creationCost = GameMetadata.GetCostAdjustmentForSaleType(SaleTypes.ALLIANCE_CREATION_COST, AllianceData.CreationCost);
         if (Account.account.Gems < creationCost)
         {
             ModalGemOffer.Show(creationCost);

@@ -550,8 +550,8 @@ public class BarracksMenu : UI_Menu
                     ReviveProgressContainer.SetActive(false);
                     isTraining = false;
 
-                    ReviveCost.SetText(GameMetadata.GetCostAdjustmentForSaleType(SaleTypes.FIGHTER_REVIVE, characterData.TrainingCurrencyCost).ToString());
-                    ReviveSaleTag.SetActive(GameMetadata.GetSaleForSaleType(SaleTypes.FIGHTER_REVIVE) != null);
+                    ReviveCost.SetText(GameMetadata.GetCostAdjustmentForSaleType(SaleTypes.REVIVE_COST, characterData.TrainingCurrencyCost).ToString());
+                    ReviveSaleTag.SetActive(GameMetadata.GetSaleForSaleType(SaleTypes.REVIVE_COST) != null);
                 }
                 else
                 {
@@ -559,14 +559,14 @@ public class BarracksMenu : UI_Menu
                     FinishReviveButton.SetActive(true);
                     isTraining = true;
 
-                    FinishReviveCost.SetText(GameMetadata.GetCostAdjustmentForSaleType(SaleTypes.FIGHTER_FINISH_REVIVE, characterData.FinishTrainingCost).ToString());
-                    FinishReviveSaleTag.SetActive(GameMetadata.GetSaleForSaleType(SaleTypes.FIGHTER_FINISH_REVIVE) != null);
+                    FinishReviveCost.SetText(GameMetadata.GetCostAdjustmentForSaleType(SaleTypes.REVIVE_FINISH, characterData.FinishTrainingCost).ToString());
+                    FinishReviveSaleTag.SetActive(GameMetadata.GetSaleForSaleType(SaleTypes.REVIVE_FINISH) != null);
 
                     ReviveProgressContainer.SetActive(true);
                     ReviveProgressText.SetText(DisplayUtils.ConvertSecondsToTimeString(characterData.TrainingTimeRemaining));
                     // The fill is the elapsed share of the sale-adjusted training time. For
                     // example, 30 seconds left of 120 gives 0.75.
-                    ReviveProgress.value = 1f - (float)characterData.TrainingTimeRemaining / (float)GameMetadata.GetCostAdjustmentForSaleType(SaleTypes.FIGHTER_TRAINING, characterData.TrainingTimeCost);
+                    ReviveProgress.value = 1f - (float)characterData.TrainingTimeRemaining / (float)GameMetadata.GetCostAdjustmentForSaleType(SaleTypes.REVIVE_TIME, characterData.TrainingTimeCost);
                 }
             }
         }
@@ -765,8 +765,8 @@ public class BarracksMenu : UI_Menu
                 CrateType.SetText(2759);
     
                 CrateCostContainer.SetActive(Account.account.StandardCharacterCrates <= 0);
-                CrateCost.SetText(GameMetadata.GetCostAdjustmentForSaleType(SaleTypes.FIGHTER_CRATE_STANDARD, DataUtils.GetCharacterCrateCost(activeCrateType)).ToString());
-                CrateSaleTag.SetActive(GameMetadata.GetSaleForSaleType(SaleTypes.FIGHTER_CRATE_STANDARD) != null);
+                CrateCost.SetText(GameMetadata.GetCostAdjustmentForSaleType(SaleTypes.FIGHTER_CRATE, DataUtils.GetCharacterCrateCost(activeCrateType)).ToString());
+                CrateSaleTag.SetActive(GameMetadata.GetSaleForSaleType(SaleTypes.FIGHTER_CRATE) != null);
                 
                 // Drawing with RemoveAt keeps picks from the same pool distinct. Each pool must
                 // hold at least as many entries as are drawn from it, or the index goes out of

@@ -121,7 +121,7 @@ public class BarracksMenu_CharacterNode : MonoBehaviour
 
                 int fullAmt = cachedCharacterData.TrainingTimeCost;
 
-                fullAmt = GameMetadata.GetCostAdjustmentForSaleType(SaleTypes.CharacterTrainingTime, fullAmt);
+                fullAmt = GameMetadata.GetCostAdjustmentForSaleType(SaleTypes.REVIVE_TIME, fullAmt);
 
                 ReviveProgress.gameObject.SetActive(true);
                 // Progress is 1 minus remaining over the adjusted full time. 150 s remaining of

@@ -61,7 +61,7 @@ public class BattleAbilityEffect_ChargeDamage : BattleAbilityEffect
 		if (stacks > 0)
 		{
 			// With Potency 12 and 3 stacks, each target takes 36.
-			target.ApplyDamage(this, Potency * stacks);
+			target.ApplyDamage(this, Potency * stacks, QueuedTextTriggers.OnVisualImpact);
 		}
 	}
 

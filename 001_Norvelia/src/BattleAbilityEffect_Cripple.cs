@@ -37,7 +37,7 @@ public class BattleAbilityEffect_Cripple : BattleAbilityEffect
         }
 
         // Only rooted targets qualify; anyone else is ignored and never queued.
-        if (target.HasStatusEffect(EffectTypes.Rooted, null) == false)
+        if (target.HasStatusEffect(EffectTypes.Rooted, 0) == false)
         {
             return;
         }

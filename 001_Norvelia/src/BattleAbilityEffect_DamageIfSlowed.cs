@@ -34,7 +34,7 @@ public class BattleAbilityEffect_DamageIfSlowed : BattleAbilityEffect
         }
 
         // Targets without Slow take no damage and are not queued, so no text appears for them.
-        if (target.HasStatusEffect(EffectTypes.Slow, null) == false)
+        if (target.HasStatusEffect(EffectTypes.Slow, 0) == false)
         {
             return;
         }

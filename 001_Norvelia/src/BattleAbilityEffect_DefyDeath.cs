@@ -223,7 +223,7 @@ public class BattleAbilityEffect_DefyDeath : BattleAbilityEffect
         }
         
         // check if we already have this buff
-        if (SourceCharacter.HasStatusEffect(EffectTypes.Kill, null) == true)
+        if (SourceCharacter.HasStatusEffect(EffectTypes.Kill, 0) == true)
         {
             return;
         }

@@ -61,7 +61,7 @@ public class BattleAbilityEffect_Desecrate : BattleAbilityEffect
         }
 
         // An Undead source does not suppress healing or revives.
-        if (SourceCharacter == null || SourceCharacter.HasStatusEffect(EffectTypes.Undead, null))
+        if (SourceCharacter == null || SourceCharacter.HasStatusEffect(EffectTypes.Undead, 0))
         {
             return;
         }
@@ -93,7 +93,7 @@ public class BattleAbilityEffect_Desecrate : BattleAbilityEffect
             return;
         }
 
-        if (SourceCharacter == null || SourceCharacter.HasStatusEffect(EffectTypes.Undead, null))
+        if (SourceCharacter == null || SourceCharacter.HasStatusEffect(EffectTypes.Undead, 0))
         {
             return;
         }

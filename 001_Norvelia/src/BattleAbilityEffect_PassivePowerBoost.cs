@@ -139,7 +139,7 @@ public class BattleAbilityEffect_PassivePowerBoost : BattleAbilityEffect
 					continue;
 				}
 
-				Activate(targetCharacter: man);
+				Activate(man);
 			}
 		}
 	}
@@ -162,7 +162,7 @@ public class BattleAbilityEffect_PassivePowerBoost : BattleAbilityEffect
 			return;
 		}
 
-		Activate(targetCharacter: source);
+		Activate(source);
 	}
 
 	void OnCharacterRevived(CharacterManager source)
@@ -178,6 +178,6 @@ public class BattleAbilityEffect_PassivePowerBoost : BattleAbilityEffect
 			return;
 		}
 
-		Activate(targetCharacter: source);
+		Activate(source);
 	}
 }

@@ -77,11 +77,11 @@ public class BattleAbilityEffect_Scavenge : BattleAbilityEffect
 			{
 				if (!target.CachedCharacter.IsDead)
 				{
-					target.ApplyDamage(this, Potency);
+					target.ApplyDamage(this, Potency, QueuedTextTriggers.OnVisualImpact);
 				}
 				if (SourceCharacter != null)
 				{
-					SourceCharacter.ApplyHeal(this, Potency);
+					SourceCharacter.ApplyHeal(this, Potency, QueuedTextTriggers.OnVisualImpact);
 				}
 			}
 		}

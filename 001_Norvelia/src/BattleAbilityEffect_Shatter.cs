@@ -58,7 +58,7 @@ public class BattleAbilityEffect_Shatter : BattleAbilityEffect
 		if (!target.CachedCharacter.HasStatusEffect(EffectTypes.Frozen)) return;
 
 		target.RemoveAllEffectsByType(EffectTypes.Frozen);
-		target.ApplyDamage(this, Potency);
+		target.ApplyDamage(this, Potency, QueuedTextTriggers.OnVisualImpact);
 		targets.Add(target);
 	}
 

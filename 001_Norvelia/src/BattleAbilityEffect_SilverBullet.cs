@@ -55,7 +55,7 @@ public class BattleAbilityEffect_SilverBullet : BattleAbilityEffect
 		// Only the base character's race is checked; non-undead targets are skipped entirely.
 		if (target.CachedCharacter.GetBaseCharacter().CharacterRace != CharacterRaces.Undead) return;
 
-		target.ApplyDamage(this, Potency);
+		target.ApplyDamage(this, Potency, QueuedTextTriggers.OnVisualImpact);
 		targets.Add(target);
 	}
 

@@ -76,7 +76,7 @@ public class BattleBoostSelectionNode : MonoBehaviour
 				var cost = nodeEffect.PurchaseCost;
 				// The per-boost sale is applied first and the all-boosts sale is applied to its
 				// result, so both can stack.
-				cost = GameMetadata.GetCostAdjustmentForSaleType(SaleTypes.BattleBoostOne, cost, nodeEffect.ID);
+				cost = GameMetadata.GetCostAdjustmentForSaleType(SaleTypes.BATTLE_BOOST_ID, cost, nodeEffect.ID);
 				cost = GameMetadata.GetCostAdjustmentForSaleType(SaleTypes.BATTLE_BOOST_ALL, cost);
 
 				Info.SetText(string.Format("{0}{1}", DisplayUtils.GetCurrencyIcon(nodeEffect.PurchaseCurrencyType), cost));

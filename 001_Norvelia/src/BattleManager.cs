@@ -404,27 +404,27 @@ public class BattleManager : MonoBehaviour
 
         if (target.CachedCharacter.CharacterID == 23 && BattleSystem.CurrentBattle.BattleData.MissionID == 9)
         {
-            Account.ShowDialogue(Account.Dialogues.LordBot_3_MidBattle);
+            Account.ShowDialogue(Account.Dialogues.LordBot_3_MidBattle, null);
         }
         else if (target.CachedCharacter.CharacterID == 43 && BattleSystem.CurrentBattle.BattleData.MissionID == 18)
         {
-            Account.ShowDialogue(Account.Dialogues.Big_Chief_3_MidBattle);
+            Account.ShowDialogue(Account.Dialogues.Big_Chief_3_MidBattle, null);
         }
         else if (target.CachedCharacter.CharacterID == 32 && BattleSystem.CurrentBattle.BattleData.MissionID == 55)
         {
-            Account.ShowDialogue(Account.Dialogues.Urmuk_3_MidBattle);
+            Account.ShowDialogue(Account.Dialogues.Urmuk_3_MidBattle, null);
         }
         else if (target.CachedCharacter.CharacterID == 24 && BattleSystem.CurrentBattle.BattleData.MissionID == 34)
         {
-            Account.ShowDialogue(Account.Dialogues.Banditron_3_MidBattle);
+            Account.ShowDialogue(Account.Dialogues.Banditron_3_MidBattle, null);
         }
         else if (target.CachedCharacter.CharacterID == 34 && BattleSystem.CurrentBattle.BattleData.MissionID == 43)
         {
-            Account.ShowDialogue(Account.Dialogues.Faceless_Knight_3_MidBattle);
+            Account.ShowDialogue(Account.Dialogues.Faceless_Knight_3_MidBattle, null);
         }
         else if (target.CachedCharacter.CharacterID == 37 && BattleSystem.CurrentBattle.BattleData.MissionID == 52)
         {
-            Account.ShowDialogue(Account.Dialogues.KingDragon_3_MidBattle);
+            Account.ShowDialogue(Account.Dialogues.KingDragon_3_MidBattle, null);
         }
     }
     protected virtual void OnRemoteAccountDataUpdated(RemoteAccountStatusModel data)
@@ -797,7 +797,7 @@ public class BattleManager : MonoBehaviour
                 hasMadeReviveOfferThisRound = true;
                 reviveCharacterRequestPending = true;
                 var battleAccountModel = BattleSystem.CurrentBattle.BattleData.GetPlayerAccount();
-                float teamSum = BattleTeamModelExtensions.GetTeamSum(battleAccountModel.Team);
+                int teamSum = BattleTeamModelExtensions.GetTeamSum(battleAccountModel.Team);
 
                 float reviveCost = CharacterData.GetReviveCost(teamSum);
 
@@ -805,7 +805,7 @@ public class BattleManager : MonoBehaviour
                 // by (revives so far + 1), and capped at 100. For example, a cost of 43 rounds to
                 // 45, and on the 2nd revive gives 90. A sale adjustment is applied after the cap.
                 int reviveAndContinueGems = System.Math.Min(100, (System.Math.Max(25, System.Convert.ToInt32(reviveCost / 5) * 5) * (battleAccountModel.RevivesThisBattle + 1)));
-                reviveAndContinueGems = GameMetadata.GetCostAdjustmentForSaleType(SaleTypes.ReviveContinue, reviveAndContinueGems);
+                reviveAndContinueGems = GameMetadata.GetCostAdjustmentForSaleType(SaleTypes.REVIVE_AND_CONTINUE, reviveAndContinueGems);
 
                 ModalReviveAndContinue.Show(reviveAndContinueGems, ReviveAndContinueAcceptedHandler, ReviveAndContinueCanceledHandler);
             }

@@ -147,7 +147,7 @@ public class BattleMenu : UI_Menu
             }
             else if (!AuthManager.IsRegistered
                 && Account.TutorialProgress > 4
-                && !Account.ContextualTutorialHasCompleted(ContextualTutorials.RegistrationPrompted)
+                && !Account.ContextualTutorialHasCompleted(ContextualTutorials.MainMenu_Registration)
                 && !hasShownRegistrationTutorial)
             {
                 Tutorial_Registration();
@@ -438,7 +438,7 @@ public class BattleMenu : UI_Menu
         ModalChest.Show(
             new TreasureChest()
             {
-                ChestType = ChestTypes.GOLD,
+                ChestType = ChestTypes.NORMAL,
                 Gold = 500,
                 Gems = 100
             },

@@ -3,6 +3,7 @@ using UnityEngine.UI;
 using System.Collections;
 
 using TorlaNex.MightAndMayhem.Client.Models;
+using TorlaNex.MightAndMayhem.Client.Data;
 
 /// <summary>
 /// One character tile on the battle results screen; it fades in, may animate experience gain and

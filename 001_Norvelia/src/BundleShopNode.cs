@@ -27,7 +27,7 @@ public class BundleShopNode : MonoBehaviour
             return;
         }
 
-        SaleTag.SetActive(GameMetadata.GetSaleForSaleType(SaleTypes.AllBundles, 0) != null || GameMetadata.GetSaleForSaleType(SaleTypes.Bundle, product.ProductID) != null);
+        SaleTag.SetActive(GameMetadata.GetSaleForSaleType(SaleTypes.BUNDLE_ALL, 0) != null || GameMetadata.GetSaleForSaleType(SaleTypes.BUNDLE_ID, product.ProductID) != null);
 
         Name.SetText(product.TitleId);
 

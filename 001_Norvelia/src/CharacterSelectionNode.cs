@@ -103,11 +103,11 @@ public class CharacterSelectionNode : MonoBehaviour
 
                     int totalTrainingCost = cachedCharacter.TrainingTimeCost;
 
-                    totalTrainingCost = GameMetadata.GetCostAdjustmentForSaleType(SaleTypes.CharacterRevive, totalTrainingCost);
+                    totalTrainingCost = GameMetadata.GetCostAdjustmentForSaleType(SaleTypes.REVIVE_TIME, totalTrainingCost);
 
                     // Progress is the fraction elapsed: for example, 30 seconds remaining of 120
                     // gives 0.75. The total is sale-adjusted, so the bar's scale shrinks during a
-                    // CharacterRevive sale.
+                    // REVIVE_TIME sale.
                     TrainingBar.value = 1f - ((float)cachedCharacter.TrainingTimeRemaining / (float)totalTrainingCost);
                     TrainingTime.gameObject.SetActive(true);
                     TrainingTime.SetText(DisplayUtils.ConvertSecondsToTimeString(cachedCharacter.TrainingTimeRemaining));

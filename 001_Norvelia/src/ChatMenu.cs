@@ -110,7 +110,7 @@ public class ChatMenu : UI_Menu
 	private static void OnRegisterNowPressed()
 	{
 		// Passes Show as the callback, so the panel opens again after registration.
-		ModalRegisterAccount.Show(Show);
+		ModalRegisterAccount.Show(Show, null);
 		SoundManager.ExecuteSoundEvent("OnMenuToggled");
 	}
 
@@ -420,7 +420,7 @@ public class ChatMenu : UI_Menu
 		DestroyImmediateChildren(IndexGrid);
 
 		List<Friendship> friends = Account.FriendList.Values.Where((a) => a != null &&
-			a.FriendshipType != FriendshipTypes.Ignored &&
+			a.FriendshipType != FriendshipTypes.Ignoring &&
 			a.FriendshipType != FriendshipTypes.Pending).ToList();
 
 		Debug.LogFormat("All friends [{0}]", friends.Count);
@@ -432,7 +432,7 @@ public class ChatMenu : UI_Menu
 		if (pendingFriendedList != null)
 			Debug.LogFormat("Pending source [{0}]", pendingFriendedList.Count);
 
-		List<Friendship> ignoredList = Account.FriendList.Values.Where((a) => a != null && a.FriendshipType == FriendshipTypes.Ignored).ToList();
+		List<Friendship> ignoredList = Account.FriendList.Values.Where((a) => a != null && a.FriendshipType == FriendshipTypes.Ignoring).ToList();
 
 		friendsOnline.Sort((x, y) => y.Stats.LastUpdate.CompareTo(x.Stats.LastUpdate));
 		friendsOffline.Sort((x, y) => y.Stats.LastUpdate.CompareTo(x.Stats.LastUpdate));
@@ -773,9 +773,9 @@ public class ChatMenu : UI_Menu
 
 	private Transform CreateFriendNode(Friendship m)
 	{
-		// Both outgoing (Pending) and incoming (PendingInbound) requests use the pending template.
+		// Both outgoing (Pending) and incoming (Requested) requests use the pending template.
 		GameObject template = m.FriendshipType == FriendshipTypes.Pending ||
-						   m.FriendshipType == FriendshipTypes.PendingInbound ? PendingFriendTemplate : FriendTemplate;
+						   m.FriendshipType == FriendshipTypes.Requested ? PendingFriendTemplate : FriendTemplate;
 		GameObject newIndexEntry = Instantiate(template);
 		newIndexEntry.SetActive(true);
 
@@ -981,7 +981,7 @@ public class ChatMenu : UI_Menu
 			// Ignored accounts' messages are dropped. The list is then sorted newest first, so the
 			// top of the grid is the newest message.
 			chatList =
-				Account.ChatLog.Values.Where(m => !Account.FriendList.ContainsKey(m.SourceId) || (Account.FriendList[m.SourceId].FriendshipType != FriendshipTypes.Ignored)).ToList();
+				Account.ChatLog.Values.Where(m => !Account.FriendList.ContainsKey(m.SourceId) || (Account.FriendList[m.SourceId].FriendshipType != FriendshipTypes.Ignoring)).ToList();
 			chatList.Sort((x, y) => y.Timestamp.CompareTo(x.Timestamp));
 
 		}
@@ -1005,7 +1005,7 @@ public class ChatMenu : UI_Menu
 					CreateAccountEventMessageNode(m);
 					break;
 				case ChatMessageTypes.Player:
-					if (Account.FriendList.ContainsKey(m.SourceId) && Account.FriendList[m.SourceId].FriendshipType == FriendshipTypes.Ignored)
+					if (Account.FriendList.ContainsKey(m.SourceId) && Account.FriendList[m.SourceId].FriendshipType == FriendshipTypes.Ignoring)
 						continue;
 
 					cachedChatLog.Add(m.MessageId);
@@ -1071,7 +1071,7 @@ public class ChatMenu : UI_Menu
 		{
 			chatList = Account.ChatInbox.Values.Where((m =>
 			{
-				return (sourceId == m.SourceId || sourceId == m.DestinationId) && (!Account.FriendList.ContainsKey(m.SourceId) || Account.FriendList[m.SourceId].FriendshipType != FriendshipTypes.Ignored);
+				return (sourceId == m.SourceId || sourceId == m.DestinationId) && (!Account.FriendList.ContainsKey(m.SourceId) || Account.FriendList[m.SourceId].FriendshipType != FriendshipTypes.Ignoring);
 			})).ToList();
 
 			chatList.Sort((x, y) => y.Timestamp.CompareTo(x.Timestamp));
@@ -1117,7 +1117,7 @@ public class ChatMenu : UI_Menu
 				CreateAccountEventMessageNode(message, logInsertionPoint);
 				break;
 			case ChatMessageTypes.Player:
-				if (Account.FriendList.ContainsKey(message.SourceId) && Account.FriendList[message.SourceId].FriendshipType == FriendshipTypes.Ignored)
+				if (Account.FriendList.ContainsKey(message.SourceId) && Account.FriendList[message.SourceId].FriendshipType == FriendshipTypes.Ignoring)
 					return;
 
 				cachedChatLog.Add(message.MessageId);

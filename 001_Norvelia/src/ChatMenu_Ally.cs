@@ -62,9 +62,9 @@ public class ChatMenu_Ally : MonoBehaviour
       if (Account.FriendList.ContainsKey(this.member.AccountId))
       {
         Friendship friend = Account.FriendList[this.member.AccountId];
-        // Messaging and gifting need a Friend or Favorited entry, or mod/admin rights. Any other
+        // Messaging and gifting need a Friend or SocialFriend entry, or mod/admin rights. Any other
         // friendship type adds no entries here.
-        if (AuthManager.IsModOrAdmin || friend.FriendshipType == TorlaNex.Social.Models.FriendshipTypes.Friend || friend.FriendshipType == TorlaNex.Social.Models.FriendshipTypes.Favorited)
+        if (AuthManager.IsModOrAdmin || friend.FriendshipType == TorlaNex.Social.Models.FriendshipTypes.Friend || friend.FriendshipType == TorlaNex.Social.Models.FriendshipTypes.SocialFriend)
         {
           contextMenuDataList.Add(new iContextMenuData(Localization.GetString(2240, (object[]) Array.Empty<object>()), new Action<object>(this.SendMessagePressed), iContextMenuData.Types.Positive));
           // The gift entry is always listed but is disabled while no gift chest is available.

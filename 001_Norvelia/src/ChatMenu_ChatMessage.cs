@@ -71,14 +71,14 @@ public class ChatMenu_ChatMessage : MonoBehaviour {
                 menuOptions.Add(new iContextMenuData(Localization.GetString(2239), SendAdminChestPressed, iContextMenuData.Types.Positive));
             }
 
-            // Message and gift are offered for Friend or Both; a pending or ignored entry falls
+            // Message and gift are offered for Friend or SocialFriend; a pending or ignored entry falls
             // through to nothing unless the viewer is a mod or admin. Add-friend appears only when
             // the sender is not in the friend list at all.
             if (Account.FriendList.ContainsKey(message.SourceId)) {
                 var friendStatus = Account.FriendList[message.SourceId];
 
                 // ADMIN & FRIEND OPTIONS
-                if (AuthManager.IsModOrAdmin || friendStatus.FriendshipType == FriendshipTypes.Friend || friendStatus.FriendshipType == FriendshipTypes.Both) {
+                if (AuthManager.IsModOrAdmin || friendStatus.FriendshipType == FriendshipTypes.Friend || friendStatus.FriendshipType == FriendshipTypes.SocialFriend) {
                     menuOptions.Add(new iContextMenuData(Localization.GetString(2240), SendMessagePressed, iContextMenuData.Types.Positive));
                     // The gift entry is always added; an unavailable gift chest only switches it
                     // to the Negative style, so the press still reaches SendGiftChestPressed.

@@ -33,14 +33,14 @@ public class ChatMenu_Friend : MonoBehaviour {
         Name.SetText(friend.DisplayName.Split('#')[0], friend.DisplayNameLanguageId);
 
         switch (friend.FriendshipType) {
-        case FriendshipTypes.FriendRequestReceived:
+        case FriendshipTypes.Requested:
             Info.SetText(1004);
             break;
-        case FriendshipTypes.FriendRequestSent:
+        case FriendshipTypes.Pending:
             Info.SetText(1005);
             break;
         case FriendshipTypes.Friend:
-        case FriendshipTypes.Both:
+        case FriendshipTypes.SocialFriend:
             // Mods and admins see how long an offline friend has been away instead of the plain
             // offline label.
             if (AuthManager.IsModOrAdmin) {
@@ -54,11 +54,11 @@ public class ChatMenu_Friend : MonoBehaviour {
             } else {
                 Info.SetText(1007);
             }
-            // The online indicator is set only for Friend and Both; for other states it keeps
+            // The online indicator is set only for Friend and SocialFriend; for other states it keeps
             // whatever value it had before.
             Status.enabled = friend.IsOnline;
             break;
-        case FriendshipTypes.Ignored:
+        case FriendshipTypes.Ignoring:
             Info.SetText(1008);
             break;
         }
@@ -82,7 +82,7 @@ public class ChatMenu_Friend : MonoBehaviour {
 
         var menuOptions = new List<iContextMenuData>();
 
-        // Friend and Both get the same entries, except that only Friend can be removed.
+        // Friend and SocialFriend get the same entries, except that only Friend can be removed.
         if (friendType == FriendshipTypes.Friend.ToString()) {
             if (AuthManager.IsModOrAdmin) {
                 menuOptions.Add(new iContextMenuData(Localization.GetString(2239), SendAdminChest, iContextMenuData.Types.Positive));
@@ -97,7 +97,7 @@ public class ChatMenu_Friend : MonoBehaviour {
             }
 
             menuOptions.Add(new iContextMenuData(Localization.GetString(1013), RemoveFriendPressed, iContextMenuData.Types.Negative));
-        } else if (friendType == FriendshipTypes.Both.ToString()) {
+        } else if (friendType == FriendshipTypes.SocialFriend.ToString()) {
             if (AuthManager.IsModOrAdmin) {
                 menuOptions.Add(new iContextMenuData(Localization.GetString(2239), SendAdminChest, iContextMenuData.Types.Positive));
             }
@@ -108,12 +108,12 @@ public class ChatMenu_Friend : MonoBehaviour {
             if (friend.IsOnline && BattleManager.Instance == null) {
                 menuOptions.Add(new iContextMenuData(Localization.GetString(2243), RequestDuelPressed, iContextMenuData.Types.Positive));
             }
-        } else if (friendType == FriendshipTypes.Ignored.ToString()) {
+        } else if (friendType == FriendshipTypes.Ignoring.ToString()) {
             menuOptions.Add(new iContextMenuData(Localization.GetString(1014), StopIgnoringPressed, iContextMenuData.Types.Positive));
-        } else if (friendType == FriendshipTypes.FriendRequestReceived.ToString()) {
+        } else if (friendType == FriendshipTypes.Requested.ToString()) {
             menuOptions.Add(new iContextMenuData(Localization.GetString(3946), AcceptPendingRequestPressed, iContextMenuData.Types.Positive));
             menuOptions.Add(new iContextMenuData(Localization.GetString(1016), RejectPendingRequestPressed, iContextMenuData.Types.Negative));
-        } else if (friendType == FriendshipTypes.FriendRequestSent.ToString()) {
+        } else if (friendType == FriendshipTypes.Pending.ToString()) {
             menuOptions.Add(new iContextMenuData(Localization.GetString(Localization.CommonStrings.Cancel), CancelPendingRequestPressed, iContextMenuData.Types.Negative));
         }
 

@@ -757,7 +757,7 @@ public class Console {
             return;
         }
 
-        ModalNewEnemy.Show(characterId, evolutionNum);
+        ModalNewEnemy.Show(characterId, evolutionNum, null);
         ModalCommandConsole.HideConsole();
     }
 

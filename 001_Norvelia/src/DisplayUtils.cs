@@ -36,14 +36,7 @@ public static class DisplayUtils
 
     #region Opacity
 
-    public static void SetAlpha(this Image image, float alpha)
-    {
-        Color c = image.color;
-        c.a = alpha;
-        image.color = c;
-    }
-
-    public static void SetAlpha(this RawImage image, float alpha)
+    public static void SetAlpha(this Graphic image, float alpha)
     {
         Color c = image.color;
         c.a = alpha;

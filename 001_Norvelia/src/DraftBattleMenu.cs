@@ -292,13 +292,13 @@ public class DraftBattleMenu : UI_Menu
 		InfoButton.SetActive(true);
 		
 		
-		int entryFee = GameMetadata.GetCostAdjustmentForSaleType(SaleTypes.EliteTournament, EliteTournament.EntryFee);
+		int entryFee = GameMetadata.GetCostAdjustmentForSaleType(SaleTypes.ELITE_TOURNAMENT_ENTRY_FEE, EliteTournament.EntryFee);
 		// The fee is 0 while the free tournament has not yet been received.
 		if (!Account.account.HasReceivedFreeTournament) entryFee = 0;
 		EntryCost.SetText(entryFee.ToString());
 		
 		
-		SaleTag.SetActive(GameMetadata.GetSaleForSaleType(SaleTypes.EliteTournament) != null);
+		SaleTag.SetActive(GameMetadata.GetSaleForSaleType(SaleTypes.ELITE_TOURNAMENT_ENTRY_FEE) != null);
 		
 		
 		// The tutorial dialogue plays once; the profile flag is set before showing it so it won't

@@ -488,7 +488,7 @@ public class DuelMenu : UI_Menu
     {
         // Only boosts with a count above zero are offered.
         List<int> ownedBoosts = Account.BattleBoosts.Where(bb => bb.Value > 0).Select(bb => bb.Key).ToList();
-        ModalSelectBattleBoost.Show(ownedBoosts, OnBattleBoostSelected, allowInvalidSelection:true, showCounts:true);
+        ModalSelectBattleBoost.Show(ownedBoosts, OnBattleBoostSelected, true, true);
     }
 
     public void OnRemoveBoostTapped()

@@ -313,7 +313,7 @@ public static partial class GameOperations
                 break;
             case BattleTypes.AllianceRaid:
             case BattleTypes.AllianceArena:
-                AllianceMenu.Show(animateIn: true);
+                AllianceMenu.Show(true);
                 break;
             }
         }

@@ -352,26 +352,26 @@ public static partial class GameOperations
                 // Only boosts, gems, gold and orbs are credited locally. An item is displayed but
                 // not added to the account by this method.
                 Account.AddBattleBoost(rewards.Chest.BattleBoost, 1);
-                ModalLootPopup.ShowBattleBoost(Localization.GetString(3684), rewards.Chest.BattleBoost, () => { ModalReceivedCrates.Show(rewards.Crates); });
+                ModalLootPopup.ShowBattleBoost(Localization.GetString(3684), rewards.Chest.BattleBoost, () => { ModalReceivedCrates.Show(rewards.Crates); }, Vector3.zero);
             }
             else if (rewards.Chest.Gems > 0)
             {
                 Account.Gems += rewards.Chest.Gems;
-                ModalTextPopup.Show(Localization.GetString(3679), LogCharacters.Gem + rewards.Chest.Gems.ToString(), () => { ModalReceivedCrates.Show(rewards.Crates); });
+                ModalTextPopup.Show(Localization.GetString(3679), LogCharacters.Gem + rewards.Chest.Gems.ToString(), () => { ModalReceivedCrates.Show(rewards.Crates); }, Vector3.zero);
             }
             else if (rewards.Chest.Gold > 0)
             {
                 Account.Gold += rewards.Chest.Gold;
-                ModalTextPopup.Show(Localization.GetString(3679), LogCharacters.Gold + rewards.Chest.Gold.ToString(), () => { ModalReceivedCrates.Show(rewards.Crates); });
+                ModalTextPopup.Show(Localization.GetString(3679), LogCharacters.Gold + rewards.Chest.Gold.ToString(), () => { ModalReceivedCrates.Show(rewards.Crates); }, Vector3.zero);
             }
             else if (rewards.Chest.Orbs > 0)
             {
                 Account.Orbs += rewards.Chest.Orbs;
-                ModalTextPopup.Show(Localization.GetString(3679), LogCharacters.Orb + rewards.Chest.Orbs.ToString(), () => { ModalReceivedCrates.Show(rewards.Crates); });
+                ModalTextPopup.Show(Localization.GetString(3679), LogCharacters.Orb + rewards.Chest.Orbs.ToString(), () => { ModalReceivedCrates.Show(rewards.Crates); }, Vector3.zero);
             }
             else if(rewards.Chest.Item > 0)
             {
-                ModalLootPopup.ShowItem(Localization.GetString(3679), rewards.Chest.Item, () => { ModalReceivedCrates.Show(rewards.Crates); });
+                ModalLootPopup.ShowItem(Localization.GetString(3679), rewards.Chest.Item, () => { ModalReceivedCrates.Show(rewards.Crates); }, Vector3.zero);
             }
             else
             {
@@ -569,7 +569,7 @@ public static partial class GameOperations
         // The wait screen is hidden only after the account has been updated, so the bundle modal
         // always reflects the new contents.
         ModalWaitScreen.Hide();
-        ModalOpenShopBundle.Show(bundle);
+        ModalOpenShopBundle.Show(bundle, null);
     }
 
     /// <summary>
@@ -693,13 +693,13 @@ public static partial class GameOperations
         int cost = flag.PurchaseCost;
         if (flag.CurrencyTypeID == CurrencyTypes.Orbs)
         {
-            // Orb prices are adjusted only by the FacebookOrbs sale. Other currencies get the Gold
+            // Orb prices are adjusted only by the FacebookOrbs sale. Other currencies get the BattleFlagGold
             // sale for this flag first, then the general VIP adjustment, which passes id 0.
             cost = GameMetadata.GetCostAdjustmentForSaleType(SaleTypes.FacebookOrbs, cost, flag.BattleFlagID);
         }
         else
         {
-            cost = GameMetadata.GetCostAdjustmentForSaleType(SaleTypes.Gold, cost, flag.BattleFlagID);
+            cost = GameMetadata.GetCostAdjustmentForSaleType(SaleTypes.BattleFlagGold, cost, flag.BattleFlagID);
             cost = GameMetadata.GetCostAdjustmentForSaleType(SaleTypes.VIP, cost, 0);
         }
     }

@@ -26,7 +26,7 @@ public class GoldPurchaseNode : MonoBehaviour
         // adjust the cost
         int baseCost = DataUtils.ConvertGoldToGems(fullAmount);
         // The sale adjustment is applied to the gem cost converted from the gold amount.
-        int finalCost = GameMetadata.GetCostAdjustmentForSaleType(SaleTypes.GoldPurchase, baseCost);
+        int finalCost = GameMetadata.GetCostAdjustmentForSaleType(SaleTypes.GOLD_FILL, baseCost);
 
         // Only a fillAmount of exactly 1f picks the full name and the "goldbox" icon. Any other
         // value uses the partial ones.

@@ -508,7 +508,7 @@ public class LeaderboardsMenu : UI_Menu
 
     private void OnRegisterNowPressed()
     {
-        ModalRegisterAccount.Show(Show);
+        ModalRegisterAccount.Show(Show, null);
     }
 
     //Button Delegates

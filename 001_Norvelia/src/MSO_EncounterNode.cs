@@ -76,9 +76,9 @@ public class MSO_EncounterNode : MapSceneObject
         NodeStandard.SetActive(false);
         NodeLocked.SetActive(false);
         Radial.SetActive(true);
-        // Exactly one of the two icons shows for BOSS or CHAMPION_HORDE; any other battle type
+        // Exactly one of the two icons shows for Boss or CHAMPION_HORDE; any other battle type
         // shows neither.
-        BossIcon.SetActive(GameMetadata.AllianceRaidEncounters[Id].BattleType == TorlaNex.MightAndMayhem.Client.Models.BattleSystem.BattleTypes.BOSS);
+        BossIcon.SetActive(GameMetadata.AllianceRaidEncounters[Id].BattleType == TorlaNex.MightAndMayhem.Client.Models.BattleSystem.BattleTypes.Boss);
         HordeIcon.SetActive(GameMetadata.AllianceRaidEncounters[Id].BattleType == TorlaNex.MightAndMayhem.Client.Models.BattleSystem.BattleTypes.CHAMPION_HORDE);
     }
 
@@ -163,7 +163,7 @@ public class MSO_EncounterNode : MapSceneObject
 
             // Context menu
             MapObjectContextMenu.Show(MapSceneManager.ActiveSceneCamera, cachedTransform, Localization.GetString(3348), BattleReady,
-                Localization.GetString(encounter.NameId), encounter.BattleType == TorlaNex.MightAndMayhem.Client.Models.BattleSystem.BattleTypes.BOSS ? Localization.GetString(21) : Localization.GetString(22));
+                Localization.GetString(encounter.NameId), encounter.BattleType == TorlaNex.MightAndMayhem.Client.Models.BattleSystem.BattleTypes.Boss ? Localization.GetString(21) : Localization.GetString(22));
         }
         else
         {
@@ -176,7 +176,7 @@ public class MSO_EncounterNode : MapSceneObject
 
             // Context menu
             MapObjectContextMenu.Show(MapSceneManager.ActiveSceneCamera, cachedTransform, Localization.GetString(79), BattleReady,
-                Localization.GetString(encounter.NameId), encounter.BattleType == TorlaNex.MightAndMayhem.Client.Models.BattleSystem.BattleTypes.BOSS ? Localization.GetString(21) : Localization.GetString(22));
+                Localization.GetString(encounter.NameId), encounter.BattleType == TorlaNex.MightAndMayhem.Client.Models.BattleSystem.BattleTypes.Boss ? Localization.GetString(21) : Localization.GetString(22));
         }
     }
 

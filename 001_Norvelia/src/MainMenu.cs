@@ -169,7 +169,7 @@ public class MainMenu : UI_Menu
         else if(!AuthManager.IsRegistered)
         {
             // If has made progress in the tutorial, run the registration tutorial
-            if (Account.TutorialProgress > 0 && !Account.ContextualTutorialHasCompleted(ContextualTutorials.RegistrationTutorial) && !hasShownRegistrationTutorial)
+            if (Account.TutorialProgress > 0 && !Account.ContextualTutorialHasCompleted(ContextualTutorials.MainMenu_Registration) && !hasShownRegistrationTutorial)
             {
                 // Runs only for unregistered players who have made tutorial progress, have not
                 // completed this contextual tutorial, and have not seen it this session.
@@ -342,7 +342,7 @@ public class MainMenu : UI_Menu
 
 
     /// <summary>
-    /// Counts only friendships of type Request. With zero requests the tag is hidden and the label
+    /// Counts only friendships of type Requested. With zero requests the tag is hidden and the label
     /// keeps its old value.
     /// </summary>
     private void UpdateSocialInfo()
@@ -350,7 +350,7 @@ public class MainMenu : UI_Menu
         int friendCount = 0;
         foreach (Friendship friend in Account.FriendList.Values)
         {
-            if (friend.FriendshipType == FriendshipTypes.Request)
+            if (friend.FriendshipType == FriendshipTypes.Requested)
             {
                 friendCount++;
             }

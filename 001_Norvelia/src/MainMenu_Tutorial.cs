@@ -103,14 +103,14 @@ public class MainMenu_Tutorial : UI_Menu
         CameraOrbit.Yaw = 192f;
         CameraOrbit.Pitch = 10f;
 
-        ModalCharacterDialogue.Show(new CharacterDialogue[] { new CharacterDialogue(DialogueCharacters.Sorcerer, new string[] { Localization.GetString(3828), Localization.GetString(3829) }, Alignment.RIGHT) }, DropChest, interactable: false);
+        ModalCharacterDialogue.Show(new CharacterDialogue[] { new CharacterDialogue(DialogueCharacters.Sorcerer, new string[] { Localization.GetString(3828), Localization.GetString(3829) }, Alignment.RIGHT) }, DropChest, freezeTime: false);
 
         Analytics.LogEvent("Tutorial", "Completed", "10. Main Menu Tutorial Intro Dialogue" );
     }
 
     private void DropChest()
     {
-        ModalChest.Show(new TreasureChest() {ChestType = ChestTypes.GOLD, Gold = 1000, Gems = 100}, true, RebuildCastle, true);
+        ModalChest.Show(new TreasureChest() {ChestType = ChestTypes.NORMAL, Gold = 1000, Gems = 100}, true, RebuildCastle, true);
 
         Analytics.LogEvent("Tutorial", "Completed", "11. Main Menu Tutorial Opening Chest" );
         
@@ -181,7 +181,7 @@ public class MainMenu_Tutorial : UI_Menu
 
     private void OnCharactersUnlocked()
     {
-        ModalCharacterDialogue.Show(new CharacterDialogue[] { new CharacterDialogue(DialogueCharacters.Bandit_Girl, new string[] { Localization.GetString(3834), Localization.GetString(3835) }, Alignment.RIGHT) }, RequestDisplayName, interactable: true);
+        ModalCharacterDialogue.Show(new CharacterDialogue[] { new CharacterDialogue(DialogueCharacters.Bandit_Girl, new string[] { Localization.GetString(3834), Localization.GetString(3835) }, Alignment.RIGHT) }, RequestDisplayName, freezeTime: true);
     }
 
     private void RequestDisplayName()
@@ -198,7 +198,7 @@ public class MainMenu_Tutorial : UI_Menu
     {
         DisplayName.gameObject.SetActive(true);
         DisplayName.SetText(Account.DisplayName, Account.DisplayNameLanguageId);
-        ModalCharacterDialogue.Show(new CharacterDialogue[] { new CharacterDialogue(DialogueCharacters.Sorcerer, new string[] { Localization.GetString(3837), Localization.GetString(3838) }, Alignment.LEFT) }, TapBattleButton, interactable: true);
+        ModalCharacterDialogue.Show(new CharacterDialogue[] { new CharacterDialogue(DialogueCharacters.Sorcerer, new string[] { Localization.GetString(3837), Localization.GetString(3838) }, Alignment.LEFT) }, TapBattleButton, freezeTime: true);
     }
 
     /// <summary>
@@ -270,23 +270,23 @@ public class MainMenu_Tutorial : UI_Menu
         switch (ModalSelectStartingCharacters.TypeSelected)
         {
             case "Beasts":
-                ModalCharacterDialogue.Show(new CharacterDialogue[] { new CharacterDialogue(DialogueCharacters.Sorcerer, new string[] { "So you're a furry eh?", "You better not have given me fleas..." }, Alignment.RIGHT) }, OnStartingCharactersShownDialogueCompleted, interactable: true);
+                ModalCharacterDialogue.Show(new CharacterDialogue[] { new CharacterDialogue(DialogueCharacters.Sorcerer, new string[] { "So you're a furry eh?", "You better not have given me fleas..." }, Alignment.RIGHT) }, OnStartingCharactersShownDialogueCompleted, freezeTime: true);
                 break;
             case "Dragons":
-                ModalCharacterDialogue.Show(new CharacterDialogue[] { new CharacterDialogue(DialogueCharacters.Sorcerer, new string[] { "Sleeping with the enemy!", "Traitor..." }, Alignment.RIGHT) }, OnStartingCharactersShownDialogueCompleted, interactable: true);
+                ModalCharacterDialogue.Show(new CharacterDialogue[] { new CharacterDialogue(DialogueCharacters.Sorcerer, new string[] { "Sleeping with the enemy!", "Traitor..." }, Alignment.RIGHT) }, OnStartingCharactersShownDialogueCompleted, freezeTime: true);
                 break;
             case "Magical":
-                ModalCharacterDialogue.Show(new CharacterDialogue[] { new CharacterDialogue(DialogueCharacters.Sorcerer, new string[] { "Good luck with that bag of misfits..." }, Alignment.RIGHT) }, OnStartingCharactersShownDialogueCompleted, interactable: true);
+                ModalCharacterDialogue.Show(new CharacterDialogue[] { new CharacterDialogue(DialogueCharacters.Sorcerer, new string[] { "Good luck with that bag of misfits..." }, Alignment.RIGHT) }, OnStartingCharactersShownDialogueCompleted, freezeTime: true);
                 break;
             case "Goblins":
-                ModalCharacterDialogue.Show(new CharacterDialogue[] { new CharacterDialogue(DialogueCharacters.Sorcerer, new string[] { "Fat, lazy, stupid...", "Does that about sum you up then?"}, Alignment.RIGHT) }, OnStartingCharactersShownDialogueCompleted, interactable: true);
+                ModalCharacterDialogue.Show(new CharacterDialogue[] { new CharacterDialogue(DialogueCharacters.Sorcerer, new string[] { "Fat, lazy, stupid...", "Does that about sum you up then?"}, Alignment.RIGHT) }, OnStartingCharactersShownDialogueCompleted, freezeTime: true);
                 break;            
             case "Robots":
-                ModalCharacterDialogue.Show(new CharacterDialogue[] { new CharacterDialogue(DialogueCharacters.QuestBot, new string[] { "Oh I didn't notice!", "Are you the new QB-1000 Model?", "Oh no... oh god..", "You aren't here to take my job are you?" }, Alignment.RIGHT) }, OnStartingCharactersShownDialogueCompleted, interactable: true);
+                ModalCharacterDialogue.Show(new CharacterDialogue[] { new CharacterDialogue(DialogueCharacters.QuestBot, new string[] { "Oh I didn't notice!", "Are you the new QB-1000 Model?", "Oh no... oh god..", "You aren't here to take my job are you?" }, Alignment.RIGHT) }, OnStartingCharactersShownDialogueCompleted, freezeTime: true);
                 break;
             case "Humans":
             default:
-                ModalCharacterDialogue.Show(new CharacterDialogue[] { new CharacterDialogue(DialogueCharacters.Knight_Errant, new string[] { "Good choice friend. We are honored fight with you!" }, Alignment.RIGHT) }, OnStartingCharactersShownDialogueCompleted, interactable: true);
+                ModalCharacterDialogue.Show(new CharacterDialogue[] { new CharacterDialogue(DialogueCharacters.Knight_Errant, new string[] { "Good choice friend. We are honored fight with you!" }, Alignment.RIGHT) }, OnStartingCharactersShownDialogueCompleted, freezeTime: true);
                 break;
         }        
     }

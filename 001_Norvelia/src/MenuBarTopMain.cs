@@ -217,7 +217,7 @@ public class MenuBarTopMain : UI_Menu
 
         // Shows the dot when there are pending friend requests, gift chests, or unread chat
         // messages from someone other than this account.
-        var requestsAvailable = Account.FriendList.Values.Where(a => a.FriendshipType == TorlaNex.Social.Models.FriendshipTypes.RequestReceived);
+        var requestsAvailable = Account.FriendList.Values.Where(a => a.FriendshipType == TorlaNex.Social.Models.FriendshipTypes.Requested);
         if((requestsAvailable != null && requestsAvailable.Count() > 0)
            || (Account.GiftChests != null && Account.GiftChests.Count > 0)
            || (Account.ChatInbox != null && Account.ChatInbox.Where(c => !c.Value.HasViewed && c.Value.SourceId != Account.AccountID).Count() > 0))
@@ -337,7 +337,7 @@ public class MenuBarTopMain : UI_Menu
 
         // The modal opens only after the castle and level-text animations, about 0.75 to 1.05 s
         // later.
-        ModalPlayerLevelUp.Show();
+        ModalPlayerLevelUp.Show(null);
     }
 
     private IEnumerator UpdateTwitchStream_Routine()

@@ -126,7 +126,7 @@ public class ModalCastleInfo : UI_Menu
 
         Int32 favoriteCharacter = Account.Analytic_FavoriteFighter;
         // Shows "---" when the favorite fighter ID has no character entry.
-        AddAnalyticLabel(Localization.GetString(3897), (GameMetadata.Characters.ContainsKey(favoriteCharacter)) ? Localization.GetString(GameMetadata.Characters[favoriteCharacter].GetName()) : "---");
+        AddAnalyticLabel(Localization.GetString(3897), (GameMetadata.Characters.ContainsKey(favoriteCharacter)) ? Localization.GetString(GameMetadata.Characters[favoriteCharacter].GetName(1)) : "---");
         AddAnalyticLabel(Localization.GetString(3898), Account.Analytic_HighestTrophyCount.ToString());
         AddAnalyticLabel(Localization.GetString(3899), Account.Analytic_FlawlessPvpVictories.ToString());
         AddAnalyticLabel(Localization.GetString(3900), Account.Analytic_TotalPvpWins.ToString());

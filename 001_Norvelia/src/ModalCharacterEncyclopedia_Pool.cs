@@ -70,7 +70,7 @@ public class ModalCharacterEncyclopedia_Pool : MonoBehaviour
     {
         var character = GameMetadata.Characters[source.GetId()];
 
-        Tooltip.Show(source.transform.position, Localization.GetString(character.GetFlavor()), Localization.GetString(character.GetName()), Localization.GetString(character.GetRarityDisplayString()), " ", false, false);
+        Tooltip.Show(source.transform.position, Localization.GetString(character.GetFlavor(1)), Localization.GetString(character.GetName(1)), Localization.GetString(character.GetRarityDisplayString()), " ", false, false);
     }
 
 }

@@ -131,11 +131,11 @@ public class ModalCharacterEvolution : UI_Menu
             Info.SetText(5232);
 
             // Check if there is a sale for evolutions
-            SaleTag.SetActive(GameMetadata.GetSaleForSaleType(SaleTypes.CharacterEvolutions) != null);
+            SaleTag.SetActive(GameMetadata.GetSaleForSaleType(SaleTypes.CHARACTER_EVOLVE) != null);
             int price = current.GetEvolutionCost(CurrentCharacter.Evolution);
 
             // Applies the cost reduction if a sale is active
-            price = GameMetadata.GetCostAdjustmentForSaleType(SaleTypes.CharacterEvolutions, price);
+            price = GameMetadata.GetCostAdjustmentForSaleType(SaleTypes.CHARACTER_EVOLVE, price);
             Cost.SetText(price.ToString());
         }
         else

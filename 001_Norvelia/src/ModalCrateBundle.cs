@@ -422,7 +422,7 @@ public class ModalCrateBundle : UI_Menu
         itemModel =  Instantiate(newItem) as GameObject;
 
         // render item to target
-        crateObjectContainer.GetComponent<RawImage>().Render3D(itemModel, camera: crateObject.GetComponentInParent<Camera>());
+        crateObjectContainer.GetComponent<RawImage>().Render3D(itemModel, crateObject.GetComponentInParent<Camera>());
 
         // start animating
         StartCoroutine(PlayCrateOpeningSequence());

@@ -37,7 +37,7 @@ public class ModalDuelRequest : UI_Menu
         {
             // When a modal can't be shown now, the display is deferred until
             // DisplayUtils.CanDisplayModal allows it.
-            AlertManager.RegisterConditionalEvent(condition: DisplayUtils.CanDisplayModal, callback: ShowDelayed, args: new object[0]);
+            AlertManager.RegisterConditionalEvent(condition: DisplayUtils.CanDisplayModal, callbackFunction: ShowDelayed, args: new object[0]);
             return;
         }
 

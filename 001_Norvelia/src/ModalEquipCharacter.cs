@@ -215,9 +215,9 @@ public class ModalEquipCharacter : UI_Menu
         // Upgrade is offered only below level 10 and for quality other than 6.
         UpgradeButton.SetActive(data.ItemLevel < 10 && (item.Quality != 6));
 
-        SaleTag.SetActive(GameMetadata.GetSaleForSaleType(SaleTypes.UnequipItem) != null);
-        // The shown unequip cost is the item's cost after any active UnequipItem sale adjustment.
-        UnequipCost.SetText(GameMetadata.GetCostAdjustmentForSaleType(SaleTypes.UnequipItem, item.UnequipCost).ToString());
+        SaleTag.SetActive(GameMetadata.GetSaleForSaleType(SaleTypes.ITEM_UNEQUIP) != null);
+        // The shown unequip cost is the item's cost after any active ITEM_UNEQUIP sale adjustment.
+        UnequipCost.SetText(GameMetadata.GetCostAdjustmentForSaleType(SaleTypes.ITEM_UNEQUIP, item.UnequipCost).ToString());
 
         if (SelectedItem != null)
             SelectedItem.SetSelected(false);

@@ -234,13 +234,13 @@ public class ModalSkinSelector : UI_Menu
             PreviewButton.SetActive(true);
             PurchaseButton.SetActive(true);
             EquipButton.SetActive(false);
-            SaleTag.SetActive(GameMetadata.GetSaleForSaleType(SaleTypes.ShopSalePercent) != null || GameMetadata.GetSaleForSaleType(SaleTypes.CharacterSkins, nodeData.SkinId) != null);
+            SaleTag.SetActive(GameMetadata.GetSaleForSaleType(SaleTypes.ShopSalePercent) != null || GameMetadata.GetSaleForSaleType(SaleTypes.SKIN_ID, nodeData.SkinId) != null);
         }
 
         // Both sale adjustments are applied. The skin-specific one takes the shop-wide result as
         // its input, not the base cost.
         int cost = GameMetadata.GetCostAdjustmentForSaleType(SaleTypes.ShopSalePercent, nodeData.Cost);
-        cost = GameMetadata.GetCostAdjustmentForSaleType(SaleTypes.CharacterSkins, cost, nodeData.SkinId);
+        cost = GameMetadata.GetCostAdjustmentForSaleType(SaleTypes.SKIN_ID, cost, nodeData.SkinId);
 
         SelectedSkinPackage = node;
         SelectedSkinPackageName.SetText(nodeData.NameId);

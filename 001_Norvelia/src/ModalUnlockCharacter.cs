@@ -59,14 +59,14 @@ public class ModalUnlockCharacter : UI_Menu {
 
         // The offered character is built at the account's starting level, not at the character's
         // metadata StartingLevel.
-        var character = new CharacterData(characterId, Account.CharacterStartingLevel);
+        var character = new CharacterData(characterId, Account.CharacterStartingLevel, 1);
         var metaData = GameMetadata.Characters[characterId];
 
         Show(
             character,
             title: Localization.GetString(2552),
             header: Localization.GetString(2538),
-            headerInfo: Localization.GetString(metaData.GetFlavor()),
+            headerInfo: Localization.GetString(metaData.GetFlavor(1)),
             baseInfo: Localization.GetString(2540),
             buttonName: Localization.GetString(4),
             purchaseCost: "0",
@@ -87,14 +87,14 @@ public class ModalUnlockCharacter : UI_Menu {
             return;
         }
 
-        var character = new CharacterData(characterId, Account.CharacterStartingLevel);
+        var character = new CharacterData(characterId, Account.CharacterStartingLevel, 1);
         var metaData = GameMetadata.Characters[characterId];
 
         Show(
             character,
             title: Localization.GetString(3977),
             header: Localization.GetString(5, metaData.StartingLevel),
-            headerInfo: Localization.GetString(metaData.GetFlavor()),
+            headerInfo: Localization.GetString(metaData.GetFlavor(1)),
             baseInfo: Localization.GetString(3978),
             buttonName: Localization.GetString(4),
             purchaseCost: "0",
@@ -115,14 +115,14 @@ public class ModalUnlockCharacter : UI_Menu {
             return;
         }
 
-        var character = new CharacterData(characterId, Account.CharacterStartingLevel);
+        var character = new CharacterData(characterId, Account.CharacterStartingLevel, 1);
         var metaData = GameMetadata.Characters[characterId];
 
         Show(
             character,
             title: Localization.GetString(2539),
             header: Localization.GetString(2538),
-            headerInfo: Localization.GetString(metaData.GetFlavor()),
+            headerInfo: Localization.GetString(metaData.GetFlavor(1)),
             baseInfo: Localization.GetString(2554),
             buttonName: Localization.GetString(4),
             purchaseCost: "0",
@@ -143,14 +143,14 @@ public class ModalUnlockCharacter : UI_Menu {
             return;
         }
 
-        var character = new CharacterData(characterId, Account.CharacterStartingLevel);
+        var character = new CharacterData(characterId, Account.CharacterStartingLevel, 1);
         var metaData = GameMetadata.Characters[characterId];
 
         Show(
             character,
             title: Localization.GetString(3382),
             header: Localization.GetString(4975),
-            headerInfo: Localization.GetString(metaData.GetFlavor()),
+            headerInfo: Localization.GetString(metaData.GetFlavor(1)),
             baseInfo: Localization.GetString(3978),
             buttonName: Localization.GetString(4),
             purchaseCost: "0",

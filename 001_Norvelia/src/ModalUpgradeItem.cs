@@ -391,7 +391,7 @@ public class ModalUpgradeItem : UI_Menu
     {
         // Cost
         TorlaNex.MightAndMayhem.Client.Data.Item item = GameMetadata.Items[CurrentItem.ItemId];
-        int cost = GameMetadata.GetCostAdjustmentForSaleType( SaleTypes.ItemLevelUpgrade, item.GetUpgradeCost( CurrentItem.ItemLevel ) );
+        int cost = GameMetadata.GetCostAdjustmentForSaleType( SaleTypes.ITEM_UPGRADE, item.GetUpgradeCost( CurrentItem.ItemLevel ) );
         Cost.SetText( cost.ToString() );
         UpgradeButtonBG.sprite = SpriteMap.GetSprite( ( Account.Gold >= cost) ? @"button_main_action" : @"button_main_inactive" );
     }

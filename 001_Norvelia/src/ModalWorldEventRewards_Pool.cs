@@ -43,7 +43,7 @@ public class ModalWorldEventRewards_Pool : MonoBehaviour
         }
 
         // Reward types are fetched for a fixed first argument of 5 at the given difficulty.
-        int[] rewardTypes = WorldEvent.GetWaveRewardsForDifficulty(5, difficulty);
+        var rewardTypes = WorldEvent.GetWaveRewardsForDifficulty(5, difficulty);
         foreach(int r in rewardTypes)
             this.CreateRewardNode(r, difficulty);
     }

@@ -329,7 +329,7 @@ public class SettingsMenu : UI_Menu {
 
         // Passes the static refresher, not an instance method, so the callback does nothing if
         // this menu has closed by the time registration ends.
-        ModalRegisterAccount.Show(RemoteUpdateSettings);
+        ModalRegisterAccount.Show(RemoteUpdateSettings, null);
 	}
 
     public void OnChangePasswordPressed() {

@@ -97,12 +97,12 @@ public class ShopConfirmation_BattleBoost : UI_Menu {
         // amounts use the single-boost types.
         if (cachedPurchaseAmount == 5) {
             cost *= 4;
-            cost = GameMetadata.GetCostAdjustmentForSaleType(SaleTypes.UpgradeBattleBoostPackOfFive, cost, boost.ID);
+            cost = GameMetadata.GetCostAdjustmentForSaleType(SaleTypes.BATTLE_BOOST_PACK_ID, cost, boost.ID);
             cost = GameMetadata.GetCostAdjustmentForSaleType(SaleTypes.UpgradeBattleBoosts, cost);
         }
         else {
             cost *= cachedPurchaseAmount;
-            cost = GameMetadata.GetCostAdjustmentForSaleType(SaleTypes.UpgradeBattleBoost, cost, boost.ID);
+            cost = GameMetadata.GetCostAdjustmentForSaleType(SaleTypes.BATTLE_BOOST_ID, cost, boost.ID);
             cost = GameMetadata.GetCostAdjustmentForSaleType(SaleTypes.UpgradeBattleBoostsGlobal, cost);
         }
         PurchaseCost.SetText(cost.ToString());

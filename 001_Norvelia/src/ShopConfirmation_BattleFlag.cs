@@ -90,8 +90,8 @@ public class ShopConfirmation_BattleFlag : UI_Menu {
         if (flag.CurrencyTypeID == CurrencyTypes.Gems) {
             cost = GameMetadata.GetCostAdjustmentForSaleType(SaleTypes.BattleFlagGems, cost, flag.BattleFlagID);
 		} else {
-			cost = GameMetadata.GetCostAdjustmentForSaleType(SaleTypes.BattleFlags, cost, flag.BattleFlagID);
-            cost = GameMetadata.GetCostAdjustmentForSaleType(SaleTypes.BattleFlagsGlobal, cost);
+			cost = GameMetadata.GetCostAdjustmentForSaleType(SaleTypes.FLAG_ID, cost, flag.BattleFlagID);
+            cost = GameMetadata.GetCostAdjustmentForSaleType(SaleTypes.FLAG_ALL, cost);
         }
 		PurchaseCost.SetText(cost.ToString());
 

@@ -67,7 +67,7 @@ public class ShopConfirmation_Gold : UI_Menu
 
         var goldAmount = Account.account.GetGoldStorageAmount(cachedFillAmount);
         var purchaseCost = DataUtils.ConvertGoldToGems(goldAmount, false);
-        purchaseCost = GameMetadata.GetCostAdjustmentForSaleType(SaleTypes.GoldStorage, purchaseCost);
+        purchaseCost = GameMetadata.GetCostAdjustmentForSaleType(SaleTypes.GOLD_FILL, purchaseCost);
 
         // Fill amounts under half use the small bag art and name, and anything else uses the box.
         // The treasure shop offers 0.25 and 1.0, so one pack of each kind appears.

@@ -150,11 +150,11 @@ public class ShopMenu_BattleBoosts : UI_Menu
     {
         var boost = GameMetadata.BattleBoosts[id];
         // The base cost is multiplied by 4, then the boost-specific sale adjustment and the
-        // premium sale adjustment are applied in turn. For example, a base of 10 becomes 40 before
+        // pack-wide sale adjustment are applied in turn. For example, a base of 10 becomes 40 before
         // any discounts.
         var purchaseCost = boost.PurchaseCost * 4;
-        purchaseCost = GameMetadata.GetCostAdjustmentForSaleType(SaleTypes.BattleBoosts, purchaseCost, boost.ID);
-        purchaseCost = GameMetadata.GetCostAdjustmentForSaleType(SaleTypes.Premium, purchaseCost);
+        purchaseCost = GameMetadata.GetCostAdjustmentForSaleType(SaleTypes.BATTLE_BOOST_PACK_ID, purchaseCost, boost.ID);
+        purchaseCost = GameMetadata.GetCostAdjustmentForSaleType(SaleTypes.UpgradeBattleBoosts, purchaseCost);
 
         // This pre-check only warns about too few gems. The final charge is left to the
         // confirmation pop-up.

@@ -103,9 +103,9 @@ public class ShopMenu_Bundles : UI_Menu
                     break;
                 }
             }
-            // PurchaseType 4 products disappear after they are bought once. Other types stay
+            // PurchasedOnce products disappear after they are bought once. Other types stay
             // listed even when bought.
-            if (isPurchased && bundle.PurchaseType == 4)
+            if (isPurchased && bundle.PurchaseType == ShopProduct.PurchaseTypes.PurchasedOnce)
             {
                 continue;
             }

@@ -30,7 +30,7 @@ public class SocialMenu : UI_Menu
   private bool isReady;
   private bool removedQuickTab;
   private static bool HasRequestedFriends;
-  public static FriendshipTypes SelectedType = FriendshipTypes.Accepted;
+  public static FriendshipTypes SelectedType = FriendshipTypes.Friend;
 
   /// <summary>
   /// Unregistered accounts get an alert instead; its register button reopens this menu after
@@ -83,14 +83,14 @@ public class SocialMenu : UI_Menu
       this.FacebookText.SetText(2726, 0);
     switch (SocialMenu.SelectedType)
     {
-      case FriendshipTypes.Accepted:
+      case FriendshipTypes.Friend:
         this.ShowFriends();
         break;
-      case FriendshipTypes.Ignored:
+      case FriendshipTypes.Ignoring:
         this.ShowIgnored();
         break;
-      case FriendshipTypes.SentApproval:
-      case FriendshipTypes.ReceivedApproval:
+      case FriendshipTypes.Pending:
+      case FriendshipTypes.Requested:
         this.ShowPending();
         break;
       default:
@@ -124,9 +124,9 @@ public class SocialMenu : UI_Menu
   {
     ModalContextMenu.Hide();
     this.DestroyImmediateChildren(this.FriendsGrid, false);
-    // With SelectedType SentApproval the pending tab shows both sent and received requests; other
+    // With SelectedType Pending the pending tab shows both sent and received requests; other
     // types match exactly.
-    List<Friendship> list1 = Account.FriendList.Values.Where<Friendship>((Func<Friendship, bool>) (a => a != null && (a.FriendshipType == SocialMenu.SelectedType || (SocialMenu.SelectedType == FriendshipTypes.SentApproval && (a.FriendshipType == FriendshipTypes.SentApproval || a.FriendshipType == FriendshipTypes.ReceivedApproval))))).ToList<Friendship>();
+    List<Friendship> list1 = Account.FriendList.Values.Where<Friendship>((Func<Friendship, bool>) (a => a != null && (a.FriendshipType == SocialMenu.SelectedType || (SocialMenu.SelectedType == FriendshipTypes.Pending && (a.FriendshipType == FriendshipTypes.Pending || a.FriendshipType == FriendshipTypes.Requested))))).ToList<Friendship>();
     List<Friendship> list2 = list1.Where<Friendship>((Func<Friendship, bool>) (a => a.IsOnline)).ToList<Friendship>();
     List<Friendship> list3 = list1.Where<Friendship>((Func<Friendship, bool>) (a => !a.IsOnline)).ToList<Friendship>();
     // Comparison is reversed (y against x) to sort descending.
@@ -159,19 +159,19 @@ public class SocialMenu : UI_Menu
   {
     switch (SocialMenu.SelectedType)
     {
-      case FriendshipTypes.Accepted:
+      case FriendshipTypes.Friend:
         this.ShowFriends();
         break;
-      case FriendshipTypes.Ignored:
+      case FriendshipTypes.Ignoring:
         this.ShowIgnored();
         break;
-      case FriendshipTypes.SentApproval:
+      case FriendshipTypes.Pending:
         this.ShowPending();
         break;
-      case FriendshipTypes.ReceivedApproval:
+      case FriendshipTypes.Requested:
         this.ShowPending();
         break;
-      case FriendshipTypes.AcceptedAndShareInbox:
+      case FriendshipTypes.SocialFriend:
         this.ShowFriends();
         break;
     }
@@ -187,7 +187,7 @@ public class SocialMenu : UI_Menu
     this.SetPendingNotification(true);
     // The cap notice appears only above 95 of 100 accepted friends, so from 96 friends; otherwise
     // a single space blanks it.
-    int num = ((IEnumerable<Friendship>) Account.FriendList.Values).Where<Friendship>((Func<Friendship, bool>) (a => a != null && (a.FriendshipType == FriendshipTypes.Accepted || a.FriendshipType == FriendshipTypes.AcceptedAndShareInbox))).Count<Friendship>();
+    int num = ((IEnumerable<Friendship>) Account.FriendList.Values).Where<Friendship>((Func<Friendship, bool>) (a => a != null && (a.FriendshipType == FriendshipTypes.Friend || a.FriendshipType == FriendshipTypes.SocialFriend))).Count<Friendship>();
     if (num / 100f > 0.95f)
       this.FriendCap.SetText(4976, 0, num, 100);
     else
@@ -223,7 +223,7 @@ public class SocialMenu : UI_Menu
     }
     else
     {
-      int num = ((IEnumerable<Friendship>) Account.FriendList.Values).Where<Friendship>((Func<Friendship, bool>) (a => a != null && (a.FriendshipType == FriendshipTypes.SentApproval || a.FriendshipType == FriendshipTypes.ReceivedApproval))).Count<Friendship>();
+      int num = ((IEnumerable<Friendship>) Account.FriendList.Values).Where<Friendship>((Func<Friendship, bool>) (a => a != null && (a.FriendshipType == FriendshipTypes.Pending || a.FriendshipType == FriendshipTypes.Requested))).Count<Friendship>();
       if (num > 0)
       {
         this.PendingRequests.SetActive(true);
@@ -299,7 +299,7 @@ public class SocialMenu : UI_Menu
     if (!this.isReady)
       return;
     SoundManager.ExecuteSoundEvent("ModalMenuClick");
-    SocialMenu.SelectedType = FriendshipTypes.Accepted;
+    SocialMenu.SelectedType = FriendshipTypes.Friend;
     this.ShowFriends();
   }
 
@@ -308,7 +308,7 @@ public class SocialMenu : UI_Menu
     if (!this.isReady)
       return;
     SoundManager.ExecuteSoundEvent("ModalMenuClick");
-    SocialMenu.SelectedType = FriendshipTypes.SentApproval;
+    SocialMenu.SelectedType = FriendshipTypes.Pending;
     this.ShowPending();
   }
 
@@ -317,7 +317,7 @@ public class SocialMenu : UI_Menu
     if (!this.isReady)
       return;
     SoundManager.ExecuteSoundEvent("ModalMenuClick");
-    SocialMenu.SelectedType = FriendshipTypes.Ignored;
+    SocialMenu.SelectedType = FriendshipTypes.Ignoring;
     this.ShowIgnored();
   }
 

@@ -51,7 +51,7 @@ public class SocialMenu_FriendNode : MonoBehaviour {
 			default:
 				break;
 
-		case FriendshipTypes.Ignored:
+		case FriendshipTypes.Ignoring:
 				StatusText.SetText(LocalizationKeys.Ignored);
 				break;
 
@@ -60,7 +60,7 @@ public class SocialMenu_FriendNode : MonoBehaviour {
 				break;
 
 			case FriendshipTypes.Friend:
-			case FriendshipTypes.Admin:
+			case FriendshipTypes.SocialFriend:
 				// Mods and admins see days since Stats.LastUpdate for offline friends; other
 				// players see only Offline.
 				if(AuthManager.IsModOrAdmin) {
@@ -77,7 +77,7 @@ public class SocialMenu_FriendNode : MonoBehaviour {
 				}
 				break;
 
-			case FriendshipTypes.PendingRequest:
+			case FriendshipTypes.Requested:
 				StatusText.SetText(LocalizationKeys.Pending_request);
 				break;
 		}
@@ -115,7 +115,7 @@ public class SocialMenu_FriendNode : MonoBehaviour {
 
 			menu_options.Add(new iContextMenuData(Localization.GetString(LocalizationKeys.Remove_Friend),
 				(target) => RemoveFriendPressed(target), iContextMenuData.Types.Negative));
-		} else if(friendType == FriendshipTypes.Admin) {
+		} else if(friendType == FriendshipTypes.SocialFriend) {
 			if(AuthManager.IsModOrAdmin)
 				menu_options.Add(new iContextMenuData(Localization.GetString(LocalizationKeys.Send_Admin_Gift),
 					(target) => SendAdminChest(target)));
@@ -128,10 +128,10 @@ public class SocialMenu_FriendNode : MonoBehaviour {
 			if(friend.IsOnline && BattleManager.Instance == null)
 				menu_options.Add(new iContextMenuData(Localization.GetString(LocalizationKeys.Request_Duel),
 					(target) => RequestDuelPressed(target)));
-		} else if(friendType == FriendshipTypes.Ignored) {
+		} else if(friendType == FriendshipTypes.Ignoring) {
 			menu_options.Add(new iContextMenuData(Localization.GetString(LocalizationKeys.Stop_Ignoring),
 				(target) => StopIgnoringPressed(target)));
-		} else if(friendType == FriendshipTypes.PendingRequest) {
+		} else if(friendType == FriendshipTypes.Requested) {
 			menu_options.Add(new iContextMenuData(Localization.GetString(LocalizationKeys.Accept_Friend),
 				(target) => AcceptPendingRequestPressed(target)));
 			menu_options.Add(new iContextMenuData(Localization.GetString(LocalizationKeys.Reject_Friend),

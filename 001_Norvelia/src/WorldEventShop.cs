@@ -67,8 +67,8 @@ public class WorldEventShop : UI_Menu
         NormalCrate.SetActive(false);
         PremiumCrate.SetActive(false);
 
-        NormalCrateSaleTag.SetActive(GameMetadata.GetSaleForSaleType(SaleTypes.SpecialWorldEventCrate, 0) != null);
-        PremiumCrateSaleTag.SetActive(GameMetadata.GetSaleForSaleType(SaleTypes.PremiumWorldEventCrate, 0) != null);
+        NormalCrateSaleTag.SetActive(GameMetadata.GetSaleForSaleType(SaleTypes.WORLDEVENT_STANDARD_CRATE, 0) != null);
+        PremiumCrateSaleTag.SetActive(GameMetadata.GetSaleForSaleType(SaleTypes.WORLDEVENT_PREMIUM_CRATE, 0) != null);
 
         WorldEvent worldEvent = Account.CurrentWorldEvent;
 
@@ -116,8 +116,8 @@ public class WorldEventShop : UI_Menu
     /// </summary>
     void RebuildShop()
     {
-        StandardCrateCost.SetText(GameMetadata.GetCostAdjustmentForSaleType(SaleTypes.SpecialWorldEventCrate, 25).ToString());
-        PremiumCrateCost.SetText(GameMetadata.GetCostAdjustmentForSaleType(SaleTypes.PremiumWorldEventCrate, 250).ToString());
+        StandardCrateCost.SetText(GameMetadata.GetCostAdjustmentForSaleType(SaleTypes.WORLDEVENT_STANDARD_CRATE, 25).ToString());
+        PremiumCrateCost.SetText(GameMetadata.GetCostAdjustmentForSaleType(SaleTypes.WORLDEVENT_PREMIUM_CRATE, 250).ToString());
 
         // The shop ad is excluded from the clear and moved to the end, so it stays last in the
         // grid.

@@ -1,5 +1,6 @@
 using UnityEngine;
 using TorlaNex.MightAndMayhem;
+using TorlaNex.MightAndMayhem.Client.Data;
 
 public class Z1_Watchtower : MonoBehaviour
 {

@@ -40,6 +40,24 @@ namespace TorlaNex.MightAndMayhem.Client.Data
         [ProtoMember(11)]
         public int DescriptionId { get; set; }
 
+        /// <summary>
+        /// The boost's own Duration (seconds) at its Cost.
+        /// </summary>
+        [ProtoIgnore]
+        public DurationSpecifier StandardDuration
+        {
+            get { return new DurationSpecifier(TimeSpan.FromSeconds(Duration), Cost); }
+        }
+
+        /// <summary>
+        /// Whether buying the boost spends gems; a free boost is only unlocked.
+        /// </summary>
+        [ProtoIgnore]
+        public bool IncursPenalty
+        {
+            get { return Cost > 0; }
+        }
+
         #endregion
     }
 

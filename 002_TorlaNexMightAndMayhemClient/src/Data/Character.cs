@@ -128,6 +128,25 @@ namespace TorlaNex.MightAndMayhem.Client.Data
 			}
 		}
 
+		/// <summary>
+		/// The base power of the level raised by the stat multiplier (a fraction: 0.25 adds a
+		/// quarter). The game data gives evolutions and items no stats of their own: an evolution's
+		/// gain reaches the stats through the multiplier (CharacterData.EvolutionBonus), and items
+		/// bring abilities.
+		/// </summary>
+		public int GetPower(int level, int evolution = 1, float statMultiplier = 0f, List<ItemData> items = null)
+		{
+			return (int)(CalculateBasePower(level) * (1f + statMultiplier));
+		}
+
+		/// <summary>
+		/// The base health of the level raised by the stat multiplier, as GetPower.
+		/// </summary>
+		public int GetHealth(int level, int evolution = 1, float statMultiplier = 0f, List<ItemData> items = null)
+		{
+			return (int)(CalculateBaseHealth(level) * (1f + statMultiplier));
+		}
+
 		#endregion
 
 		/// <summary>
@@ -177,6 +196,16 @@ namespace TorlaNex.MightAndMayhem.Client.Data
 				return true;
 			else
 				return evolution == 3;
+		}
+
+		/// <summary>
+		/// The evolution after the given one, or null at the maximum (always for elites).
+		/// </summary>
+		public Evolution GetNextEvolution(int evolution)
+		{
+			if(AtMaxEvolution(evolution))
+				return null;
+			return GetEvolution(evolution + 1);
 		}
 
 		public int GetNextEvolutionLevel(int evolution)

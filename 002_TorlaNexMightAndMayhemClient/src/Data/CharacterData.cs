@@ -14,6 +14,17 @@ namespace TorlaNex.MightAndMayhem.Client.Data
     [ProtoContract]
 	public class CharacterData
 	{
+        /// <summary>
+        /// Evolutions that icons are drawn at: Elite for an elite (its only evolution), Base for a
+        /// regular character as the drafts field it (its last evolution), Spirit for an empty slot.
+        /// </summary>
+        public static class EvolutionLevel
+        {
+            public const int Elite = 1;
+            public const int Spirit = 2;
+            public const int Base = 3;
+        }
+
         [ProtoMember(1)]
 		public int CharacterId { get; set; }
         [ProtoMember(2)]

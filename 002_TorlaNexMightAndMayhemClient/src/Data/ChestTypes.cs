@@ -23,5 +23,6 @@ namespace TorlaNex.MightAndMayhem.Client.Data
         ITEM_CRATES,
         PREMIUM_ITEM_CRATES,
         Dungeon,
+        RewardMedium,
     }
 }

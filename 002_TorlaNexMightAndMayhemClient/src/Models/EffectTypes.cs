@@ -351,7 +351,6 @@ namespace TorlaNex.MightAndMayhem.Client.Models
         Hypnotized = 338,
         Implode = 339,
         Intensity = 340,
-        Invigorated = 341,
         Invisibility = 342,
         Jinx = 343,
         KillOnHeal = 344,
