@@ -182,6 +182,44 @@ namespace UnityEngine
             return IsEngineType(t) && t.IsValueType || IsSerializableClass(t);
         }
 
+        /// <summary>
+        /// A script's saved fields as the engine's serializer leaves them: an array, list or string it saves is never null
+        /// (empty instead), and a [Serializable] class field holds an instance, filled the same way.
+        /// </summary>
+        internal static void FillSavedDefaults(object target, int depth)
+        {
+            if (depth > 7)
+            {
+                return;
+            }
+            foreach (FieldInfo f in SavedFields(target.GetType()))
+            {
+                if (f.FieldType.IsValueType || f.GetValue(target) != null || typeof(Object).IsAssignableFrom(f.FieldType) || typeof(UnityEventBase).IsAssignableFrom(f.FieldType))
+                {
+                    continue;
+                }
+                Type t = f.FieldType;
+                if (t == typeof(string))
+                {
+                    f.SetValue(target, string.Empty);
+                }
+                else if (t.IsArray)
+                {
+                    f.SetValue(target, Array.CreateInstance(t.GetElementType(), 0));
+                }
+                else if (t.IsGenericType)
+                {
+                    f.SetValue(target, Activator.CreateInstance(t));
+                }
+                else if (t.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null)
+                {
+                    object value = Activator.CreateInstance(t, true);
+                    FillSavedDefaults(value, depth + 1);
+                    f.SetValue(target, value);
+                }
+            }
+        }
+
         /// <summary>A [Serializable] type of the game's or the engine's own (not a .NET library type).</summary>
         static bool IsSerializableClass(Type t)
         {

@@ -133,6 +133,7 @@ namespace UnityEngine
                 }
             }
             Component component = (Component)Activator.CreateInstance(componentType, true);
+            Cloner.FillSavedDefaults(component, 0);
             AttachComponent(component);
             EngineLoop.OnComponentAdded(component);
             return component;

@@ -100,6 +100,7 @@ namespace UnityEngine
                 {
                     Type type = ResolveType(GetString(c, "type"));
                     Component component = (Component)Activator.CreateInstance(type, true);
+                    Cloner.FillSavedDefaults(component, 0);
                     go.AttachComponent(component);
                     JsonElement enabled;
                     if (c.TryGetProperty("enabled", out enabled) && component is Behaviour)

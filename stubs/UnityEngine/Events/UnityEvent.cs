@@ -124,7 +124,7 @@ namespace UnityEngine.Events
 
         internal abstract void ClearRuntimeListeners();
 
-        /// <summary>A copy for Instantiate: saved listeners re-pointed through map, listeners added at run time left out.</summary>
+        /// <summary>A copy for Instantiate: saved listeners and their object arguments re-pointed through map, listeners added at run time left out.</summary>
         internal UnityEventBase CloneFor(Func<Object, Object> map)
         {
             UnityEventBase copy = (UnityEventBase)MemberwiseClone();
@@ -132,7 +132,7 @@ namespace UnityEngine.Events
             copy.m_PersistentCalls = new List<PersistentCall>();
             foreach (PersistentCall call in m_PersistentCalls)
             {
-                copy.m_PersistentCalls.Add(new PersistentCall { Target = map(call.Target), MethodName = call.MethodName, HasArgument = call.HasArgument, Argument = call.Argument });
+                copy.m_PersistentCalls.Add(new PersistentCall { Target = map(call.Target), MethodName = call.MethodName, HasArgument = call.HasArgument, Argument = call.Argument is Object ? map((Object)call.Argument) : call.Argument });
             }
             return copy;
         }

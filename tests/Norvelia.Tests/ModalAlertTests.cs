@@ -1,0 +1,46 @@
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace Norvelia.Tests
+{
+    public class ModalAlertTests
+    {
+        [Fact]
+        public void SecondButton_ClosesTheAlert_AndRunsOnlyItsHandler()
+        {
+            string pressed = null;
+            ModalAlert.ShowAlert("Title", "Body", new Dictionary<string, Action>
+            {
+                { "First", () => pressed = "First" },
+                { "Second", () => pressed = "Second" },
+            });
+            EnginePlayer.RunFrames(60);
+
+            GameObject alert = EnginePlayer.FindActive("ModalAlert");
+            Assert.NotNull(alert);
+            Assert.Same(alert, ModalAlert.ActiveInstance.gameObject);
+            Assert.Equal("Body", EnginePlayer.FindActive("ModalAlert/Content/Body").GetComponent<Text>().text);
+
+            Button second = null;
+            foreach (Button button in alert.GetComponentsInChildren<Button>())
+            {
+                Text label = button.GetComponentInChildren<Text>();
+                if (label != null && label.text == "Second")
+                {
+                    second = button;
+                }
+            }
+            second.onClick.Invoke();
+            EnginePlayer.RunFrames(2);
+
+            Assert.Equal("Second", pressed);
+            Assert.True(ModalAlert.ActiveInstance == null);
+            Assert.Null(EnginePlayer.FindActive("ModalAlert"));
+        }
+    }
+}
