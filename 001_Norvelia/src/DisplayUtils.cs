@@ -356,6 +356,8 @@ public static class DisplayUtils
                 return LogCharacters.Dust;
             case CurrencyTypes.Tokens:
                 return LogCharacters.Token;
+            case CurrencyTypes.Trophies:
+                return LogCharacters.Trophy;
             default:
                 return string.Empty;
         }

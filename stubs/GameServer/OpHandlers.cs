@@ -17,7 +17,7 @@ namespace GameServer
     /// Adding an op is one method and one line in the table. Ops run one at a time under one lock,
     /// so the handlers share the account store without further locking.
     /// </summary>
-    public class OpHandlers
+    public partial class OpHandlers
     {
         private delegate void Handler(Connection connection, ClientOperationItemModel op, List<ServerOperationItemModel> answers);
 
@@ -51,7 +51,23 @@ namespace GameServer
                 { GameClientOps.RequestPendingDailyGifts, RequestPendingDailyGifts },
                 { GameClientOps.RequestPendingAccountRewards, RequestPendingAccountRewards },
             };
+            AddBattleHandlers();
+            AddOtherBattleHandlers();
+            AddBarracksHandlers();
+            AddShopHandlers();
+            AddAllianceHandlers();
+            AddSocialHandlers();
+            AddRewardHandlers();
         }
+
+        // Each job's ops are in a file of their own (OpHandlers.<Job>.cs), added to the table here.
+        partial void AddBattleHandlers();
+        partial void AddOtherBattleHandlers();
+        partial void AddBarracksHandlers();
+        partial void AddShopHandlers();
+        partial void AddAllianceHandlers();
+        partial void AddSocialHandlers();
+        partial void AddRewardHandlers();
 
         /// <summary>
         /// The routing host's answer (ServerInfo's key=value lines), pointing the client at this

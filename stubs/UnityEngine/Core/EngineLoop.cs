@@ -119,10 +119,19 @@ namespace UnityEngine
             {
                 return go;
             }
+            // "Name#N" is the N-th active child of that name (as DescribeScreens writes repeated names).
+            string name = parts[index];
+            int ordinal = 0;
+            int hash = name.LastIndexOf('#');
+            if (hash > 0 && int.TryParse(name.Substring(hash + 1), out ordinal))
+            {
+                name = name.Substring(0, hash);
+            }
+            int seen = 0;
             foreach (Transform child in go.m_Transform.m_Children)
             {
                 GameObject c = child.m_GameObject;
-                if (c.name == parts[index] && c.activeInHierarchy)
+                if (c.name == name && c.activeInHierarchy && (ordinal == 0 || ++seen == ordinal))
                 {
                     GameObject found = WalkPath(c, parts, index + 1);
                     if (found != null)

@@ -180,11 +180,14 @@ namespace UnityEngine
             {
                 sb.Append("  ").Append(path).Append("  ").Append(string.Join(" ", parts)).Append('\n');
             }
+            Dictionary<string, int> seen = new Dictionary<string, int>();
             foreach (Transform child in t.m_Children.ToArray())
             {
                 if (child.gameObject.activeSelf)
                 {
-                    Describe(child, path + "/" + child.name, sb);
+                    int n;
+                    seen[child.name] = n = (seen.TryGetValue(child.name, out n) ? n : 0) + 1;
+                    Describe(child, path + "/" + child.name + (n > 1 ? "#" + n : ""), sb);
                 }
             }
         }

@@ -1,0 +1,94 @@
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO;
+using System.Text;
+using GameServer;
+
+namespace Norvelia.Tests
+{
+    /// <summary>
+    /// Plays the game as a user would: the server stand-in runs in-process on a free loopback port,
+    /// the player program (examples/Player) runs as its own process with the routing host mapped to
+    /// that port, takes the typed commands and quits. Each `screens` command's listing is kept.
+    /// </summary>
+    public sealed class PlayerRun : IDisposable
+    {
+        public StandInServer Server { get; private set; }
+        public string DataFolder { get; private set; }
+
+        public PlayerRun()
+        {
+            Server = new StandInServer();
+            Server.Start(0);
+            DataFolder = Path.Combine(Path.GetTempPath(), "norvelia-test-" + Guid.NewGuid().ToString("N"));
+        }
+
+        /// <summary>
+        /// Runs the player on the commands (a later run with the same data folder is the same device);
+        /// returns the listings of its `screens` commands, in order.
+        /// </summary>
+        public List<string> Play(params string[] commands)
+        {
+            ProcessStartInfo start = new ProcessStartInfo("dotnet", "\"" + Path.Combine(AppContext.BaseDirectory, "Player.dll") + "\"")
+            {
+                RedirectStandardInput = true,
+                RedirectStandardOutput = true,
+                RedirectStandardError = true,
+                UseShellExecute = false,
+                WorkingDirectory = AppContext.BaseDirectory,
+            };
+            start.Environment["UNITY_HOSTS"] = "server-info.example=127.0.0.1:" + Server.Port;
+            start.Environment["UNITY_DATA"] = DataFolder;
+
+            StringBuilder output = new StringBuilder();
+            using (Process player = Process.Start(start))
+            {
+                player.OutputDataReceived += (s, e) => { if (e.Data != null) lock (output) output.Append(e.Data).Append('\n'); };
+                player.ErrorDataReceived += (s, e) => { };
+                player.BeginOutputReadLine();
+                player.BeginErrorReadLine();
+                foreach (string command in commands)
+                {
+                    player.StandardInput.WriteLine(command);
+                }
+                player.StandardInput.WriteLine("quit");
+                if (!player.WaitForExit(180000))
+                {
+                    player.Kill();
+                }
+                player.WaitForExit();
+            }
+
+            List<string> screens = new List<string>();
+            StringBuilder current = null;
+            foreach (string line in output.ToString().Split('\n'))
+            {
+                if (line == "== screens")
+                {
+                    current = new StringBuilder();
+                }
+                else if (current != null)
+                {
+                    if (line == "--")
+                    {
+                        screens.Add(current.ToString());
+                        current = null;
+                        continue;
+                    }
+                    current.Append(line).Append('\n');
+                }
+            }
+            return screens;
+        }
+
+        public void Dispose()
+        {
+            Server.Stop();
+            if (Directory.Exists(DataFolder))
+            {
+                Directory.Delete(DataFolder, true);
+            }
+        }
+    }
+}
