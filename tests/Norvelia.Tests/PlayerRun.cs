@@ -14,6 +14,21 @@ namespace Norvelia.Tests
     /// </summary>
     public sealed class PlayerRun : IDisposable
     {
+        /// <summary>
+        /// A new device's first start, up to the main menu: start the quest, agree to the terms and
+        /// the privacy policy.
+        /// </summary>
+        public static readonly string[] ToMainMenu =
+        {
+            "wait 300",
+            "click LoginMenu/Panel_Startup/StartQuestButton",
+            "wait 200",
+            "click ModalEUToS/Content/AgreeButton",
+            "wait 100",
+            "click ModalEUPrivacy/Content/AcceptButton",
+            "wait 400",
+        };
+
         public StandInServer Server { get; private set; }
         public string DataFolder { get; private set; }
 
