@@ -183,6 +183,7 @@ public partial class Account
 				ins.cachedLeaderboardData_Alliance_Now.Clear();
 			if(ins.cachedLeaderboardData_Alliance_Recent != null)
 				ins.cachedLeaderboardData_Alliance_Recent.Clear();
+			ins.cachedLeaderboardData_Tournament.Clear();
 
 			if(OnTrophiesModified != null)
 				OnTrophiesModified();
@@ -354,6 +355,20 @@ public partial class Account
 	}
 
 	/// <summary>
+	/// The leaderboards menu's ranked and ladder boards share one cache by type. A missing entry
+	/// requests it and reads as empty until the reply arrives.
+	/// </summary>
+	private static LeaderboardDataModel GetLeaderboardData_Tournament(LeaderboardTypes type)
+	{
+		LeaderboardDataModel data;
+		if(ins.cachedLeaderboardData_Tournament.TryGetValue(type, out data))
+			return data;
+
+		GameOperations.RequestLeaderboardData(type);
+		return new LeaderboardDataModel();
+	}
+
+	/// <summary>
 	/// Leaderboard types not handled here, including the alliance types, return null.
 	/// </summary>
 	public static List<LeaderboardAccountDataModel> GetAccountLeaderboardData(LeaderboardTypes type)
@@ -371,6 +386,10 @@ public partial class Account
 
 			case LeaderboardTypes.AccountPvpRecent:
 				return GetLeaderboardData_Account_Recent();
+
+			case LeaderboardTypes.RankedRegional:
+			case LeaderboardTypes.RankedAlliance:
+				return GetLeaderboardData_Tournament(type).LeaderboardAccounts;
 		}
 		return null;
 	}
@@ -387,6 +406,10 @@ public partial class Account
 
 			case LeaderboardTypes.AlliancePvpRecent:
 				return GetLeaderboardData_Alliance_Recent();
+
+			case LeaderboardTypes.LadderRegional:
+			case LeaderboardTypes.LadderAlliance:
+				return GetLeaderboardData_Tournament(type).LeaderboardAlliances;
 		}
 		return null;
 	}
@@ -461,6 +484,13 @@ public partial class Account
 			case LeaderboardTypes.AlliancePvpRecent:
 				if (data.LeaderboardAlliances != null)
 					ins.cachedLeaderboardData_Alliance_Recent = data.LeaderboardAlliances.ToList();
+				break;
+
+			case LeaderboardTypes.RankedRegional:
+			case LeaderboardTypes.RankedAlliance:
+			case LeaderboardTypes.LadderRegional:
+			case LeaderboardTypes.LadderAlliance:
+				ins.cachedLeaderboardData_Tournament[data.LeaderboardType] = data;
 				break;
 
 			default:

@@ -64,6 +64,7 @@ public partial class Account
     private List<AllianceListData> cachedLeaderboardData_Alliance_AllTime = new List<AllianceListData>();
     private List<AllianceListData> cachedLeaderboardData_Alliance_Now = new List<AllianceListData>();
     private List<AllianceListData> cachedLeaderboardData_Alliance_Recent = new List<AllianceListData>();
+    private Dictionary<LeaderboardTypes, LeaderboardDataModel> cachedLeaderboardData_Tournament = new Dictionary<LeaderboardTypes, LeaderboardDataModel>();
 
     private Dictionary<long, ChatMessage> chatLog = new Dictionary<long, ChatMessage>();
     private Dictionary<string, GameMessage> chatInbox = new Dictionary<string, GameMessage>();

@@ -65,7 +65,7 @@ public class AchievementsMenu_Achievement : MonoBehaviour
             Status_Complete.SetActive(false);
             Status_Collect.SetActive(true);
             Status_Incomplete.SetActive(false);
-            Reward_Collect.SetText("+{0}", template.Rewards[achievement.Rewarded]);
+            Reward_Collect.SetText("+{0}", 0, template.Rewards[achievement.Rewarded]);
             ProgressInfo.SetText(9);
             ProgressBar.value = 1f;
 
@@ -76,8 +76,8 @@ public class AchievementsMenu_Achievement : MonoBehaviour
             Status_Complete.SetActive(false);
             Status_Collect.SetActive(false);
             Status_Incomplete.SetActive(true);
-            Reward_Incomplete.SetText("+{0}", template.Rewards[achievement.Rewarded]);
-            ProgressInfo.SetText("{0}/{1}", achievement.Progress, template.Ranks[descriptionIndex]);
+            Reward_Incomplete.SetText("+{0}", 0, template.Rewards[achievement.Rewarded]);
+            ProgressInfo.SetText("{0}/{1}", 0, achievement.Progress, template.Ranks[descriptionIndex]);
             // For example, 30 progress toward a rank of 120 gives a bar value of 0.25.
             ProgressBar.value = (float)achievement.Progress / template.Ranks[descriptionIndex];
         }

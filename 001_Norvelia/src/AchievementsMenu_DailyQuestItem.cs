@@ -42,14 +42,14 @@ public class AchievementsMenu_DailyQuestItem : MonoBehaviour
             CollectContainer.SetActive(true);
             RefreshButton.gameObject.SetActive(false);
             CollectButton.SetId(questId);
-            CollectReward.SetText("+{0}", questMeta.RewardValue);
+            CollectReward.SetText("+{0}", 0, questMeta.RewardValue);
         }
         else
         {
             Completed.enabled = false;
             CollectContainer.SetActive(false);
             RewardContainer.SetActive(true);
-            Reward.SetText("+{0}", questMeta.RewardValue);
+            Reward.SetText("+{0}", 0, questMeta.RewardValue);
 
             // Refresh is offered only after more hours than RecycleCooldown have passed since
             // activation.

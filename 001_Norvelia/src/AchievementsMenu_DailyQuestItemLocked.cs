@@ -14,7 +14,7 @@ public class AchievementsMenu_DailyQuestItemLocked : MonoBehaviour
     public void Set()
     {
         // The threshold is (limit + 1) * 10, so a limit of 2 shows 30.
-        Description.SetText(5, (Account.account.DailyQuestLimit + 1) * 10);
+        Description.SetText(5, 0, (Account.account.DailyQuestLimit + 1) * 10);
         UnlockCost.SetText(DailyQuest.EarlyUnlockSlotCost.ToString());
     }
 

@@ -95,7 +95,7 @@ public class AllianceEncounterBattleMenu : UI_Menu
 				break;
 
 			default:
-				Stage.SetText(3407, encounter.ProgressionOrder, raid.Encounters.Count, AllianceRaidData.GetNameForDifficulty(Account.Alliance.ActiveRaid.Difficulty));
+				Stage.SetText(3407, 0, encounter.ProgressionOrder, raid.Encounters.Count, AllianceRaidData.GetNameForDifficulty(Account.Alliance.ActiveRaid.Difficulty));
 				break;
 		}
 

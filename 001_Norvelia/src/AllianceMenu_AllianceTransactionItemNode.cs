@@ -29,7 +29,7 @@ public class AllianceMenu_AllianceTransactionItemNode : MonoBehaviour
         AllianceMemberData member = Account.Alliance.Members[data.AccountId];
         
         Name.SetText(member.Name, member.NameLanguageId);
-        Rank.SetText("{0}.", data.Rank);
+        Rank.SetText("{0}.", 0, data.Rank);
         // Positive totals are green; zero and negative totals are red.
         Gems.SetText("<color=#{0}>{1}</color>", data.Gems > 0 ? "aaffaaff" : "ffaaaaff", data.Gems.ToString());
         Gold.SetText("<color=#{0}>{1}</color>", data.Gold > 0 ? "aaffaaff" : "ffaaaaff", data.Gold.ToString());

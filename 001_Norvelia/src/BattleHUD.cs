@@ -834,7 +834,7 @@ public class BattleHUD : UI_Menu
         if (BattleSystem.CurrentBattle.BattleData.BattleType != SystemModels.BattleTypes.Training && BattleSystem.CurrentBattle.BattleData.BattleType != SystemModels.BattleTypes.Horde && BattleSystem.CurrentBattle.BattleData.BattleType != SystemModels.BattleTypes.Raid)
 		{
 			RoundText.gameObject.SetActive(true);
-			RoundText.SetText(256, BattleSystem.CurrentBattle.BattleData.CurrentRoundNumber);
+			RoundText.SetText(256, 0, BattleSystem.CurrentBattle.BattleData.CurrentRoundNumber);
 		}
 		else
 		{
@@ -1411,15 +1411,15 @@ public class BattleHUD : UI_Menu
 			// shows the horde counter, then the account level, then a blank.
 			if (BattleSystem.CurrentBattle.BattleData.BattleType == SystemModels.BattleTypes.Horde)
 			{
-				PlayerHorde.SetText(259, opponent.Characters.Count(i=>i.DefeatedThisBattle));
+				PlayerHorde.SetText(259, 0, opponent.Characters.Count(i=>i.DefeatedThisBattle));
 			}
 			else if (player.HordeCounter > 0)
 			{
-				PlayerHorde.SetText(260, player.HordeCounter);
+				PlayerHorde.SetText(260, 0, player.HordeCounter);
 			}
             else if (playeraccount.AccountLevel > 0)
             {
-                PlayerHorde.SetText(3896, playeraccount.AccountLevel);
+                PlayerHorde.SetText(3896, 0, playeraccount.AccountLevel);
             }
 			else
 			{
@@ -1432,7 +1432,7 @@ public class BattleHUD : UI_Menu
 				// size, for example 12 - 4 gives 8 of 12.
 				var hordeSize = GameMetadata.AllianceRaidEncounters[Account.Alliance.ActiveRaid.ActiveEncounter.Id].HordeSize;
 
-				OpponentHorde.SetText(261, hordeSize - opponent.HordeCounter, hordeSize);
+				OpponentHorde.SetText(261, 0, hordeSize - opponent.HordeCounter, hordeSize);
 			}
 			else if (BattleSystem.CurrentBattle.BattleData.BattleType == SystemModels.BattleTypes.Arena)
 			{
@@ -1453,11 +1453,11 @@ public class BattleHUD : UI_Menu
 			}
 			else if (opponent.HordeCounter > 0 && BattleSystem.CurrentBattle.BattleData.BattleType != SystemModels.BattleTypes.Raid && BattleSystem.CurrentBattle.BattleData.BattleType != SystemModels.BattleTypes.Training)
 			{
-				OpponentHorde.SetText(262, opponent.HordeCounter);
+				OpponentHorde.SetText(262, 0, opponent.HordeCounter);
 			}
 			else if(opponentaccount.AccountLevel > 0 && Account.account.TutorialProgress > 4)
             {
-                OpponentHorde.SetText(3896, opponentaccount.AccountLevel);
+                OpponentHorde.SetText(3896, 0, opponentaccount.AccountLevel);
             }
 			else
 			{

@@ -2565,6 +2565,8 @@ public class BattleManager : MonoBehaviour
         }
 
         BattleEvents.RoundStartOut(accountRefId);
+
+        BeginTurn();
     }
 
     private IEnumerator BeginTurn_Sequence()

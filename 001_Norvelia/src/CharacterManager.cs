@@ -1181,6 +1181,8 @@ public class CharacterManager : MonoBehaviour
                 break;
             case EffectTypes.CleanseOverTime:
                 return gameObject.AddComponent<StatusEffect_CleanseOverTime>();
+            case EffectTypes.Revenge:
+                return gameObject.AddComponent<StatusEffect>();
 
             default:
                 Debug.LogError($"Unable to locate Component for (Status) EffectType [{type}]");
@@ -1857,7 +1859,7 @@ public class CharacterManager : MonoBehaviour
     {
         if (reticle == null) { return; }
 
-        foreach (Transform child in reticle.GetComponentInChildren<Transform>())
+        foreach (Transform child in reticle.transform)
         {
             switch (child.name)
             {

@@ -50,6 +50,15 @@ public class Console {
 	}
 	
 	public static void SubmitCommand(string command) {
+		// The name is matched without case; its handler gets the rest of the line, leading space included.
+		string name = command.Split(' ')[0];
+		Command cmd;
+		if (ins._commands.TryGetValue(name.ToLower(), out cmd)) {
+			cmd._Action(command.Substring(name.Length));
+		}
+		else {
+			UnityEngine.Debug.LogError("Unknown command [" + name + "]. Use ListCommands for a list of all commands.");
+		}
 	}
 	
 	private void ListCommands(string msg) {

@@ -368,7 +368,7 @@ public class DraftBattleMenu : UI_Menu
 		
 		// Shows how many wins remain to the next rank; a result of 0 or less shows the other text.
 		if (EliteTournament.GetProgressToNextRank(Account.CurrentDraftVictories) > 0) {
-			InfoText.SetText(3633, EliteTournament.GetProgressToNextRank(Account.CurrentDraftVictories));
+			InfoText.SetText(3633, 0, EliteTournament.GetProgressToNextRank(Account.CurrentDraftVictories));
 		} else {
 			InfoText.SetText(308);
 		}
@@ -404,7 +404,7 @@ public class DraftBattleMenu : UI_Menu
 		img.sprite = SpriteMap.GetSprite(type);
 		
 		// Amount is shown as "^" followed by the count, e.g. "^2".
-		obj.GetComponentInChildren<LocalizedText>().SetText("^{0}", amount);
+		obj.GetComponentInChildren<LocalizedText>().SetText("^{0}", 0, amount);
     }
 	
 	private bool VerifySelections()

@@ -251,6 +251,7 @@ public static partial class GameOperations
     {
         // Close any open modal popups
         ModalWaitScreen.Hide();
+        CampaignMenu.Hide();
 
         // Parse the BattleState from the ServerOperation
         BattleSystem.CurrentBattle = OpSerializer<BattleState>.Deserialize(sop.data);

@@ -94,14 +94,14 @@ public class GemPurchaseNode : MonoBehaviour
         {
             // Recurring products show the total, Value × Duration, so Value 50 with Duration 30
             // shows "+1500". The recurring row shows the per-period Value and the Duration.
-            Description.SetText("+{0}", (product.Value * product.Duration));
+            Description.SetText("+{0}", 0, (product.Value * product.Duration));
             RecurringInfo.SetActive(true);
             RecurringAmount.SetText("+{0}", product.Value.ToString());
             RecurringDuration.SetText(5374, product.Duration.ToString());
         }
         else
         {
-            Description.SetText("+{0}", product.Value);
+            Description.SetText("+{0}", 0, product.Value);
             RecurringInfo.SetActive(false);
         }
 

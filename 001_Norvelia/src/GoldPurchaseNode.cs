@@ -31,7 +31,7 @@ public class GoldPurchaseNode : MonoBehaviour
         // Only a fillAmount of exactly 1f picks the full name and the "goldbox" icon. Any other
         // value uses the partial ones.
         Name.SetText(fillAmount == 1f ? 2675 : 2674);
-        Description.SetText("+{0}", fullAmount);
+        Description.SetText("+{0}", 0, fullAmount);
 
         // update the text
         Price.SetText(finalCost.ToString());

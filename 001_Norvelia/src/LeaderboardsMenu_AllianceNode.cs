@@ -21,7 +21,7 @@ public class LeaderboardsMenu_AllianceNode : MonoBehaviour
         Name.SetText(alliance.Name, alliance.NameLanguageId);
         // DenseRank is shown, but striping follows Rank. Odd ranks get 0.1 alpha and even ranks
         // are transparent.
-        Rank.SetText("{0}.", alliance.DenseRank);
+        Rank.SetText("{0}.", 0, alliance.DenseRank);
         Trophies.SetText(alliance.Trophies.ToString());
         DisplayUtils.SetAlpha(Background, ((alliance.Rank % 2 == 0) ? (0f) : 0.1f));
 

@@ -19,7 +19,7 @@ public class LeaderboardsMenu_PlayerNode : MonoBehaviour
         Name.SetText(player.DisplayName, player.DisplayNameLanguageId);
         Trophies.SetText(player.Trophies.ToString());
         // DenseRank is shown, while the background below follows Rank.
-        Rank.SetText("{0}.", player.DenseRank);
+        Rank.SetText("{0}.", 0, player.DenseRank);
 
         DisplayUtils.SetBattleFlagIcon(player.ActiveBattleFlag, BattleFlag);
 

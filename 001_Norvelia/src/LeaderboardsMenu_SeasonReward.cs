@@ -28,7 +28,7 @@ public class LeaderboardsMenu_SeasonReward : MonoBehaviour
 	public void Set(int rank)
 	{
         // set the requirement
-        Requirement.SetText(3245, (100 - ArenaTournament.GetSeasonRankRequirement(rank)));
+        Requirement.SetText(3245, 0, (100 - ArenaTournament.GetSeasonRankRequirement(rank)));
         // set the text
 	    RewardText.SetText(ArenaTournament.GetSeasonRankReward(rank).ToString());
 

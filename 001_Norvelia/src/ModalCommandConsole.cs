@@ -43,6 +43,7 @@ public class ModalCommandConsole : UI_Menu
         if (ActiveInstance != null) return;
         // Returns without opening anything when the battle server simulation is selected.
         if (ManagerInit.SelectedServerOption == ServerTypes.BattleServerSim) return;
+        Display("ModalCommandConsole");
     }
 
     public static void HideConsole()

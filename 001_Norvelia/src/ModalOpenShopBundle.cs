@@ -301,7 +301,7 @@ private IEnumerator DisplayBattleBoosts (int boostId, int amount)
 BattleBoost boost = GameMetadata.BattleBoosts[boostId];
 
 Title.SetText("{0} ^{1}", Localization.GetString(boost.NameId), amount);
-Subtitle.SetText("Cost: {0} AP", boost.APCost);
+Subtitle.SetText("Cost: {0} AP", 0, boost.APCost);
 Description.SetText(boost.DescriptionId);
 
 // Spreads the icons over a quarter turn around 100°. For amount 4 the step is 22.5°, giving angles

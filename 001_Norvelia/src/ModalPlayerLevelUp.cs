@@ -55,7 +55,7 @@ base.Awake();
 ActiveInstance = this;
 isReady = false;
 
-Text_PlayerLevel.SetText("Player Level {0}", Account.account.PlayerLevel);
+Text_PlayerLevel.SetText("Player Level {0}", 0, Account.account.PlayerLevel);
 
 DisplayUtils.SetCastleIcon(Account.account.PlayerLevel, ShieldIcon);
 // The icons are set for the current level before the sequence scales them in.

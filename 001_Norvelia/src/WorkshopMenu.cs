@@ -718,7 +718,7 @@ public class WorkshopMenu : UI_Menu
     private void UpdateCrateButtons ()
     {
         PremiumCratesOwnedContainer.SetActive (Account.account.PremiumItemCrates > 0);
-        PremiumCratesOwned.SetText ("^{0}", Account.account.PremiumItemCrates);
+        PremiumCratesOwned.SetText ("^{0}", 0, Account.account.PremiumItemCrates);
 
         // activeInHierarchy also depends on the parents being active, not only on the SetActive
         // call just above.
@@ -736,7 +736,7 @@ public class WorkshopMenu : UI_Menu
         }
 
         StandardCratesOwnedContainer.SetActive (Account.account.StandardItemCrates > 0);
-        StandardCratesOwned.SetText ("^{0}", Account.account.StandardItemCrates);
+        StandardCratesOwned.SetText ("^{0}", 0, Account.account.StandardItemCrates);
 
         if (StandardCratesOwnedContainer.activeInHierarchy) {
             if (StandardCratesButton.GetComponent<Scaler>() == null) {

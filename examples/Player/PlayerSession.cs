@@ -78,6 +78,20 @@ namespace Norvelia.Player
             return EnginePlayer.Type(path, text) ? "typed into " + path : "not typed: " + path;
         }
 
+        /// <summary>
+        /// Presses a key (a KeyCode name, e.g. BackQuote) for the next frame.
+        /// </summary>
+        public string Key(string name)
+        {
+            KeyCode key;
+            if (!Enum.TryParse(name, out key))
+            {
+                return "no such key: " + name;
+            }
+            Input.PressKey(key);
+            return "pressed " + name;
+        }
+
         public string Screens()
         {
             return EnginePlayer.DescribeScreens();

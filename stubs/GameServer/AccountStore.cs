@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using System.Linq;
 using TorlaNex.MightAndMayhem.Client.Auth;
 using TorlaNex.MightAndMayhem.Client.Models;
+using TorlaNex.Social.Models;
 
 namespace GameServer
 {
@@ -19,6 +20,8 @@ namespace GameServer
         public string Password { get; set; }
         public bool IsRegistered { get; set; }
         public FullAccountData Data { get; set; }
+        public Dictionary<int, FriendshipTypes> Friends { get; } = new Dictionary<int, FriendshipTypes>();
+        public List<GameMessage> Inbox { get; } = new List<GameMessage>();
 
         public string DisplayName
         {
@@ -41,6 +44,16 @@ namespace GameServer
         public StandInAccount ByGuid(Guid accountGuid)
         {
             return _accounts.FirstOrDefault(a => a.AccountGuid == accountGuid);
+        }
+
+        public IEnumerable<StandInAccount> All
+        {
+            get { return _accounts; }
+        }
+
+        public StandInAccount ById(int accountId)
+        {
+            return _accounts.FirstOrDefault(a => a.AccountID == accountId);
         }
 
         public StandInAccount ByEmail(string email)

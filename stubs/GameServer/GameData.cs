@@ -115,6 +115,7 @@ namespace GameServer
         public int Dust { get; set; }
         public int Tokens { get; set; }
         public int PlayerLevel { get; set; }
+        public int StandardItemCrates { get; set; }
 
         /// <summary>
         /// Character id, level and evolution of each character a new account gets.

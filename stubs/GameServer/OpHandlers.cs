@@ -35,6 +35,7 @@ namespace GameServer
                 { GameClientOps.RegisterDevice, RegisterDevice },
                 { GameClientOps.AuthenticateUser, AuthenticateUser },
                 { GameClientOps.RegisterUser, RegisterUser },
+                { GameClientOps.SetDisplayName, SetDisplayName },
                 { GameClientOps.SetSessionID, ValidateSession },
                 { GameClientOps.LoadGameMetadata, LoadGameMetadata },
                 { GameClientOps.RequestLanguageData, RequestLanguageData },
@@ -221,6 +222,20 @@ namespace GameServer
             Answer(answers, op, GameServerOps.AccountRegistered, _accounts.OpenSession(account));
         }
 
+        /// <summary>
+        /// The client has already taken the name (Account.ChangeDisplayname checks it); the server
+        /// keeps it for the next sign-in. Nothing answers.
+        /// </summary>
+        private void SetDisplayName(Connection connection, ClientOperationItemModel op, List<ServerOperationItemModel> answers)
+        {
+            var request = Read<SetDisplayNameRequestModel>(op);
+            StandInAccount account = _accounts.ByGuid(request.AccountGuid);
+            if (account == null)
+                return;
+            account.Data.account.DisplayName = request.DisplayName;
+            account.Data.account.DisplayNameLanguageId = request.DisplayNameLanguageId;
+        }
+
         private void ValidateSession(Connection connection, ClientOperationItemModel op, List<ServerOperationItemModel> answers)
         {
             var request = Read<ValidateSessionRequestModel>(op);
@@ -254,11 +269,15 @@ namespace GameServer
             data.Dust = settings.Dust;
             data.Tokens = settings.Tokens;
             data.PlayerLevel = settings.PlayerLevel;
+            data.StandardItemCrates = settings.StandardItemCrates;
             data.AccountCreationTimestamp = DateTime.UtcNow;
             foreach (CharacterData start in settings.StartingCharacters)
             {
                 data.CHaracters.Add(new CharacterData(start.CharacterId, start.Level, start.Evolution));
             }
+            // Battle flag 1 is the one the client falls back to (Account.Init_Shop); every account owns it.
+            data.BattleFlags.Add(1);
+            data.ActiveBattleFlagID = 1;
             return account;
         }
         #endregion
@@ -297,6 +316,7 @@ namespace GameServer
             if (connection.Account == null)
                 return;
             connection.Account.Data.account.CurrentServerTime = DateTime.UtcNow;
+            UpdateRewards(connection.Account.Data.account);
             Answer(answers, op, GameServerOps.AccountDataLoaded, connection.Account.Data);
         }
 

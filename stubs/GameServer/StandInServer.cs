@@ -26,6 +26,14 @@ namespace GameServer
 
         public int Port { get; private set; }
 
+        /// <summary>
+        /// The op handlers and through them the accounts, for tests that look at the server's state.
+        /// </summary>
+        public OpHandlers Handlers
+        {
+            get { return _handlers; }
+        }
+
         public StandInServer(string dataFolder = null)
         {
             _handlers = new OpHandlers(GameData.Load(dataFolder ?? AppContext.BaseDirectory));

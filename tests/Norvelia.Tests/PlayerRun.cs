@@ -31,12 +31,23 @@ namespace Norvelia.Tests
 
         public StandInServer Server { get; private set; }
         public string DataFolder { get; private set; }
+        private readonly bool _sharesServer;
 
         public PlayerRun()
         {
             Server = new StandInServer();
             Server.Start(0);
             DataFolder = Path.Combine(Path.GetTempPath(), "norvelia-test-" + Guid.NewGuid().ToString("N"));
+        }
+
+        /// <summary>
+        /// A second device against another run's server (a second account); that run stops the server.
+        /// </summary>
+        public PlayerRun(StandInServer server)
+        {
+            Server = server;
+            DataFolder = Path.Combine(Path.GetTempPath(), "norvelia-test-" + Guid.NewGuid().ToString("N"));
+            _sharesServer = true;
         }
 
         /// <summary>
@@ -99,7 +110,8 @@ namespace Norvelia.Tests
 
         public void Dispose()
         {
-            Server.Stop();
+            if (!_sharesServer)
+                Server.Stop();
             if (Directory.Exists(DataFolder))
             {
                 Directory.Delete(DataFolder, true);

@@ -1,4 +1,4 @@
-// Part of the engine stand-in (stubs/UnityEngine): Input; there is no keyboard, mouse or touch screen, so nothing is ever pressed.
+// Part of the engine stand-in (stubs/UnityEngine): Input; there is no keyboard, mouse or touch screen: only a key the player presses through PressKey is down, for one frame.
 namespace UnityEngine
 {
     public enum KeyCode
@@ -13,6 +13,16 @@ namespace UnityEngine
 
     public static class Input
     {
+        static KeyCode s_PressedKey = KeyCode.None;
+        static int s_PressedFrame = -1;
+
+        /// <summary>Holds the key down during the next frame only (the player's `key` command).</summary>
+        public static void PressKey(KeyCode key)
+        {
+            s_PressedKey = key;
+            s_PressedFrame = Time.frameCount + 1;
+        }
+
         public static bool anyKey
         {
             get { return false; }
@@ -30,7 +40,7 @@ namespace UnityEngine
 
         public static bool GetKeyDown(KeyCode key)
         {
-            return false;
+            return key == s_PressedKey && Time.frameCount == s_PressedFrame;
         }
 
         public static bool GetMouseButton(int button)

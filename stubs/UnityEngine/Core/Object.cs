@@ -215,9 +215,13 @@ namespace UnityEngine
             return found.ToArray();
         }
 
+        /// <summary>The array's element type is the asked type, so callers may cast it to that type's array.</summary>
         public static Object[] FindObjectsOfType(Type type)
         {
-            return new List<Object>(EngineLoop.FindLiveObjects(type)).ToArray();
+            List<Object> found = new List<Object>(EngineLoop.FindLiveObjects(type));
+            Object[] result = (Object[])Array.CreateInstance(type, found.Count);
+            found.CopyTo(result);
+            return result;
         }
     }
 }

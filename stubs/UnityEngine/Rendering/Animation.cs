@@ -60,7 +60,6 @@ namespace UnityEngine
         [NonSerialized] private float m_StateTime;
         [NonSerialized] private float m_LastTime;
         [NonSerialized] private readonly Dictionary<string, float> m_Floats = new Dictionary<string, float>();
-        [NonSerialized] private readonly HashSet<string> m_Triggers = new HashSet<string>();
 
         public float speed { get; set; } = 1f;
 
@@ -97,9 +96,10 @@ namespace UnityEngine
                 && (stateID == StringToHash(m_State) || stateID == StringToHash("Base Layer." + m_State));
         }
 
+        /// <summary>No controller holds the transitions, so a trigger leads to the state of the same name.</summary>
         public void SetTrigger(string name)
         {
-            m_Triggers.Add(name);
+            Play(name);
         }
 
         public void SetFloat(string name, float value)

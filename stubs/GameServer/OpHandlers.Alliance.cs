@@ -1,0 +1,313 @@
+// Part of the game's server stand-in (stubs/GameServer): the alliance ops (list, create, join, leave, chat, vault deposits), alliances kept in memory only.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using TorlaNex.MightAndMayhem.Client.Data;
+using TorlaNex.MightAndMayhem.Client.Models;
+
+namespace GameServer
+{
+    public partial class OpHandlers
+    {
+        private readonly List<AllianceData> _alliances = new List<AllianceData>();
+
+        /// <summary>
+        /// The alliances the server holds, for tests that start from one made by another account.
+        /// </summary>
+        public List<AllianceData> Alliances
+        {
+            get { return _alliances; }
+        }
+
+        partial void AddAllianceHandlers()
+        {
+            _handlers.Add(GameClientOps.RequestAllianceList, RequestAllianceList);
+            _handlers.Add(GameClientOps.RequestAllianceData, RequestAllianceData);
+            _handlers.Add(GameClientOps.RequestCreateAlliance, RequestCreateAlliance);
+            _handlers.Add(GameClientOps.RequestAllianceMembership, RequestAllianceMembership);
+            _handlers.Add(GameClientOps.RequestCancelAllianceMembershipRequest, RequestCancelAllianceMembershipRequest);
+            _handlers.Add(GameClientOps.RequestAcceptAllianceMembershipRequest, RequestAcceptAllianceMembershipRequest);
+            _handlers.Add(GameClientOps.RequestRejectAllianceMembershipRequest, RequestRejectAllianceMembershipRequest);
+            _handlers.Add(GameClientOps.RequestLeaveAlliance, RequestLeaveAlliance);
+            _handlers.Add(GameClientOps.SubmitAllianceChatMessage, SubmitAllianceChatMessage);
+            _handlers.Add(GameClientOps.RequestAllianceGoldDeposit, RequestAllianceGoldDeposit);
+            _handlers.Add(GameClientOps.RequestAllianceGemDeposit, RequestAllianceGemDeposit);
+        }
+
+        /// <summary>
+        /// The alliance the connection's account belongs to, or null.
+        /// </summary>
+        private AllianceData AllianceOf(Connection connection)
+        {
+            if (connection.Account == null || connection.Account.Data.account.AllianceGuid == Guid.Empty)
+                return null;
+            return _alliances.FirstOrDefault(a => a.AllianceGuid == connection.Account.Data.account.AllianceGuid);
+        }
+
+        /// <summary>
+        /// The payload is the search text: alliances whose name holds it, or all of them for none.
+        /// </summary>
+        private void RequestAllianceList(Connection connection, ClientOperationItemModel op, List<ServerOperationItemModel> answers)
+        {
+            string filter = Read<string>(op) ?? string.Empty;
+            List<AllianceListData> list = _alliances
+                .Where(a => a.Name.IndexOf(filter.Trim(), StringComparison.OrdinalIgnoreCase) >= 0)
+                .Select(a => new AllianceListData
+                {
+                    AllianceId = a.AllianceId,
+                    Name = a.Name,
+                    NameLanguageId = a.NameLanguageId,
+                    Level = a.Level,
+                    MemberCount = a.Members.Count,
+                    Trophies = a.AllianceTrophies,
+                    FlagData = a.FlagData,
+                })
+                .ToList();
+            Answer(answers, op, GameServerOps.GuildListReceived, list);
+        }
+
+        private void RequestAllianceData(Connection connection, ClientOperationItemModel op, List<ServerOperationItemModel> answers)
+        {
+            AllianceData alliance = AllianceOf(connection);
+            if (alliance != null)
+                Answer(answers, op, GameServerOps.GuildDataReceived, alliance);
+        }
+
+        /// <summary>
+        /// A name another alliance holds (in any case) is refused, with the account's currency
+        /// counts, since the client takes the cost when it submits; otherwise the creation cost in
+        /// gems is taken and the account leads the new alliance.
+        /// </summary>
+        private void RequestCreateAlliance(Connection connection, ClientOperationItemModel op, List<ServerOperationItemModel> answers)
+        {
+            var request = Read<NewAllianceModel>(op);
+            AccountData account = connection.Account.Data.account;
+            if (_alliances.Any(a => string.Equals(a.Name, request.Name.Trim(), StringComparison.OrdinalIgnoreCase)))
+            {
+                Answer(answers, op, GameServerOps.GuildNameAlreadyTaken, true);
+                Answer(answers, op, GameServerOps.CurrencyCountsModified, new[] { account.Orbs, account.Gold, account.Gems });
+                return;
+            }
+            if (account.Gems < AllianceData.CreationCost)
+                return;
+
+            account.Gems -= AllianceData.CreationCost;
+            var alliance = new AllianceData
+            {
+                AllianceGuid = Guid.NewGuid(),
+                AllianceId = _alliances.Count + 1,
+                Name = request.Name.Trim(),
+                NameLanguageId = request.NameLanguageId,
+                FlagData = request.Flag,
+                AnnouncementMessage = string.Empty,
+                Level = 1,
+                AllianceTimestamp = DateTime.UtcNow,
+            };
+            alliance.Init();
+            alliance.Members.Add(account.AccountID, NewMember(account, AllianceRanks.Leader));
+            _alliances.Add(alliance);
+
+            account.AllianceGuid = alliance.AllianceGuid;
+            account.PendingAllianceId = 0;
+            account.LastAllianceMembership = DateTime.UtcNow;
+            Answer(answers, op, GameServerOps.GuildCreated, alliance);
+        }
+
+        private static AllianceMemberData NewMember(AccountData account, AllianceRanks rank)
+        {
+            return new AllianceMemberData
+            {
+                AccountId = account.AccountID,
+                Rank = rank,
+                Name = account.DisplayName,
+                NameLanguageId = account.DisplayNameLanguageId,
+                TrophyCount = account.Trophies,
+                IsOnline = true,
+            };
+        }
+
+        /// <summary>
+        /// The request waits among the alliance's pending members until its leader or a captain
+        /// accepts or rejects it.
+        /// </summary>
+        private void RequestAllianceMembership(Connection connection, ClientOperationItemModel op, List<ServerOperationItemModel> answers)
+        {
+            var request = Read<AllianceMembershipRequestModel>(op);
+            AccountData account = connection.Account.Data.account;
+            AllianceData alliance = _alliances.FirstOrDefault(a => a.AllianceId == request.AllianceId);
+            if (alliance == null || account.AllianceGuid != Guid.Empty)
+                return;
+
+            account.PendingAllianceId = alliance.AllianceId;
+            alliance.PendingMembers[account.AccountID] = new AlliancePendingMemberData
+            {
+                AccountId = account.AccountID,
+                Name = account.DisplayName,
+                NameLanguageId = account.DisplayNameLanguageId,
+                Message = request.Message,
+                MessageLanguageId = request.MessageLanguageId,
+                TrophyCount = account.Trophies,
+                Timestamp = DateTime.UtcNow,
+            };
+        }
+
+        private void RequestCancelAllianceMembershipRequest(Connection connection, ClientOperationItemModel op, List<ServerOperationItemModel> answers)
+        {
+            AccountData account = connection.Account.Data.account;
+            foreach (AllianceData alliance in _alliances)
+            {
+                alliance.PendingMembers.Remove(account.AccountID);
+            }
+            account.PendingAllianceId = 0;
+        }
+
+        /// <summary>
+        /// The leader or a captain takes a pending member in; the new member finds the alliance
+        /// in its account data.
+        /// </summary>
+        private void RequestAcceptAllianceMembershipRequest(Connection connection, ClientOperationItemModel op, List<ServerOperationItemModel> answers)
+        {
+            int accountId = Read<int>(op);
+            AllianceData alliance = AllianceOf(connection);
+            StandInAccount member = _accounts.ById(accountId);
+            if (alliance == null || member == null || !alliance.PendingMembers.Remove(accountId)
+                || alliance.Members[connection.Account.AccountID].Rank < AllianceRanks.Captain)
+                return;
+
+            AccountData memberAccount = member.Data.account;
+            if (memberAccount.AllianceGuid != Guid.Empty || alliance.Members.Count >= AllianceData.MaxMembers)
+                return;
+            memberAccount.AllianceGuid = alliance.AllianceGuid;
+            memberAccount.PendingAllianceId = 0;
+            memberAccount.LastAllianceMembership = DateTime.UtcNow;
+            AllianceMemberData added = NewMember(memberAccount, AllianceRanks.Member);
+            added.IsOnline = false;
+            alliance.Members.Add(accountId, added);
+
+            Answer(answers, op, GameServerOps.GuildMemberAccepted, new AllianceMembershipAcceptanceModel
+            {
+                AccountId = accountId,
+                AllianceGuid = alliance.AllianceGuid,
+                AllianceName = alliance.Name,
+                AllianceNameLanguageId = alliance.NameLanguageId,
+            });
+            Answer(answers, op, GameServerOps.GuildMemberAdded, added);
+        }
+
+        private void RequestRejectAllianceMembershipRequest(Connection connection, ClientOperationItemModel op, List<ServerOperationItemModel> answers)
+        {
+            int accountId = Read<int>(op);
+            AllianceData alliance = AllianceOf(connection);
+            if (alliance == null || !alliance.PendingMembers.Remove(accountId))
+                return;
+
+            StandInAccount member = _accounts.ById(accountId);
+            if (member != null)
+                member.Data.account.PendingAllianceId = 0;
+            Answer(answers, op, GameServerOps.GuildMemberRejected, accountId);
+        }
+
+        /// <summary>
+        /// The client has already cleared its alliance. A leaving leader hands the lead to the
+        /// longest-standing member left; the last member to leave ends the alliance.
+        /// </summary>
+        private void RequestLeaveAlliance(Connection connection, ClientOperationItemModel op, List<ServerOperationItemModel> answers)
+        {
+            AllianceData alliance = AllianceOf(connection);
+            AccountData account = connection.Account.Data.account;
+            account.AllianceGuid = Guid.Empty;
+            account.PendingAllianceId = 0;
+            if (alliance == null)
+                return;
+
+            AllianceMemberData leaving = alliance.Members[account.AccountID];
+            alliance.Members.Remove(account.AccountID);
+            if (alliance.Members.Count == 0)
+            {
+                _alliances.Remove(alliance);
+            }
+            else if (leaving.Rank == AllianceRanks.Leader)
+            {
+                alliance.Members.Values.First().Rank = AllianceRanks.Leader;
+            }
+        }
+
+        private void SubmitAllianceChatMessage(Connection connection, ClientOperationItemModel op, List<ServerOperationItemModel> answers)
+        {
+            string text = Read<string>(op);
+            AllianceData alliance = AllianceOf(connection);
+            if (alliance == null || string.IsNullOrEmpty(text))
+                return;
+
+            AccountData account = connection.Account.Data.account;
+            var message = new ChatMessage
+            {
+                MessageId = alliance.ChatLog.Count + 1,
+                SourceId = account.AccountID,
+                SourceName = account.DisplayName,
+                SourceNameLanguageId = account.DisplayNameLanguageId,
+                Timestamp = DateTime.UtcNow,
+                Message = text,
+                MessageType = ChatMessageTypes.Player,
+            };
+            alliance.ChatLog.Add(message);
+            Answer(answers, op, GameServerOps.GuildChatLogModified, message);
+        }
+
+        private void RequestAllianceGoldDeposit(Connection connection, ClientOperationItemModel op, List<ServerOperationItemModel> answers)
+        {
+            Deposit(connection, op, answers, CurrencyTypes.Gold);
+        }
+
+        private void RequestAllianceGemDeposit(Connection connection, ClientOperationItemModel op, List<ServerOperationItemModel> answers)
+        {
+            Deposit(connection, op, answers, CurrencyTypes.Gems);
+        }
+
+        /// <summary>
+        /// Moves the amount from the account into the alliance vault and logs it as the member's
+        /// donation. An amount the account does not hold is refused.
+        /// </summary>
+        private void Deposit(Connection connection, ClientOperationItemModel op, List<ServerOperationItemModel> answers, CurrencyTypes currency)
+        {
+            int amount = Read<int>(op);
+            AllianceData alliance = AllianceOf(connection);
+            AccountData account = connection.Account.Data.account;
+            int owned = currency == CurrencyTypes.Gold ? account.Gold : account.Gems;
+            if (alliance == null || amount <= 0 || owned < amount)
+                return;
+
+            if (currency == CurrencyTypes.Gold)
+            {
+                account.Gold -= amount;
+                alliance.StoredGold += amount;
+                Answer(answers, op, GameServerOps.GuildGoldStorageModified, alliance.StoredGold);
+            }
+            else
+            {
+                account.Gems -= amount;
+                alliance.StoredGems += amount;
+                Answer(answers, op, GameServerOps.GuildGemStorageModified, alliance.StoredGems);
+            }
+
+            var transaction = new AllianceMemberTransactionModel
+            {
+                AccountId = account.AccountID,
+                Currency = currency,
+                Amount = amount,
+                Timestamp = DateTime.UtcNow,
+                TransactionType = (int)AllianceTransactionTypes.Donation,
+            };
+            alliance.TransactionLog.Add(transaction);
+            AllianceMemberData member;
+            if (alliance.Members.TryGetValue(account.AccountID, out member))
+            {
+                if (currency == CurrencyTypes.Gold)
+                    member.GoldContributions += amount;
+                else
+                    member.GemContributions += amount;
+            }
+            Answer(answers, op, GameServerOps.GuildTransactionLogModified, transaction);
+        }
+    }
+}

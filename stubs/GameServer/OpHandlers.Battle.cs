@@ -1,0 +1,234 @@
+// Part of the game's server stand-in (stubs/GameServer): the campaign battle's ops (start a mission), the ops every battle sends while it runs (ready, round ends) and its results.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using TorlaNex.MightAndMayhem.Client.Data;
+using TorlaNex.MightAndMayhem.Client.Models;
+using TorlaNex.MightAndMayhem.Client.Models.BattleSystem;
+using TorlaNex.Network.Models;
+
+namespace GameServer
+{
+    /// <summary>
+    /// The client plays the battle itself (both teams' abilities and the enemy's AI run on the
+    /// client from the shared seed). The server hands out the turns: a round ends when the client
+    /// asks, and the next team's round begins once the client reports the round completed. At the
+    /// end the client sends its battle data, and the server reads the winner and the losses from it.
+    /// </summary>
+    public partial class OpHandlers
+    {
+        /// <summary>The battle each account is in, as the server hands out its rounds.</summary>
+        private readonly Dictionary<StandInAccount, BattleState> _battles = new Dictionary<StandInAccount, BattleState>();
+
+        private readonly Random _battleRandom = new Random();
+
+        partial void AddBattleHandlers()
+        {
+            _handlers.Add(GameClientOps.StartMission, StartMission);
+            _handlers.Add(GameClientOps.PlayerReady, PlayerReady);
+            _handlers.Add(GameClientOps.RequestEndRound, RequestEndRound);
+            _handlers.Add(GameClientOps.PlayerRoundCompleted, PlayerRoundCompleted);
+            _handlers.Add(GameClientOps.ForfeitBattle, ForfeitBattle);
+            _handlers.Add(GameClientOps.SendBattleResults, SendBattleResults);
+        }
+
+        /// <summary>
+        /// The player's chosen characters against the mission's team (evolved once per difficulty
+        /// above normal, as the campaign menu shows it). The player's characters keep their
+        /// account guids, so the results' losses name the account's characters.
+        /// </summary>
+        private void StartMission(Connection connection, ClientOperationItemModel op, List<ServerOperationItemModel> answers)
+        {
+            var request = Read<StartBattleRequestModel>(op);
+            Mission mission;
+            if (connection.Account == null || !_gameData.Metadata._Missions.TryGetValue(request.MissionID, out mission))
+                return;
+            AccountData account = connection.Account.Data.account;
+
+            var player = new BattleAccountModel
+            {
+                ID = account.AccountID,
+                Name = account.DisplayName,
+                NameLanguageId = account.DisplayNameLanguageId,
+                AccountLevel = account.PlayerLevel,
+                BattleBoostID = request.BattleBoostID,
+                AIType = AITypes.Smart,
+                Team = new BattleTeamModel { Owner = account.AccountID },
+            };
+            foreach (Guid guid in request.Team ?? new List<Guid>())
+            {
+                CharacterData character = account.CHaracters.FirstOrDefault(c => c.CharacterGuid == guid);
+                if (character == null)
+                    continue;
+                BattleCharacterModel model = BattleCharacter(character.CharacterId, character.Level, character.Evolution, character.EQuippedItems);
+                model.BattleCharacterGuid = character.CharacterGuid;
+                player.Team.Characters.Add(model);
+            }
+            if (player.Team.Characters.Count == 0)
+                return;
+
+            int enemyId = -mission.ID;
+            var enemy = new BattleAccountModel
+            {
+                ID = enemyId,
+                Name = mission.Name,
+                AccountLevel = mission.MissionLevel,
+                IsBot = true,
+                AIType = AITypes.Smart,
+                Team = new BattleTeamModel { Owner = enemyId },
+            };
+            int evolutions = Math.Max(0, Math.Min(2, request.Difficulty - 1));
+            foreach (CharacterData member in mission.Team)
+            {
+                enemy.Team.Characters.Add(BattleCharacter(member.CharacterId, member.Level, Math.Min(3, member.Evolution + evolutions), null));
+            }
+
+            StartBattle(connection, op, answers, new BattleState
+            {
+                BattleData = new BattleDataModel
+                {
+                    BattleGuid = Guid.NewGuid(),
+                    BattleType = BattleTypes.Campaign,
+                    MissionID = mission.ID,
+                    Difficulty = request.Difficulty,
+                    Seed = _battleRandom.Next(1, 1000000),
+                    PrefabName = "e26_1",
+                    ActiveTeamId = player.ID,
+                    Players = new Dictionary<int, BattleAccountModel> { { player.ID, player }, { enemy.ID, enemy } },
+                },
+            });
+        }
+
+        /// <summary>Records the battle the account is now in and sends it to the client.</summary>
+        private void StartBattle(Connection connection, ClientOperationItemModel op, List<ServerOperationItemModel> answers, BattleState battle)
+        {
+            _battles[connection.Account] = battle;
+            Answer(answers, op, GameServerOps.BattleStarting, battle);
+        }
+
+        private BattleCharacterModel BattleCharacter(int characterId, int level, int evolution, List<ItemData> items)
+        {
+            Character character = _gameData.Metadata._Characters[characterId];
+            var model = new BattleCharacterModel
+            {
+                CharacterID = characterId,
+                OriginalCharacterID = characterId,
+                Level = level,
+                Evolution = evolution,
+                BattleCharacterGuid = Guid.NewGuid(),
+                ActiveSkinPackage = 1,
+                IsActive = true,
+            };
+            if (items != null)
+                model.EquippedITems = new List<ItemData>(items);
+            model.Health = character.GetHealth(level, evolution, 0f, model.EquippedITems);
+            model.Power = character.GetPower(level, evolution, 0f, model.EquippedITems);
+            return model;
+        }
+
+        /// <summary>The only client in the battle has loaded it: every client is ready.</summary>
+        private void PlayerReady(Connection connection, ClientOperationItemModel op, List<ServerOperationItemModel> answers)
+        {
+            answers.Add(new ServerOperationItemModel { op = GameServerOps.BattleAssetsLoaded, sequence = op.sequence });
+        }
+
+        private void RequestEndRound(Connection connection, ClientOperationItemModel op, List<ServerOperationItemModel> answers)
+        {
+            BattleState battle = CurrentBattle(connection);
+            if (battle == null)
+                return;
+            Answer(answers, op, GameServerOps.BattleEventReceived, new BattleEvent { EventType = BattleEventTypes.EndRound, SourceAccount = battle.BattleData.ActiveTeamId });
+        }
+
+        /// <summary>
+        /// The next team's round begins. The event carries the number of rounds played so far,
+        /// which the client raises by one as the round starts.
+        /// </summary>
+        private void PlayerRoundCompleted(Connection connection, ClientOperationItemModel op, List<ServerOperationItemModel> answers)
+        {
+            BattleState battle = CurrentBattle(connection);
+            if (battle == null)
+                return;
+            BattleDataModel data = battle.BattleData;
+            data.CurrentRoundNumber++;
+            data.ActiveTeamId = data.Players.Keys.FirstOrDefault(id => id != data.ActiveTeamId);
+            Answer(answers, op, GameServerOps.BattleEventReceived, new BattleEvent { EventType = BattleEventTypes.BeginRound, SourceAccount = data.ActiveTeamId, ActionId = data.CurrentRoundNumber });
+        }
+
+        private void ForfeitBattle(Connection connection, ClientOperationItemModel op, List<ServerOperationItemModel> answers)
+        {
+            if (CurrentBattle(connection) == null)
+                return;
+            Answer(answers, op, GameServerOps.BattleEventReceived, new BattleEvent { EventType = BattleEventTypes.Forfeit, SourceAccount = connection.Account.AccountID });
+        }
+
+        /// <summary>
+        /// The client's final battle data decides the outcome: the winner is the team left
+        /// standing, the player's losses are its defeated characters. A won mission pays gold and
+        /// XP by the mission's level and difficulty and counts as completed.
+        /// </summary>
+        private void SendBattleResults(Connection connection, ClientOperationItemModel op, List<ServerOperationItemModel> answers)
+        {
+            BattleState battle = CurrentBattle(connection);
+            var data = Read<BattleDataModel>(op);
+            if (battle == null || data == null || data.Players == null || data.BattleGuid != battle.BattleData.BattleGuid)
+                return;
+            _battles.Remove(connection.Account);
+            AccountData account = connection.Account.Data.account;
+
+            var results = new BattleResultsModel
+            {
+                BattleGuid = data.BattleGuid,
+                BattleType = data.BattleType,
+                Rounds = data.CurrentRoundNumber,
+                MissionID = data.MissionID,
+                Difficulty = data.Difficulty,
+            };
+            int winnerId = data.WinnerId;
+            foreach (BattleAccountModel player in data.Players.Values)
+            {
+                var playerResults = new BattleResultsAccountModel
+                {
+                    Id = player.ID,
+                    Name = player.Name,
+                    NameLanguageId = player.NameLanguageId,
+                    Victory = player.ID == winnerId,
+                    Losses = player.Team.Characters.Where(c => c.IsDead).Select(c => c.BattleCharacterGuid).ToList(),
+                };
+                results.Players.Add(playerResults);
+            }
+
+            BattleResultsAccountModel own = results.GetAccountModel(account.AccountID);
+            Mission mission;
+            if (own != null && own.Victory && data.BattleType == BattleTypes.Campaign && _gameData.Metadata._Missions.TryGetValue(data.MissionID, out mission))
+            {
+                int level = mission.MissionLevel + (data.Difficulty == 2 ? 35 : 0) + (data.Difficulty == 3 ? 95 : 0);
+                own.BonusLoot = level * 10;
+                own.AutoBoostAmount = level * 5;
+                account.Gold += own.BonusLoot;
+                account.PlayerXP += own.AutoBoostAmount;
+                while (account.PlayerXP >= CharacterData.GetBoostRequirementForLevel(account.PlayerLevel))
+                {
+                    account.PlayerXP -= CharacterData.GetBoostRequirementForLevel(account.PlayerLevel);
+                    account.PlayerLevel++;
+                }
+                if (!account.CampaignMissions.Contains(mission.ID))
+                    account.CampaignMissions.Add(mission.ID);
+            }
+
+            Answer(answers, op, GameServerOps.BattleResultsReceived, new BattleState
+            {
+                BattleData = data,
+                BattleResults = results,
+                BattleStarted = true,
+                BattleEnded = true,
+            });
+        }
+
+        private BattleState CurrentBattle(Connection connection)
+        {
+            BattleState battle;
+            return connection.Account != null && _battles.TryGetValue(connection.Account, out battle) ? battle : null;
+        }
+    }
+}

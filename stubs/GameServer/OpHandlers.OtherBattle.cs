@@ -1,0 +1,135 @@
+// Part of the game's server stand-in (stubs/GameServer): the other battles' ops (arena queue), answered with the battle the client then plays.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using ProtoBuf;
+using TorlaNex.MightAndMayhem.Client.Data;
+using TorlaNex.MightAndMayhem.Client.Models;
+using TorlaNex.MightAndMayhem.Client.Models.BattleSystem;
+using TorlaNex.Network.Models;
+
+namespace GameServer
+{
+    public partial class OpHandlers
+    {
+        private readonly Random _matchRandom = new Random();
+
+        /// <summary>
+        /// What a new account starts with, for tests that start a player further on (the arena
+        /// opens at player level 5).
+        /// </summary>
+        public NewAccountSettings NewAccountSettings
+        {
+            get { return _gameData.NewAccount; }
+        }
+
+        partial void AddOtherBattleHandlers()
+        {
+            _handlers.Add(GameClientOps.QueueForMatch, QueueForMatch);
+
+            // An arena battle's results are the campaign's (OpHandlers.Battle.cs) with the
+            // trophies won or lost added.
+            Handler battleResults = _handlers[GameClientOps.SendBattleResults];
+            _handlers[GameClientOps.SendBattleResults] = (connection, op, answers) =>
+            {
+                battleResults(connection, op, answers);
+                ArenaTrophies(connection, answers);
+            };
+        }
+
+        /// <summary>
+        /// No other player waits in the stand-in's queue: the player is paired at once with an
+        /// AI-controlled team of the game data's player characters at the level of the queued team.
+        /// </summary>
+        private void QueueForMatch(Connection connection, ClientOperationItemModel op, List<ServerOperationItemModel> answers)
+        {
+            var request = Read<StartBattleRequestModel>(op);
+            if (connection.Account == null)
+                return;
+            AccountData account = connection.Account.Data.account;
+
+            BattleAccountModel player = MatchPlayer(account, request.BattleBoostID);
+            foreach (Guid guid in request.Team)
+            {
+                CharacterData character = account.CHaracters.FirstOrDefault(c => c.CharacterGuid == guid);
+                if (character == null)
+                    continue;
+                BattleCharacterModel model = BattleCharacter(character.CharacterId, character.Level, character.Evolution, character.EQuippedItems);
+                model.BattleCharacterGuid = character.CharacterGuid;
+                player.Team.Characters.Add(model);
+            }
+            if (player.Team.Characters.Count == 0)
+                return;
+
+            BattleAccountModel opponent = MatchOpponent(player.Team.TeamLevel, player.Team.Characters.Count);
+            StartBattle(connection, op, answers, new BattleState
+            {
+                BattleData = new BattleDataModel
+                {
+                    BattleGuid = Guid.NewGuid(),
+                    BattleType = BattleTypes.Arena,
+                    Seed = _matchRandom.Next(1, 1000000),
+                    PrefabName = "e26_1",
+                    HasShotClock = true,
+                    ActiveTeamId = player.ID,
+                    Players = new Dictionary<int, BattleAccountModel> { { player.ID, player }, { opponent.ID, opponent } },
+                },
+            });
+        }
+
+        /// <summary>
+        /// A win takes 10 trophies, a loss gives up to 10 (never below none).
+        /// </summary>
+        private static void ArenaTrophies(Connection connection, List<ServerOperationItemModel> answers)
+        {
+            ServerOperationItemModel answer = answers.FirstOrDefault(a => a.op == GameServerOps.BattleResultsReceived);
+            if (answer == null)
+                return;
+            var battle = Serializer.Deserialize<BattleState>(new MemoryStream(answer.data));
+            BattleResultsAccountModel own = battle.BattleResults.GetAccountModel(connection.Account.AccountID);
+            if (battle.BattleResults.BattleType != BattleTypes.Arena || own == null)
+                return;
+            AccountData account = connection.Account.Data.account;
+            own.TrophyAdjustment = own.Victory ? 10 : -Math.Min(10, account.Trophies);
+            account.Trophies += own.TrophyAdjustment;
+            answer.data = StandInServer.Serialize(battle);
+        }
+
+        private static BattleAccountModel MatchPlayer(AccountData account, int battleBoostId)
+        {
+            return new BattleAccountModel
+            {
+                ID = account.AccountID,
+                Name = account.DisplayName,
+                NameLanguageId = account.DisplayNameLanguageId,
+                AccountLevel = account.PlayerLevel,
+                Trophies = account.Trophies,
+                BattleBoostID = battleBoostId,
+                AIType = AITypes.Simple,
+                Team = new BattleTeamModel { Owner = account.AccountID },
+            };
+        }
+
+        private BattleAccountModel MatchOpponent(int level, int size)
+        {
+            int id = -_matchRandom.Next(1, 999999);
+            var opponent = new BattleAccountModel
+            {
+                ID = id,
+                Name = "Challenger",
+                AccountLevel = level,
+                IsBot = true,
+                AIType = AITypes.Simple,
+                Team = new BattleTeamModel { Owner = id },
+            };
+            List<Character> pool = _gameData.Metadata._Characters.Values.Where(c => !c.IsNPC).ToList();
+            for (int i = 0; i < size && pool.Count > 0; i++)
+            {
+                Character character = pool[_matchRandom.Next(pool.Count)];
+                opponent.Team.Characters.Add(BattleCharacter(character.CharacterID, Math.Max(1, level), 1, null));
+            }
+            return opponent;
+        }
+    }
+}
