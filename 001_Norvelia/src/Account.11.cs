@@ -223,10 +223,10 @@ public partial class Account
             {
                 // The wave counts as done only if the last completion is at or after the current
                 // event's start. A completion from an earlier event is older than this start, so
-                // the wave is ReadyToStart again.
+                // the wave is in progress again.
                 return (account.LastWorldEventCompletion >= GameMetadata.CurrentWorldEventStart)
-                    ? WorldEventWaveStates.Completed
-                    : WorldEventWaveStates.ReadyToStart;
+                    ? WorldEventWaveStates.WorldEventComplete
+                    : WorldEventWaveStates.WorldEventInProgress;
             }
         }
     }
@@ -234,8 +234,8 @@ public partial class Account
     public static bool StartWorldEventBattle(int difficulty, int boostId, List<CharacterData> team)
     {
         // The wave state is checked first, so no team validation or request happens outside a
-        // ReadyToStart wave.
-        if (WorldEventWaveState != WorldEventWaveStates.ReadyToStart)
+        // wave in progress.
+        if (WorldEventWaveState != WorldEventWaveStates.WorldEventInProgress)
         {
             Debug.LogError("Account.StartWorldEventBattle : Cannot start battle. The Current Event is not active.");
             return false;

@@ -104,7 +104,7 @@ public class BattleMenu : UI_Menu
             // Update World Event Timer
             if (Account.WorldEventsAccessible
                 && GameMetadata.CurrentWorldEventActive
-                && Account.WorldEventWaveState == WorldEventWaveStates.Battle)
+                && Account.WorldEventWaveState == WorldEventWaveStates.WorldEventInProgress)
             {
                 WorldEventTimer.SetText(4872);
             }
@@ -358,7 +358,7 @@ public class BattleMenu : UI_Menu
         // isReady stays true.
         if (Account.WorldEventsAccessible
             && GameMetadata.CurrentWorldEventActive
-            && Account.WorldEventWaveState == WorldEventWaveStates.Battle
+            && Account.WorldEventWaveState == WorldEventWaveStates.WorldEventInProgress
             && WorldEventMenu.Show())
         {
             isReady = false;

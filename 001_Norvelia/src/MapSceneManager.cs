@@ -177,7 +177,7 @@ public class MapSceneManager : MonoBehaviour
 
         // An active world event wave overrides the zone focus, and its dialogue is shown once per
         // world map load.
-        if (Account.WorldEventsAccessible && GameMetadata.CurrentWorldEventActive && Account.WorldEventWaveState == WorldEventWaveStates.NextWave)
+        if (Account.WorldEventsAccessible && GameMetadata.CurrentWorldEventActive && Account.WorldEventWaveState == WorldEventWaveStates.WorldEventInProgress)
         {
             Account.ShowWorldEventStartedDialogue();
             var wen = CreateWorldEventNode(Account.CurrentWorldEvent);

@@ -449,7 +449,7 @@ public class WorldEventMenu : UI_Menu
                 EventCompletedText.SetText(LocalizationKeys.Coming_Soon);
                 break;
 
-            case TorlaNex.MightAndMayhem.Client.Models.WorldEventWaveStates.WorldEventOnCooldown:
+            case TorlaNex.MightAndMayhem.Client.Models.WorldEventWaveStates.WorldEventNotActive:
                 BeginButton.SetActive(false);
 
                 HowItWorksText.gameObject.SetActive(false);

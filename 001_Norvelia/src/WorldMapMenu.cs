@@ -95,7 +95,7 @@ public class WorldMapMenu : UI_Menu
 
         Debug.LogFormat("WorldEventState [{0}]", Account.WorldEventWaveState.ToString());
         // During a wave the node points at the running event; otherwise it points at the next one.
-        if (Account.WorldEventWaveState == WorldEventWaveStates.InProgress)
+        if (Account.WorldEventWaveState == WorldEventWaveStates.WorldEventInProgress)
         {
             CreateEventNode(Account.CurrentWorldEvent);
         }
@@ -184,7 +184,7 @@ public class WorldMapMenu : UI_Menu
 
         node.localScale = new Vector3(0.8f + scale, 0.8f + scale, 1f);
 
-        if (Account.WorldEventWaveState == WorldEventWaveStates.InProgress)
+        if (Account.WorldEventWaveState == WorldEventWaveStates.WorldEventInProgress)
         {
             // Pulses only while a wave is in progress.
             eventNode.AddComponent<Scaler>();
@@ -194,7 +194,7 @@ public class WorldMapMenu : UI_Menu
         // that modal closes, and the menu must still be open.
         if (Account.ContextualTutorialHasCompleted(ContextualTutorials.WorldEventStarted))
         {
-            if (Account.WorldEventWaveState == WorldEventWaveStates.InProgress)
+            if (Account.WorldEventWaveState == WorldEventWaveStates.WorldEventInProgress)
             {
                 Account.ShowWorldEventStartedDialogue();
             }
@@ -212,7 +212,7 @@ public class WorldMapMenu : UI_Menu
                 }, Alignment.RIGHT)
             }, () => {
                 Account.ContextualTutorialCompleted(ContextualTutorials.WorldEventStarted);
-                if (Account.WorldEventWaveState == WorldEventWaveStates.InProgress && ActiveInstance != null)
+                if (Account.WorldEventWaveState == WorldEventWaveStates.WorldEventInProgress && ActiveInstance != null)
                     ActiveInstance.StartCoroutine(ActiveInstance.ShowWorldEventStartedDialogue_Delayed());
             }, false);
         }

@@ -8,6 +8,7 @@ using System.Text.Json.Serialization;
 using ICSharpCode.SharpZipLib.BZip2;
 using TorlaNex.MightAndMayhem.Client;
 using TorlaNex.MightAndMayhem.Client.Data;
+using TorlaNex.MightAndMayhem.Client.Models;
 
 namespace GameServer
 {
@@ -115,7 +116,10 @@ namespace GameServer
         public int Dust { get; set; }
         public int Tokens { get; set; }
         public int PlayerLevel { get; set; }
+        public int Trophies { get; set; }
+        public int CampaignDifficulty { get; set; }
         public int StandardItemCrates { get; set; }
+        public AccountFlags Flags { get; set; }
 
         /// <summary>
         /// Character id, level and evolution of each character a new account gets.

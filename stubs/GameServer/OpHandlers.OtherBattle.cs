@@ -1,4 +1,4 @@
-// Part of the game's server stand-in (stubs/GameServer): the other battles' ops (arena queue), answered with the battle the client then plays.
+// Part of the game's server stand-in (stubs/GameServer): the other battles' ops (arena queue, world event battle), answered with the battle the client then plays.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -27,6 +27,7 @@ namespace GameServer
         partial void AddOtherBattleHandlers()
         {
             _handlers.Add(GameClientOps.QueueForMatch, QueueForMatch);
+            _handlers.Add(GameClientOps.StartWorldEventBattle, StartWorldEventBattle);
 
             // An arena battle's results are the campaign's (OpHandlers.Battle.cs) with the
             // trophies won or lost added.
@@ -72,6 +73,62 @@ namespace GameServer
                     Seed = _matchRandom.Next(1, 1000000),
                     PrefabName = "e26_1",
                     HasShotClock = true,
+                    ActiveTeamId = player.ID,
+                    Players = new Dictionary<int, BattleAccountModel> { { player.ID, player }, { opponent.ID, opponent } },
+                },
+            });
+        }
+
+        /// <summary>
+        /// The current world event's team, at the first wave's level for the requested difficulty,
+        /// against the player's chosen characters.
+        /// </summary>
+        private void StartWorldEventBattle(Connection connection, ClientOperationItemModel op, List<ServerOperationItemModel> answers)
+        {
+            var request = Read<StartBattleRequestModel>(op);
+            if (connection.Account == null || _gameData.Metadata._WorldEvents.Count == 0)
+                return;
+            AccountData account = connection.Account.Data.account;
+
+            BattleAccountModel player = MatchPlayer(account, request.BattleBoostID);
+            foreach (Guid guid in request.Team)
+            {
+                CharacterData character = account.CHaracters.FirstOrDefault(c => c.CharacterGuid == guid);
+                if (character == null)
+                    continue;
+                BattleCharacterModel model = BattleCharacter(character.CharacterId, character.Level, character.Evolution, character.EQuippedItems);
+                model.BattleCharacterGuid = character.CharacterGuid;
+                player.Team.Characters.Add(model);
+            }
+            if (player.Team.Characters.Count == 0)
+                return;
+
+            WorldEvent worldEvent = _gameData.Metadata._WorldEvents.Values.First();
+            int level = WorldEvent.GetCharacterLevelForDifficulty(1, request.Difficulty);
+            int id = -worldEvent.EventID;
+            var opponent = new BattleAccountModel
+            {
+                ID = id,
+                Name = "World Event",
+                AccountLevel = level,
+                IsBot = true,
+                AIType = AITypes.Simple,
+                Team = new BattleTeamModel { Owner = id },
+            };
+            foreach (int characterId in worldEvent.EventTeamCharacters)
+            {
+                opponent.Team.Characters.Add(BattleCharacter(characterId, level, 1, null));
+            }
+
+            StartBattle(connection, op, answers, new BattleState
+            {
+                BattleData = new BattleDataModel
+                {
+                    BattleGuid = Guid.NewGuid(),
+                    BattleType = BattleTypes.WorldEvent,
+                    Difficulty = request.Difficulty,
+                    Seed = _matchRandom.Next(1, 1000000),
+                    PrefabName = "e26_1",
                     ActiveTeamId = player.ID,
                     Players = new Dictionary<int, BattleAccountModel> { { player.ID, player }, { opponent.ID, opponent } },
                 },

@@ -182,9 +182,19 @@ namespace GameServer
         #endregion
 
         #region Console hacks
+        /// <summary>
+        /// Console hacks are taken only from tester or developer accounts (AccountFlags); from any
+        /// other account they change nothing.
+        /// </summary>
+        private static bool MayHack(Connection connection)
+        {
+            return connection.Account != null
+                && (connection.Account.Data.account.Flags & (AccountFlags.Tester | AccountFlags.Developer)) != 0;
+        }
+
         private void HackAddGold(Connection connection, ClientOperationItemModel op, List<ServerOperationItemModel> answers)
         {
-            if (connection.Account == null)
+            if (!MayHack(connection))
                 return;
             connection.Account.Data.account.Gold += Read<int>(op);
             Answer(answers, op, GameServerOps.GoldModified, connection.Account.Data.account.Gold);
@@ -192,7 +202,7 @@ namespace GameServer
 
         private void HackAddGems(Connection connection, ClientOperationItemModel op, List<ServerOperationItemModel> answers)
         {
-            if (connection.Account == null)
+            if (!MayHack(connection))
                 return;
             connection.Account.Data.account.Gems += Read<int>(op);
             Answer(answers, op, GameServerOps.GemsModified, connection.Account.Data.account.Gems);
@@ -200,7 +210,7 @@ namespace GameServer
 
         private void HackAddOrbs(Connection connection, ClientOperationItemModel op, List<ServerOperationItemModel> answers)
         {
-            if (connection.Account == null)
+            if (!MayHack(connection))
                 return;
             connection.Account.Data.account.Orbs += Read<int>(op);
             Answer(answers, op, GameServerOps.OrbsModified, connection.Account.Data.account.Orbs);
@@ -208,7 +218,7 @@ namespace GameServer
 
         private void HackAddDust(Connection connection, ClientOperationItemModel op, List<ServerOperationItemModel> answers)
         {
-            if (connection.Account == null)
+            if (!MayHack(connection))
                 return;
             connection.Account.Data.account.Dust += Read<int>(op);
             Answer(answers, op, GameServerOps.DustModified, connection.Account.Data.account.Dust);
@@ -216,7 +226,7 @@ namespace GameServer
 
         private void HackSetTrophies(Connection connection, ClientOperationItemModel op, List<ServerOperationItemModel> answers)
         {
-            if (connection.Account == null)
+            if (!MayHack(connection))
                 return;
             connection.Account.Data.account.Trophies = Read<int>(op);
             Answer(answers, op, GameServerOps.TrophyDataClosed, connection.Account.Data.account.Trophies);
@@ -227,7 +237,7 @@ namespace GameServer
         /// </summary>
         private void HackResetDailyReward(Connection connection, ClientOperationItemModel op, List<ServerOperationItemModel> answers)
         {
-            if (connection.Account != null)
+            if (MayHack(connection))
                 connection.Account.Data.account.LastDailyReward = DateTime.UtcNow.AddDays(-1);
         }
         #endregion

@@ -24,9 +24,8 @@ namespace GameServer
 
         partial void AddSocialHandlers()
         {
-            // Replace the empty answers of the start path.
-            _handlers[GameClientOps.GetChatLog] = ChatRoomLog;
-            _handlers[GameClientOps.GetChatInbox] = ChatInbox;
+            _handlers.Add(GameClientOps.GetChatLog, ChatRoomLog);
+            _handlers.Add(GameClientOps.GetChatInbox, ChatInbox);
             _handlers.Add(GameClientOps.SendChatMessage, SendChatMessage);
             _handlers.Add(GameClientOps.SendPrivateMessage, SendPrivateMessage);
             _handlers.Add(GameClientOps.GetFriendList, GetFriendList);

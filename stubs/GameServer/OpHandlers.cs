@@ -46,8 +46,6 @@ namespace GameServer
                 { GameClientOps.UpdateEUAgreements, UpdateEUAgreements },
                 { GameClientOps.SetTutorialProgress, SetTutorialProgress },
                 { GameClientOps.SetContextualTutorialCompleted, SetContextualTutorialCompleted },
-                { GameClientOps.GetChatLog, GetChatLog },
-                { GameClientOps.GetChatInbox, GetChatInbox },
                 { GameClientOps.GetSystemMailbox, GetSystemMailbox },
                 { GameClientOps.RequestPendingDailyGifts, RequestPendingDailyGifts },
                 { GameClientOps.RequestPendingAccountRewards, RequestPendingAccountRewards },
@@ -269,7 +267,10 @@ namespace GameServer
             data.Dust = settings.Dust;
             data.Tokens = settings.Tokens;
             data.PlayerLevel = settings.PlayerLevel;
+            data.Trophies = settings.Trophies;
+            data.CampaignDifficulty = settings.CampaignDifficulty;
             data.StandardItemCrates = settings.StandardItemCrates;
+            data.Flags = settings.Flags;
             data.AccountCreationTimestamp = DateTime.UtcNow;
             foreach (CharacterData start in settings.StartingCharacters)
             {
@@ -356,17 +357,7 @@ namespace GameServer
         }
         #endregion
 
-        #region Chat, mail, gifts and rewards (nothing is kept yet: every list is empty)
-        private void GetChatLog(Connection connection, ClientOperationItemModel op, List<ServerOperationItemModel> answers)
-        {
-            Answer(answers, op, GameServerOps.ChatRoomLogModified, new List<ChatMessage>());
-        }
-
-        private void GetChatInbox(Connection connection, ClientOperationItemModel op, List<ServerOperationItemModel> answers)
-        {
-            Answer(answers, op, GameServerOps.ChatInboxModified, new List<GameMessage>());
-        }
-
+        #region Mail, gifts and rewards (nothing is kept yet: every list is empty)
         private void GetSystemMailbox(Connection connection, ClientOperationItemModel op, List<ServerOperationItemModel> answers)
         {
             Answer(answers, op, GameServerOps.SystemMailboxReceived, new List<SystemMessage>());

@@ -59,6 +59,49 @@ namespace Norvelia.Tests
             }
         }
 
+        /// <summary>Each hero of the team strikes the orc once.</summary>
+        private static readonly string[] EachHeroStrikes = new[] { "c1e1s1", "c2e1s1", "c3e1s1" }.SelectMany(hero => new[]
+        {
+            "click Characters/" + hero + "(Clone)",
+            "wait 15",
+            "click BattleHUD/Content/AbilityContainer/AbilityGrid/AbilityTemplate(Clone)",
+            "wait 15",
+            "click Characters/c4e1s1(Clone)",
+            "wait 120",
+        }).ToArray();
+
+        [Fact]
+        public void FirstMission_KillingTheOrcWinsTheServersGold()
+        {
+            using (PlayerRun run = new PlayerRun())
+            {
+                // Rounds 1 and 3 (1 and 3 AP) take 200 of the orc's 500, round 5 another 150 and
+                // ends by hand, round 7 kills it.
+                List<string> screens = run.Play(PlayerRun.ToMainMenu.Concat(ToFirstMissionBattle)
+                    .Concat(EachHeroStrikes.Take(6)).Concat(new[] { "wait 300" })
+                    .Concat(EachHeroStrikes).Concat(new[] { "wait 300" })
+                    .Concat(EachHeroStrikes).Concat(new[] { "click BattleHUD/Content/EndTurnButton", "wait 400" })
+                    .Concat(EachHeroStrikes).Concat(new[]
+                    {
+                        "wait 900",
+                        "click ModalCharacterDialogue/Modal",
+                        "wait 30",
+                        "click ModalCharacterDialogue/Modal",
+                        "wait 30",
+                        "click ModalCharacterDialogue/Modal",
+                        "wait 200",
+                        "screens",
+                    }).ToArray());
+
+                Assert.Contains("BattleResults_Campaign/Main_Panel/MissionStatus  [Text] \"Victory\"", screens[0]);
+                // Mission level 1 pays 10 gold, on top of the new account's 1000.
+                Assert.Contains("BattleResults_Campaign/Main_Panel/LootGold  [Text] \"10\"", screens[0]);
+                Assert.Contains("Currencies/Gold/GoldText  [Text] \"1010\"", screens[0]);
+                Assert.Contains("BattleResults_Campaign/Main_Panel/NextButton", screens[0]);
+                Assert.Contains(1, run.Server.Handlers.Accounts.All.Single().Data.account.CampaignMissions);
+            }
+        }
+
         [Fact]
         public void Forfeit_EndsInDefeatWithoutLoot()
         {

@@ -52,6 +52,40 @@ namespace Norvelia.Tests
             }
         }
 
+        /// <summary>
+        /// A lost arena battle costs 10 trophies: the results show the server's count, and the
+        /// menu the player returns to shows the account's new total.
+        /// </summary>
+        [Fact]
+        public void Arena_ForfeitShowsTheTrophiesLostAndTheNewTotal()
+        {
+            using (PlayerRun run = ArenaRun())
+            {
+                run.Server.Handlers.NewAccountSettings.Trophies = 15;
+                List<string> screens = run.Play(PlayerRun.ToMainMenu.Concat(ToArenaWithOneFighter).Concat(new[]
+                {
+                    "click ModalAlert/Content/ButtonGrid/ButtonTemplate(Clone)",
+                    "wait 800",
+                    "click ModalNewEnemy/Content/ContinueButton",
+                    "wait 300",
+                    "click BattleHUD/Content/PlayerButtonsContainer/ForfeitButton",
+                    "wait 60",
+                    "click ModalForfeitMatch/Content/ForfeitButton",
+                    "wait 1500",
+                    "screens",
+                    "click BattleResults_Arena/Main_Panel/ContinueButton",
+                    "wait 200",
+                    "screens",
+                }).ToArray());
+
+                Assert.Contains("BattleResults_Arena/Main_Panel/WinnerName  [Text] \"Challenger\"", screens[0]);
+                Assert.Contains("BattleResults_Arena/Main_Panel/Trophies  [Text] \"-10\"", screens[0]);
+                Assert.Contains("MultiplayerMenu/StartBattleButton", screens[1]);
+                Assert.Contains("MenuBarTopMain/Container/Stats/Trophies  [Text] \"5\"", screens[1]);
+                Assert.Equal(5, run.Server.Handlers.Accounts.All.Single().Data.account.Trophies);
+            }
+        }
+
         [Fact]
         public void Arena_IsLockedBelowLevelFive()
         {

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using GameServer;
 using TorlaNex.MightAndMayhem.Client.Data;
+using TorlaNex.MightAndMayhem.Client.Models;
 using Xunit;
 
 namespace Norvelia.Tests
@@ -96,9 +97,9 @@ namespace Norvelia.Tests
         {
             using (PlayerRun run = new PlayerRun())
             {
+                run.Server.Handlers.NewAccountSettings.Trophies = 30;
                 List<string> screens = run.Play(PlayerRun.ToMainMenu.Concat(new[]
                 {
-                    "key BackQuote", "wait 10", "type ModalCommandConsole/Content/CommandLine settrophies 30", "key Return", "wait 30",
                     "click MenuBarBottomMain/Container/LeaderboardsButton", "wait 100", "screens",
                 }).ToArray());
 
@@ -113,6 +114,8 @@ namespace Norvelia.Tests
         {
             using (PlayerRun run = new PlayerRun())
             {
+                // The server takes console hacks from tester accounts only.
+                run.Server.Handlers.NewAccountSettings.Flags = AccountFlags.Tester;
                 List<string> screens = run.Play(PlayerRun.ToMainMenu.Concat(new[]
                 {
                     "key BackQuote", "wait 10", "screens",

@@ -96,13 +96,7 @@ namespace TorlaNex.MightAndMayhem.Client.Models
     public enum WorldEventWaveStates
     {
         WorldEventNotActive = 0,
-        WorldEventOnCooldown,
         WorldEventInProgress,
         WorldEventComplete,
-        ReadyToStart,
-        InProgress,
-        Battle,
-        NextWave,
-        Completed,
     }
 }

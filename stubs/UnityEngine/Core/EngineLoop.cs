@@ -526,6 +526,7 @@ namespace UnityEngine
             }
 
             ResumeCoroutines(Coroutine.Phase.Update);
+            Animator.FireEvents();
             RunInvokes();
 
             foreach (MonoBehaviour mb in LiveBehaviours())

@@ -1,4 +1,4 @@
-// Part of the engine stand-in (stubs/UnityEngine): Animator and the legacy Animation — they remember what was last played and let its time run with Time; nothing moves.
+// Part of the engine stand-in (stubs/UnityEngine): Animator and the legacy Animation — they remember what was last played and let its time run with Time, and send the animation events a prefab lists; nothing moves.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -61,6 +61,19 @@ namespace UnityEngine
         [NonSerialized] private float m_LastTime;
         [NonSerialized] private readonly Dictionary<string, float> m_Floats = new Dictionary<string, float>();
 
+        /// <summary>The clips' animation events (no clips here: a prefab lists them): at time seconds into state, function is sent to this object.</summary>
+        internal List<StateEvent> events = new List<StateEvent>();
+        [NonSerialized] private List<StateEvent> m_Pending = new List<StateEvent>();
+        [NonSerialized] private static readonly List<Animator> s_Playing = new List<Animator>();
+
+        [Serializable]
+        internal class StateEvent
+        {
+            public string state;
+            public float time;
+            public string function;
+        }
+
         public float speed { get; set; } = 1f;
 
         public static int StringToHash(string name)
@@ -82,6 +95,33 @@ namespace UnityEngine
             m_State = stateName ?? "";
             m_StateTime = 0f;
             m_LastTime = Time.time;
+            m_Pending = events.FindAll(e => e.state == m_State);
+            if (m_Pending.Count > 0 && !s_Playing.Contains(this))
+            {
+                s_Playing.Add(this);
+            }
+        }
+
+        /// <summary>Each frame, after Update: sends the events whose time in the current state has come.</summary>
+        internal static void FireEvents()
+        {
+            foreach (Animator anim in s_Playing.ToArray())
+            {
+                if (anim == null || anim.m_Pending.Count == 0)
+                {
+                    s_Playing.Remove(anim);
+                    continue;
+                }
+                float stateTime = anim.GetCurrentAnimatorStateInfo(0).normalizedTime * anim.stateLength;
+                foreach (StateEvent e in anim.m_Pending.FindAll(e => e.time <= stateTime))
+                {
+                    anim.m_Pending.Remove(e);
+                    if (anim.isActiveAndEnabled)
+                    {
+                        anim.gameObject.SendMessage(e.function, SendMessageOptions.DontRequireReceiver);
+                    }
+                }
+            }
         }
 
         public void CrossFade(string stateName, float normalizedTransitionDuration)
