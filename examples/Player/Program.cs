@@ -6,7 +6,7 @@ namespace Norvelia.Player
 {
     /// <summary>
     /// The player console: runs the game in real time and takes one command a line on standard
-    /// input — click PATH, type PATH TEXT, key NAME, screens, wait FRAMES, quit. The end of the input quits.
+    /// input — click PATH, type PATH TEXT, key NAME, screens, wait FRAMES [PATH], quit. The end of the input quits.
     /// </summary>
     public static class Program
     {
@@ -77,13 +77,21 @@ namespace Norvelia.Player
                     return true;
                 case "wait":
                     int frames;
-                    System.Console.WriteLine(parts.Length > 1 && int.TryParse(parts[1], out frames) ? session.Wait(frames) : "usage: wait FRAMES");
+                    if (parts.Length > 1 && int.TryParse(parts[1], out frames))
+                    {
+                        // With a path: waits until an active object stands there, at most the frames given.
+                        System.Console.WriteLine(parts.Length > 2 ? (session.WaitFor(parts[2], frames) ? "found " : "not found: ") + parts[2] : session.Wait(frames));
+                    }
+                    else
+                    {
+                        System.Console.WriteLine("usage: wait FRAMES [PATH]");
+                    }
                     return true;
                 case "quit":
                     System.Console.WriteLine("quit");
                     return false;
                 default:
-                    System.Console.WriteLine("unknown command: " + parts[0] + " (click PATH, type PATH TEXT, key NAME, screens, wait FRAMES, quit)");
+                    System.Console.WriteLine("unknown command: " + parts[0] + " (click PATH, type PATH TEXT, key NAME, screens, wait FRAMES [PATH], quit)");
                     return true;
             }
         }
