@@ -50,16 +50,7 @@ namespace GameServer
                 return;
             AccountData account = connection.Account.Data.account;
 
-            BattleAccountModel player = MatchPlayer(account, request.BattleBoostID);
-            foreach (Guid guid in request.Team)
-            {
-                CharacterData character = account.CHaracters.FirstOrDefault(c => c.CharacterGuid == guid);
-                if (character == null)
-                    continue;
-                BattleCharacterModel model = BattleCharacter(character.CharacterId, character.Level, character.Evolution, character.EQuippedItems);
-                model.BattleCharacterGuid = character.CharacterGuid;
-                player.Team.Characters.Add(model);
-            }
+            BattleAccountModel player = MatchPlayer(account, request);
             if (player.Team.Characters.Count == 0)
                 return;
 
@@ -90,16 +81,7 @@ namespace GameServer
                 return;
             AccountData account = connection.Account.Data.account;
 
-            BattleAccountModel player = MatchPlayer(account, request.BattleBoostID);
-            foreach (Guid guid in request.Team)
-            {
-                CharacterData character = account.CHaracters.FirstOrDefault(c => c.CharacterGuid == guid);
-                if (character == null)
-                    continue;
-                BattleCharacterModel model = BattleCharacter(character.CharacterId, character.Level, character.Evolution, character.EQuippedItems);
-                model.BattleCharacterGuid = character.CharacterGuid;
-                player.Team.Characters.Add(model);
-            }
+            BattleAccountModel player = MatchPlayer(account, request);
             if (player.Team.Characters.Count == 0)
                 return;
 
@@ -153,19 +135,32 @@ namespace GameServer
             answer.data = StandInServer.Serialize(battle);
         }
 
-        private static BattleAccountModel MatchPlayer(AccountData account, int battleBoostId)
+        /// <summary>
+        /// The player's side: the account with the characters the request names (unknown ones left out).
+        /// </summary>
+        private BattleAccountModel MatchPlayer(AccountData account, StartBattleRequestModel request)
         {
-            return new BattleAccountModel
+            var player = new BattleAccountModel
             {
                 ID = account.AccountID,
                 Name = account.DisplayName,
                 NameLanguageId = account.DisplayNameLanguageId,
                 AccountLevel = account.PlayerLevel,
                 Trophies = account.Trophies,
-                BattleBoostID = battleBoostId,
+                BattleBoostID = request.BattleBoostID,
                 AIType = AITypes.Simple,
                 Team = new BattleTeamModel { Owner = account.AccountID },
             };
+            foreach (Guid guid in request.Team)
+            {
+                CharacterData character = account.CHaracters.FirstOrDefault(c => c.CharacterGuid == guid);
+                if (character == null)
+                    continue;
+                BattleCharacterModel model = BattleCharacter(character.CharacterId, character.Level, character.Evolution, character.EQuippedItems);
+                model.BattleCharacterGuid = character.CharacterGuid;
+                player.Team.Characters.Add(model);
+            }
+            return player;
         }
 
         private BattleAccountModel MatchOpponent(int level, int size)
