@@ -118,6 +118,12 @@ namespace GameServer
         public int PlayerLevel { get; set; }
         public int Trophies { get; set; }
         public int CampaignDifficulty { get; set; }
+
+        /// <summary>
+        /// The tutorial module a new account is at: 0 plays the whole first-start tutorial; above 4
+        /// the account starts past it (as the client's LoadingScreen treats an account with missions).
+        /// </summary>
+        public int TutorialProgress { get; set; }
         public int StandardItemCrates { get; set; }
         public AccountFlags Flags { get; set; }
 

@@ -269,6 +269,7 @@ namespace GameServer
             data.PlayerLevel = settings.PlayerLevel;
             data.Trophies = settings.Trophies;
             data.CampaignDifficulty = settings.CampaignDifficulty;
+            data.TutorialProgress = settings.TutorialProgress;
             data.StandardItemCrates = settings.StandardItemCrates;
             data.Flags = settings.Flags;
             data.AccountCreationTimestamp = DateTime.UtcNow;

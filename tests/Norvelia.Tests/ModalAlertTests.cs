@@ -4,10 +4,19 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-[assembly: CollectionBehavior(DisableTestParallelization = true)]
-
 namespace Norvelia.Tests
 {
+    /// <summary>
+    /// Tests that run the engine stand-in in the test process share its one scene and frame loop:
+    /// they run one at a time and beside nothing else. The player tests each run their own player
+    /// process against their own server, side by side.
+    /// </summary>
+    [CollectionDefinition("Engine in process", DisableParallelization = true)]
+    public class EngineInProcess
+    {
+    }
+
+    [Collection("Engine in process")]
     public class ModalAlertTests
     {
         [Fact]

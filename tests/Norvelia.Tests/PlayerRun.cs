@@ -33,9 +33,14 @@ namespace Norvelia.Tests
         public string DataFolder { get; private set; }
         private readonly bool _sharesServer;
 
+        /// <summary>
+        /// A new server whose new accounts start past the first-start tutorial (a test that plays
+        /// the tutorial sets NewAccountSettings.TutorialProgress back to 0).
+        /// </summary>
         public PlayerRun()
         {
             Server = new StandInServer();
+            Server.Handlers.NewAccountSettings.TutorialProgress = 999;
             Server.Start(0);
             DataFolder = Path.Combine(Path.GetTempPath(), "norvelia-test-" + Guid.NewGuid().ToString("N"));
         }
