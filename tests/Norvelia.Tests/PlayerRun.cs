@@ -4,6 +4,11 @@ using System.Diagnostics;
 using System.IO;
 using System.Text;
 using GameServer;
+using Xunit;
+
+// A player test mostly waits on its player's frame loop in real time, so more of them run side by
+// side than the machine has cores.
+[assembly: CollectionBehavior(MaxParallelThreads = 6)]
 
 namespace Norvelia.Tests
 {
@@ -15,18 +20,20 @@ namespace Norvelia.Tests
     public sealed class PlayerRun : IDisposable
     {
         /// <summary>
-        /// A new device's first start, up to the main menu: start the quest, agree to the terms and
-        /// the privacy policy.
+        /// A new device's first start, up to the main menu, for an account past the tutorial (which
+        /// skips the login screen): agree to the terms and the privacy policy. Each modal takes its
+        /// taps once its opening has played.
         /// </summary>
         public static readonly string[] ToMainMenu =
         {
-            "wait 300",
-            "click LoginMenu/Panel_Startup/StartQuestButton",
-            "wait 200",
+            "wait 1500 ModalEUToS/Content/AgreeButton",
+            "wait 60",
             "click ModalEUToS/Content/AgreeButton",
-            "wait 100",
+            "wait 300 ModalEUPrivacy/Content/AcceptButton",
+            "wait 60",
             "click ModalEUPrivacy/Content/AcceptButton",
-            "wait 400",
+            "wait 1500 BattleMenu/DragPanel/CampaignButton",
+            "wait 120",
         };
 
         public StandInServer Server { get; private set; }

@@ -26,7 +26,8 @@ namespace Norvelia.Tests
                 "type ModalRegisterAccount/Content/WithEmail/PasswordInput " + password,
                 "type ModalRegisterAccount/Content/WithEmail/PasswordConfirmInput " + password,
                 "click ModalRegisterAccount/Content/WithEmail/SubmitButton",
-                "wait 300",
+                "wait 900 ModalUnlockedCharacters/Modal",
+                "wait 240",
                 "click ModalUnlockedCharacters/Modal",
                 "wait 100",
                 "click ModalAlert/Content/ButtonGrid/ButtonTemplate(Clone)",
@@ -40,12 +41,14 @@ namespace Norvelia.Tests
         {
             return new[]
             {
-                "wait 300",
+                "wait 1200 LoginMenu/Panel_Startup/LoginNowButton",
+                "wait 60",
                 "click LoginMenu/Panel_Startup/LoginNowButton",
                 "type LoginMenu/Panel_Login/EmailInput " + email,
                 "type LoginMenu/Panel_Login/PasswordInput " + password,
                 "click LoginMenu/Panel_Login/LoginButton",
-                "wait 400",
+                "wait 1500 MenuBarBottomMain/Container/Currencies/Gold/GoldText",
+                "wait 120",
             };
         }
 
@@ -54,6 +57,7 @@ namespace Norvelia.Tests
         {
             using (PlayerRun run = new PlayerRun())
             {
+                run.Server.Handlers.NewAccountSettings.TutorialProgress = 4;
                 // The intro tutorial: two dialogues, the chest, the unlocked character, the
                 // name request, then the closing dialogue.
                 string[] tutorial =
@@ -63,7 +67,8 @@ namespace Norvelia.Tests
                     "click ModalCharacterDialogue/Modal",
                     "wait 200",
                     "click ModalChest/Modal",
-                    "wait 700",
+                    "wait 900 ModalUnlockedCharacters/Modal",
+                    "wait 240",
                     "click ModalUnlockedCharacters/Modal",
                     "wait 200",
                     "click ModalCharacterDialogue/Modal",
@@ -81,8 +86,10 @@ namespace Norvelia.Tests
                 List<string> first = run.Play(PlayerRun.ToMainMenu.Concat(tutorial).Concat(Register("aldric@example.com", "secret123")).Concat(new[] { "screens" }).ToArray());
                 Assert.Contains("Account_Registered/RegisteredEmail  [Text] \"aldric@example.com\"", first[0]);
 
-                // Another device: a new data folder.
+                // Another device: a new data folder, whose new guest account has not begun the tutorial
+                // and so starts at the login screen.
                 Directory.Delete(run.DataFolder, true);
+                run.Server.Handlers.NewAccountSettings.TutorialProgress = 0;
                 List<string> second = run.Play(SignIn("aldric@example.com", "secret123").Concat(new[] { "screens", "click MenuBarTopMain/Container/Stats", "wait 100", "screens" }).ToArray());
 
                 // The currencies the server holds for the account.
@@ -101,8 +108,10 @@ namespace Norvelia.Tests
                 run.Play(PlayerRun.ToMainMenu.Concat(Register("brenna@example.com", "secret123")).ToArray());
 
                 Directory.Delete(run.DataFolder, true);
+                run.Server.Handlers.NewAccountSettings.TutorialProgress = 0;
                 List<string> screens = run.Play(
-                    "wait 300",
+                    "wait 1200 LoginMenu/Panel_Startup/LoginNowButton",
+                    "wait 60",
                     "click LoginMenu/Panel_Startup/LoginNowButton",
                     "type LoginMenu/Panel_Login/PasswordInput secret123",
                     "click LoginMenu/Panel_Login/LoginButton",
@@ -113,7 +122,8 @@ namespace Norvelia.Tests
                     "type LoginMenu/Panel_Login/EmailInput brenna@example.com",
                     "type LoginMenu/Panel_Login/PasswordInput wrongpass1",
                     "click LoginMenu/Panel_Login/LoginButton",
-                    "wait 200",
+                    "wait 600 ModalAlert/Content/Body",
+                    "wait 30",
                     "screens");
 
                 Assert.Contains("ModalAlert/Content/Body  [Text] \"Please enter your e-mail address.\"", screens[0]);
