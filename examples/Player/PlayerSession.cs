@@ -73,6 +73,11 @@ namespace Norvelia.Player
             return EnginePlayer.Click(path) ? "clicked " + path : "not clicked: " + path;
         }
 
+        public string Point(string path)
+        {
+            return EnginePlayer.Point(path) ? "pointing at " + path : "not pointing: " + path;
+        }
+
         public string Type(string path, string text)
         {
             return EnginePlayer.Type(path, text) ? "typed into " + path : "not typed: " + path;

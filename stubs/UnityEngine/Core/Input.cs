@@ -1,4 +1,4 @@
-// Part of the engine stand-in (stubs/UnityEngine): Input; there is no keyboard, mouse or touch screen: only a key the player presses through PressKey is down, for one frame.
+// Part of the engine stand-in (stubs/UnityEngine): Input; there is no keyboard, mouse or touch screen: only a key the player presses through PressKey is down, for one frame, and the pointer stands where the player last moved it through MovePointer.
 namespace UnityEngine
 {
     public enum KeyCode
@@ -15,12 +15,19 @@ namespace UnityEngine
     {
         static KeyCode s_PressedKey = KeyCode.None;
         static int s_PressedFrame = -1;
+        static Vector3 s_Pointer = Vector3.zero;
 
         /// <summary>Holds the key down during the next frame only (the player's `key` command).</summary>
         public static void PressKey(KeyCode key)
         {
             s_PressedKey = key;
             s_PressedFrame = Time.frameCount + 1;
+        }
+
+        /// <summary>Moves the pointer to a screen point (pixels, 0,0 bottom left), where it stays (the player's `point` command).</summary>
+        public static void MovePointer(Vector3 position)
+        {
+            s_Pointer = new Vector3(position.x, position.y, 0f);
         }
 
         public static bool anyKey
@@ -30,7 +37,7 @@ namespace UnityEngine
 
         public static Vector3 mousePosition
         {
-            get { return Vector3.zero; }
+            get { return s_Pointer; }
         }
 
         public static int touchCount

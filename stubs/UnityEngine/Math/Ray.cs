@@ -33,7 +33,7 @@ namespace UnityEngine
         }
     }
 
-    /// <summary>What a raycast hit; nothing is simulated, so a hit stays empty (collider null).</summary>
+    /// <summary>What a raycast hit: the collider, the point where the ray entered its box and how far along the ray; empty (collider null) on a miss.</summary>
     public struct RaycastHit
     {
         public Collider collider { get; internal set; }

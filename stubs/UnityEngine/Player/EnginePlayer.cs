@@ -1,5 +1,5 @@
 // Part of the engine stand-in (stubs/UnityEngine): EnginePlayer, what the engine's player does for the game — runs the frame loop —
-// and the commands a user (or a test) gives it: click a button, type into a field, list the screens with their texts.
+// and the commands a user (or a test) gives it: click a button, type into a field, move the pointer over an object in the world, list the screens with their texts.
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
@@ -113,6 +113,25 @@ namespace UnityEngine
             }
             Console.Error.WriteLine("click: nothing at " + path + " takes clicks");
             return false;
+        }
+
+        /// <summary>
+        /// Moves the pointer over the object at the path, as the main camera sees it: onto its collider's centre, or its
+        /// position if it has none. A later tap that reads the pointer (Input.mousePosition) lands there. False, with the
+        /// reason on stderr, without such an object or a main camera.
+        /// </summary>
+        public static bool Point(string path)
+        {
+            GameObject go = FindActive(path);
+            Camera camera = Camera.main;
+            if (go == null || camera == null)
+            {
+                Console.Error.WriteLine(go == null ? "point: no active object at " + path : "point: no main camera");
+                return false;
+            }
+            Collider collider = go.GetComponentInChildren<Collider>();
+            Input.MovePointer(camera.WorldToScreenPoint(collider != null ? collider.bounds.center : go.transform.position));
+            return true;
         }
 
         /// <summary>Types text into the InputField at the path: sets it (firing onValueChanged) and ends the edit (firing onEndEdit).</summary>
