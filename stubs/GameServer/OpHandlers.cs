@@ -44,7 +44,6 @@ namespace GameServer
                 { GameClientOps.AccountHeartbeat, AccountHeartbeat },
                 { GameClientOps.LogClientError, LogClientError },
                 { GameClientOps.UpdateEUAgreements, UpdateEUAgreements },
-                { GameClientOps.SetTutorialProgress, SetTutorialProgress },
                 { GameClientOps.SetContextualTutorialCompleted, SetContextualTutorialCompleted },
                 { GameClientOps.GetSystemMailbox, GetSystemMailbox },
                 { GameClientOps.RequestPendingDailyGifts, RequestPendingDailyGifts },
@@ -57,6 +56,7 @@ namespace GameServer
             AddAllianceHandlers();
             AddSocialHandlers();
             AddRewardHandlers();
+            AddTutorialHandlers();
         }
 
         // Each job's ops are in a file of their own (OpHandlers.<Job>.cs), added to the table here.
@@ -67,6 +67,7 @@ namespace GameServer
         partial void AddAllianceHandlers();
         partial void AddSocialHandlers();
         partial void AddRewardHandlers();
+        partial void AddTutorialHandlers();
 
         /// <summary>
         /// The routing host's answer (ServerInfo's key=value lines), pointing the client at this
@@ -342,12 +343,6 @@ namespace GameServer
                 return;
             connection.Account.Data.account.EUToSAgreement = agreements[0];
             connection.Account.Data.account.EUPrivacyAgreement = agreements[1];
-        }
-
-        private void SetTutorialProgress(Connection connection, ClientOperationItemModel op, List<ServerOperationItemModel> answers)
-        {
-            if (connection.Account != null)
-                connection.Account.Data.account.TutorialProgress = Read<int>(op);
         }
 
         private void SetContextualTutorialCompleted(Connection connection, ClientOperationItemModel op, List<ServerOperationItemModel> answers)

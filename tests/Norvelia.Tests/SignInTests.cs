@@ -54,6 +54,8 @@ namespace Norvelia.Tests
         {
             using (PlayerRun run = new PlayerRun())
             {
+                // The account starts at the tutorial's battle-menu step, whose intro asks for the name.
+                run.Server.Handlers.NewAccountSettings.TutorialProgress = 4;
                 // The intro tutorial: two dialogues, the chest, the unlocked character, the
                 // name request, then the closing dialogue.
                 string[] tutorial =
@@ -81,8 +83,9 @@ namespace Norvelia.Tests
                 List<string> first = run.Play(PlayerRun.ToMainMenu.Concat(tutorial).Concat(Register("aldric@example.com", "secret123")).Concat(new[] { "screens" }).ToArray());
                 Assert.Contains("Account_Registered/RegisteredEmail  [Text] \"aldric@example.com\"", first[0]);
 
-                // Another device: a new data folder.
+                // Another device: a new data folder, whose new guest account is offered the login.
                 Directory.Delete(run.DataFolder, true);
+                run.Server.Handlers.NewAccountSettings.TutorialProgress = 0;
                 List<string> second = run.Play(SignIn("aldric@example.com", "secret123").Concat(new[] { "screens", "click MenuBarTopMain/Container/Stats", "wait 100", "screens" }).ToArray());
 
                 // The currencies the server holds for the account.
@@ -101,6 +104,7 @@ namespace Norvelia.Tests
                 run.Play(PlayerRun.ToMainMenu.Concat(Register("brenna@example.com", "secret123")).ToArray());
 
                 Directory.Delete(run.DataFolder, true);
+                run.Server.Handlers.NewAccountSettings.TutorialProgress = 0;
                 List<string> screens = run.Play(
                     "wait 300",
                     "click LoginMenu/Panel_Startup/LoginNowButton",

@@ -1,0 +1,114 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using TorlaNex.MightAndMayhem.Client.Data;
+using TorlaNex.MightAndMayhem.Client.Models;
+using Xunit;
+
+namespace Norvelia.Tests
+{
+    public class TutorialTests
+    {
+        /// <summary>
+        /// The first-start tutorial after the terms: the intro movie, the tutorial battle (its
+        /// overlays ask for taps on the characters, the King Dragon's dialogue, the AI's rounds
+        /// between), the outro movie, then the battle menu's intro up to the first mission.
+        /// </summary>
+        private static readonly string[] Tutorial =
+        {
+            "wait 1200 ModalNewEnemy/Content/ContinueButton",
+            "wait 60",
+            "click ModalNewEnemy/Content/ContinueButton",
+            "wait 900 ModalTutorialOverlay/Modal",
+            "wait 60",
+            // Round 1: the Knight strikes the Hellkite tapped.
+            "point Characters/c4130e1s1(Clone)",
+            "click ModalTutorialOverlay/Modal",
+            "wait 30",
+            "wait 1200 ModalTutorialOverlay/Modal",
+            "wait 60",
+            // Round 3: the Sorcerer, her spells, her second spell on the other Hellkite.
+            "point Characters/c50e1s1(Clone)",
+            "click ModalTutorialOverlay/Modal",
+            "wait 60",
+            "click ModalTutorialOverlay/Modal",
+            "wait 60",
+            "click ModalTutorialOverlay/HitboxTemplate(Clone)/Container/Hitbox",
+            "wait 60",
+            "point Characters/c4130e1s1(Clone)#2",
+            "click ModalTutorialOverlay/Modal",
+            // The King Dragon comes in and speaks.
+            "wait 30",
+            "wait 1500 ModalCharacterDialogue/Modal",
+            "wait 60",
+            "click ModalCharacterDialogue/Modal",
+            "wait 120",
+            "click ModalCharacterDialogue/Modal",
+            "wait 120",
+            // Round 5: the Knight strikes the dragon, then the Sorcerer's second spell.
+            "wait 900 ModalTutorialOverlay/Modal",
+            "wait 60",
+            "point Characters/c4150e1s1(Clone)",
+            "click ModalTutorialOverlay/Modal",
+            "wait 200",
+            "click Characters/c50e1s1(Clone)",
+            "wait 15",
+            "click BattleHUD/Content/AbilityContainer/AbilityGrid/AbilityTemplate(Clone)#2",
+            "wait 15",
+            "click Characters/c4150e1s1(Clone)",
+            // The outro, then the battle menu's intro: two dialogues, the chest, the Bandit,
+            // the name, the closing dialogue and the battle button.
+            "wait 1500 ModalCharacterDialogue/Modal",
+            "wait 60",
+            "click ModalCharacterDialogue/Modal",
+            "wait 120",
+            "click ModalCharacterDialogue/Modal",
+            "wait 200",
+            "click ModalChest/Modal",
+            "wait 900 ModalUnlockedCharacters/Modal",
+            "wait 180",
+            "screens",
+            "click ModalUnlockedCharacters/Modal",
+            "wait 200",
+            "click ModalCharacterDialogue/Modal",
+            "wait 30",
+            "click ModalCharacterDialogue/Modal",
+            "wait 120",
+            "type ModalSetDisplayName/Content/NameInput Aldric",
+            "click ModalSetDisplayName/Content/SubmitButton",
+            "wait 150",
+            "click ModalCharacterDialogue/Modal",
+            "wait 30",
+            "click ModalCharacterDialogue/Modal",
+            "wait 120",
+            "click ModalTutorialOverlay/HitboxTemplate(Clone)/Container/Hitbox",
+            "wait 900 BattleHUD/Content/OpponentName",
+            "screens",
+        };
+
+        [Fact]
+        public void NewAccount_PlaysTheTutorialIntoTheFirstMission_AndStartsPastItNextTime()
+        {
+            using (PlayerRun run = new PlayerRun())
+            {
+                run.Server.Handlers.NewAccountSettings.TutorialProgress = 0;
+                List<string> first = run.Play(PlayerRun.ToMainMenu.Concat(Tutorial).ToArray());
+
+                Assert.Contains("ModalUnlockedCharacters/CharacterName  [Text] \"Bandit\"", first[0]);
+                Assert.Contains("BattleHUD/Content/OpponentName  [Text] \"The Road In\"", first[1]);
+                AccountData account = run.Server.Handlers.Accounts.All.Single().Data.account;
+                Assert.Equal(5, account.TutorialProgress);
+                Assert.Contains(account.CHaracters, c => c.CharacterId == 27);
+                Assert.Contains(ContextualTutorials.Yulia_Dragon_Mod_Tutorial, account.ContextualTutorials);
+                Assert.Equal("Aldric", account.DisplayName);
+
+                // The next start on the device: the main menu, offering the day's reward.
+                account.LastDailyReward = DateTime.UtcNow.AddDays(-1);
+                List<string> second = run.Play("wait 900 DailyRewardModal/Content/RerollButton", "screens");
+
+                Assert.Contains("DailyRewardModal/Content/RerollButton", second[0]);
+                Assert.DoesNotContain("ModalCharacterDialogue", second[0]);
+            }
+        }
+    }
+}
