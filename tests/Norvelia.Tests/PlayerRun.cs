@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
 using System.Text;
 using GameServer;
 using Xunit;
@@ -24,17 +25,27 @@ namespace Norvelia.Tests
         /// skips the login screen): agree to the terms and the privacy policy. Each modal takes its
         /// taps once its opening has played.
         /// </summary>
-        public static readonly string[] ToMainMenu =
+        public static readonly string[] ToMainMenu = Terms().Concat(new[]
         {
-            "wait 1500 ModalEUToS/Content/AgreeButton",
-            "wait 60",
-            "click ModalEUToS/Content/AgreeButton",
-            "wait 300 ModalEUPrivacy/Content/AcceptButton",
-            "wait 60",
-            "click ModalEUPrivacy/Content/AcceptButton",
             "wait 1500 BattleMenu/DragPanel/CampaignButton",
             "wait 120",
-        };
+        }).ToArray();
+
+        /// <summary>
+        /// The terms and the privacy policy, agreed to.
+        /// </summary>
+        public static string[] Terms()
+        {
+            return new[]
+            {
+                "wait 1500 ModalEUToS/Content/AgreeButton",
+                "wait 60",
+                "click ModalEUToS/Content/AgreeButton",
+                "wait 300 ModalEUPrivacy/Content/AcceptButton",
+                "wait 60",
+                "click ModalEUPrivacy/Content/AcceptButton",
+            };
+        }
 
         public StandInServer Server { get; private set; }
         public string DataFolder { get; private set; }
