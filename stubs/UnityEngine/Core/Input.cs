@@ -1,4 +1,4 @@
-// Part of the engine stand-in (stubs/UnityEngine): Input; there is no keyboard, mouse or touch screen: only a key the player presses through PressKey is down, for one frame.
+// Part of the engine stand-in (stubs/UnityEngine): Input; there is no keyboard, mouse or touch screen: only a key the player presses through PressKey is down, for one frame, and the left mouse button goes down for one frame when the player clicks.
 namespace UnityEngine
 {
     public enum KeyCode
@@ -21,6 +21,14 @@ namespace UnityEngine
         {
             s_PressedKey = key;
             s_PressedFrame = Time.frameCount + 1;
+        }
+
+        static int s_MouseDownFrame = -1;
+
+        /// <summary>Puts the left mouse button down during the next frame (the player's `click`, a tap on the screen).</summary>
+        public static void PressMouseButton()
+        {
+            s_MouseDownFrame = Time.frameCount + 1;
         }
 
         public static bool anyKey
@@ -50,7 +58,7 @@ namespace UnityEngine
 
         public static bool GetMouseButtonDown(int button)
         {
-            return false;
+            return button == 0 && Time.frameCount == s_MouseDownFrame;
         }
 
         public static bool GetMouseButtonUp(int button)

@@ -81,6 +81,7 @@ namespace UnityEngine
                 Console.Error.WriteLine("click: no active object at " + path);
                 return false;
             }
+            Input.PressMouseButton();
             Selectable selectable = go.GetComponent<Selectable>();
             if (selectable != null && !selectable.IsInteractable())
             {
