@@ -420,6 +420,8 @@ public class WorkshopMenu : UI_Menu
         } else if (firstItem != null) {
             SetActiveItem (firstItem.GetGuid());
         } else {
+            // No item is left for a recycle sequence to show, so the flag goes with it.
+            itemWasRecycled = false;
             OnStandardCrateTapped();
         }
     }
