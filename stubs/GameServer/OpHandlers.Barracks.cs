@@ -1,4 +1,4 @@
-// Part of the game's server stand-in (stubs/GameServer): the barracks and workshop ops (boost, train, evolve, dismiss a character; equip, unequip, upgrade and sell items).
+// Part of the game's server stand-in (stubs/GameServer): the barracks and workshop ops (boost, train, evolve, dismiss a character; fighter crates; skins; equip, unequip, upgrade and sell items).
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -28,15 +28,9 @@ namespace GameServer
             _handlers.Add(GameClientOps.UpgradeItem, UpgradeItem);
             _handlers.Add(GameClientOps.SellItem, SellItem);
             _handlers.Add(GameClientOps.MassSellItem, MassSellItem);
-
-            // The workshop's first visit ends its tutorial by giving the account an item.
-            Handler tutorialCompleted = _handlers[GameClientOps.SetContextualTutorialCompleted];
-            _handlers[GameClientOps.SetContextualTutorialCompleted] = (connection, op, answers) =>
-            {
-                tutorialCompleted(connection, op, answers);
-                if (connection.Account != null && Read<ContextualTutorials>(op) == ContextualTutorials.FirstWorkshop)
-                    GiveFirstWorkshopItem(connection.Account.Data.account, op, answers);
-            };
+            _handlers.Add(GameClientOps.SetActiveSkinPackage, SetActiveSkinPackage);
+            _handlers.Add(GameClientOps.PurchaseSkinPackage, PurchaseSkinPackage);
+            _handlers.Add(GameClientOps.PurchaseCharacterCrate, PurchaseCharacterCrate);
         }
 
         #region Characters
@@ -108,7 +102,8 @@ namespace GameServer
         }
 
         /// <summary>
-        /// Evolves the character when its level allows, for the evolution's gold cost.
+        /// Evolves the character when its level allows, for the evolution's gold cost. Each evolution
+        /// past the first raises health and power by a quarter (EvolutionBonus is a percentage).
         /// </summary>
         private void UpgradeCharacter(Connection connection, ClientOperationItemModel op, List<ServerOperationItemModel> answers)
         {
@@ -123,6 +118,7 @@ namespace GameServer
             {
                 account.Gold -= cost;
                 character.Evolution++;
+                character.EvolutionBonus = 25 * (character.Evolution - 1);
                 Answer(answers, op, GameServerOps.CharacterUpgraded, new CharacterUpgradeResponseModel { RemovedItems = new List<Guid>() });
             }
             AnswerCharacter(answers, op, account, character);
@@ -141,6 +137,115 @@ namespace GameServer
             account.Orbs += _gameData.Metadata._Characters[character.CharacterId].GetDestroyValue(character.Level);
             account.CHaracters.Remove(character);
             AnswerCurrencies(answers, op, account);
+        }
+
+        /// <summary>
+        /// An owned crate of the type is used first, orbs otherwise (the client's own order). The
+        /// crate holds the first fighter, by id, of its rarity (standard 1, premium 2, elite 3) that
+        /// crates give and the account lacks, at the level a new fighter starts at; when the account
+        /// has them all, the first comes again and the copy it has gains a level.
+        /// </summary>
+        private void PurchaseCharacterCrate(Connection connection, ClientOperationItemModel op, List<ServerOperationItemModel> answers)
+        {
+            AccountData account = connection.Account?.Data.account;
+            if (account == null)
+                return;
+
+            var type = (CharacterCrateTypes)Read<int>(op);
+            int cost = DataUtils.GetCharacterCrateCost(type);
+            if (type == CharacterCrateTypes.Standard && account.StandardCharacterCrates > 0)
+                account.StandardCharacterCrates--;
+            else if (type == CharacterCrateTypes.Premium && account.PremiumCharacterCrates > 0)
+                account.PremiumCharacterCrates--;
+            else if (type == CharacterCrateTypes.Elite && account.EliteCharacterCrates > 0)
+                account.EliteCharacterCrates--;
+            else if (cost > 0 && account.Orbs >= cost)
+                account.Orbs -= cost;
+            else
+            {
+                AnswerCurrencies(answers, op, account);
+                return;
+            }
+
+            List<Character> pool = _gameData.Metadata._Characters.Values
+                .Where(c => c.IsAvailableInCrates && c.StartingLevel > 0 && c.Rarity == (int)type)
+                .OrderBy(c => c.CharacterID).ToList();
+            Character unowned = pool.FirstOrDefault(c => !account.CHaracters.Any(owned => owned.CharacterId == c.CharacterID));
+            CharacterData character;
+            if (unowned != null)
+            {
+                int level = account.CHaracters.Count < 3 ? 5 : Math.Min(account.PlayerLevel, 20);
+                character = new CharacterData(unowned.CharacterID, level, 1);
+                account.CHaracters.Add(character);
+            }
+            else
+            {
+                character = account.CHaracters.First(owned => owned.CharacterId == pool[0].CharacterID);
+                character.Level = Math.Min(character.Level + 1, DataUtils.MaximumCharacterLevel);
+            }
+            Answer(answers, op, GameServerOps.CharacterCrateOpened, new CharacterCrateDataModel(character, type));
+            AnswerCurrencies(answers, op, account);
+        }
+        #endregion
+
+        #region Skins
+        /// <summary>
+        /// Wears a skin the character owns.
+        /// </summary>
+        private void SetActiveSkinPackage(Connection connection, ClientOperationItemModel op, List<ServerOperationItemModel> answers)
+        {
+            var request = Read<SetActiveSkinRequestModel>(op);
+            AccountData account = connection.Account?.Data.account;
+            CharacterData character = FindCharacter(account, request.CharacterGuid);
+            if (character == null)
+                return;
+
+            if (character.OwnedSkinPackages.Contains(request.SkinId) && FindSkin(character, request.SkinId) != null)
+                character.ActiveSkinPackage = request.SkinId;
+            AnswerCharacter(answers, op, account, character);
+        }
+
+        /// <summary>
+        /// Buys a skin for its price in gold or gems and wears it.
+        /// </summary>
+        private void PurchaseSkinPackage(Connection connection, ClientOperationItemModel op, List<ServerOperationItemModel> answers)
+        {
+            var request = Read<PurchaseSkinRequestModel>(op);
+            AccountData account = connection.Account?.Data.account;
+            CharacterData character = FindCharacter(account, request.CharacterGuid);
+            if (character == null)
+                return;
+
+            CharacterSkin skin = FindSkin(character, request.SkinId);
+            if (skin != null && !character.OwnedSkinPackages.Contains(skin.SkinId))
+            {
+                bool paid = false;
+                if (skin.CurrencyType == CurrencyTypes.Gold && account.Gold >= skin.Cost)
+                {
+                    account.Gold -= skin.Cost;
+                    paid = true;
+                }
+                else if (skin.CurrencyType == CurrencyTypes.Gems && account.Gems >= skin.Cost)
+                {
+                    account.Gems -= skin.Cost;
+                    paid = true;
+                }
+                if (paid)
+                {
+                    character.OwnedSkinPackages.Add(skin.SkinId);
+                    character.ActiveSkinPackage = skin.SkinId;
+                }
+            }
+            AnswerCharacter(answers, op, account, character);
+        }
+
+        private CharacterSkin FindSkin(CharacterData character, int skinId)
+        {
+            CharacterSkin skin = null;
+            Dictionary<int, CharacterSkin> skins = _gameData.Metadata._Characters[character.CharacterId].Skins;
+            if (skins != null)
+                skins.TryGetValue(skinId, out skin);
+            return skin;
         }
         #endregion
 

@@ -350,11 +350,18 @@ namespace GameServer
                 connection.Account.Data.account.TutorialProgress = Read<int>(op);
         }
 
+        /// <summary>
+        /// The workshop's first visit ends its tutorial by giving the account an item.
+        /// </summary>
         private void SetContextualTutorialCompleted(Connection connection, ClientOperationItemModel op, List<ServerOperationItemModel> answers)
         {
             var tutorial = Read<ContextualTutorials>(op);
             if (connection.Account != null && !connection.Account.Data.account.ContextualTutorials.Contains(tutorial))
+            {
                 connection.Account.Data.account.ContextualTutorials.Add(tutorial);
+                if (tutorial == ContextualTutorials.FirstWorkshop)
+                    GiveFirstWorkshopItem(connection.Account.Data.account, op, answers);
+            }
         }
         #endregion
 
