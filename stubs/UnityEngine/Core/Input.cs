@@ -1,4 +1,4 @@
-// Part of the engine stand-in (stubs/UnityEngine): Input; there is no keyboard, mouse or touch screen: only a key the player presses through PressKey is down, for one frame, and the pointer stands where the player last moved it through MovePointer.
+// Part of the engine stand-in (stubs/UnityEngine): Input; there is no keyboard, mouse or touch screen: only a key the player presses through PressKey is down, for one frame, the left mouse button goes down for one frame when the player clicks, and the pointer stands where the player last moved it through MovePointer.
 namespace UnityEngine
 {
     public enum KeyCode
@@ -16,6 +16,7 @@ namespace UnityEngine
         static KeyCode s_PressedKey = KeyCode.None;
         static int s_PressedFrame = -1;
         static Vector3 s_Pointer = Vector3.zero;
+        static int s_MouseDownFrame = -1;
 
         /// <summary>Holds the key down during the next frame only (the player's `key` command).</summary>
         public static void PressKey(KeyCode key)
@@ -28,6 +29,12 @@ namespace UnityEngine
         public static void MovePointer(Vector3 position)
         {
             s_Pointer = new Vector3(position.x, position.y, 0f);
+        }
+
+        /// <summary>Puts the left mouse button down during the next frame (the player's `click`, a tap on the screen).</summary>
+        public static void PressMouseButton()
+        {
+            s_MouseDownFrame = Time.frameCount + 1;
         }
 
         public static bool anyKey
@@ -57,7 +64,7 @@ namespace UnityEngine
 
         public static bool GetMouseButtonDown(int button)
         {
-            return false;
+            return button == 0 && Time.frameCount == s_MouseDownFrame;
         }
 
         public static bool GetMouseButtonUp(int button)
