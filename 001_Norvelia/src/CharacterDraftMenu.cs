@@ -24,7 +24,7 @@ public class CharacterDraftMenu : UI_Menu
     {
         if (ActiveInstance != null) return;
 
-        Display("CharacterDraftMenu");
+        Display("CharacterDraftMenu", true);
     }
 
     public static void Hide()

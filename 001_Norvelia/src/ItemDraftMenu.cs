@@ -925,6 +925,7 @@ public class ItemDraftMenu : UI_Menu {
   private void CharacterDraftCompleted() {
     SoundManager.ExecuteSoundEvent("startbattle");
     Account.SubmitDraftCompleted();
+    StartCoroutine(CloseSequence());
   }
 
   #endregion

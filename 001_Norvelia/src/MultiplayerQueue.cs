@@ -85,6 +85,7 @@ public class MultiplayerQueue : UI_Menu
         // From here the match is loading, so the fighter selection menu is closed and cancel is no
         // longer offered.
         MultiplayerMenu.Hide();
+        DraftBattleMenu.Hide();
 
         // Both values are zeroed so the bar starts empty instead of easing from a previous value.
         StartupScreen.CurrentProgressValue = 0.0f;

@@ -198,6 +198,9 @@ namespace GameServer
                 results.Players.Add(playerResults);
             }
 
+            if (data.BattleType == BattleTypes.Draft)
+                EliteTournamentResults(account, data, results);
+
             BattleResultsAccountModel own = results.GetAccountModel(account.AccountID);
             Mission mission;
             if (own != null && own.Victory && data.BattleType == BattleTypes.Campaign && _gameData.Metadata._Missions.TryGetValue(data.MissionID, out mission))

@@ -57,6 +57,7 @@ namespace GameServer
             AddAllianceHandlers();
             AddSocialHandlers();
             AddRewardHandlers();
+            AddEliteTournamentHandlers();
         }
 
         // Each job's ops are in a file of their own (OpHandlers.<Job>.cs), added to the table here.
@@ -67,6 +68,7 @@ namespace GameServer
         partial void AddAllianceHandlers();
         partial void AddSocialHandlers();
         partial void AddRewardHandlers();
+        partial void AddEliteTournamentHandlers();
 
         /// <summary>
         /// The routing host's answer (ServerInfo's key=value lines), pointing the client at this

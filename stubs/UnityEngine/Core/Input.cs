@@ -1,4 +1,4 @@
-// Part of the engine stand-in (stubs/UnityEngine): Input; there is no keyboard, mouse or touch screen: only a key the player presses through PressKey is down, for one frame.
+// Part of the engine stand-in (stubs/UnityEngine): Input; there is no keyboard, mouse or touch screen: only a key the player presses through PressKey is down, for one frame, and a click holds the primary mouse button for one frame.
 namespace UnityEngine
 {
     public enum KeyCode
@@ -15,12 +15,19 @@ namespace UnityEngine
     {
         static KeyCode s_PressedKey = KeyCode.None;
         static int s_PressedFrame = -1;
+        static int s_MouseFrame = -1;
 
         /// <summary>Holds the key down during the next frame only (the player's `key` command).</summary>
         public static void PressKey(KeyCode key)
         {
             s_PressedKey = key;
             s_PressedFrame = Time.frameCount + 1;
+        }
+
+        /// <summary>Holds the primary mouse button down during the next frame only (the player's `click` command).</summary>
+        public static void PressMouseButton()
+        {
+            s_MouseFrame = Time.frameCount + 1;
         }
 
         public static bool anyKey
@@ -45,7 +52,7 @@ namespace UnityEngine
 
         public static bool GetMouseButton(int button)
         {
-            return false;
+            return button == 0 && Time.frameCount == s_MouseFrame;
         }
 
         public static bool GetMouseButtonDown(int button)

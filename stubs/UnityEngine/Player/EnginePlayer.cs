@@ -87,6 +87,7 @@ namespace UnityEngine
                 Console.Error.WriteLine("click: " + path + " is not interactable");
                 return false;
             }
+            Input.PressMouseButton();
             for (Transform t = go.transform; t != null; t = t.parent)
             {
                 IPointerClickHandler[] handlers = t.GetComponents<IPointerClickHandler>();
