@@ -57,6 +57,7 @@ namespace GameServer
             AddSocialHandlers();
             AddRewardHandlers();
             AddTutorialHandlers();
+            AddEliteTournamentHandlers();
         }
 
         // Each job's ops are in a file of their own (OpHandlers.<Job>.cs), added to the table here.
@@ -68,6 +69,7 @@ namespace GameServer
         partial void AddSocialHandlers();
         partial void AddRewardHandlers();
         partial void AddTutorialHandlers();
+        partial void AddEliteTournamentHandlers();
 
         /// <summary>
         /// The routing host's answer (ServerInfo's key=value lines), pointing the client at this

@@ -59,7 +59,7 @@ namespace UnityEngine
 
         public static bool GetMouseButton(int button)
         {
-            return false;
+            return button == 0 && Time.frameCount == s_MouseDownFrame;
         }
 
         public static bool GetMouseButtonDown(int button)
