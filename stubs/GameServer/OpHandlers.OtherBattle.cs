@@ -30,12 +30,13 @@ namespace GameServer
             _handlers.Add(GameClientOps.StartWorldEventBattle, StartWorldEventBattle);
 
             // An arena battle's results are the campaign's (OpHandlers.Battle.cs) with the
-            // trophies won or lost added.
+            // trophies won or lost added, a world event battle's with its rewards.
             Handler battleResults = _handlers[GameClientOps.SendBattleResults];
             _handlers[GameClientOps.SendBattleResults] = (connection, op, answers) =>
             {
                 battleResults(connection, op, answers);
                 ArenaTrophies(connection, answers);
+                WorldEventRewards(connection, answers);
             };
         }
 
@@ -71,8 +72,20 @@ namespace GameServer
         }
 
         /// <summary>
-        /// The current world event's team, at the first wave's level for the requested difficulty,
-        /// against the player's chosen characters.
+        /// The waves of a world event battle: as many as the client lists rewards for
+        /// (WorldEvent.GetWaveRewardsForDifficulty(5, …)).
+        /// </summary>
+        private const int WorldEventWaves = 5;
+
+        /// <summary>
+        /// The waves whose clearing fills a reward bar on the client's results (BattleResults_WorldEvent).
+        /// </summary>
+        private static readonly int[] WorldEventRewardWaves = { 1, 3, 5 };
+
+        /// <summary>
+        /// The current world event's team, wave after wave at each wave's level for the requested
+        /// difficulty, against the player's chosen characters. The first wave stands on the field; the
+        /// next comes in (the client fills the field by the characters' sizes) once it has fallen.
         /// </summary>
         private void StartWorldEventBattle(Connection connection, ClientOperationItemModel op, List<ServerOperationItemModel> answers)
         {
@@ -86,20 +99,29 @@ namespace GameServer
                 return;
 
             WorldEvent worldEvent = _gameData.Metadata._WorldEvents.Values.First();
-            int level = WorldEvent.GetCharacterLevelForDifficulty(1, request.Difficulty);
             int id = -worldEvent.EventID;
             var opponent = new BattleAccountModel
             {
                 ID = id,
                 Name = "World Event",
-                AccountLevel = level,
+                AccountLevel = WorldEvent.GetCharacterLevelForDifficulty(1, request.Difficulty),
                 IsBot = true,
                 AIType = AITypes.Simple,
-                Team = new BattleTeamModel { Owner = id },
+                Team = new BattleTeamModel
+                {
+                    Owner = id,
+                    MaximumActiveCharacters = worldEvent.EventTeamCharacters.Sum(c => _gameData.Metadata._Characters[c].Size),
+                },
             };
-            foreach (int characterId in worldEvent.EventTeamCharacters)
+            for (int wave = 1; wave <= WorldEventWaves; wave++)
             {
-                opponent.Team.Characters.Add(BattleCharacter(characterId, level, 1, null));
+                int level = WorldEvent.GetCharacterLevelForDifficulty(wave, request.Difficulty);
+                foreach (int characterId in worldEvent.EventTeamCharacters)
+                {
+                    BattleCharacterModel character = BattleCharacter(characterId, level, 1, null);
+                    character.IsActive = wave == 1;
+                    opponent.Team.Characters.Add(character);
+                }
             }
 
             StartBattle(connection, op, answers, new BattleState
@@ -115,6 +137,58 @@ namespace GameServer
                     Players = new Dictionary<int, BattleAccountModel> { { player.ID, player }, { opponent.ID, opponent } },
                 },
             });
+        }
+
+        /// <summary>
+        /// A world event battle pays a chest for each reward wave cleared (a wave is cleared when
+        /// the event's whole team of it has fallen): the wave's reward of the event's list for the
+        /// difficulty, in its currency, with the wave's number in event tokens. The account is paid
+        /// here; the client pays its copy as the player opens each chest. The event counts as done.
+        /// </summary>
+        private void WorldEventRewards(Connection connection, List<ServerOperationItemModel> answers)
+        {
+            ServerOperationItemModel answer = answers.FirstOrDefault(a => a.op == GameServerOps.BattleResultsReceived);
+            if (answer == null || _gameData.Metadata._WorldEvents.Count == 0)
+                return;
+            var battle = Serializer.Deserialize<BattleState>(new MemoryStream(answer.data));
+            BattleResultsModel results = battle.BattleResults;
+            BattleResultsAccountModel own = results.GetAccountModel(connection.Account.AccountID);
+            if (results.BattleType != BattleTypes.WorldEvent || own == null)
+                return;
+            AccountData account = connection.Account.Data.account;
+
+            WorldEvent worldEvent = _gameData.Metadata._WorldEvents.Values.First();
+            int enemyLosses = results.Players.Where(p => p.Id != own.Id).Sum(p => p.Losses.Count);
+            int waves = Math.Min(WorldEventWaves, enemyLosses / Math.Max(1, worldEvent.EventTeamCharacters.Count));
+            List<int> rewards = WorldEvent.GetWaveRewardsForDifficulty(WorldEventWaves, results.Difficulty);
+            foreach (int wave in WorldEventRewardWaves.Where(w => w <= waves))
+            {
+                int level = WorldEvent.GetCharacterLevelForDifficulty(wave, results.Difficulty);
+                var chest = new TreasureChest { ChestType = ChestTypes.NORMAL, Tokens = wave };
+                switch ((WorldEventReward)rewards[wave - 1])
+                {
+                    case WorldEventReward.Gold:
+                        chest.Gold = level * 10;
+                        break;
+                    case WorldEventReward.Orbs:
+                        chest.Orbs = level * 5;
+                        break;
+                    case WorldEventReward.Gems:
+                        chest.Gems = wave * 5;
+                        break;
+                    default:
+                        chest.Gold = level * 20;
+                        chest.Gems = wave * 5;
+                        break;
+                }
+                own.Rewards.Add(new BattleRewardModel { RewardId = rewards[wave - 1], RewardChest = chest });
+                account.Gold += chest.Gold;
+                account.Orbs += chest.Orbs;
+                account.Gems += chest.Gems;
+                account.Tokens += chest.Tokens;
+            }
+            account.LastWorldEventCompletion = DateTime.UtcNow;
+            answer.data = StandInServer.Serialize(battle);
         }
 
         /// <summary>
