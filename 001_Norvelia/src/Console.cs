@@ -914,7 +914,7 @@ public class Console {
 
     private void ShowMenu(string msg)
     {
-        UI_Menu.Display(msg);
+        UI_Menu.Display(msg.Trim());
     }
 
     private void SubmitErrorLog(string msg)

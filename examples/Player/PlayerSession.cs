@@ -78,6 +78,11 @@ namespace Norvelia.Player
             return EnginePlayer.Type(path, text) ? "typed into " + path : "not typed: " + path;
         }
 
+        public string Choose(string path, string option)
+        {
+            return EnginePlayer.Choose(path, option) ? "chose " + option + " at " + path : "not chosen: " + path;
+        }
+
         /// <summary>
         /// Presses a key (a KeyCode name, e.g. BackQuote) for the next frame.
         /// </summary>

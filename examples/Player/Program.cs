@@ -6,7 +6,7 @@ namespace Norvelia.Player
 {
     /// <summary>
     /// The player console: runs the game in real time and takes one command a line on standard
-    /// input — click PATH, type PATH TEXT, key NAME, screens, wait FRAMES [PATH], quit. The end of the input quits.
+    /// input — click PATH, type PATH TEXT, choose PATH OPTION, key NAME, screens, wait FRAMES [PATH], quit. The end of the input quits.
     /// </summary>
     public static class Program
     {
@@ -67,6 +67,9 @@ namespace Norvelia.Player
                 case "type":
                     System.Console.WriteLine(parts.Length > 1 ? session.Type(parts[1], parts.Length > 2 ? parts[2] : "") : "usage: type PATH TEXT");
                     return true;
+                case "choose":
+                    System.Console.WriteLine(parts.Length > 2 ? session.Choose(parts[1], parts[2]) : "usage: choose PATH OPTION");
+                    return true;
                 case "key":
                     System.Console.WriteLine(parts.Length > 1 ? session.Key(parts[1]) : "usage: key NAME");
                     return true;
@@ -91,7 +94,7 @@ namespace Norvelia.Player
                     System.Console.WriteLine("quit");
                     return false;
                 default:
-                    System.Console.WriteLine("unknown command: " + parts[0] + " (click PATH, type PATH TEXT, key NAME, screens, wait FRAMES [PATH], quit)");
+                    System.Console.WriteLine("unknown command: " + parts[0] + " (click PATH, type PATH TEXT, choose PATH OPTION, key NAME, screens, wait FRAMES [PATH], quit)");
                     return true;
             }
         }

@@ -1,4 +1,4 @@
-// Part of the game's server stand-in (stubs/GameServer): the other battles' ops (arena queue, world event battle), answered with the battle the client then plays.
+// Part of the game's server stand-in (stubs/GameServer): the other battles' ops (arena queue, world event battle, the console's sandbox), answered with the battle the client then plays.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -28,6 +28,8 @@ namespace GameServer
         {
             _handlers.Add(GameClientOps.QueueForMatch, QueueForMatch);
             _handlers.Add(GameClientOps.StartWorldEventBattle, StartWorldEventBattle);
+            _handlers.Add(GameClientOps.StartSandboxBattle, StartSandboxBattle);
+            _handlers.Add(GameClientOps.LogBattleResults, SaveSandboxData);
 
             // An arena battle's results are the campaign's (OpHandlers.Battle.cs) with the
             // trophies won or lost added, a world event battle's with its rewards.
@@ -189,6 +191,27 @@ namespace GameServer
             }
             account.LastWorldEventCompletion = DateTime.UtcNow;
             answer.data = StandInServer.Serialize(battle);
+        }
+
+        /// <summary>
+        /// The console's sandbox (a hack, from tester or developer accounts only): the battle the
+        /// client built, as it sent it, is the battle it plays.
+        /// </summary>
+        private void StartSandboxBattle(Connection connection, ClientOperationItemModel op, List<ServerOperationItemModel> answers)
+        {
+            if (!MayHack(connection))
+                return;
+            StartBattle(connection, op, answers, new BattleState { BattleData = Read<BattleDataModel>(op) });
+        }
+
+        /// <summary>
+        /// The sandbox's settings (LogBattleResults carries them), kept with the account, which
+        /// gives them back with its data. Nothing answers.
+        /// </summary>
+        private void SaveSandboxData(Connection connection, ClientOperationItemModel op, List<ServerOperationItemModel> answers)
+        {
+            if (MayHack(connection))
+                connection.Account.Data.account.SandboxData = Read<BattleDataModel>(op);
         }
 
         /// <summary>

@@ -1,5 +1,5 @@
 // Part of the engine stand-in (stubs/UnityEngine): EnginePlayer, what the engine's player does for the game — runs the frame loop —
-// and the commands a user (or a test) gives it: click a button, type into a field, list the screens with their texts.
+// and the commands a user (or a test) gives it: click a button, type into a field, pick a drop-down option, list the screens with their texts.
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
@@ -134,6 +134,36 @@ namespace UnityEngine
             {
                 field.text = text;
                 field.onEndEdit.Invoke(field.text);
+            }
+            catch (Exception e)
+            {
+                Debug.LogException(e);
+            }
+            return true;
+        }
+
+        /// <summary>
+        /// Picks the option shown as the text (surrounding spaces aside) in the Dropdown at the path, as a user picking it
+        /// from the open list: sets the value (firing onValueChanged); false, with the reason on stderr, if there is none.
+        /// </summary>
+        public static bool Choose(string path, string option)
+        {
+            GameObject go = FindActive(path);
+            Dropdown dropdown = go == null ? null : go.GetComponent<Dropdown>();
+            int index = dropdown == null ? -1 : dropdown.options.FindIndex(o => o != null && (o.text ?? "").Trim() == option.Trim());
+            if (index < 0)
+            {
+                Console.Error.WriteLine("choose: no drop-down with the option " + option + " at " + path);
+                return false;
+            }
+            if (!dropdown.IsInteractable())
+            {
+                Console.Error.WriteLine("choose: " + path + " is not interactable");
+                return false;
+            }
+            try
+            {
+                dropdown.value = index;
             }
             catch (Exception e)
             {
