@@ -37,8 +37,18 @@ namespace GameServer
             _handlers[GameClientOps.SendBattleResults] = (connection, op, answers) =>
             {
                 battleResults(connection, op, answers);
-                ArenaTrophies(connection, answers);
-                WorldEventRewards(connection, answers);
+                ServerOperationItemModel answer = answers.FirstOrDefault(a => a.op == GameServerOps.BattleResultsReceived);
+                if (answer == null)
+                    return;
+                var battle = Serializer.Deserialize<BattleState>(new MemoryStream(answer.data));
+                BattleResultsAccountModel own = battle.BattleResults.GetAccountModel(connection.Account.AccountID);
+                if (own == null)
+                    return;
+                if (battle.BattleResults.BattleType == BattleTypes.Arena)
+                    ArenaTrophies(connection.Account.Data.account, own);
+                else if (battle.BattleResults.BattleType == BattleTypes.WorldEvent)
+                    WorldEventRewards(connection.Account.Data.account, battle.BattleResults, own);
+                answer.data = StandInServer.Serialize(battle);
             };
         }
 
@@ -147,21 +157,11 @@ namespace GameServer
         /// difficulty, in its currency, with the wave's number in event tokens. The account is paid
         /// here; the client pays its copy as the player opens each chest. The event counts as done.
         /// </summary>
-        private void WorldEventRewards(Connection connection, List<ServerOperationItemModel> answers)
+        private void WorldEventRewards(AccountData account, BattleResultsModel results, BattleResultsAccountModel own)
         {
-            ServerOperationItemModel answer = answers.FirstOrDefault(a => a.op == GameServerOps.BattleResultsReceived);
-            if (answer == null || _gameData.Metadata._WorldEvents.Count == 0)
-                return;
-            var battle = Serializer.Deserialize<BattleState>(new MemoryStream(answer.data));
-            BattleResultsModel results = battle.BattleResults;
-            BattleResultsAccountModel own = results.GetAccountModel(connection.Account.AccountID);
-            if (results.BattleType != BattleTypes.WorldEvent || own == null)
-                return;
-            AccountData account = connection.Account.Data.account;
-
             WorldEvent worldEvent = _gameData.Metadata._WorldEvents.Values.First();
             int enemyLosses = results.Players.Where(p => p.Id != own.Id).Sum(p => p.Losses.Count);
-            int waves = Math.Min(WorldEventWaves, enemyLosses / Math.Max(1, worldEvent.EventTeamCharacters.Count));
+            int waves = Math.Min(WorldEventWaves, enemyLosses / worldEvent.EventTeamCharacters.Count);
             List<int> rewards = WorldEvent.GetWaveRewardsForDifficulty(WorldEventWaves, results.Difficulty);
             foreach (int wave in WorldEventRewardWaves.Where(w => w <= waves))
             {
@@ -190,7 +190,6 @@ namespace GameServer
                 account.Tokens += chest.Tokens;
             }
             account.LastWorldEventCompletion = DateTime.UtcNow;
-            answer.data = StandInServer.Serialize(battle);
         }
 
         /// <summary>
@@ -217,19 +216,10 @@ namespace GameServer
         /// <summary>
         /// A win takes 10 trophies, a loss gives up to 10 (never below none).
         /// </summary>
-        private static void ArenaTrophies(Connection connection, List<ServerOperationItemModel> answers)
+        private static void ArenaTrophies(AccountData account, BattleResultsAccountModel own)
         {
-            ServerOperationItemModel answer = answers.FirstOrDefault(a => a.op == GameServerOps.BattleResultsReceived);
-            if (answer == null)
-                return;
-            var battle = Serializer.Deserialize<BattleState>(new MemoryStream(answer.data));
-            BattleResultsAccountModel own = battle.BattleResults.GetAccountModel(connection.Account.AccountID);
-            if (battle.BattleResults.BattleType != BattleTypes.Arena || own == null)
-                return;
-            AccountData account = connection.Account.Data.account;
             own.TrophyAdjustment = own.Victory ? 10 : -Math.Min(10, account.Trophies);
             account.Trophies += own.TrophyAdjustment;
-            answer.data = StandInServer.Serialize(battle);
         }
 
         /// <summary>

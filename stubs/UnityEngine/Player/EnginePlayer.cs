@@ -150,7 +150,7 @@ namespace UnityEngine
         {
             GameObject go = FindActive(path);
             Dropdown dropdown = go == null ? null : go.GetComponent<Dropdown>();
-            int index = dropdown == null ? -1 : dropdown.options.FindIndex(o => o != null && (o.text ?? "").Trim() == option.Trim());
+            int index = dropdown == null ? -1 : dropdown.options.FindIndex(o => o.text.Trim() == option.Trim());
             if (index < 0)
             {
                 Console.Error.WriteLine("choose: no drop-down with the option " + option + " at " + path);
