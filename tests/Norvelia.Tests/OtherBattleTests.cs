@@ -30,6 +30,20 @@ namespace Norvelia.Tests
         };
 
         /// <summary>
+        /// After the new enemies, an arena battle shows the world event's battle-start taunt one
+        /// time in three (two lines): tapped through when it shows.
+        /// </summary>
+        private static readonly string[] TauntIfShown =
+        {
+            "wait 180 ModalCharacterDialogue/Modal",
+            "wait 60",
+            "click ModalCharacterDialogue/Modal",
+            "wait 60",
+            "click ModalCharacterDialogue/Modal",
+            "wait 60",
+        };
+
+        /// <summary>
         /// The server pairs the queued team with an AI team of the same size.
         /// </summary>
         [Fact]
@@ -68,7 +82,10 @@ namespace Norvelia.Tests
                     "wait 1500 ModalNewEnemy/Content/ContinueButton",
                     "wait 30",
                     "click ModalNewEnemy/Content/ContinueButton",
-                    "wait 300",
+                }).Concat(TauntIfShown).Concat(new[]
+                {
+                    "wait 900 BattleHUD/Content/PlayerButtonsContainer/ForfeitButton",
+                    "wait 30",
                     "click BattleHUD/Content/PlayerButtonsContainer/ForfeitButton",
                     "wait 300 ModalForfeitMatch/Content/ForfeitButton",
                     "wait 30",
