@@ -19,6 +19,11 @@ namespace GameServer
         public string Email { get; set; }
         public string Password { get; set; }
         public bool IsRegistered { get; set; }
+
+        /// <summary>
+        /// The role the account's sessions carry (AuthManager.IsModOrAdmin reads it).
+        /// </summary>
+        public string Role { get; set; }
         public FullAccountData Data { get; set; }
         public Dictionary<int, FriendshipTypes> Friends { get; } = new Dictionary<int, FriendshipTypes>();
         public List<GameMessage> Inbox { get; } = new List<GameMessage>();
@@ -88,6 +93,7 @@ namespace GameServer
                 DisplayName = account.DisplayName,
                 AccountID = account.AccountID,
                 AccountEmail = account.Email,
+                Role = account.Role,
             };
         }
     }

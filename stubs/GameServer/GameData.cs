@@ -2,6 +2,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Security.Cryptography;
 using System.Text.Json;
 using System.Text.Json.Serialization;
@@ -13,10 +14,10 @@ using TorlaNex.MightAndMayhem.Client.Models;
 namespace GameServer
 {
     /// <summary>
-    /// gamedata.json holds three sections: "Server" (versions the game validation answers),
-    /// "NewAccount" (what a new account starts with) and "Metadata" (a GameStruct written as JSON,
-    /// member names as in the library, enums by name). strings.json maps a language id to its
-    /// table of string id to text.
+    /// gamedata.json holds these sections: "Server" (versions the game validation answers),
+    /// "NewAccount" (what a new account starts with), "Metadata" (a GameStruct written as JSON,
+    /// member names as in the library, enums by name), "PromoCodes" and "GiftChest".
+    /// strings.json maps a language id to its table of string id to text.
     /// </summary>
     public class GameData
     {
@@ -25,6 +26,17 @@ namespace GameServer
         public NewAccountSettings NewAccount { get; set; }
 
         public GameStruct Metadata { get; set; }
+
+        /// <summary>
+        /// What each promo code stands for, by the number PromoCodes encodes in it: a chest,
+        /// paid once per account.
+        /// </summary>
+        public Dictionary<long, TreasureChest> PromoCodes { get; set; }
+
+        /// <summary>
+        /// The chest a gift from a friend holds.
+        /// </summary>
+        public TreasureChest GiftChest { get; set; }
 
         /// <summary>
         /// The metadata as GameMetadataLoaded carries it: BZip2 over the protobuf GameStruct.
@@ -63,8 +75,15 @@ namespace GameServer
             // A language's hash is that of its compressed table, so the metadata carries the hashes
             // before it is compressed itself.
             data.CompressedStrings = new Dictionary<int, byte[]>();
+            Dictionary<int, string> firstTable = strings.Values.First();
             foreach (var table in strings)
             {
+                // A language without its own text for a string shows the first language's.
+                foreach (var entry in firstTable)
+                {
+                    if (!table.Value.ContainsKey(entry.Key))
+                        table.Value[entry.Key] = entry.Value;
+                }
                 byte[] compressed = Compress(StandInServer.Serialize(table.Value));
                 data.CompressedStrings[table.Key] = compressed;
 
@@ -131,5 +150,16 @@ namespace GameServer
         /// Character id, level and evolution of each character a new account gets.
         /// </summary>
         public List<CharacterData> StartingCharacters { get; set; }
+
+        /// <summary>
+        /// The reward a new account finds pending (null: none): its condition and sender, and
+        /// what claiming it grants.
+        /// </summary>
+        public RedeemedAccountReward WelcomeReward { get; set; }
+
+        /// <summary>
+        /// The role a new account's sessions carry ("moderator" or "administrator" make it staff).
+        /// </summary>
+        public string Role { get; set; }
     }
 }

@@ -214,6 +214,7 @@ namespace GameServer
                 }
                 if (!account.CampaignMissions.Contains(mission.ID))
                     account.CampaignMissions.Add(mission.ID);
+                CountCampaignWin(connection.Account, op, answers);
             }
 
             Answer(answers, op, GameServerOps.BattleResultsReceived, new BattleState

@@ -1,4 +1,4 @@
-// Part of the game's server stand-in (stubs/GameServer): rewards — the daily reward, achievement rewards, the leaderboards — and the console's hack ops.
+// Part of the game's server stand-in (stubs/GameServer): rewards — the daily reward, daily quests, achievement rewards, the leaderboards — and the console's hack ops.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -39,6 +39,10 @@ namespace GameServer
         {
             _handlers.Add(GameClientOps.RequestDailyReward, RequestDailyReward);
             _handlers.Add(GameClientOps.RequestDailyRewardReroll, RequestDailyRewardReroll);
+            _handlers.Add(GameClientOps.RequestStartDailyQuest, RequestStartDailyQuest);
+            _handlers.Add(GameClientOps.RequestCycleDailyQuest, RequestCycleDailyQuest);
+            _handlers.Add(GameClientOps.RequestUnlockDailyQuestSlot, RequestUnlockDailyQuestSlot);
+            _handlers.Add(GameClientOps.RequestDailyQuestReward, RequestDailyQuestReward);
             _handlers.Add(GameClientOps.GetAchievementReward, GetAchievementReward);
             _handlers.Add(GameClientOps.GetLeaderboardData, GetLeaderboardData);
             _handlers.Add(GameClientOps.HackAddGold, HackAddGold);
@@ -51,8 +55,8 @@ namespace GameServer
 
         /// <summary>
         /// Brings the account's rewards up to date as it loads: the achievements the stand-in counts
-        /// get their progress and ranks, and a daily reward is on offer once the last one was
-        /// claimed on an earlier (UTC) day.
+        /// get their progress and ranks, a daily reward is on offer once the last one was
+        /// claimed on an earlier (UTC) day, and the daily quest slots are filled.
         /// </summary>
         private void UpdateRewards(AccountData data)
         {
@@ -75,6 +79,8 @@ namespace GameServer
                 data.DailyRewardOptions = new List<int>();
             if (data.DailyRewardOptions.Count == 0 && data.LastDailyReward.Date < DateTime.UtcNow.Date)
                 data.DailyRewardOptions = PickDailyRewards();
+
+            UpdateDailyQuests(data);
         }
 
         private List<int> PickDailyRewards()
@@ -99,9 +105,7 @@ namespace GameServer
                 return;
 
             TreasureChest chest = reward.TreasureChest;
-            data.Gold += chest.Gold;
-            data.Gems += chest.Gems;
-            data.Orbs += chest.Orbs;
+            PayChest(data, chest);
             data.DailyRewardOptions.Clear();
             data.LastDailyReward = DateTime.UtcNow;
             Answer(answers, op, GameServerOps.DailyRewardsReceived, new RewardDataModel { Chest = chest, Crates = new CrateRewardModel() });
@@ -120,6 +124,148 @@ namespace GameServer
             data.Gems -= 25;
             data.DailyRewardOptions = PickDailyRewards();
             Answer(answers, op, GameServerOps.DailyRewardOptionsReceived, data.DailyRewardOptions);
+        }
+        #endregion
+
+        #region Daily quests
+        /// <summary>
+        /// A quest whose reward was claimed waits until its activation time and then starts
+        /// over; every free slot (up to the account's quest limit) gets a quest.
+        /// </summary>
+        private void UpdateDailyQuests(AccountData data)
+        {
+            foreach (DailyQuestData quest in data.DailyQuests.Where(q => !q.IsActive && q.ActivationTime <= DateTime.UtcNow))
+            {
+                quest.IsActive = true;
+                quest.Progress = 0;
+            }
+            while (data.DailyQuests.Count < data.DailyQuestLimit)
+            {
+                DailyQuestData quest = NextDailyQuest(data);
+                if (quest == null)
+                    break;
+                data.DailyQuests.Add(quest);
+            }
+        }
+
+        /// <summary>
+        /// The first quest of the data that the account does not hold, started now; null when it
+        /// holds them all.
+        /// </summary>
+        private DailyQuestData NextDailyQuest(AccountData data)
+        {
+            int id = _gameData.Metadata._DailyQuests.Keys.OrderBy(k => k).FirstOrDefault(k => !data.DailyQuests.Any(q => q.ID == k));
+            return id == 0 ? null : new DailyQuestData { ID = id, IsActive = true, ActivationTime = DateTime.UtcNow };
+        }
+
+        /// <summary>
+        /// Every daily quest counts campaign victories (the one kind of battle whose outcome the
+        /// stand-in reads): each active quest short of its target moves on by one and is sent.
+        /// </summary>
+        private void CountCampaignWin(StandInAccount account, ClientOperationItemModel op, List<ServerOperationItemModel> answers)
+        {
+            foreach (DailyQuestData quest in account.Data.account.DailyQuests)
+            {
+                DailyQuest meta;
+                if (!quest.IsActive || !_gameData.Metadata._DailyQuests.TryGetValue(quest.ID, out meta) || quest.Progress >= meta.TargetValue)
+                    continue;
+                quest.Progress++;
+                Answer(answers, op, GameServerOps.DailyQuestProgressModified, quest);
+            }
+        }
+
+        /// <summary>
+        /// An active quest at its target pays its reward; it then rests a day, as the client
+        /// shows it (progress back to 0, activation a day later).
+        /// </summary>
+        private void RequestDailyQuestReward(Connection connection, ClientOperationItemModel op, List<ServerOperationItemModel> answers)
+        {
+            if (connection.Account == null)
+                return;
+            AccountData data = connection.Account.Data.account;
+            int id = Read<int>(op);
+            DailyQuestData quest = data.DailyQuests.FirstOrDefault(q => q.ID == id && q.IsActive);
+            DailyQuest meta;
+            if (quest == null || !_gameData.Metadata._DailyQuests.TryGetValue(id, out meta) || quest.Progress < meta.TargetValue)
+                return;
+
+            switch (meta.RewardCurrencyType)
+            {
+                case CurrencyTypes.Gold:
+                    data.Gold += meta.RewardValue;
+                    break;
+                case CurrencyTypes.Gems:
+                    data.Gems += meta.RewardValue;
+                    break;
+                case CurrencyTypes.Orbs:
+                    data.Orbs += meta.RewardValue;
+                    break;
+                case CurrencyTypes.Dust:
+                    data.Dust += meta.RewardValue;
+                    break;
+                case CurrencyTypes.Tokens:
+                    data.Tokens += meta.RewardValue;
+                    break;
+            }
+            quest.Progress = 0;
+            quest.IsActive = false;
+            quest.ActivationTime = DateTime.UtcNow.AddDays(1);
+            Answer(answers, op, GameServerOps.DailyQuestRewardReceived, id);
+            Answer(answers, op, GameServerOps.DailyQuestsReceived, data.DailyQuests);
+        }
+
+        /// <summary>
+        /// A resting quest starts at once for the early activation's gems.
+        /// </summary>
+        private void RequestStartDailyQuest(Connection connection, ClientOperationItemModel op, List<ServerOperationItemModel> answers)
+        {
+            if (connection.Account == null)
+                return;
+            AccountData data = connection.Account.Data.account;
+            int id = Read<int>(op);
+            DailyQuestData quest = data.DailyQuests.FirstOrDefault(q => q.ID == id && !q.IsActive);
+            if (quest == null || data.Gems < DailyQuest.EarlyActivationCost)
+                return;
+            data.Gems -= DailyQuest.EarlyActivationCost;
+            quest.IsActive = true;
+            quest.Progress = 0;
+            quest.ActivationTime = DateTime.UtcNow;
+            Answer(answers, op, GameServerOps.DailyQuestsReceived, data.DailyQuests);
+        }
+
+        /// <summary>
+        /// An active quest, once past the recycle cooldown, is swapped for the next quest the
+        /// account does not hold.
+        /// </summary>
+        private void RequestCycleDailyQuest(Connection connection, ClientOperationItemModel op, List<ServerOperationItemModel> answers)
+        {
+            if (connection.Account == null)
+                return;
+            AccountData data = connection.Account.Data.account;
+            int id = Read<int>(op);
+            int index = data.DailyQuests.FindIndex(q => q.ID == id && q.IsActive);
+            DailyQuestData next = NextDailyQuest(data);
+            if (index < 0 || next == null || DateTime.UtcNow - data.DailyQuests[index].ActivationTime <= DailyQuest.RecycleCooldown)
+                return;
+            data.DailyQuests[index] = next;
+            Answer(answers, op, GameServerOps.DailyQuestsReceived, data.DailyQuests);
+        }
+
+        /// <summary>
+        /// Another slot for the early unlock's gems, up to the most an account may have; it gets
+        /// a quest at once.
+        /// </summary>
+        private void RequestUnlockDailyQuestSlot(Connection connection, ClientOperationItemModel op, List<ServerOperationItemModel> answers)
+        {
+            if (connection.Account == null)
+                return;
+            AccountData data = connection.Account.Data.account;
+            if (data.DailyQuestLimit >= DailyQuest.MaximumDailyQuests || data.Gems < DailyQuest.EarlyUnlockSlotCost)
+                return;
+            data.Gems -= DailyQuest.EarlyUnlockSlotCost;
+            data.DailyQuestLimit++;
+            UpdateDailyQuests(data);
+            Answer(answers, op, GameServerOps.DailyQuestsReceived, data.DailyQuests);
         }
         #endregion
 

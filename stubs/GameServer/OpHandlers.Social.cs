@@ -1,7 +1,8 @@
-// Part of the game's server stand-in (stubs/GameServer): the chat and friends ops (public chat log, private messages, friend requests).
+// Part of the game's server stand-in (stubs/GameServer): the chat and friends ops (public chat log, private messages, friend requests, gift chests, abuse reports, refer-a-friend codes).
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using TorlaNex.MightAndMayhem.Client;
 using TorlaNex.MightAndMayhem.Client.Data;
 using TorlaNex.MightAndMayhem.Client.Models;
 using TorlaNex.Network.Models;
@@ -22,6 +23,16 @@ namespace GameServer
         private readonly Dictionary<int, List<ChatMessage>> _chatRooms = new Dictionary<int, List<ChatMessage>>();
         private long _lastChatMessageId;
 
+        /// <summary>Each account's (by id) gift chests not yet opened, with what each holds.</summary>
+        private readonly Dictionary<int, List<RedeemedDailyGiftItem>> _giftChests = new Dictionary<int, List<RedeemedDailyGiftItem>>();
+        private long _lastGiftId;
+
+        /// <summary>Who reported whom: reporter's account id, reported account id.</summary>
+        private readonly List<KeyValuePair<int, int>> _abuseReports = new List<KeyValuePair<int, int>>();
+
+        /// <summary>The account (by id) that referred each account, once confirmed.</summary>
+        private readonly Dictionary<int, int> _referrers = new Dictionary<int, int>();
+
         partial void AddSocialHandlers()
         {
             _handlers.Add(GameClientOps.GetChatLog, ChatRoomLog);
@@ -35,6 +46,14 @@ namespace GameServer
             _handlers.Add(GameClientOps.CancelFriendRequest, EndFriendship);
             _handlers.Add(GameClientOps.RemoveFriend, EndFriendship);
             _handlers.Add(GameClientOps.StopIgnoringPlayer, StopIgnoringPlayer);
+            _handlers.Add(GameClientOps.DeletePrivateMessage, DeletePrivateMessage);
+            _handlers.Add(GameClientOps.ReportAbuse, ReportAbuse);
+            _handlers.Add(GameClientOps.SendGiftChest, SendGiftChest);
+            _handlers.Add(GameClientOps.SendAdminChest, SendAdminChest);
+            _handlers.Add(GameClientOps.RequestPendingDailyGifts, RequestPendingDailyGifts);
+            _handlers.Add(GameClientOps.RedeemDailyGift, RedeemDailyGift);
+            _handlers.Add(GameClientOps.ReferAFriendSubmitted, ReferAFriendSubmitted);
+            _handlers.Add(GameClientOps.ReferAFriendSubmissionConfirmed, ReferAFriendSubmissionConfirmed);
         }
 
         private List<ChatMessage> ChatRoom(int roomId)
@@ -154,6 +173,176 @@ namespace GameServer
         {
             if (connection.Account != null)
                 connection.Account.Friends.Remove(Read<int>(op));
+        }
+
+        /// <summary>
+        /// The client has already taken the message off its inbox; it leaves the account's inbox.
+        /// </summary>
+        private void DeletePrivateMessage(Connection connection, ClientOperationItemModel op, List<ServerOperationItemModel> answers)
+        {
+            string messageId = Read<string>(op);
+            if (connection.Account != null)
+                connection.Account.Inbox.RemoveAll(m => m.MessageId == messageId);
+        }
+
+        /// <summary>
+        /// The report is kept; nothing is answered (no server op tells the client of it).
+        /// </summary>
+        private void ReportAbuse(Connection connection, ClientOperationItemModel op, List<ServerOperationItemModel> answers)
+        {
+            StandInAccount reported = _accounts.ById(Read<int>(op));
+            if (connection.Account != null && reported != null)
+                _abuseReports.Add(new KeyValuePair<int, int>(connection.Account.AccountID, reported.AccountID));
+        }
+
+        /// <summary>
+        /// The roles the client's AuthManager.IsModOrAdmin takes for a moderator or administrator.
+        /// </summary>
+        private static bool IsStaff(StandInAccount account)
+        {
+            return account.Role != null && "moderatoradministrator".Contains(account.Role.ToLower());
+        }
+
+        /// <summary>
+        /// A friend (any account, from staff) gets gamedata.json's gift chest, one a day per sender
+        /// (staff without limit). It waits among the friend's gift chests until opened.
+        /// </summary>
+        private void SendGiftChest(Connection connection, ClientOperationItemModel op, List<ServerOperationItemModel> answers)
+        {
+            StandInAccount friend = _accounts.ById(Read<int>(op));
+            if (connection.Account == null || friend == null)
+                return;
+            AccountData sender = connection.Account.Data.account;
+            if (!IsStaff(connection.Account))
+            {
+                FriendshipTypes type;
+                if (!connection.Account.Friends.TryGetValue(friend.AccountID, out type) || (type != FriendshipTypes.Friend && type != FriendshipTypes.SocialFriend)
+                    || !sender.GiftChestAvailable)
+                    return;
+                sender.LastDailyGiftSent = DateTime.UtcNow;
+            }
+            AddGiftChest(connection.Account, friend, DailyGiftTypes.Chest, _gameData.GiftChest);
+        }
+
+        /// <summary>
+        /// Staff only: the chest the moderator filled in waits among the account's gift chests.
+        /// </summary>
+        private void SendAdminChest(Connection connection, ClientOperationItemModel op, List<ServerOperationItemModel> answers)
+        {
+            var request = Read<AdminChestData>(op);
+            StandInAccount target = _accounts.ById(request.TargetAccountId);
+            if (connection.Account == null || !IsStaff(connection.Account) || target == null || request.ChestData == null)
+                return;
+            request.ChestData.ChestType = ChestTypes.GIFT_CHEST;
+            AddGiftChest(connection.Account, target, DailyGiftTypes.AdminChest, request.ChestData);
+        }
+
+        private void AddGiftChest(StandInAccount sender, StandInAccount recipient, DailyGiftTypes type, TreasureChest chest)
+        {
+            List<RedeemedDailyGiftItem> gifts;
+            if (!_giftChests.TryGetValue(recipient.AccountID, out gifts))
+            {
+                gifts = new List<RedeemedDailyGiftItem>();
+                _giftChests[recipient.AccountID] = gifts;
+            }
+            AccountData data = sender.Data.account;
+            gifts.Add(new RedeemedDailyGiftItem
+            {
+                GiftItem = new DailyGiftItem
+                {
+                    DailyGiftID = ++_lastGiftId,
+                    SenderID = sender.AccountID,
+                    SenderName = data.DisplayName,
+                    SenderNameLanguageId = data.DisplayNameLanguageId,
+                    RecipientID = recipient.AccountID,
+                    GiftType = type,
+                },
+                Chest = chest,
+            });
+        }
+
+        private List<RedeemedDailyGiftItem> GiftChests(StandInAccount account)
+        {
+            List<RedeemedDailyGiftItem> gifts;
+            return _giftChests.TryGetValue(account.AccountID, out gifts) ? gifts : new List<RedeemedDailyGiftItem>();
+        }
+
+        private void RequestPendingDailyGifts(Connection connection, ClientOperationItemModel op, List<ServerOperationItemModel> answers)
+        {
+            if (connection.Account == null)
+                return;
+            Answer(answers, op, GameServerOps.DailyGiftsReceived, GiftChests(connection.Account).Select(g => g.GiftItem).ToList());
+        }
+
+        /// <summary>
+        /// Opens one of the account's gift chests: its currencies go to the account, and the chest
+        /// is sent with the gift it came in.
+        /// </summary>
+        private void RedeemDailyGift(Connection connection, ClientOperationItemModel op, List<ServerOperationItemModel> answers)
+        {
+            if (connection.Account == null)
+                return;
+            long giftId = Read<long>(op);
+            List<RedeemedDailyGiftItem> gifts = GiftChests(connection.Account);
+            RedeemedDailyGiftItem gift = gifts.FirstOrDefault(g => g.GiftItem.DailyGiftID == giftId);
+            if (gift == null)
+                return;
+            gifts.Remove(gift);
+            PayChest(connection.Account.Data.account, gift.Chest);
+            Answer(answers, op, GameServerOps.DailyChestRedeemed, gift);
+        }
+
+        /// <summary>
+        /// The account a refer-a-friend code (FriendCodes) stands for; null for a code that does
+        /// not decode, names no account or names the account itself.
+        /// </summary>
+        private StandInAccount Referrer(Connection connection, string code)
+        {
+            int accountId;
+            try
+            {
+                accountId = FriendCodes.Decode(code ?? string.Empty);
+            }
+            catch (Exception ex) when (ex is FormatException || ex is OverflowException)
+            {
+                return null;
+            }
+            StandInAccount referrer = _accounts.ById(accountId);
+            return referrer == connection.Account ? null : referrer;
+        }
+
+        /// <summary>
+        /// The first step: tells whether the code is valid and whose it is.
+        /// </summary>
+        private void ReferAFriendSubmitted(Connection connection, ClientOperationItemModel op, List<ServerOperationItemModel> answers)
+        {
+            if (connection.Account == null)
+                return;
+            StandInAccount referrer = Referrer(connection, Read<string>(op));
+            Answer(answers, op, GameServerOps.ReferAFriendRequestProcessed, new ReferAFriendResponse
+            {
+                CodeWasValid = referrer != null,
+                AccountName = referrer == null ? null : referrer.DisplayName,
+            });
+        }
+
+        /// <summary>
+        /// The second step: the code's account is kept as the one that referred this account (an
+        /// account is referred once), and the answer repeats whose code it was.
+        /// </summary>
+        private void ReferAFriendSubmissionConfirmed(Connection connection, ClientOperationItemModel op, List<ServerOperationItemModel> answers)
+        {
+            if (connection.Account == null)
+                return;
+            StandInAccount referrer = Referrer(connection, Read<string>(op));
+            bool valid = referrer != null && !_referrers.ContainsKey(connection.Account.AccountID);
+            if (valid)
+                _referrers[connection.Account.AccountID] = referrer.AccountID;
+            Answer(answers, op, GameServerOps.ReferAFriendRequestProcessed, new ReferAFriendResponse
+            {
+                CodeWasValid = valid,
+                AccountName = valid ? referrer.DisplayName : null,
+            });
         }
 
         /// <summary>

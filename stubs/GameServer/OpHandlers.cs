@@ -47,8 +47,6 @@ namespace GameServer
                 { GameClientOps.SetTutorialProgress, SetTutorialProgress },
                 { GameClientOps.SetContextualTutorialCompleted, SetContextualTutorialCompleted },
                 { GameClientOps.GetSystemMailbox, GetSystemMailbox },
-                { GameClientOps.RequestPendingDailyGifts, RequestPendingDailyGifts },
-                { GameClientOps.RequestPendingAccountRewards, RequestPendingAccountRewards },
             };
             AddBattleHandlers();
             AddOtherBattleHandlers();
@@ -57,6 +55,7 @@ namespace GameServer
             AddAllianceHandlers();
             AddSocialHandlers();
             AddRewardHandlers();
+            AddAccountHandlers();
         }
 
         // Each job's ops are in a file of their own (OpHandlers.<Job>.cs), added to the table here.
@@ -67,6 +66,7 @@ namespace GameServer
         partial void AddAllianceHandlers();
         partial void AddSocialHandlers();
         partial void AddRewardHandlers();
+        partial void AddAccountHandlers();
 
         /// <summary>
         /// The routing host's answer (ServerInfo's key=value lines), pointing the client at this
@@ -255,6 +255,7 @@ namespace GameServer
                 AccountGuid = Guid.NewGuid(),
                 DeviceGuid = deviceGuid,
                 Data = new FullAccountData(),
+                Role = settings.Role,
             });
 
             AccountData data = account.Data.account;
@@ -358,20 +359,10 @@ namespace GameServer
         }
         #endregion
 
-        #region Mail, gifts and rewards (nothing is kept yet: every list is empty)
+        #region Mail (nothing is kept yet: the mailbox is empty)
         private void GetSystemMailbox(Connection connection, ClientOperationItemModel op, List<ServerOperationItemModel> answers)
         {
             Answer(answers, op, GameServerOps.SystemMailboxReceived, new List<SystemMessage>());
-        }
-
-        private void RequestPendingDailyGifts(Connection connection, ClientOperationItemModel op, List<ServerOperationItemModel> answers)
-        {
-            Answer(answers, op, GameServerOps.DailyGiftsReceived, new List<DailyGiftItem>());
-        }
-
-        private void RequestPendingAccountRewards(Connection connection, ClientOperationItemModel op, List<ServerOperationItemModel> answers)
-        {
-            Answer(answers, op, GameServerOps.AccountRewardsReceived, new List<AccountReward>());
         }
         #endregion
     }
