@@ -1,5 +1,5 @@
 // Replacement for Steamworks.NET (stubs/Plugins): Steam is never running here, so SteamAPI.Init answers false,
-// no callback ever fires and the user queries answer empty.
+// no callback ever fires and the user queries throw, as Steamworks.NET's do while the API is not initialized.
 using System.Text;
 
 namespace Steamworks
@@ -24,11 +24,6 @@ namespace Steamworks
     public struct CSteamID
     {
         public ulong m_SteamID;
-
-        public CSteamID(ulong id)
-        {
-            m_SteamID = id;
-        }
 
         public override string ToString()
         {
@@ -91,11 +86,11 @@ namespace Steamworks
     public static class SteamUser
     {
         /// <summary>
-        /// The empty id: nobody is signed in to Steam.
+        /// Nobody is signed in: with Steam not running the API was never initialized.
         /// </summary>
         public static CSteamID GetSteamID()
         {
-            return new CSteamID(0);
+            throw new System.InvalidOperationException("Steamworks is not initialized.");
         }
     }
 
@@ -103,7 +98,7 @@ namespace Steamworks
     {
         public static string GetPersonaName()
         {
-            return string.Empty;
+            throw new System.InvalidOperationException("Steamworks is not initialized.");
         }
     }
 
