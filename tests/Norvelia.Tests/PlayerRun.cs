@@ -35,12 +35,14 @@ namespace Norvelia.Tests
 
         /// <summary>
         /// A new server whose new accounts start past the first-start tutorial (a test that plays
-        /// the tutorial sets NewAccountSettings.TutorialProgress back to 0).
+        /// the tutorial sets NewAccountSettings.TutorialProgress back to 0) and without the welcome
+        /// reward (a test of it sets NewAccountSettings.WelcomeReward).
         /// </summary>
         public PlayerRun()
         {
             Server = new StandInServer();
             Server.Handlers.NewAccountSettings.TutorialProgress = 999;
+            Server.Handlers.NewAccountSettings.WelcomeReward = null;
             Server.Start(0);
             DataFolder = Path.Combine(Path.GetTempPath(), "norvelia-test-" + Guid.NewGuid().ToString("N"));
         }

@@ -54,6 +54,7 @@ namespace Norvelia.Tests
         {
             using (PlayerRun run = new PlayerRun())
             {
+                run.Server.Handlers.NewAccountSettings.TutorialProgress = 0;
                 // The intro tutorial: two dialogues, the chest, the unlocked character, the
                 // name request, then the closing dialogue.
                 string[] tutorial =
@@ -100,6 +101,8 @@ namespace Norvelia.Tests
             {
                 run.Play(PlayerRun.ToMainMenu.Concat(Register("brenna@example.com", "secret123")).ToArray());
 
+                // The other device's guest account has no tutorial progress, so it starts at the login menu.
+                run.Server.Handlers.NewAccountSettings.TutorialProgress = 0;
                 Directory.Delete(run.DataFolder, true);
                 List<string> screens = run.Play(
                     "wait 300",

@@ -1,0 +1,86 @@
+using System.Collections.Generic;
+using System.Linq;
+using GameServer;
+using TorlaNex.MightAndMayhem.Client.Models;
+using Xunit;
+
+namespace Norvelia.Tests
+{
+    public class AccountRewardTests
+    {
+        /// <summary>
+        /// The new account's welcome reward (20 gems) is claimed from the main menu; its one daily
+        /// quest slot holds "First blood" (win a campaign battle, 10 gems), which the first
+        /// mission's win completes, and on the next start its reward is collected. The knight
+        /// starts at level 90, whose strike (power 545) fells the mission's orc (500 health) in
+        /// the first round.
+        /// </summary>
+        [Fact]
+        public void WelcomeReward_IsClaimed_AndACampaignWinCompletesTheDailyQuestWhoseRewardIsPaid()
+        {
+            using (PlayerRun run = new PlayerRun())
+            {
+                NewAccountSettings settings = run.Server.Handlers.NewAccountSettings;
+                settings.WelcomeReward = new RedeemedAccountReward
+                {
+                    Reward = new AccountReward { SenderName = "Norvelia", RewardCondition = AccountRewardConditions.Immediate },
+                    RewardType = AccountRewardTypes.Gems,
+                    ObjectId = 20,
+                };
+                settings.StartingCharacters[0].Level = 90;
+
+                List<string> screens = run.Play(PlayerRun.ToMainMenu.Concat(new[]
+                {
+                    "wait 300 ModalClaimAccountReward/Content/ClaimButton",
+                    "wait 40",
+                    "click ModalClaimAccountReward/Content/ClaimButton",
+                    "wait 300 ModalChest/TapToOpen",
+                    "click ModalChest/Modal",
+                    "wait 200",
+                    "screens",
+                    "click BattleMenu/DragPanel/CampaignButton",
+                    "wait 200",
+                    "click ModalAlert/Content/ButtonGrid/ButtonTemplate(Clone)",
+                    "wait 100",
+                    "click ModalCampaignDifficultySelect/Content/ContinueButton",
+                    "wait 100",
+                    "click BattleMapMenu/Content/MapContainer/MapTemplate(Clone)/Nodes/MissionNodeTemplate(Clone)",
+                    "wait 100",
+                }).Concat(new[] { "", "#2", "#3" }.SelectMany(n => new[]
+                {
+                    "click CampaignMenu/Content/FighterSelectionGrid/FighterSelectionTemplate(Clone)" + n,
+                    "wait 60",
+                    "click ModalSelectCharacter/Content/SelectButton",
+                    "wait 90",
+                })).Concat(new[]
+                {
+                    "click CampaignMenu/Content/StartBattleButton",
+                    "wait 600",
+                    "click Characters/c1e1s1(Clone)",
+                    "wait 15",
+                    "click BattleHUD/Content/AbilityContainer/AbilityGrid/AbilityTemplate(Clone)",
+                    "wait 15",
+                    "click Characters/c4e1s1(Clone)",
+                    "wait 900 DailyQuestProgressAlert/Container/Title",
+                    "screens",
+                }).ToArray());
+
+                // The next start collects the quest's reward from the achievements. The account is
+                // registered by then (as SignInTests does it), so the main menu's registration
+                // reminder stays away.
+                run.Server.Handlers.Accounts.All.Single().IsRegistered = true;
+                string collected = run.Play("wait 400 BattleMenu/DragPanel/CampaignButton", "wait 30",
+                    "click MenuBarBottomMain/Container/AchievementsButton", "wait 100",
+                    "click AchievementsMenu/Content/DailyTabButton", "wait 60",
+                    "click AchievementsMenu/Content/DragPanel/Grid/QuestTemplate(Clone)/CollectContainer/CollectButton", "wait 120",
+                    "screens")[0];
+
+                Assert.Contains("Gems/GemsText  [Text] \"70\"", screens[0]);
+                Assert.Contains("DailyQuestProgressAlert/Container/Title  [Text] \"First blood\"", screens[1]);
+                Assert.Contains("DailyQuestProgressAlert/Container/Description  [Text] \"Quest complete!\"", screens[1]);
+                Assert.Contains("Gems/GemsText  [Text] \"80\"", collected);
+                Assert.Contains("CooldownTemplate(Clone)/Description  [Text] \"Next quest in 23h", collected);
+            }
+        }
+    }
+}
