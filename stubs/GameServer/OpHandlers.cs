@@ -46,8 +46,6 @@ namespace GameServer
                 { GameClientOps.UpdateEUAgreements, UpdateEUAgreements },
                 { GameClientOps.SetContextualTutorialCompleted, SetContextualTutorialCompleted },
                 { GameClientOps.GetSystemMailbox, GetSystemMailbox },
-                { GameClientOps.RequestPendingDailyGifts, RequestPendingDailyGifts },
-                { GameClientOps.RequestPendingAccountRewards, RequestPendingAccountRewards },
             };
             AddBattleHandlers();
             AddOtherBattleHandlers();
@@ -58,6 +56,7 @@ namespace GameServer
             AddRewardHandlers();
             AddTutorialHandlers();
             AddEliteTournamentHandlers();
+            AddAccountHandlers();
         }
 
         // Each job's ops are in a file of their own (OpHandlers.<Job>.cs), added to the table here.
@@ -70,6 +69,7 @@ namespace GameServer
         partial void AddRewardHandlers();
         partial void AddTutorialHandlers();
         partial void AddEliteTournamentHandlers();
+        partial void AddAccountHandlers();
 
         /// <summary>
         /// The routing host's answer (ServerInfo's key=value lines), pointing the client at this
@@ -258,6 +258,7 @@ namespace GameServer
                 AccountGuid = Guid.NewGuid(),
                 DeviceGuid = deviceGuid,
                 Data = new FullAccountData(),
+                Role = settings.Role,
             });
 
             AccountData data = account.Data.account;
@@ -362,20 +363,10 @@ namespace GameServer
         }
         #endregion
 
-        #region Mail, gifts and rewards (nothing is kept yet: every list is empty)
+        #region Mail (nothing is kept yet: the mailbox is empty)
         private void GetSystemMailbox(Connection connection, ClientOperationItemModel op, List<ServerOperationItemModel> answers)
         {
             Answer(answers, op, GameServerOps.SystemMailboxReceived, new List<SystemMessage>());
-        }
-
-        private void RequestPendingDailyGifts(Connection connection, ClientOperationItemModel op, List<ServerOperationItemModel> answers)
-        {
-            Answer(answers, op, GameServerOps.DailyGiftsReceived, new List<DailyGiftItem>());
-        }
-
-        private void RequestPendingAccountRewards(Connection connection, ClientOperationItemModel op, List<ServerOperationItemModel> answers)
-        {
-            Answer(answers, op, GameServerOps.AccountRewardsReceived, new List<AccountReward>());
         }
         #endregion
     }
