@@ -28,7 +28,7 @@ public class ShopMenu : UI_Menu
             return;
         }
 
-        Display("ShopMenu");
+        Display("ShopMenu", true);
     }
 
     public static void Hide()

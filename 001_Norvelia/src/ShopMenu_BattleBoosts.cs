@@ -27,7 +27,7 @@ public class ShopMenu_BattleBoosts : UI_Menu
             return;
         }
 
-        Display("ShopMenu_BattleBoosts");
+        Display("ShopMenu_BattleBoosts", true);
     }
 
     public static void Hide()

@@ -29,7 +29,7 @@ public class ShopMenu_BattleFlags : UI_Menu
             return;
         }
 
-        Display("ShopMenu_BattleFlags");
+        Display("ShopMenu_BattleFlags", true);
     }
 
     public static void Hide()

@@ -33,7 +33,7 @@ public class ShopMenu_Bundles : UI_Menu
             return;
         }
 
-        Display("ShopMenu_Bundles");
+        Display("ShopMenu_Bundles", true);
     }
 
     public static void Hide()

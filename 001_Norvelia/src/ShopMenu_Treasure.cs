@@ -42,7 +42,7 @@ public class ShopMenu_Treasure : UI_Menu
             return;
         }
 
-        Display("ShopMenu_Treasure");
+        Display("ShopMenu_Treasure", true);
     }
 
     public static void Show(bool focusGold)
@@ -53,7 +53,7 @@ public class ShopMenu_Treasure : UI_Menu
         }
 
         FocusGold = focusGold;
-        Display("ShopMenu_Treasure");
+        Display("ShopMenu_Treasure", true);
     }
 
     public static void Hide()
