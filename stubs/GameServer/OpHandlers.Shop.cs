@@ -15,6 +15,11 @@ namespace GameServer
         /// </summary>
         private const int AdRewardGems = 3;
 
+        /// <summary>
+        /// Each ad moves the account's next free ad this far on (GameOperations.RequestAdReward).
+        /// </summary>
+        private static readonly TimeSpan AdCooldown = TimeSpan.FromHours(2);
+
         private int _lastOrderId;
 
         partial void AddShopHandlers()
@@ -63,13 +68,24 @@ namespace GameServer
             });
         }
 
+        /// <summary>
+        /// LastAdWatched is the time the next ad is free, as the client reads it: an ad before then
+        /// pays nothing. A paid ad moves it on by the cooldown from where it stood, taken no further
+        /// back than a day (as Account.LoadAccountData clamps it), so the client's own reckoning
+        /// and the stand-in's agree. The answer is the gem balance.
+        /// </summary>
         private void RequestAdReward(Connection connection, ClientOperationItemModel op, List<ServerOperationItemModel> answers)
         {
             if (connection.Account == null)
                 return;
             AccountData data = connection.Account.Data.account;
-            data.Gems += AdRewardGems;
-            data.LastAdWatched = DateTime.UtcNow;
+            DateTime now = DateTime.UtcNow;
+            DateTime nextFree = data.LastAdWatched < now.AddDays(-1) ? now.AddDays(-1) : data.LastAdWatched;
+            if (nextFree < now)
+            {
+                data.Gems += AdRewardGems;
+                data.LastAdWatched = nextFree + AdCooldown;
+            }
             Answer(answers, op, GameServerOps.GemsModified, data.Gems);
         }
 

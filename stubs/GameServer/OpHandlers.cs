@@ -280,6 +280,9 @@ namespace GameServer
             // Battle flag 1 is the one the client falls back to (Account.Init_Shop); every account owns it.
             data.BattleFlags.Add(1);
             data.ActiveBattleFlagID = 1;
+            // The next free rewarded ad (the client's reading of LastAdWatched): a new account has
+            // none saved up, its first is free now.
+            data.LastAdWatched = data.AccountCreationTimestamp;
             return account;
         }
         #endregion
