@@ -175,6 +175,7 @@ namespace GameServer
                 return;
             _battles.Remove(connection.Account);
             AccountData account = connection.Account.Data.account;
+            ConsumeBattleBoosts(account, data);
 
             var results = new BattleResultsModel
             {

@@ -1,4 +1,4 @@
-// Part of the game's server stand-in (stubs/GameServer): rewards — the daily reward, achievement rewards, the leaderboards — and the console's hack ops.
+// Part of the game's server stand-in (stubs/GameServer): rewards — the daily reward, campaign and map chests, achievement rewards, the leaderboards — and the console's hack ops.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -25,7 +25,22 @@ namespace GameServer
             { 2, a => a.PlayerLevel },
         };
 
-        private readonly Random _random = new Random();
+        /// <summary>
+        /// How many sets of daily rewards each account has been offered; the sets go round the
+        /// reward table in turn.
+        /// </summary>
+        private readonly Dictionary<AccountData, int> _dailyRewardOffers = new Dictionary<AccountData, int>();
+
+        /// <summary>
+        /// What a locked map chest costs in orbs, as Account.ConfirmOpeningLockedChest charges.
+        /// </summary>
+        private const int LockedMapChestOrbs = 100;
+
+        /// <summary>
+        /// The names the chests show (strings.json).
+        /// </summary>
+        private const int CampaignChestNameId = 100811;
+        private const int MapChestNameId = 100812;
 
         /// <summary>
         /// The accounts, for tests that look at the server's state.
@@ -39,6 +54,8 @@ namespace GameServer
         {
             _handlers.Add(GameClientOps.RequestDailyReward, RequestDailyReward);
             _handlers.Add(GameClientOps.RequestDailyRewardReroll, RequestDailyRewardReroll);
+            _handlers.Add(GameClientOps.CampaignChestOpened, CampaignChestOpened);
+            _handlers.Add(GameClientOps.MapChestOpened, MapChestOpened);
             _handlers.Add(GameClientOps.GetAchievementReward, GetAchievementReward);
             _handlers.Add(GameClientOps.GetLeaderboardData, GetLeaderboardData);
             _handlers.Add(GameClientOps.HackAddGold, HackAddGold);
@@ -74,18 +91,26 @@ namespace GameServer
             if (data.DailyRewardOptions == null)
                 data.DailyRewardOptions = new List<int>();
             if (data.DailyRewardOptions.Count == 0 && data.LastDailyReward.Date < DateTime.UtcNow.Date)
-                data.DailyRewardOptions = PickDailyRewards();
+                data.DailyRewardOptions = PickDailyRewards(data);
         }
 
-        private List<int> PickDailyRewards()
+        /// <summary>
+        /// The next rewards of the table, in id order, going round.
+        /// </summary>
+        private List<int> PickDailyRewards(AccountData data)
         {
-            return _gameData.Metadata._DailyRewards.Keys.OrderBy(k => _random.Next()).Take(DailyRewardOptionCount).ToList();
+            List<int> ids = _gameData.Metadata._DailyRewards.Keys.OrderBy(k => k).ToList();
+            int offer;
+            _dailyRewardOffers.TryGetValue(data, out offer);
+            _dailyRewardOffers[data] = offer + 1;
+            return Enumerable.Range(offer * DailyRewardOptionCount, DailyRewardOptionCount).Select(i => ids[i % ids.Count]).ToList();
         }
 
         #region Daily reward
         /// <summary>
-        /// Only an offered reward is paid, once: the offer is then cleared. The chest's currencies
-        /// are added to the account; the answer is the chest as DailyRewardReceivedServerOp shows it.
+        /// Only an offered reward is paid, once: the offer is then cleared. What the chest holds is
+        /// added to the account; the answer is the chest as DailyRewardReceivedServerOp shows it,
+        /// its crates apart (the reward's Crates, which the client lists once the chest is shown).
         /// </summary>
         private void RequestDailyReward(Connection connection, ClientOperationItemModel op, List<ServerOperationItemModel> answers)
         {
@@ -99,12 +124,22 @@ namespace GameServer
                 return;
 
             TreasureChest chest = reward.TreasureChest;
-            data.Gold += chest.Gold;
-            data.Gems += chest.Gems;
-            data.Orbs += chest.Orbs;
+            GrantChest(data, chest, op, answers);
             data.DailyRewardOptions.Clear();
             data.LastDailyReward = DateTime.UtcNow;
-            Answer(answers, op, GameServerOps.DailyRewardsReceived, new RewardDataModel { Chest = chest, Crates = new CrateRewardModel() });
+            Answer(answers, op, GameServerOps.DailyRewardsReceived, new RewardDataModel
+            {
+                Chest = new TreasureChest(chest.ID, chest.ChestType)
+                {
+                    NameId = chest.NameId, Gold = chest.Gold, Gems = chest.Gems, Orbs = chest.Orbs, Tokens = chest.Tokens,
+                    BattleBoost = chest.BattleBoost, Item = chest.Item, EliteCharacterCrates = chest.EliteCharacterCrates,
+                },
+                Crates = new CrateRewardModel
+                {
+                    StandardItemCrates = chest.ItemCrates, PremiumItemCrates = chest.PremiumItemCrates,
+                    StandardCharacterCrates = chest.CharacterCrates, PremiumCharacterCrates = chest.PremiumCharacterCrates,
+                },
+            });
         }
 
         /// <summary>
@@ -118,8 +153,108 @@ namespace GameServer
             if (data.DailyRewardOptions == null || data.DailyRewardOptions.Count == 0 || data.Gems < 25)
                 return;
             data.Gems -= 25;
-            data.DailyRewardOptions = PickDailyRewards();
+            data.DailyRewardOptions = PickDailyRewards(data);
             Answer(answers, op, GameServerOps.DailyRewardOptionsReceived, data.DailyRewardOptions);
+        }
+        #endregion
+
+        #region Chests
+        /// <summary>
+        /// A mission's chest, once its mission is won (or on a harder campaign, as
+        /// AccountData.CampaignChestUnlocked has it); gold by the mission's level.
+        /// </summary>
+        private void CampaignChestOpened(Connection connection, ClientOperationItemModel op, List<ServerOperationItemModel> answers)
+        {
+            if (connection.Account == null)
+                return;
+            AccountData data = connection.Account.Data.account;
+            Mission mission;
+            if (!_gameData.Metadata._Missions.TryGetValue(Read<int>(op), out mission) || !mission.HasCampaignChest
+                || !data.CampaignChestUnlocked(mission.ID) || !data.CampaignChestAvailable(mission.ID))
+                return;
+            data.CampaignChests.Add(mission.ID);
+            Answer(answers, op, GameServerOps.TreasureChestReceived, RewardChest(data, ChestTypes.NORMAL, CampaignChestNameId, mission.MissionLevel * 50, op, answers));
+        }
+
+        /// <summary>
+        /// A chest from the map, once NextMapChest has come; the next one comes four hours later
+        /// (as Account.OpenMapChest sets it). The locked one costs orbs and holds a large chest.
+        /// </summary>
+        private void MapChestOpened(Connection connection, ClientOperationItemModel op, List<ServerOperationItemModel> answers)
+        {
+            if (connection.Account == null)
+                return;
+            AccountData data = connection.Account.Data.account;
+            bool wasLocked = Read<bool>(op);
+            if (data.NextMapChest > DateTime.UtcNow || (wasLocked && data.Orbs < LockedMapChestOrbs))
+                return;
+            data.NextMapChest = DateTime.UtcNow.AddHours(4);
+            if (wasLocked)
+            {
+                data.Orbs -= LockedMapChestOrbs;
+                Answer(answers, op, GameServerOps.OrbsModified, data.Orbs);
+            }
+            Answer(answers, op, GameServerOps.TreasureChestReceived, RewardChest(data, wasLocked ? ChestTypes.LARGE : ChestTypes.NORMAL, MapChestNameId, wasLocked ? 300 : 100, op, answers));
+        }
+
+        /// <summary>
+        /// A chest of the type with its gold and, in turn by the chests the account has had, an
+        /// item, a battle boost or an item crate; every fourth is a loot crate holding an item
+        /// instead. Its contents go into the account.
+        /// </summary>
+        private TreasureChest RewardChest(AccountData data, ChestTypes type, int nameId, int gold, ClientOperationItemModel op, List<ServerOperationItemModel> answers)
+        {
+            int received;
+            data.AccountStats.TryGetValue(AccountStatistics.ChestsReceived, out received);
+            data.AccountStats[AccountStatistics.ChestsReceived] = received + 1;
+
+            var chest = new TreasureChest(0, type) { NameId = nameId, Gold = gold };
+            switch (received % 4)
+            {
+                case 0:
+                    chest.Item = ChestItemId(data);
+                    break;
+                case 1:
+                    chest.BattleBoost = _gameData.Metadata._BattleBoosts.Values.First(b => b.IsAvailableInChests).ID;
+                    break;
+                case 2:
+                    chest.ItemCrates = 1;
+                    break;
+                default:
+                    chest = new TreasureChest(0, ChestTypes.Loot) { NameId = nameId, Item = ChestItemId(data) };
+                    break;
+            }
+            GrantChest(data, chest, op, answers);
+            return chest;
+        }
+
+        /// <summary>
+        /// Adds what a chest holds to the account; an item is reported (ItemAdded), since the
+        /// client's chest screens show it without adding it.
+        /// </summary>
+        private static void GrantChest(AccountData data, TreasureChest chest, ClientOperationItemModel op, List<ServerOperationItemModel> answers)
+        {
+            data.Gold += chest.Gold;
+            data.Gems += chest.Gems;
+            data.Orbs += chest.Orbs;
+            data.Tokens += chest.Tokens;
+            data.StandardItemCrates += chest.ItemCrates;
+            data.PremiumItemCrates += chest.PremiumItemCrates;
+            data.StandardCharacterCrates += chest.CharacterCrates;
+            data.PremiumCharacterCrates += chest.PremiumCharacterCrates;
+            data.EliteCharacterCrates += chest.EliteCharacterCrates;
+            if (chest.BattleBoost > 0)
+            {
+                int owned;
+                data.BattleBoosts.TryGetValue(chest.BattleBoost, out owned);
+                data.BattleBoosts[chest.BattleBoost] = owned + 1;
+            }
+            if (chest.Item > 0)
+            {
+                var item = new ItemData(chest.Item);
+                data.ITems.Add(item);
+                Answer(answers, op, GameServerOps.ItemAdded, item);
+            }
         }
         #endregion
 
