@@ -65,19 +65,8 @@ namespace GameServer
                 return;
             }
 
-            PayChest(connection.Account.Data.account, chest);
+            GrantChest(connection.Account.Data.account, chest, op, answers);
             Answer(answers, op, GameServerOps.TreasureChestReceived, chest);
-        }
-
-        /// <summary>
-        /// The chest's currencies go to the account.
-        /// </summary>
-        private static void PayChest(AccountData data, TreasureChest chest)
-        {
-            data.Gold += chest.Gold;
-            data.Gems += chest.Gems;
-            data.Orbs += chest.Orbs;
-            data.Tokens += chest.Tokens;
         }
 
         private static SystemNotice PromoNotice(string message)

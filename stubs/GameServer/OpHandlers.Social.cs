@@ -288,7 +288,7 @@ namespace GameServer
             if (gift == null)
                 return;
             gifts.Remove(gift);
-            PayChest(connection.Account.Data.account, gift.Chest);
+            GrantChest(connection.Account.Data.account, gift.Chest, op, answers);
             Answer(answers, op, GameServerOps.DailyChestRedeemed, gift);
         }
 
