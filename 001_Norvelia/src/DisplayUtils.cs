@@ -376,14 +376,13 @@ public static class DisplayUtils
     }
 
     /// <summary>
-    /// Shows the reward of a level in the container's image with its name; the container is hidden
-    /// for a level without a reward.
+    /// Shows the reward of a level in the container's image with its name; for a level without a
+    /// reward both stay as they are (ModalPlayerLevelUp fades the container's image in at every
+    /// level, so the container stays shown).
     /// </summary>
     public static void SetLevelUpRewardIcon(int level, Transform container, LocalizedText title)
     {
         Character reward = GetLevelUpReward(level);
-
-        container.gameObject.SetActive(reward != null);
 
         if (reward == null)
         {

@@ -1,4 +1,4 @@
-// Part of the game's server stand-in (stubs/GameServer): the campaign battle's ops (start a mission), the ops every battle sends while it runs (ready, round ends) and its results.
+// Part of the game's server stand-in (stubs/GameServer): the campaign battle's ops (start a mission, revive and continue), the ops every battle sends while it runs (ready, round ends, battle data, charging, resuming after a restart) and its results.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -20,6 +20,13 @@ namespace GameServer
         /// <summary>The battle each account is in, as the server hands out its rounds.</summary>
         private readonly Dictionary<StandInAccount, BattleState> _battles = new Dictionary<StandInAccount, BattleState>();
 
+        /// <summary>
+        /// The battle whose results each account got last, and that answer: the client can send the
+        /// results of one battle more than once (once for each character whose defeat ends it), and
+        /// each send is answered with the same results.
+        /// </summary>
+        private readonly Dictionary<StandInAccount, (Guid BattleGuid, ServerOperationItemModel Answer)> _lastResults = new Dictionary<StandInAccount, (Guid, ServerOperationItemModel)>();
+
         private readonly Random _battleRandom = new Random();
 
         partial void AddBattleHandlers()
@@ -30,6 +37,12 @@ namespace GameServer
             _handlers.Add(GameClientOps.PlayerRoundCompleted, PlayerRoundCompleted);
             _handlers.Add(GameClientOps.ForfeitBattle, ForfeitBattle);
             _handlers.Add(GameClientOps.SendBattleResults, SendBattleResults);
+            _handlers.Add(GameClientOps.SendBattleData, SendBattleData);
+            _handlers.Add(GameClientOps.CharacterChargingStarted, CharacterCharging);
+            _handlers.Add(GameClientOps.CharacterChargingEnded, CharacterCharging);
+            _handlers.Add(GameClientOps.CharacterChargingCompleted, CharacterCharging);
+            _handlers.Add(GameClientOps.RequestResumeSavedBattle, RequestResumeSavedBattle);
+            _handlers.Add(GameClientOps.PurchaseReviveAndContinue, PurchaseReviveAndContinue);
         }
 
         /// <summary>
@@ -99,10 +112,14 @@ namespace GameServer
             });
         }
 
-        /// <summary>Records the battle the account is now in and sends it to the client.</summary>
+        /// <summary>
+        /// Records the battle the account is now in, also as the account's last battle state (what
+        /// a client that restarts mid-battle resumes), and sends it to the client.
+        /// </summary>
         private void StartBattle(Connection connection, ClientOperationItemModel op, List<ServerOperationItemModel> answers, BattleState battle)
         {
             _battles[connection.Account] = battle;
+            connection.Account.Data.account.LastBattleState = battle;
             Answer(answers, op, GameServerOps.BattleStarting, battle);
         }
 
@@ -171,10 +188,17 @@ namespace GameServer
         {
             BattleState battle = CurrentBattle(connection);
             var data = Read<BattleDataModel>(op);
+            (Guid BattleGuid, ServerOperationItemModel Answer) last;
+            if (battle == null && data != null && connection.Account != null && _lastResults.TryGetValue(connection.Account, out last) && last.BattleGuid == data.BattleGuid)
+            {
+                answers.Add(new ServerOperationItemModel { op = last.Answer.op, sequence = op.sequence, data = last.Answer.data });
+                return;
+            }
             if (battle == null || data == null || data.Players == null || data.BattleGuid != battle.BattleData.BattleGuid)
                 return;
             _battles.Remove(connection.Account);
             AccountData account = connection.Account.Data.account;
+            account.LastBattleState = null;
 
             var results = new BattleResultsModel
             {
@@ -203,9 +227,12 @@ namespace GameServer
             if (own != null && own.Victory && data.BattleType == BattleTypes.Campaign && _gameData.Metadata._Missions.TryGetValue(data.MissionID, out mission))
             {
                 int level = mission.MissionLevel + (data.Difficulty == 2 ? 35 : 0) + (data.Difficulty == 3 ? 95 : 0);
-                own.BonusLoot = level * 10;
+                int[] reward = MissionReward(mission, data.Difficulty, account.CampaignDifficulty, battle.BattleData.Players[account.AccountID].Team.Characters.Sum(c => c.Level));
+                own.BonusLoot = reward[1];
+                own.Rewards.Add(new BattleRewardModel { RewardChest = new TreasureChest { ChestType = ChestTypes.NORMAL, Orbs = reward[0] } });
                 own.AutoBoostAmount = level * 5;
                 account.Gold += own.BonusLoot;
+                account.Orbs += reward[0];
                 account.PlayerXP += own.AutoBoostAmount;
                 while (account.PlayerXP >= CharacterData.GetBoostRequirementForLevel(account.PlayerLevel))
                 {
@@ -223,6 +250,87 @@ namespace GameServer
                 BattleStarted = true,
                 BattleEnded = true,
             });
+            _lastResults[connection.Account] = (data.BattleGuid, answers[answers.Count - 1]);
+        }
+
+        /// <summary>
+        /// The orbs and gold a won mission pays, as the campaign menu promises them
+        /// (MissionExtensions.GetReward): the mission's level, raised by 35 on heroic and 95 on
+        /// champion; a difficulty the account has already reached pays half of that level, less
+        /// the team's levels above the mission team's; else story missions pay three times and
+        /// elite missions five times.
+        /// </summary>
+        private static int[] MissionReward(Mission mission, int difficulty, int accountDifficulty, int teamLevel)
+        {
+            int multiplier = 1;
+            int level = mission.MissionLevel + (difficulty == 2 ? 35 : 0) + (difficulty == 3 ? 95 : 0);
+            if (accountDifficulty >= difficulty)
+            {
+                int missionTeamLevel = mission.Team.Where(c => c != null).Sum(c => c.Level + (difficulty == 2 ? 7 : 0) + (difficulty == 3 ? 15 : 0));
+                level = Math.Max(1, (level - Math.Max(0, teamLevel - missionTeamLevel)) / 2);
+            }
+            else if (mission.MissionType == MissionTypes.Story)
+                multiplier = 3;
+            else if (mission.MissionType == MissionTypes.Elite)
+                multiplier = 5;
+            return new[] { DataUtils.ConvertLevelToOrbs(level) * multiplier / 3, DataUtils.ConvertLevelToGold(level) * 2 * multiplier };
+        }
+
+        /// <summary>
+        /// The battle data the client sends at each round's end: the server keeps it as the battle's
+        /// state (what a restarted client resumes), with its own count of rounds and active team,
+        /// as it hands out the rounds. The client expects no answer.
+        /// </summary>
+        private void SendBattleData(Connection connection, ClientOperationItemModel op, List<ServerOperationItemModel> answers)
+        {
+            BattleState battle = CurrentBattle(connection);
+            var data = Read<BattleDataModel>(op);
+            if (battle == null || data == null || data.Players == null || data.BattleGuid != battle.BattleData.BattleGuid)
+                return;
+            data.CurrentRoundNumber = battle.BattleData.CurrentRoundNumber;
+            data.ActiveTeamId = battle.BattleData.ActiveTeamId;
+            battle.BattleData = data;
+            battle.BattleStarted = true;
+        }
+
+        /// <summary>
+        /// A character of the player's began, stopped or finished charging. The server passes this
+        /// on to the battle's other clients; the stand-in's opponents are AI teams that the
+        /// player's own client plays, so there is no one to tell and no answer.
+        /// </summary>
+        private void CharacterCharging(Connection connection, ClientOperationItemModel op, List<ServerOperationItemModel> answers)
+        {
+        }
+
+        /// <summary>
+        /// A client that restarted during a battle asks to go on with it: the battle as its last
+        /// battle data left it.
+        /// </summary>
+        private void RequestResumeSavedBattle(Connection connection, ClientOperationItemModel op, List<ServerOperationItemModel> answers)
+        {
+            BattleState battle = CurrentBattle(connection);
+            if (battle == null)
+                return;
+            Answer(answers, op, GameServerOps.BattleStarting, battle);
+        }
+
+        /// <summary>
+        /// The request names the battle type, the gem cost and the team's role. The gems are taken
+        /// when the account has them and the account is in a battle, and the client is told its new
+        /// gem count; otherwise the purchase fails.
+        /// </summary>
+        private void PurchaseReviveAndContinue(Connection connection, ClientOperationItemModel op, List<ServerOperationItemModel> answers)
+        {
+            int[] request = Read<int[]>(op);
+            BattleState battle = CurrentBattle(connection);
+            if (battle == null || request == null || request.Length < 2 || request[1] <= 0 || connection.Account.Data.account.Gems < request[1])
+            {
+                answers.Add(new ServerOperationItemModel { op = GameServerOps.PurchaseReviveAndContinueFail, sequence = op.sequence });
+                return;
+            }
+            connection.Account.Data.account.Gems -= request[1];
+            Answer(answers, op, GameServerOps.GemsModified, connection.Account.Data.account.Gems);
+            answers.Add(new ServerOperationItemModel { op = GameServerOps.PurchaseReviveAndContinueSucceed, sequence = op.sequence });
         }
 
         private BattleState CurrentBattle(Connection connection)

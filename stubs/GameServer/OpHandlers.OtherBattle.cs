@@ -1,8 +1,9 @@
-// Part of the game's server stand-in (stubs/GameServer): the other battles' ops (arena queue, world event battle), answered with the battle the client then plays.
+// Part of the game's server stand-in (stubs/GameServer): the other battles' ops (arena queue and leaving it, world event battle), answered with the battle the client then plays.
 using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Threading.Tasks;
 using ProtoBuf;
 using TorlaNex.MightAndMayhem.Client.Data;
 using TorlaNex.MightAndMayhem.Client.Models;
@@ -14,6 +15,15 @@ namespace GameServer
     public partial class OpHandlers
     {
         private readonly Random _matchRandom = new Random();
+
+        /// <summary>The accounts waiting in the arena queue, with the request each queued with.</summary>
+        private readonly Dictionary<StandInAccount, StartBattleRequestModel> _arenaQueue = new Dictionary<StandInAccount, StartBattleRequestModel>();
+
+        /// <summary>
+        /// How long a queued player waits for the opponent: long enough to leave the queue, which
+        /// the client offers after three seconds.
+        /// </summary>
+        private static readonly TimeSpan MatchWait = TimeSpan.FromSeconds(6);
 
         /// <summary>
         /// What a new account starts with, for tests that start a player further on (the arena
@@ -27,47 +37,74 @@ namespace GameServer
         partial void AddOtherBattleHandlers()
         {
             _handlers.Add(GameClientOps.QueueForMatch, QueueForMatch);
+            _handlers.Add(GameClientOps.DequeueForMatch, DequeueForMatch);
             _handlers.Add(GameClientOps.StartWorldEventBattle, StartWorldEventBattle);
 
             // An arena battle's results are the campaign's (OpHandlers.Battle.cs) with the
-            // trophies won or lost added.
+            // trophies won or lost added, once: a repeated send gets the same results.
             Handler battleResults = _handlers[GameClientOps.SendBattleResults];
             _handlers[GameClientOps.SendBattleResults] = (connection, op, answers) =>
             {
+                bool first = CurrentBattle(connection) != null;
                 battleResults(connection, op, answers);
-                ArenaTrophies(connection, answers);
+                if (first)
+                    ArenaTrophies(connection, answers);
             };
         }
 
         /// <summary>
-        /// No other player waits in the stand-in's queue: the player is paired at once with an
-        /// AI-controlled team of the game data's player characters at the level of the queued team.
+        /// No other player waits in the stand-in's queue: after MatchWait in the queue, the player
+        /// is paired with an AI-controlled team of the game data's player characters at the level
+        /// of the queued team, and the battle is sent to the client.
         /// </summary>
         private void QueueForMatch(Connection connection, ClientOperationItemModel op, List<ServerOperationItemModel> answers)
         {
             var request = Read<StartBattleRequestModel>(op);
             if (connection.Account == null)
                 return;
-            AccountData account = connection.Account.Data.account;
+            _arenaQueue[connection.Account] = request;
+            Task.Delay(MatchWait).ContinueWith(t => Match(connection, op, request));
+        }
 
-            BattleAccountModel player = MatchPlayer(account, request);
-            if (player.Team.Characters.Count == 0)
-                return;
-
-            BattleAccountModel opponent = MatchOpponent(player.Team.TeamLevel, player.Team.Characters.Count);
-            StartBattle(connection, op, answers, new BattleState
+        private void Match(Connection connection, ClientOperationItemModel op, StartBattleRequestModel request)
+        {
+            var response = new ServerOpResponseModel();
+            lock (_lock)
             {
-                BattleData = new BattleDataModel
+                StartBattleRequestModel queued;
+                if (!_arenaQueue.TryGetValue(connection.Account, out queued) || queued != request)
+                    return;
+                _arenaQueue.Remove(connection.Account);
+                AccountData account = connection.Account.Data.account;
+
+                BattleAccountModel player = MatchPlayer(account, request);
+                if (player.Team.Characters.Count == 0)
+                    return;
+
+                BattleAccountModel opponent = MatchOpponent(player.Team.TeamLevel, player.Team.Characters.Count);
+                StartBattle(connection, op, response.Ops, new BattleState
                 {
-                    BattleGuid = Guid.NewGuid(),
-                    BattleType = BattleTypes.Arena,
-                    Seed = _matchRandom.Next(1, 1000000),
-                    PrefabName = "e26_1",
-                    HasShotClock = true,
-                    ActiveTeamId = player.ID,
-                    Players = new Dictionary<int, BattleAccountModel> { { player.ID, player }, { opponent.ID, opponent } },
-                },
-            });
+                    BattleData = new BattleDataModel
+                    {
+                        BattleGuid = Guid.NewGuid(),
+                        BattleType = BattleTypes.Arena,
+                        Seed = _matchRandom.Next(1, 1000000),
+                        PrefabName = "e26_1",
+                        HasShotClock = true,
+                        ActiveTeamId = player.ID,
+                        Players = new Dictionary<int, BattleAccountModel> { { player.ID, player }, { opponent.ID, opponent } },
+                    },
+                });
+                Console.WriteLine("[conn {0}] match found -> {1}", connection.Id, response.Ops[0].op);
+            }
+            connection.Push(response);
+        }
+
+        /// <summary>The player leaves the queue before a match is found; the client expects no answer.</summary>
+        private void DequeueForMatch(Connection connection, ClientOperationItemModel op, List<ServerOperationItemModel> answers)
+        {
+            if (connection.Account != null)
+                _arenaQueue.Remove(connection.Account);
         }
 
         /// <summary>

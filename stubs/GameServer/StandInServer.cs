@@ -170,6 +170,8 @@ namespace GameServer
         private async Task ServeGameProtocol(NetworkStream stream, byte[] head, Connection connection, CancellationToken token)
         {
             Console.WriteLine("[conn {0}] game client connected", connection.Id);
+            var writing = new SemaphoreSlim(1, 1);
+            connection.Push = response => Send(stream, writing, response, token);
             while (true)
             {
                 int length = BitConverter.ToInt32(head, 0);
@@ -184,14 +186,7 @@ namespace GameServer
                     ServerOpResponseModel response = _handlers.Handle(connection, request);
                     if (response.Ops.Count > 0)
                     {
-                        var reply = new NetworkMessage
-                        {
-                            MessageType = NetworkMessageTypes.ServerOpMessage,
-                            Data = Serialize(response),
-                        };
-                        var frame = new MemoryStream();
-                        Serializer.SerializeWithLengthPrefix(frame, reply, PrefixStyle.Fixed32, 0);
-                        await stream.WriteAsync(frame.ToArray(), token);
+                        await Send(stream, writing, response, token);
                     }
                 }
                 else
@@ -203,6 +198,27 @@ namespace GameServer
                     break;
             }
             Console.WriteLine("[conn {0}] game client disconnected", connection.Id);
+        }
+
+        /// <summary>One ServerOpMessage; answers and pushed ops take turns on the stream.</summary>
+        private static async Task Send(NetworkStream stream, SemaphoreSlim writing, ServerOpResponseModel response, CancellationToken token)
+        {
+            var reply = new NetworkMessage
+            {
+                MessageType = NetworkMessageTypes.ServerOpMessage,
+                Data = Serialize(response),
+            };
+            var frame = new MemoryStream();
+            Serializer.SerializeWithLengthPrefix(frame, reply, PrefixStyle.Fixed32, 0);
+            await writing.WaitAsync(token);
+            try
+            {
+                await stream.WriteAsync(frame.ToArray(), token);
+            }
+            finally
+            {
+                writing.Release();
+            }
         }
 
         internal static byte[] Serialize<T>(T model)
@@ -240,5 +256,10 @@ namespace GameServer
         public int Id { get; private set; }
 
         public StandInAccount Account { get; set; }
+
+        /// <summary>
+        /// Sends ops the client has not asked for just now (a match found while it waits in a queue).
+        /// </summary>
+        public Func<ServerOpResponseModel, Task> Push { get; set; }
     }
 }

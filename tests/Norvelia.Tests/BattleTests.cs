@@ -7,9 +7,10 @@ namespace Norvelia.Tests
     public class BattleTests
     {
         /// <summary>
-        /// Main menu → campaign map → the first mission → a full team of three → start.
+        /// Main menu → campaign map → the first mission (through the map's tutorial overlay, which
+        /// points at its node) → a full team of three → start.
         /// </summary>
-        private static readonly string[] ToFirstMissionBattle =
+        internal static readonly string[] ToFirstMissionBattle =
         {
             "click BattleMenu/DragPanel/CampaignButton",
             "wait 200",
@@ -17,7 +18,7 @@ namespace Norvelia.Tests
             "wait 100",
             "click ModalCampaignDifficultySelect/Content/ContinueButton",
             "wait 100",
-            "click BattleMapMenu/Content/MapContainer/MapTemplate(Clone)/Nodes/MissionNodeTemplate(Clone)",
+            "click ModalTutorialOverlay/HitboxTemplate(Clone)/Container/Hitbox",
             "wait 100",
             "click CampaignMenu/Content/FighterSelectionGrid/FighterSelectionTemplate(Clone)",
             "wait 60",
@@ -83,20 +84,26 @@ namespace Norvelia.Tests
                     .Concat(EachHeroStrikes).Concat(new[] { "click BattleHUD/Content/EndTurnButton", "wait 400" })
                     .Concat(EachHeroStrikes).Concat(new[]
                     {
-                        "wait 900",
+                        "wait 900 ModalChest/TapToOpen",
+                        "wait 10",
+                        "click ModalChest/Modal",
+                        "wait 900 ModalCharacterDialogue/Modal",
+                        "wait 60",
                         "click ModalCharacterDialogue/Modal",
                         "wait 30",
                         "click ModalCharacterDialogue/Modal",
                         "wait 30",
                         "click ModalCharacterDialogue/Modal",
-                        "wait 200",
+                        "wait 300 BattleResults_Campaign/Main_Panel/NextButton",
                         "screens",
                     }).ToArray());
 
                 Assert.Contains("BattleResults_Campaign/Main_Panel/MissionStatus  [Text] \"Victory\"", screens[0]);
-                // Mission level 1 pays 10 gold, on top of the new account's 1000.
-                Assert.Contains("BattleResults_Campaign/Main_Panel/LootGold  [Text] \"10\"", screens[0]);
-                Assert.Contains("Currencies/Gold/GoldText  [Text] \"1010\"", screens[0]);
+                // The first mission pays what the team screen promised: 60 gold, on top of the new
+                // account's 1000, and 7 orbs in the chest.
+                Assert.Contains("BattleResults_Campaign/Main_Panel/LootGold  [Text] \"60\"", screens[0]);
+                Assert.Contains("BattleResults_Campaign/Main_Panel/LootOrbs  [Text] \"7\"", screens[0]);
+                Assert.Contains("Currencies/Gold/GoldText  [Text] \"1060\"", screens[0]);
                 Assert.Contains("BattleResults_Campaign/Main_Panel/NextButton", screens[0]);
                 Assert.Contains(1, run.Server.Handlers.Accounts.All.Single().Data.account.CampaignMissions);
             }

@@ -40,7 +40,7 @@ namespace Norvelia.Tests
                 List<string> screens = run.Play(PlayerRun.ToMainMenu.Concat(ToArenaWithOneFighter).Concat(new[]
                 {
                     "click ModalAlert/Content/ButtonGrid/ButtonTemplate(Clone)",
-                    "wait 300",
+                    "wait 1500 ModalNewEnemy/Content/ContinueButton",
                     "screens",
                 }).ToArray());
 

@@ -70,8 +70,9 @@ namespace UnityEngine
         }
 
         /// <summary>
-        /// Clicks the object at the path as a pointer would (the nearest object up the tree that takes clicks gets it; an
-        /// exception in a handler is logged, as the engine's event system does); false, with the reason on stderr, if nothing took it.
+        /// Taps the object at the path as a pointer would: pointer down, pointer up, then the click (each goes to the
+        /// nearest object up the tree that takes it; an exception in a handler is logged, as the engine's event system
+        /// does); false, with the reason on stderr, if nothing took any of them.
         /// </summary>
         public static bool Click(string path)
         {
@@ -87,21 +88,35 @@ namespace UnityEngine
                 Console.Error.WriteLine("click: " + path + " is not interactable");
                 return false;
             }
+            PointerEventData data = new PointerEventData(EventSystem.current) { button = PointerEventData.InputButton.Left };
+            bool down = Send<IPointerDownHandler>(go, h => h.OnPointerDown(data));
+            bool up = Send<IPointerUpHandler>(go, h => h.OnPointerUp(data));
+            if (Send<IPointerClickHandler>(go, h => h.OnPointerClick(data)) || down || up)
+            {
+                return true;
+            }
+            Console.Error.WriteLine("click: nothing at " + path + " takes clicks");
+            return false;
+        }
+
+        /// <summary>Gives the event to the handlers of the nearest object up the tree that has any; false if none has.</summary>
+        static bool Send<T>(GameObject go, Action<T> call) where T : IEventSystemHandler
+        {
             for (Transform t = go.transform; t != null; t = t.parent)
             {
-                IPointerClickHandler[] handlers = t.GetComponents<IPointerClickHandler>();
+                T[] handlers = t.GetComponents<T>();
                 if (handlers.Length == 0)
                 {
                     continue;
                 }
-                foreach (IPointerClickHandler handler in handlers)
+                foreach (T handler in handlers)
                 {
                     Behaviour b = handler as Behaviour;
                     if (b == null || b.isActiveAndEnabled)
                     {
                         try
                         {
-                            handler.OnPointerClick(new PointerEventData(EventSystem.current) { button = PointerEventData.InputButton.Left });
+                            call(handler);
                         }
                         catch (Exception e)
                         {
@@ -111,7 +126,6 @@ namespace UnityEngine
                 }
                 return true;
             }
-            Console.Error.WriteLine("click: nothing at " + path + " takes clicks");
             return false;
         }
 
