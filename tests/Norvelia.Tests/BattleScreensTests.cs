@@ -19,7 +19,7 @@ namespace Norvelia.Tests
                 {
                     "click BattleHUD/Content/EndTurnButton",
                     "wait 60 ModalEndTurn/Content/EndTurnButton",
-                    "wait 30",
+                    "wait 45",
                     "screens",
                     "click ModalEndTurn/Content/EndTurnButton",
                     "wait 120",
