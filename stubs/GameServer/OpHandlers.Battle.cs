@@ -181,8 +181,10 @@ namespace GameServer
 
         /// <summary>
         /// The client's final battle data decides the outcome: the winner is the team left
-        /// standing, the player's losses are its defeated characters. A won mission pays gold and
-        /// XP by the mission's level and difficulty and counts as completed.
+        /// standing, the player's losses are its defeated characters. A won mission pays the gold
+        /// and orbs (in a chest) the team screen promised, XP by the mission's level and
+        /// difficulty, and counts as completed. A repeated send for the same battle gets the same
+        /// results again.
         /// </summary>
         private void SendBattleResults(Connection connection, ClientOperationItemModel op, List<ServerOperationItemModel> answers)
         {

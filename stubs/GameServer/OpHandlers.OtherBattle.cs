@@ -66,6 +66,7 @@ namespace GameServer
             Task.Delay(MatchWait).ContinueWith(t => Match(connection, op, request));
         }
 
+        /// <summary>Pairs the queued player, unless it left the queue (or queued again) meanwhile.</summary>
         private void Match(Connection connection, ClientOperationItemModel op, StartBattleRequestModel request)
         {
             var response = new ServerOpResponseModel();
