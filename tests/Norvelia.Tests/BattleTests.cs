@@ -8,9 +8,9 @@ namespace Norvelia.Tests
     {
         /// <summary>
         /// Main menu → campaign map → the first mission (through the map's tutorial overlay, which
-        /// points at its node) → a full team of three → start.
+        /// points at its node) → the knight in the team's first slot.
         /// </summary>
-        internal static readonly string[] ToFirstMissionBattle =
+        internal static readonly string[] ToFirstMissionWithTheKnight =
         {
             "click BattleMenu/DragPanel/CampaignButton",
             "wait 200",
@@ -24,6 +24,11 @@ namespace Norvelia.Tests
             "wait 60",
             "click ModalSelectCharacter/Content/SelectButton",
             "wait 90",
+        };
+
+        /// <summary>... and the archer and the cleric in the other two slots → start.</summary>
+        internal static readonly string[] ToFirstMissionBattle = ToFirstMissionWithTheKnight.Concat(new[]
+        {
             "click CampaignMenu/Content/FighterSelectionGrid/FighterSelectionTemplate(Clone)#2",
             "wait 60",
             "click ModalSelectCharacter/Content/SelectButton",
@@ -34,7 +39,7 @@ namespace Norvelia.Tests
             "wait 90",
             "click CampaignMenu/Content/StartBattleButton",
             "wait 600",
-        };
+        }).ToArray();
 
         [Fact]
         public void FirstMission_KnightsStrikeTakesItsPowerFromTheOrc()

@@ -7,23 +7,11 @@ namespace Norvelia.Tests
     public class ReviveAndContinueTests
     {
         /// <summary>
-        /// The first mission with the knight alone, the battle at 50 times speed (the HUD's
-        /// timescale button, tapped three times).
+        /// The first mission with the knight alone (yes to starting with a team that is not full),
+        /// the battle at 50 times speed (the HUD's timescale button, tapped three times).
         /// </summary>
-        private static readonly string[] ToFirstMissionAlone =
+        private static readonly string[] ToFirstMissionAlone = BattleTests.ToFirstMissionWithTheKnight.Concat(new[]
         {
-            "click BattleMenu/DragPanel/CampaignButton",
-            "wait 200",
-            "click ModalAlert/Content/ButtonGrid/ButtonTemplate(Clone)",
-            "wait 100",
-            "click ModalCampaignDifficultySelect/Content/ContinueButton",
-            "wait 100",
-            "click ModalTutorialOverlay/HitboxTemplate(Clone)/Container/Hitbox",
-            "wait 100",
-            "click CampaignMenu/Content/FighterSelectionGrid/FighterSelectionTemplate(Clone)",
-            "wait 60",
-            "click ModalSelectCharacter/Content/SelectButton",
-            "wait 90",
             "click CampaignMenu/Content/StartBattleButton",
             "wait 60",
             "click ModalAlert/Content/ButtonGrid/ButtonTemplate(Clone)",
@@ -33,7 +21,7 @@ namespace Norvelia.Tests
             "click BattleHUD/Content/TimescaleButton",
             "click BattleHUD/Content/TimescaleButton",
             "wait 10",
-        };
+        }).ToArray();
 
         /// <summary>
         /// Waits for the player's turn and ends it without acting, through the prompt (the end
