@@ -1431,6 +1431,16 @@ public class BattleManager : MonoBehaviour
         battleEvent.TargetCharacter = Instance.CurrentTarget == null ? Guid.Empty : Instance.CurrentTarget.BattleCharacterGuid;
 
         EnqueueBattleEvent(battleEvent);
+
+        // The local account's own move goes to the server too, which hands it to the other
+        // clients in the battle.
+        if (battleEvent.SourceAccount == Account.AccountID)
+        {
+            if (battleEvent.EventType == BattleEventTypes.BattleBoost)
+                GameOperations.RequestActivateBattleBoost(battleEvent.SourceCharacter, battleEvent.TargetCharacter, battleEvent.ActionId);
+            else
+                GameOperations.RequestActivateAbility(battleEvent.SourceCharacter, battleEvent.TargetCharacter, battleEvent.ActionId);
+        }
     }
 
     public static void EnqueueBattleEvent(BattleEvent battleEvent)

@@ -126,10 +126,14 @@ namespace GameServer
             return model;
         }
 
-        /// <summary>The only client in the battle has loaded it: every client is ready.</summary>
+        /// <summary>Once every client in the battle has loaded it (both in a duel), all are ready.</summary>
         private void PlayerReady(Connection connection, ClientOperationItemModel op, List<ServerOperationItemModel> answers)
         {
+            BattleState battle = CurrentBattle(connection);
+            if (battle != null && !EveryPlayerSent(battle, connection.Account, op.op))
+                return;
             answers.Add(new ServerOperationItemModel { op = GameServerOps.BattleAssetsLoaded, sequence = op.sequence });
+            AnswerOpponents(connection, battle, answers);
         }
 
         private void RequestEndRound(Connection connection, ClientOperationItemModel op, List<ServerOperationItemModel> answers)
@@ -138,34 +142,40 @@ namespace GameServer
             if (battle == null)
                 return;
             Answer(answers, op, GameServerOps.BattleEventReceived, new BattleEvent { EventType = BattleEventTypes.EndRound, SourceAccount = battle.BattleData.ActiveTeamId });
+            AnswerOpponents(connection, battle, answers);
         }
 
         /// <summary>
-        /// The next team's round begins. The event carries the number of rounds played so far,
-        /// which the client raises by one as the round starts.
+        /// Once every client in the battle has completed the round, the next team's round begins.
+        /// The event carries the number of rounds played so far, which the client raises by one as
+        /// the round starts.
         /// </summary>
         private void PlayerRoundCompleted(Connection connection, ClientOperationItemModel op, List<ServerOperationItemModel> answers)
         {
             BattleState battle = CurrentBattle(connection);
-            if (battle == null)
+            if (battle == null || !EveryPlayerSent(battle, connection.Account, op.op))
                 return;
             BattleDataModel data = battle.BattleData;
             data.CurrentRoundNumber++;
             data.ActiveTeamId = data.Players.Keys.FirstOrDefault(id => id != data.ActiveTeamId);
             Answer(answers, op, GameServerOps.BattleEventReceived, new BattleEvent { EventType = BattleEventTypes.BeginRound, SourceAccount = data.ActiveTeamId, ActionId = data.CurrentRoundNumber });
+            AnswerOpponents(connection, battle, answers);
         }
 
         private void ForfeitBattle(Connection connection, ClientOperationItemModel op, List<ServerOperationItemModel> answers)
         {
-            if (CurrentBattle(connection) == null)
+            BattleState battle = CurrentBattle(connection);
+            if (battle == null)
                 return;
             Answer(answers, op, GameServerOps.BattleEventReceived, new BattleEvent { EventType = BattleEventTypes.Forfeit, SourceAccount = connection.Account.AccountID });
+            AnswerOpponents(connection, battle, answers);
         }
 
         /// <summary>
         /// The client's final battle data decides the outcome: the winner is the team left
         /// standing, the player's losses are its defeated characters. A won mission pays gold and
-        /// XP by the mission's level and difficulty and counts as completed.
+        /// XP by the mission's level and difficulty and counts as completed. The first client to
+        /// send its results decides for all the battle's players.
         /// </summary>
         private void SendBattleResults(Connection connection, ClientOperationItemModel op, List<ServerOperationItemModel> answers)
         {
@@ -173,7 +183,6 @@ namespace GameServer
             var data = Read<BattleDataModel>(op);
             if (battle == null || data == null || data.Players == null || data.BattleGuid != battle.BattleData.BattleGuid)
                 return;
-            _battles.Remove(connection.Account);
             AccountData account = connection.Account.Data.account;
 
             var results = new BattleResultsModel
@@ -223,6 +232,8 @@ namespace GameServer
                 BattleStarted = true,
                 BattleEnded = true,
             });
+            AnswerOpponents(connection, battle, answers);
+            EndBattle(battle);
         }
 
         private BattleState CurrentBattle(Connection connection)

@@ -157,9 +157,9 @@ namespace GameServer
         }
 
         /// <summary>
-        /// The stand-in does not track who is online: friends always show as offline.
+        /// A friend whose game client is connected now shows as online.
         /// </summary>
-        private static Friendship FriendshipWith(StandInAccount friend, FriendshipTypes type)
+        private Friendship FriendshipWith(StandInAccount friend, FriendshipTypes type)
         {
             AccountData data = friend.Data.account;
             return new Friendship
@@ -168,6 +168,7 @@ namespace GameServer
                 DisplayName = data.DisplayName,
                 DisplayNameLanguageId = data.DisplayNameLanguageId,
                 FriendshipType = type,
+                IsOnline = IsOnline(friend),
                 Stats = new FriendStatsInfo
                 {
                     AccountID = friend.AccountID,

@@ -25,6 +25,7 @@ namespace GameServer
         private readonly GameData _gameData;
         private readonly AccountStore _accounts = new AccountStore();
         private readonly object _lock = new object();
+        private readonly List<Connection> _connections = new List<Connection>();
 
         public OpHandlers(GameData gameData)
         {
@@ -57,6 +58,7 @@ namespace GameServer
             AddAllianceHandlers();
             AddSocialHandlers();
             AddRewardHandlers();
+            AddDuelHandlers();
         }
 
         // Each job's ops are in a file of their own (OpHandlers.<Job>.cs), added to the table here.
@@ -67,6 +69,7 @@ namespace GameServer
         partial void AddAllianceHandlers();
         partial void AddSocialHandlers();
         partial void AddRewardHandlers();
+        partial void AddDuelHandlers();
 
         /// <summary>
         /// The routing host's answer (ServerInfo's key=value lines), pointing the client at this
@@ -104,6 +107,41 @@ namespace GameServer
                 }
             }
             return response;
+        }
+
+        /// <summary>
+        /// The game clients connected now: their accounts are the players online.
+        /// </summary>
+        public void Connected(Connection connection)
+        {
+            lock (_lock)
+                _connections.Add(connection);
+        }
+
+        public void Disconnected(Connection connection)
+        {
+            lock (_lock)
+                _connections.Remove(connection);
+        }
+
+        private bool IsOnline(StandInAccount account)
+        {
+            return _connections.Any(c => c.Account == account);
+        }
+
+        /// <summary>
+        /// Sends an op to another player's client on the server's own account, as the real server
+        /// pushes to a player (a duel request, the opponent's move); a player not online gets nothing.
+        /// </summary>
+        private void Push(StandInAccount account, GameServerOps serverOp, byte[] data)
+        {
+            foreach (Connection client in _connections.Where(c => c.Account == account))
+            {
+                var response = new ServerOpResponseModel();
+                response.Ops.Add(new ServerOperationItemModel { op = serverOp, data = data });
+                client.Send(response);
+                Console.WriteLine("[conn {0}] -> {1}", client.Id, serverOp);
+            }
         }
 
         private static void Answer<T>(List<ServerOperationItemModel> answers, ClientOperationItemModel op, GameServerOps serverOp, T model)

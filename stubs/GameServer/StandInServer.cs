@@ -93,7 +93,7 @@ namespace GameServer
                     }
                     else
                     {
-                        await ServeGameProtocol(stream, head, new Connection(id), token);
+                        await ServeGameProtocol(stream, head, new Connection(id, stream), token);
                     }
                 }
                 catch (Exception ex) when (ex is IOException || ex is OperationCanceledException || ex is ObjectDisposedException)
@@ -170,6 +170,20 @@ namespace GameServer
         private async Task ServeGameProtocol(NetworkStream stream, byte[] head, Connection connection, CancellationToken token)
         {
             Console.WriteLine("[conn {0}] game client connected", connection.Id);
+            _handlers.Connected(connection);
+            try
+            {
+                await ServeFrames(stream, head, connection, token);
+            }
+            finally
+            {
+                _handlers.Disconnected(connection);
+            }
+            Console.WriteLine("[conn {0}] game client disconnected", connection.Id);
+        }
+
+        private async Task ServeFrames(NetworkStream stream, byte[] head, Connection connection, CancellationToken token)
+        {
             while (true)
             {
                 int length = BitConverter.ToInt32(head, 0);
@@ -184,14 +198,7 @@ namespace GameServer
                     ServerOpResponseModel response = _handlers.Handle(connection, request);
                     if (response.Ops.Count > 0)
                     {
-                        var reply = new NetworkMessage
-                        {
-                            MessageType = NetworkMessageTypes.ServerOpMessage,
-                            Data = Serialize(response),
-                        };
-                        var frame = new MemoryStream();
-                        Serializer.SerializeWithLengthPrefix(frame, reply, PrefixStyle.Fixed32, 0);
-                        await stream.WriteAsync(frame.ToArray(), token);
+                        connection.Send(response);
                     }
                 }
                 else
@@ -202,7 +209,6 @@ namespace GameServer
                 if (!await ReadExactly(stream, head, token))
                     break;
             }
-            Console.WriteLine("[conn {0}] game client disconnected", connection.Id);
         }
 
         internal static byte[] Serialize<T>(T model)
@@ -232,13 +238,43 @@ namespace GameServer
     /// </summary>
     public class Connection
     {
-        public Connection(int id)
+        private readonly Stream _stream;
+        private readonly object _writing = new object();
+
+        public Connection(int id, Stream stream)
         {
             Id = id;
+            _stream = stream;
         }
 
         public int Id { get; private set; }
 
         public StandInAccount Account { get; set; }
+
+        /// <summary>
+        /// Writes the ops as one ServerOpMessage frame: the answers to the client's request, or ops
+        /// the server sends on its own (to another player). Frames are written whole, one at a
+        /// time; a client that has gone gets nothing.
+        /// </summary>
+        public void Send(ServerOpResponseModel response)
+        {
+            var message = new NetworkMessage
+            {
+                MessageType = NetworkMessageTypes.ServerOpMessage,
+                Data = StandInServer.Serialize(response),
+            };
+            var frame = new MemoryStream();
+            Serializer.SerializeWithLengthPrefix(frame, message, PrefixStyle.Fixed32, 0);
+            lock (_writing)
+            {
+                try
+                {
+                    _stream.Write(frame.ToArray());
+                }
+                catch (Exception ex) when (ex is IOException || ex is ObjectDisposedException)
+                {
+                }
+            }
+        }
     }
 }
