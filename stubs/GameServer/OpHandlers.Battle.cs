@@ -143,10 +143,14 @@ namespace GameServer
             return model;
         }
 
-        /// <summary>The only client in the battle has loaded it: every client is ready.</summary>
+        /// <summary>Once every client in the battle has loaded it (both in a duel), all are ready.</summary>
         private void PlayerReady(Connection connection, ClientOperationItemModel op, List<ServerOperationItemModel> answers)
         {
+            BattleState battle = CurrentBattle(connection);
+            if (battle != null && !EveryPlayerSent(battle, connection.Account, op.op))
+                return;
             answers.Add(new ServerOperationItemModel { op = GameServerOps.BattleAssetsLoaded, sequence = op.sequence });
+            AnswerOpponents(connection, battle, answers);
         }
 
         private void RequestEndRound(Connection connection, ClientOperationItemModel op, List<ServerOperationItemModel> answers)
@@ -155,36 +159,41 @@ namespace GameServer
             if (battle == null)
                 return;
             Answer(answers, op, GameServerOps.BattleEventReceived, new BattleEvent { EventType = BattleEventTypes.EndRound, SourceAccount = battle.BattleData.ActiveTeamId });
+            AnswerOpponents(connection, battle, answers);
         }
 
         /// <summary>
-        /// The next team's round begins. The event carries the number of rounds played so far,
-        /// which the client raises by one as the round starts.
+        /// Once every client in the battle has completed the round, the next team's round begins.
+        /// The event carries the number of rounds played so far, which the client raises by one as
+        /// the round starts.
         /// </summary>
         private void PlayerRoundCompleted(Connection connection, ClientOperationItemModel op, List<ServerOperationItemModel> answers)
         {
             BattleState battle = CurrentBattle(connection);
-            if (battle == null)
+            if (battle == null || !EveryPlayerSent(battle, connection.Account, op.op))
                 return;
             BattleDataModel data = battle.BattleData;
             data.CurrentRoundNumber++;
             data.ActiveTeamId = data.Players.Keys.FirstOrDefault(id => id != data.ActiveTeamId);
             Answer(answers, op, GameServerOps.BattleEventReceived, new BattleEvent { EventType = BattleEventTypes.BeginRound, SourceAccount = data.ActiveTeamId, ActionId = data.CurrentRoundNumber });
+            AnswerOpponents(connection, battle, answers);
         }
 
         private void ForfeitBattle(Connection connection, ClientOperationItemModel op, List<ServerOperationItemModel> answers)
         {
-            if (CurrentBattle(connection) == null)
+            BattleState battle = CurrentBattle(connection);
+            if (battle == null)
                 return;
             Answer(answers, op, GameServerOps.BattleEventReceived, new BattleEvent { EventType = BattleEventTypes.Forfeit, SourceAccount = connection.Account.AccountID });
+            AnswerOpponents(connection, battle, answers);
         }
 
         /// <summary>
         /// The client's final battle data decides the outcome: the winner is the team left
         /// standing, the player's losses are its defeated characters. A won mission pays the gold
         /// and orbs (in a chest) the team screen promised, XP by the mission's level and
-        /// difficulty, and counts as completed. A repeated send for the same battle gets the same
-        /// results again.
+        /// difficulty, and counts as completed. The first client to send its results decides for
+        /// all the battle's players; a repeated send for the same battle gets the same results again.
         /// </summary>
         private void SendBattleResults(Connection connection, ClientOperationItemModel op, List<ServerOperationItemModel> answers)
         {
@@ -198,7 +207,6 @@ namespace GameServer
             }
             if (battle == null || data == null || data.Players == null || data.BattleGuid != battle.BattleData.BattleGuid)
                 return;
-            _battles.Remove(connection.Account);
             AccountData account = connection.Account.Data.account;
             ConsumeBattleBoosts(account, data);
             account.LastBattleState = null;
@@ -262,6 +270,8 @@ namespace GameServer
                 BattleEnded = true,
             });
             _lastResults[connection.Account] = (data.BattleGuid, answers[answers.Count - 1]);
+            AnswerOpponents(connection, battle, answers);
+            EndBattle(battle);
         }
 
         /// <summary>
@@ -305,12 +315,18 @@ namespace GameServer
         }
 
         /// <summary>
-        /// A character of the player's began, stopped or finished charging. The server passes this
-        /// on to the battle's other clients; the stand-in's opponents are AI teams that the
-        /// player's own client plays, so there is no one to tell and no answer.
+        /// A character of the player's began, stopped or finished charging: the battle's other
+        /// players' copies do the same (the server op of the same name). Against the computer,
+        /// whose team the player's own client plays, there is no one to tell; the sender gets no answer.
         /// </summary>
         private void CharacterCharging(Connection connection, ClientOperationItemModel op, List<ServerOperationItemModel> answers)
         {
+            BattleState battle = CurrentBattle(connection);
+            if (battle == null)
+                return;
+            var serverOp = (GameServerOps)Enum.Parse(typeof(GameServerOps), op.op.ToString());
+            foreach (StandInAccount other in BattlePlayers(battle).Where(p => p != connection.Account))
+                Push(other, serverOp, op.data);
         }
 
         /// <summary>

@@ -89,7 +89,7 @@ namespace GameServer
                 });
                 Console.WriteLine("[conn {0}] match found -> {1}", connection.Id, response.Ops[0].op);
             }
-            connection.Push(response);
+            connection.Send(response);
         }
 
         /// <summary>The player leaves the queue before a match is found; the client expects no answer.</summary>
