@@ -108,8 +108,10 @@ namespace Norvelia.Tests
                 Assert.Contains(ContextualTutorials.Yulia_Dragon_Mod_Tutorial, account.ContextualTutorials);
                 Assert.Equal("Aldric", account.DisplayName);
 
-                // The next start on the device: the main menu, offering the day's reward.
+                // The next start on the device, a day later and with the mission left behind (a
+                // start resumes a battle it was quit in): the main menu, offering the day's reward.
                 account.LastDailyReward = DateTime.UtcNow.AddDays(-1);
+                account.LastBattleState = null;
                 List<string> second = run.Play("wait 900 DailyRewardModal/Content/RerollButton", "screens");
 
                 Assert.Contains("DailyRewardModal/Content/RerollButton", second[0]);
