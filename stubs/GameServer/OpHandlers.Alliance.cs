@@ -1,4 +1,4 @@
-// Part of the game's server stand-in (stubs/GameServer): the alliance ops (list, create, join, leave, chat, vault deposits), alliances kept in memory only.
+// Part of the game's server stand-in (stubs/GameServer): the alliance ops (list, create, join, leave, ranks, announcement, chat, vault deposits, boosts and upgrades), alliances kept in memory only; what changes an alliance is pushed to its other members' connections.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -32,6 +32,33 @@ namespace GameServer
             _handlers.Add(GameClientOps.SubmitAllianceChatMessage, SubmitAllianceChatMessage);
             _handlers.Add(GameClientOps.RequestAllianceGoldDeposit, RequestAllianceGoldDeposit);
             _handlers.Add(GameClientOps.RequestAllianceGemDeposit, RequestAllianceGemDeposit);
+            _handlers.Add(GameClientOps.RequestPromoteAllianceMember, RequestPromoteAllianceMember);
+            _handlers.Add(GameClientOps.RequestDemoteAllianceMember, RequestDemoteAllianceMember);
+            _handlers.Add(GameClientOps.RequestKickAllianceMember, RequestKickAllianceMember);
+            _handlers.Add(GameClientOps.EditAllianceAnnouncement, EditAllianceAnnouncement);
+            _handlers.Add(GameClientOps.RequestPurchaseAllianceBoost, RequestPurchaseAllianceBoost);
+            _handlers.Add(GameClientOps.RequestPurchaseAllianceUpgrade, RequestPurchaseAllianceUpgrade);
+        }
+
+        /// <summary>
+        /// Pushes the op to the connected members of the alliance other than the asker.
+        /// </summary>
+        private void PushToMembers<T>(AllianceData alliance, Connection asker, GameServerOps serverOp, T model)
+        {
+            foreach (int accountId in alliance.Members.Keys.ToList())
+            {
+                if (accountId != asker.Account.AccountID)
+                    Push(_accounts.ById(accountId), serverOp, model);
+            }
+        }
+
+        /// <summary>
+        /// Answers the asker and pushes the same op to the alliance's other connected members.
+        /// </summary>
+        private void AnswerMembers<T>(AllianceData alliance, Connection asker, ClientOperationItemModel op, List<ServerOperationItemModel> answers, GameServerOps serverOp, T model)
+        {
+            Answer(answers, op, serverOp, model);
+            PushToMembers(alliance, asker, serverOp, model);
         }
 
         /// <summary>
@@ -139,7 +166,7 @@ namespace GameServer
                 return;
 
             account.PendingAllianceId = alliance.AllianceId;
-            alliance.PendingMembers[account.AccountID] = new AlliancePendingMemberData
+            var pending = new AlliancePendingMemberData
             {
                 AccountId = account.AccountID,
                 Name = account.DisplayName,
@@ -149,6 +176,8 @@ namespace GameServer
                 TrophyCount = account.Trophies,
                 Timestamp = DateTime.UtcNow,
             };
+            alliance.PendingMembers[account.AccountID] = pending;
+            PushToMembers(alliance, connection, GameServerOps.GuildMemberRequested, pending);
         }
 
         private void RequestCancelAllianceMembershipRequest(Connection connection, ClientOperationItemModel op, List<ServerOperationItemModel> answers)
@@ -184,14 +213,15 @@ namespace GameServer
             added.IsOnline = false;
             alliance.Members.Add(accountId, added);
 
-            Answer(answers, op, GameServerOps.GuildMemberAccepted, new AllianceMembershipAcceptanceModel
+            var acceptance = new AllianceMembershipAcceptanceModel
             {
                 AccountId = accountId,
                 AllianceGuid = alliance.AllianceGuid,
                 AllianceName = alliance.Name,
                 AllianceNameLanguageId = alliance.NameLanguageId,
-            });
-            Answer(answers, op, GameServerOps.GuildMemberAdded, added);
+            };
+            AnswerMembers(alliance, connection, op, answers, GameServerOps.GuildMemberAccepted, acceptance);
+            AnswerMembers(alliance, connection, op, answers, GameServerOps.GuildMemberAdded, added);
         }
 
         private void RequestRejectAllianceMembershipRequest(Connection connection, ClientOperationItemModel op, List<ServerOperationItemModel> answers)
@@ -203,8 +233,11 @@ namespace GameServer
 
             StandInAccount member = _accounts.ById(accountId);
             if (member != null)
+            {
                 member.Data.account.PendingAllianceId = 0;
-            Answer(answers, op, GameServerOps.GuildMemberRejected, accountId);
+                Push(member, GameServerOps.GuildMemberRejected, accountId);
+            }
+            AnswerMembers(alliance, connection, op, answers, GameServerOps.GuildMemberRejected, accountId);
         }
 
         /// <summary>
@@ -225,10 +258,18 @@ namespace GameServer
             if (alliance.Members.Count == 0)
             {
                 _alliances.Remove(alliance);
+                return;
             }
-            else if (leaving.Rank == AllianceRanks.Leader)
+            PushToMembers(alliance, connection, GameServerOps.GuildMemberRemoved, account.AccountID);
+            if (leaving.Rank == AllianceRanks.Leader)
             {
-                alliance.Members.Values.First().Rank = AllianceRanks.Leader;
+                // The members' clients raise a rank one step per promotion.
+                AllianceMemberData heir = alliance.Members.Values.First();
+                while (heir.Rank < AllianceRanks.Leader)
+                {
+                    heir.Rank++;
+                    PushToMembers(alliance, connection, GameServerOps.GuildMemberPromoted, heir.AccountId);
+                }
             }
         }
 
@@ -251,7 +292,7 @@ namespace GameServer
                 MessageType = ChatMessageTypes.Player,
             };
             alliance.ChatLog.Add(message);
-            Answer(answers, op, GameServerOps.GuildChatLogModified, message);
+            AnswerMembers(alliance, connection, op, answers, GameServerOps.GuildChatLogModified, message);
         }
 
         private void RequestAllianceGoldDeposit(Connection connection, ClientOperationItemModel op, List<ServerOperationItemModel> answers)
@@ -281,13 +322,13 @@ namespace GameServer
             {
                 account.Gold -= amount;
                 alliance.StoredGold += amount;
-                Answer(answers, op, GameServerOps.GuildGoldStorageModified, alliance.StoredGold);
+                AnswerMembers(alliance, connection, op, answers, GameServerOps.GuildGoldStorageModified, alliance.StoredGold);
             }
             else
             {
                 account.Gems -= amount;
                 alliance.StoredGems += amount;
-                Answer(answers, op, GameServerOps.GuildGemStorageModified, alliance.StoredGems);
+                AnswerMembers(alliance, connection, op, answers, GameServerOps.GuildGemStorageModified, alliance.StoredGems);
             }
 
             var transaction = new AllianceMemberTransactionModel
@@ -307,7 +348,138 @@ namespace GameServer
                 else
                     member.GemContributions += amount;
             }
-            Answer(answers, op, GameServerOps.GuildTransactionLogModified, transaction);
+            AnswerMembers(alliance, connection, op, answers, GameServerOps.GuildTransactionLogModified, transaction);
+        }
+
+        /// <summary>
+        /// The asker's rank and the named member's, for the rank ops; null when either is not a
+        /// member of the asker's alliance.
+        /// </summary>
+        private AllianceMemberData[] AskerAndMember(Connection connection, AllianceData alliance, int accountId)
+        {
+            AllianceMemberData asker, member;
+            if (alliance == null || !alliance.Members.TryGetValue(connection.Account.AccountID, out asker)
+                || !alliance.Members.TryGetValue(accountId, out member))
+                return null;
+            return new[] { asker, member };
+        }
+
+        /// <summary>
+        /// A member ranked below the asker goes one rank up. A captain the leader promotes takes
+        /// the lead, and the leader steps down to captain.
+        /// </summary>
+        private void RequestPromoteAllianceMember(Connection connection, ClientOperationItemModel op, List<ServerOperationItemModel> answers)
+        {
+            int accountId = Read<int>(op);
+            AllianceData alliance = AllianceOf(connection);
+            AllianceMemberData[] ranks = AskerAndMember(connection, alliance, accountId);
+            if (ranks == null || ranks[1].Rank >= ranks[0].Rank)
+                return;
+
+            ranks[1].Rank++;
+            AnswerMembers(alliance, connection, op, answers, GameServerOps.GuildMemberPromoted, accountId);
+            if (ranks[1].Rank == AllianceRanks.Leader)
+            {
+                ranks[0].Rank = AllianceRanks.Captain;
+                AnswerMembers(alliance, connection, op, answers, GameServerOps.GuildMemberDemoted, ranks[0].AccountId);
+            }
+        }
+
+        /// <summary>
+        /// A captain ranked below the asker becomes a member.
+        /// </summary>
+        private void RequestDemoteAllianceMember(Connection connection, ClientOperationItemModel op, List<ServerOperationItemModel> answers)
+        {
+            int accountId = Read<int>(op);
+            AllianceData alliance = AllianceOf(connection);
+            AllianceMemberData[] ranks = AskerAndMember(connection, alliance, accountId);
+            if (ranks == null || ranks[1].Rank != AllianceRanks.Captain || ranks[1].Rank >= ranks[0].Rank)
+                return;
+
+            ranks[1].Rank = AllianceRanks.Member;
+            AnswerMembers(alliance, connection, op, answers, GameServerOps.GuildMemberDemoted, accountId);
+        }
+
+        /// <summary>
+        /// A member ranked below the asker leaves the alliance; everyone, the kicked member
+        /// included, hears of it.
+        /// </summary>
+        private void RequestKickAllianceMember(Connection connection, ClientOperationItemModel op, List<ServerOperationItemModel> answers)
+        {
+            int accountId = Read<int>(op);
+            AllianceData alliance = AllianceOf(connection);
+            AllianceMemberData[] ranks = AskerAndMember(connection, alliance, accountId);
+            if (ranks == null || ranks[1].Rank >= ranks[0].Rank)
+                return;
+
+            AnswerMembers(alliance, connection, op, answers, GameServerOps.GuildMemberRemoved, accountId);
+            alliance.Members.Remove(accountId);
+            AccountData kicked = _accounts.ById(accountId).Data.account;
+            kicked.AllianceGuid = Guid.Empty;
+            kicked.PendingAllianceId = 0;
+        }
+
+        /// <summary>
+        /// Only the leader writes the announcement (the menu shows the edit button to the leader
+        /// alone).
+        /// </summary>
+        private void EditAllianceAnnouncement(Connection connection, ClientOperationItemModel op, List<ServerOperationItemModel> answers)
+        {
+            var request = Read<EditAllianceAnnouncementModel>(op);
+            AllianceData alliance = AllianceOf(connection);
+            AllianceMemberData asker;
+            if (alliance == null || !alliance.Members.TryGetValue(connection.Account.AccountID, out asker) || asker.Rank != AllianceRanks.Leader)
+                return;
+
+            alliance.AnnouncementMessage = request.Message ?? string.Empty;
+            alliance.AnnouncementMessageLanguageId = request.MessageLanguageId;
+            AnswerMembers(alliance, connection, op, answers, GameServerOps.GuildAnnouncementReceived, new EditAllianceAnnouncementModel
+            {
+                Message = alliance.AnnouncementMessage,
+                MessageLanguageId = alliance.AnnouncementMessageLanguageId,
+            });
+        }
+
+        private bool IsOfficer(Connection connection, AllianceData alliance)
+        {
+            AllianceMemberData asker;
+            return alliance != null && alliance.Members.TryGetValue(connection.Account.AccountID, out asker) && asker.Rank >= AllianceRanks.Captain;
+        }
+
+        /// <summary>
+        /// A captain or the leader buys the boost with the vault's gems; it runs from now for its
+        /// duration.
+        /// </summary>
+        private void RequestPurchaseAllianceBoost(Connection connection, ClientOperationItemModel op, List<ServerOperationItemModel> answers)
+        {
+            int boostId = Read<int>(op);
+            AllianceData alliance = AllianceOf(connection);
+            AllianceBoost boost;
+            if (!IsOfficer(connection, alliance) || !_gameData.Metadata._AllianceBoosts.TryGetValue(boostId, out boost)
+                || alliance.StoredGems < boost.Cost)
+                return;
+
+            alliance.StoredGems -= boost.Cost;
+            var active = new AllianceBoostData { Id = boostId, StartTime = DateTime.UtcNow };
+            alliance.Boosts[boostId] = active;
+            AnswerMembers(alliance, connection, op, answers, GameServerOps.GuildGemStorageModified, alliance.StoredGems);
+            AnswerMembers(alliance, connection, op, answers, GameServerOps.GuildBoostActivated, active);
+        }
+
+        /// <summary>
+        /// A captain or the leader raises the alliance a level with the vault's gold, while the
+        /// level has an upgrade cost.
+        /// </summary>
+        private void RequestPurchaseAllianceUpgrade(Connection connection, ClientOperationItemModel op, List<ServerOperationItemModel> answers)
+        {
+            AllianceData alliance = AllianceOf(connection);
+            if (!IsOfficer(connection, alliance) || alliance.UpgradeCost <= 0 || alliance.StoredGold < alliance.UpgradeCost)
+                return;
+
+            alliance.StoredGold -= alliance.UpgradeCost;
+            alliance.Level++;
+            AnswerMembers(alliance, connection, op, answers, GameServerOps.GuildGoldStorageModified, alliance.StoredGold);
+            AnswerMembers(alliance, connection, op, answers, GameServerOps.GuildLevelModified, alliance.Level);
         }
     }
 }

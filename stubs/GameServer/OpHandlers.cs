@@ -25,6 +25,7 @@ namespace GameServer
         private readonly GameData _gameData;
         private readonly AccountStore _accounts = new AccountStore();
         private readonly object _lock = new object();
+        private readonly List<Connection> _connections = new List<Connection>();
 
         public OpHandlers(GameData gameData)
         {
@@ -104,6 +105,43 @@ namespace GameServer
                 }
             }
             return response;
+        }
+
+        public void Connected(Connection connection)
+        {
+            lock (_lock)
+            {
+                _connections.Add(connection);
+            }
+        }
+
+        public void Disconnected(Connection connection)
+        {
+            lock (_lock)
+            {
+                _connections.Remove(connection);
+            }
+        }
+
+        /// <summary>
+        /// Sends a server op, unasked, to each connection signed in as the account (another
+        /// account's client hearing of what this request changed).
+        /// </summary>
+        private void Push<T>(StandInAccount account, GameServerOps serverOp, T model)
+        {
+            foreach (Connection connection in _connections.Where(c => c.Account == account))
+            {
+                var response = new ServerOpResponseModel();
+                response.Ops.Add(new ServerOperationItemModel { op = serverOp, data = StandInServer.Serialize(model) });
+                Console.WriteLine("[conn {0}] -> {1} (pushed)", connection.Id, serverOp);
+                try
+                {
+                    connection.Send(response);
+                }
+                catch (Exception ex) when (ex is IOException || ex is ObjectDisposedException)
+                {
+                }
+            }
         }
 
         private static void Answer<T>(List<ServerOperationItemModel> answers, ClientOperationItemModel op, GameServerOps serverOp, T model)

@@ -170,6 +170,21 @@ namespace GameServer
         private async Task ServeGameProtocol(NetworkStream stream, byte[] head, Connection connection, CancellationToken token)
         {
             Console.WriteLine("[conn {0}] game client connected", connection.Id);
+            connection.Stream = stream;
+            _handlers.Connected(connection);
+            try
+            {
+                await ServeFrames(stream, head, connection, token);
+            }
+            finally
+            {
+                _handlers.Disconnected(connection);
+            }
+            Console.WriteLine("[conn {0}] game client disconnected", connection.Id);
+        }
+
+        private async Task ServeFrames(NetworkStream stream, byte[] head, Connection connection, CancellationToken token)
+        {
             while (true)
             {
                 int length = BitConverter.ToInt32(head, 0);
@@ -184,14 +199,7 @@ namespace GameServer
                     ServerOpResponseModel response = _handlers.Handle(connection, request);
                     if (response.Ops.Count > 0)
                     {
-                        var reply = new NetworkMessage
-                        {
-                            MessageType = NetworkMessageTypes.ServerOpMessage,
-                            Data = Serialize(response),
-                        };
-                        var frame = new MemoryStream();
-                        Serializer.SerializeWithLengthPrefix(frame, reply, PrefixStyle.Fixed32, 0);
-                        await stream.WriteAsync(frame.ToArray(), token);
+                        connection.Send(response);
                     }
                 }
                 else
@@ -202,7 +210,6 @@ namespace GameServer
                 if (!await ReadExactly(stream, head, token))
                     break;
             }
-            Console.WriteLine("[conn {0}] game client disconnected", connection.Id);
         }
 
         internal static byte[] Serialize<T>(T model)
@@ -240,5 +247,26 @@ namespace GameServer
         public int Id { get; private set; }
 
         public StandInAccount Account { get; set; }
+
+        internal Stream Stream { get; set; }
+
+        /// <summary>
+        /// Writes the ops to this client as one ServerOpMessage frame: the answers to its own
+        /// requests, and ops pushed to it from another client's request. One frame at a time.
+        /// </summary>
+        public void Send(ServerOpResponseModel response)
+        {
+            var reply = new NetworkMessage
+            {
+                MessageType = NetworkMessageTypes.ServerOpMessage,
+                Data = StandInServer.Serialize(response),
+            };
+            var frame = new MemoryStream();
+            Serializer.SerializeWithLengthPrefix(frame, reply, PrefixStyle.Fixed32, 0);
+            lock (this)
+            {
+                Stream.Write(frame.ToArray());
+            }
+        }
     }
 }
