@@ -50,7 +50,7 @@ public class BattleResults_HordeEncounter : UI_Menu
             return;
         }
         
-        Display(StringUtils.GetTypeString(typeof(BattleResults_HordeEncounter)));
+        Display(StringUtils.GetTypeString(typeof(BattleResults_HordeEncounter)), true);
     }
 
     public static void Hide()

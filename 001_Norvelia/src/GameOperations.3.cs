@@ -610,7 +610,7 @@ public static partial class GameOperations
             case BattleTypes.BossEncounter:
                 BattleResults_BossEncounter.Show();
                 break;
-            case BattleTypes.Horde:
+            case BattleTypes.HordeEncounter:
                 BattleResults_HordeEncounter.Show();
                 break;
             // Raid results show no screen here. The BattleResultsReceived event below still fires.

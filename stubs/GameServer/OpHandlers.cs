@@ -56,6 +56,7 @@ namespace GameServer
             AddBarracksHandlers();
             AddShopHandlers();
             AddAllianceHandlers();
+            AddAllianceRaidHandlers();
             AddSocialHandlers();
             AddRewardHandlers();
         }
@@ -66,6 +67,7 @@ namespace GameServer
         partial void AddBarracksHandlers();
         partial void AddShopHandlers();
         partial void AddAllianceHandlers();
+        partial void AddAllianceRaidHandlers();
         partial void AddSocialHandlers();
         partial void AddRewardHandlers();
 
