@@ -53,6 +53,7 @@ namespace GameServer
             AddBarracksHandlers();
             AddShopHandlers();
             AddAllianceHandlers();
+            AddAllianceRaidHandlers();
             AddSocialHandlers();
             AddRewardHandlers();
             AddTutorialHandlers();
@@ -67,6 +68,7 @@ namespace GameServer
         partial void AddBarracksHandlers();
         partial void AddShopHandlers();
         partial void AddAllianceHandlers();
+        partial void AddAllianceRaidHandlers();
         partial void AddSocialHandlers();
         partial void AddRewardHandlers();
         partial void AddTutorialHandlers();
@@ -145,6 +147,11 @@ namespace GameServer
                 client.Send(response);
                 Console.WriteLine("[conn {0}] -> {1}", client.Id, serverOp);
             }
+        }
+
+        private void Push<T>(StandInAccount account, GameServerOps serverOp, T model)
+        {
+            Push(account, serverOp, StandInServer.Serialize(model));
         }
 
         private static void Answer<T>(List<ServerOperationItemModel> answers, ClientOperationItemModel op, GameServerOps serverOp, T model)
