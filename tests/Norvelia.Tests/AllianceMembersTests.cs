@@ -17,11 +17,12 @@ namespace Norvelia.Tests
         /// </summary>
         private static readonly string[] SignIn =
         {
-            "wait 500",
+            "wait 1500 ModalCharacterDialogue/Modal",
+            "wait 60",
             "click ModalCharacterDialogue/Modal",
-            "wait 40",
+            "wait 60",
             "click ModalCharacterDialogue/Modal",
-            "wait 40",
+            "wait 60",
         };
 
         /// <summary>
@@ -30,7 +31,8 @@ namespace Norvelia.Tests
         private static readonly string[] OpenAlliance =
         {
             "click BattleMenu/DragPanel/AllianceButton",
-            "wait 200",
+            "wait 600 ModalCharacterDialogue/Modal",
+            "wait 60",
             "click ModalCharacterDialogue/Modal",
             "wait 40",
             "click ModalCharacterDialogue/Modal",
@@ -56,7 +58,8 @@ namespace Norvelia.Tests
             "type ModalRegisterAccount/Content/WithEmail/PasswordInput secret123",
             "type ModalRegisterAccount/Content/WithEmail/PasswordConfirmInput secret123",
             "click ModalRegisterAccount/Content/WithEmail/SubmitButton",
-            "wait 200",
+            "wait 900 ModalUnlockedCharacters/Modal",
+            "wait 240",
             "click ModalUnlockedCharacters/Modal",
             "wait 100",
             "click ModalAlert/Content/ButtonGrid/ButtonTemplate(Clone)",
