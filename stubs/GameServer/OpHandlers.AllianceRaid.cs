@@ -123,15 +123,7 @@ namespace GameServer
                 AIType = AITypes.Smart,
                 Team = new BattleTeamModel { Owner = account.AccountID, Role = request.Role },
             };
-            foreach (Guid guid in request.Team ?? new List<Guid>())
-            {
-                CharacterData character = account.CHaracters.FirstOrDefault(c => c.CharacterGuid == guid);
-                if (character == null)
-                    continue;
-                BattleCharacterModel model = BattleCharacter(character.CharacterId, character.Level, character.Evolution, character.EQuippedItems);
-                model.BattleCharacterGuid = character.CharacterGuid;
-                player.Team.Characters.Add(model);
-            }
+            player.Team.Characters.AddRange(TeamCharacters(account, request.Team));
             if (player.Team.Characters.Count == 0)
                 return;
 

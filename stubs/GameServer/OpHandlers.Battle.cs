@@ -68,15 +68,7 @@ namespace GameServer
                 AIType = AITypes.Smart,
                 Team = new BattleTeamModel { Owner = account.AccountID },
             };
-            foreach (Guid guid in request.Team ?? new List<Guid>())
-            {
-                CharacterData character = account.CHaracters.FirstOrDefault(c => c.CharacterGuid == guid);
-                if (character == null)
-                    continue;
-                BattleCharacterModel model = BattleCharacter(character.CharacterId, character.Level, character.Evolution, character.EQuippedItems);
-                model.BattleCharacterGuid = character.CharacterGuid;
-                player.Team.Characters.Add(model);
-            }
+            player.Team.Characters.AddRange(TeamCharacters(account, request.Team));
             if (player.Team.Characters.Count == 0)
                 return;
 
@@ -121,6 +113,25 @@ namespace GameServer
             _battles[connection.Account] = battle;
             connection.Account.Data.account.LastBattleState = battle;
             Answer(answers, op, GameServerOps.BattleStarting, battle);
+        }
+
+        /// <summary>
+        /// The account's characters a battle request's team names (unknown ones left out), keeping
+        /// their account guids.
+        /// </summary>
+        private List<BattleCharacterModel> TeamCharacters(AccountData account, List<Guid> team)
+        {
+            var characters = new List<BattleCharacterModel>();
+            foreach (Guid guid in team)
+            {
+                CharacterData character = FindCharacter(account, guid);
+                if (character == null)
+                    continue;
+                BattleCharacterModel model = BattleCharacter(character.CharacterId, character.Level, character.Evolution, character.EQuippedItems);
+                model.BattleCharacterGuid = character.CharacterGuid;
+                characters.Add(model);
+            }
+            return characters;
         }
 
         private BattleCharacterModel BattleCharacter(int characterId, int level, int evolution, List<ItemData> items)

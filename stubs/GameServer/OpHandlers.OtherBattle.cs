@@ -254,15 +254,7 @@ namespace GameServer
                 AIType = AITypes.Simple,
                 Team = new BattleTeamModel { Owner = account.AccountID },
             };
-            foreach (Guid guid in request.Team)
-            {
-                CharacterData character = account.CHaracters.FirstOrDefault(c => c.CharacterGuid == guid);
-                if (character == null)
-                    continue;
-                BattleCharacterModel model = BattleCharacter(character.CharacterId, character.Level, character.Evolution, character.EQuippedItems);
-                model.BattleCharacterGuid = character.CharacterGuid;
-                player.Team.Characters.Add(model);
-            }
+            player.Team.Characters.AddRange(TeamCharacters(account, request.Team));
             return player;
         }
 
