@@ -255,7 +255,7 @@ namespace GameServer
             Mission mission;
             if (own != null && own.Victory && data.BattleType == BattleTypes.Campaign && _gameData.Metadata._Missions.TryGetValue(data.MissionID, out mission))
             {
-                int level = mission.MissionLevel + (data.Difficulty == 2 ? 35 : 0) + (data.Difficulty == 3 ? 95 : 0);
+                int level = MissionLevel(mission, data.Difficulty);
                 int[] reward = MissionReward(mission, data.Difficulty, account.CampaignDifficulty, battle.BattleData.Players[account.AccountID].Team.Characters.Sum(c => c.Level));
                 own.BonusLoot = reward[1];
                 own.Rewards.Add(new BattleRewardModel { RewardChest = new TreasureChest { ChestType = ChestTypes.NORMAL, Orbs = reward[0] } });
@@ -285,6 +285,12 @@ namespace GameServer
             EndBattle(battle);
         }
 
+        /// <summary>The mission's level, raised by 35 on heroic and 95 on champion.</summary>
+        private static int MissionLevel(Mission mission, int difficulty)
+        {
+            return mission.MissionLevel + (difficulty == 2 ? 35 : 0) + (difficulty == 3 ? 95 : 0);
+        }
+
         /// <summary>
         /// The orbs and gold a won mission pays, as the campaign menu promises them
         /// (MissionExtensions.GetReward): the mission's level, raised by 35 on heroic and 95 on
@@ -295,7 +301,7 @@ namespace GameServer
         private static int[] MissionReward(Mission mission, int difficulty, int accountDifficulty, int teamLevel)
         {
             int multiplier = 1;
-            int level = mission.MissionLevel + (difficulty == 2 ? 35 : 0) + (difficulty == 3 ? 95 : 0);
+            int level = MissionLevel(mission, difficulty);
             if (accountDifficulty >= difficulty)
             {
                 int missionTeamLevel = mission.Team.Where(c => c != null).Sum(c => c.Level + (difficulty == 2 ? 7 : 0) + (difficulty == 3 ? 15 : 0));
