@@ -27,6 +27,7 @@ namespace GameServer
         /// </summary>
         private readonly Dictionary<StandInAccount, (Guid BattleGuid, ServerOperationItemModel Answer)> _lastResults = new Dictionary<StandInAccount, (Guid, ServerOperationItemModel)>();
 
+        /// <summary>The battles' seeds, the arena's computer teams and the draft's offers.</summary>
         private readonly Random _battleRandom = new Random();
 
         partial void AddBattleHandlers()

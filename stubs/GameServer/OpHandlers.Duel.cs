@@ -161,7 +161,7 @@ namespace GameServer
                 {
                     BattleGuid = Guid.NewGuid(),
                     BattleType = BattleTypes.Duel,
-                    Seed = _matchRandom.Next(1, 1000000),
+                    Seed = _battleRandom.Next(1, 1000000),
                     PrefabName = "e26_1",
                     HasShotClock = true,
                     ActiveTeamId = duel.Source.AccountID,

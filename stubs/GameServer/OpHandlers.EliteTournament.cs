@@ -28,8 +28,6 @@ namespace GameServer
         private const int DraftedItemCount = DraftCharacterLimit;
         private const int DraftedBoostCount = 1;
 
-        private readonly Random _draftRandom = new Random();
-
         partial void AddEliteTournamentHandlers()
         {
             _handlers.Add(GameClientOps.RequestEnterEliteTournament, RequestEnterEliteTournament);
@@ -151,7 +149,7 @@ namespace GameServer
                 {
                     BattleGuid = Guid.NewGuid(),
                     BattleType = BattleTypes.Draft,
-                    Seed = _draftRandom.Next(1, 1000000),
+                    Seed = _battleRandom.Next(1, 1000000),
                     PrefabName = "e26_1",
                     HasShotClock = true,
                     ActiveTeamId = player.ID,
@@ -233,7 +231,7 @@ namespace GameServer
         /// <summary>Up to count different ids, in random order.</summary>
         private List<int> Draw(IEnumerable<int> ids, int count)
         {
-            return ids.OrderBy(id => _draftRandom.Next()).Take(count).ToList();
+            return ids.OrderBy(id => _battleRandom.Next()).Take(count).ToList();
         }
     }
 }

@@ -14,8 +14,6 @@ namespace GameServer
 {
     public partial class OpHandlers
     {
-        private readonly Random _matchRandom = new Random();
-
         /// <summary>The accounts waiting in the arena queue, with the request each queued with.</summary>
         private readonly Dictionary<StandInAccount, StartBattleRequestModel> _arenaQueue = new Dictionary<StandInAccount, StartBattleRequestModel>();
 
@@ -80,7 +78,7 @@ namespace GameServer
                     {
                         BattleGuid = Guid.NewGuid(),
                         BattleType = BattleTypes.Arena,
-                        Seed = _matchRandom.Next(1, 1000000),
+                        Seed = _battleRandom.Next(1, 1000000),
                         PrefabName = "e26_1",
                         HasShotClock = true,
                         ActiveTeamId = player.ID,
@@ -159,7 +157,7 @@ namespace GameServer
                     BattleGuid = Guid.NewGuid(),
                     BattleType = BattleTypes.WorldEvent,
                     Difficulty = request.Difficulty,
-                    Seed = _matchRandom.Next(1, 1000000),
+                    Seed = _battleRandom.Next(1, 1000000),
                     PrefabName = "e26_1",
                     ActiveTeamId = player.ID,
                     Players = new Dictionary<int, BattleAccountModel> { { player.ID, player }, { opponent.ID, opponent } },
@@ -260,7 +258,7 @@ namespace GameServer
 
         private BattleAccountModel MatchOpponent(int level, int size)
         {
-            int id = -_matchRandom.Next(1, 999999);
+            int id = -_battleRandom.Next(1, 999999);
             var opponent = new BattleAccountModel
             {
                 ID = id,
@@ -273,7 +271,7 @@ namespace GameServer
             List<Character> pool = _gameData.Metadata._Characters.Values.Where(c => !c.IsNPC).ToList();
             for (int i = 0; i < size && pool.Count > 0; i++)
             {
-                Character character = pool[_matchRandom.Next(pool.Count)];
+                Character character = pool[_battleRandom.Next(pool.Count)];
                 opponent.Team.Characters.Add(BattleCharacter(character.CharacterID, Math.Max(1, level), 1, null));
             }
             return opponent;
