@@ -112,7 +112,7 @@ namespace GameServer
             if (_alliances.Any(a => string.Equals(a.Name, request.Name.Trim(), StringComparison.OrdinalIgnoreCase)))
             {
                 Answer(answers, op, GameServerOps.GuildNameAlreadyTaken, true);
-                Answer(answers, op, GameServerOps.CurrencyCountsModified, new[] { account.Orbs, account.Gold, account.Gems });
+                AnswerCurrencies(answers, op, account);
                 return;
             }
             if (account.Gems < AllianceData.CreationCost)
@@ -200,7 +200,7 @@ namespace GameServer
             AllianceData alliance = AllianceOf(connection);
             StandInAccount member = _accounts.ById(accountId);
             if (alliance == null || member == null || !alliance.PendingMembers.Remove(accountId)
-                || alliance.Members[connection.Account.AccountID].Rank < AllianceRanks.Captain)
+                || !IsOfficer(connection, alliance))
                 return;
 
             AccountData memberAccount = member.Data.account;
@@ -314,19 +314,16 @@ namespace GameServer
             int amount = Read<int>(op);
             AllianceData alliance = AllianceOf(connection);
             AccountData account = connection.Account.Data.account;
-            int owned = currency == CurrencyTypes.Gold ? account.Gold : account.Gems;
-            if (alliance == null || amount <= 0 || owned < amount)
+            if (alliance == null || amount <= 0 || !Spend(account, currency, amount))
                 return;
 
             if (currency == CurrencyTypes.Gold)
             {
-                account.Gold -= amount;
                 alliance.StoredGold += amount;
                 AnswerMembers(alliance, connection, op, answers, GameServerOps.GuildGoldStorageModified, alliance.StoredGold);
             }
             else
             {
-                account.Gems -= amount;
                 alliance.StoredGems += amount;
                 AnswerMembers(alliance, connection, op, answers, GameServerOps.GuildGemStorageModified, alliance.StoredGems);
             }

@@ -366,10 +366,8 @@ namespace GameServer
             AccountData account = connection.Account.Data.account;
             TreasureChest chest = rewards[0].Chest;
             rewards.RemoveAt(0);
-            account.Gold += chest.Gold;
-            account.Gems += chest.Gems;
-            account.Orbs += chest.Orbs;
-            Answer(answers, op, GameServerOps.CurrencyCountsModified, new[] { account.Orbs, account.Gold, account.Gems });
+            GrantChest(account, chest, op, answers);
+            AnswerCurrencies(answers, op, account);
         }
     }
 }
