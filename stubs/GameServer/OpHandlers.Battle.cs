@@ -252,7 +252,7 @@ namespace GameServer
             if (own != null && data.BattleType == BattleTypes.Arena)
                 ArenaTrophies(account, own);
             else if (own != null && data.BattleType == BattleTypes.WorldEvent)
-                WorldEventRewards(account, results, own);
+                WorldEventRewards(account, results, own, op, answers);
             Mission mission;
             if (own != null && own.Victory && data.BattleType == BattleTypes.Campaign && _gameData.Metadata._Missions.TryGetValue(data.MissionID, out mission))
             {

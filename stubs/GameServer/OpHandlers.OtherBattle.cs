@@ -171,7 +171,7 @@ namespace GameServer
         /// difficulty, in its currency, with the wave's number in event tokens. The account is paid
         /// here; the client pays its copy as the player opens each chest. The event counts as done.
         /// </summary>
-        private void WorldEventRewards(AccountData account, BattleResultsModel results, BattleResultsAccountModel own)
+        private void WorldEventRewards(AccountData account, BattleResultsModel results, BattleResultsAccountModel own, ClientOperationItemModel op, List<ServerOperationItemModel> answers)
         {
             WorldEvent worldEvent = _gameData.Metadata._WorldEvents.Values.First();
             int enemyLosses = results.Players.Where(p => p.Id != own.Id).Sum(p => p.Losses.Count);
@@ -198,10 +198,7 @@ namespace GameServer
                         break;
                 }
                 own.Rewards.Add(new BattleRewardModel { RewardId = rewards[wave - 1], RewardChest = chest });
-                account.Gold += chest.Gold;
-                account.Orbs += chest.Orbs;
-                account.Gems += chest.Gems;
-                account.Tokens += chest.Tokens;
+                GrantChest(account, chest, op, answers);
             }
             account.LastWorldEventCompletion = DateTime.UtcNow;
         }
