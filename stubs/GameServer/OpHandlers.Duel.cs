@@ -90,7 +90,7 @@ namespace GameServer
                 return;
             }
             _duels[duel.Request.DuelId] = duel;
-            Push(target, GameServerOps.DuelRequested, StandInServer.Serialize(duel.Request));
+            Push(target, GameServerOps.DuelRequested, duel.Request);
         }
 
         /// <summary>The asked player accepts: both choose their teams.</summary>
@@ -112,7 +112,7 @@ namespace GameServer
                 return;
             _duels.Remove(duel.Request.DuelId);
             duel.Request.DuelStatus = DuelStates.Rejected;
-            Push(duel.Source, GameServerOps.DuelRejected, StandInServer.Serialize(duel.Request));
+            Push(duel.Source, GameServerOps.DuelRejected, duel.Request);
         }
 
         /// <summary>The duel the request names, not yet answered, asked of the connection's player.</summary>
@@ -134,7 +134,7 @@ namespace GameServer
             if (duel == null)
                 return;
             _duels.Remove(duel.Request.DuelId);
-            Push(duel.Other(connection.Account), GameServerOps.DuelCanceled, StandInServer.Serialize(duel.Request));
+            Push(duel.Other(connection.Account), GameServerOps.DuelCanceled, duel.Request);
         }
 
         /// <summary>
