@@ -1,10 +1,8 @@
 // Part of the game's server stand-in (stubs/GameServer): the other battles' ops (arena queue and leaving it, world event battle, the console's sandbox), answered with the battle the client then plays, and what their results add.
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
-using ProtoBuf;
 using TorlaNex.MightAndMayhem.Client.Data;
 using TorlaNex.MightAndMayhem.Client.Models;
 using TorlaNex.MightAndMayhem.Client.Models.BattleSystem;
