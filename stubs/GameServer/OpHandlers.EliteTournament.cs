@@ -208,8 +208,9 @@ namespace GameServer
         }
 
         /// <summary>
-        /// The client shows its own emote at once; the server passes it on to the other players in
-        /// the battle. A draft or arena battle's other side is a computer team, which nothing reaches.
+        /// The client shows its own emote at once; nothing answers, and the stand-in passes it on to
+        /// no one (a draft or arena battle's other side is a computer team; a duel's other client
+        /// does not see it).
         /// </summary>
         private void DisplayEmote(Connection connection, ClientOperationItemModel op, List<ServerOperationItemModel> answers)
         {

@@ -196,8 +196,8 @@ namespace GameServer
         }
 
         /// <summary>
-        /// Every daily quest counts campaign victories (the one kind of battle whose outcome the
-        /// stand-in reads): each active quest short of its target moves on by one and is sent.
+        /// Every daily quest counts campaign victories: each active quest short of its target moves
+        /// on by one and is sent.
         /// </summary>
         private void CountCampaignWin(StandInAccount account, ClientOperationItemModel op, List<ServerOperationItemModel> answers)
         {
