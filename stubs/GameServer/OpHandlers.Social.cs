@@ -200,7 +200,7 @@ namespace GameServer
         /// </summary>
         private static bool IsStaff(StandInAccount account)
         {
-            return account.Role != null && "moderatoradministrator".Contains(account.Role.ToLower());
+            return !string.IsNullOrEmpty(account.Role) && "moderatoradministrator".Contains(account.Role.ToLower());
         }
 
         /// <summary>
