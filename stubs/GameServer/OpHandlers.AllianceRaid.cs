@@ -123,15 +123,7 @@ namespace GameServer
                 AIType = AITypes.Smart,
                 Team = new BattleTeamModel { Owner = account.AccountID, Role = request.Role },
             };
-            foreach (Guid guid in request.Team ?? new List<Guid>())
-            {
-                CharacterData character = account.CHaracters.FirstOrDefault(c => c.CharacterGuid == guid);
-                if (character == null)
-                    continue;
-                BattleCharacterModel model = BattleCharacter(character.CharacterId, character.Level, character.Evolution, character.EQuippedItems);
-                model.BattleCharacterGuid = character.CharacterGuid;
-                player.Team.Characters.Add(model);
-            }
+            player.Team.Characters.AddRange(TeamCharacters(account, request.Team));
             if (player.Team.Characters.Count == 0)
                 return;
 
@@ -374,10 +366,8 @@ namespace GameServer
             AccountData account = connection.Account.Data.account;
             TreasureChest chest = rewards[0].Chest;
             rewards.RemoveAt(0);
-            account.Gold += chest.Gold;
-            account.Gems += chest.Gems;
-            account.Orbs += chest.Orbs;
-            Answer(answers, op, GameServerOps.CurrencyCountsModified, new[] { account.Orbs, account.Gold, account.Gems });
+            GrantChest(account, chest, op, answers);
+            AnswerCurrencies(answers, op, account);
         }
     }
 }

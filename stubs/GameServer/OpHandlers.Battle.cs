@@ -27,6 +27,7 @@ namespace GameServer
         /// </summary>
         private readonly Dictionary<StandInAccount, (Guid BattleGuid, ServerOperationItemModel Answer)> _lastResults = new Dictionary<StandInAccount, (Guid, ServerOperationItemModel)>();
 
+        /// <summary>The battles' seeds, the arena's computer teams and the draft's offers.</summary>
         private readonly Random _battleRandom = new Random();
 
         partial void AddBattleHandlers()
@@ -68,15 +69,7 @@ namespace GameServer
                 AIType = AITypes.Smart,
                 Team = new BattleTeamModel { Owner = account.AccountID },
             };
-            foreach (Guid guid in request.Team ?? new List<Guid>())
-            {
-                CharacterData character = account.CHaracters.FirstOrDefault(c => c.CharacterGuid == guid);
-                if (character == null)
-                    continue;
-                BattleCharacterModel model = BattleCharacter(character.CharacterId, character.Level, character.Evolution, character.EQuippedItems);
-                model.BattleCharacterGuid = character.CharacterGuid;
-                player.Team.Characters.Add(model);
-            }
+            player.Team.Characters.AddRange(TeamCharacters(account, request.Team));
             if (player.Team.Characters.Count == 0)
                 return;
 
@@ -121,6 +114,25 @@ namespace GameServer
             _battles[connection.Account] = battle;
             connection.Account.Data.account.LastBattleState = battle;
             Answer(answers, op, GameServerOps.BattleStarting, battle);
+        }
+
+        /// <summary>
+        /// The account's characters a battle request's team names (unknown ones left out), keeping
+        /// their account guids.
+        /// </summary>
+        private List<BattleCharacterModel> TeamCharacters(AccountData account, List<Guid> team)
+        {
+            var characters = new List<BattleCharacterModel>();
+            foreach (Guid guid in team)
+            {
+                CharacterData character = FindCharacter(account, guid);
+                if (character == null)
+                    continue;
+                BattleCharacterModel model = BattleCharacter(character.CharacterId, character.Level, character.Evolution, character.EQuippedItems);
+                model.BattleCharacterGuid = character.CharacterGuid;
+                characters.Add(model);
+            }
+            return characters;
         }
 
         private BattleCharacterModel BattleCharacter(int characterId, int level, int evolution, List<ItemData> items)
@@ -240,11 +252,11 @@ namespace GameServer
             if (own != null && data.BattleType == BattleTypes.Arena)
                 ArenaTrophies(account, own);
             else if (own != null && data.BattleType == BattleTypes.WorldEvent)
-                WorldEventRewards(account, results, own);
+                WorldEventRewards(account, results, own, op, answers);
             Mission mission;
             if (own != null && own.Victory && data.BattleType == BattleTypes.Campaign && _gameData.Metadata._Missions.TryGetValue(data.MissionID, out mission))
             {
-                int level = mission.MissionLevel + (data.Difficulty == 2 ? 35 : 0) + (data.Difficulty == 3 ? 95 : 0);
+                int level = MissionLevel(mission, data.Difficulty);
                 int[] reward = MissionReward(mission, data.Difficulty, account.CampaignDifficulty, battle.BattleData.Players[account.AccountID].Team.Characters.Sum(c => c.Level));
                 own.BonusLoot = reward[1];
                 own.Rewards.Add(new BattleRewardModel { RewardChest = new TreasureChest { ChestType = ChestTypes.NORMAL, Orbs = reward[0] } });
@@ -274,6 +286,12 @@ namespace GameServer
             EndBattle(battle);
         }
 
+        /// <summary>The mission's level, raised by 35 on heroic and 95 on champion.</summary>
+        private static int MissionLevel(Mission mission, int difficulty)
+        {
+            return mission.MissionLevel + (difficulty == 2 ? 35 : 0) + (difficulty == 3 ? 95 : 0);
+        }
+
         /// <summary>
         /// The orbs and gold a won mission pays, as the campaign menu promises them
         /// (MissionExtensions.GetReward): the mission's level, raised by 35 on heroic and 95 on
@@ -284,7 +302,7 @@ namespace GameServer
         private static int[] MissionReward(Mission mission, int difficulty, int accountDifficulty, int teamLevel)
         {
             int multiplier = 1;
-            int level = mission.MissionLevel + (difficulty == 2 ? 35 : 0) + (difficulty == 3 ? 95 : 0);
+            int level = MissionLevel(mission, difficulty);
             if (accountDifficulty >= difficulty)
             {
                 int missionTeamLevel = mission.Team.Where(c => c != null).Sum(c => c.Level + (difficulty == 2 ? 7 : 0) + (difficulty == 3 ? 15 : 0));

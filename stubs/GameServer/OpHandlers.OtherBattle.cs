@@ -1,10 +1,8 @@
 // Part of the game's server stand-in (stubs/GameServer): the other battles' ops (arena queue and leaving it, world event battle, the console's sandbox), answered with the battle the client then plays, and what their results add.
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
-using ProtoBuf;
 using TorlaNex.MightAndMayhem.Client.Data;
 using TorlaNex.MightAndMayhem.Client.Models;
 using TorlaNex.MightAndMayhem.Client.Models.BattleSystem;
@@ -14,8 +12,6 @@ namespace GameServer
 {
     public partial class OpHandlers
     {
-        private readonly Random _matchRandom = new Random();
-
         /// <summary>The accounts waiting in the arena queue, with the request each queued with.</summary>
         private readonly Dictionary<StandInAccount, StartBattleRequestModel> _arenaQueue = new Dictionary<StandInAccount, StartBattleRequestModel>();
 
@@ -80,7 +76,7 @@ namespace GameServer
                     {
                         BattleGuid = Guid.NewGuid(),
                         BattleType = BattleTypes.Arena,
-                        Seed = _matchRandom.Next(1, 1000000),
+                        Seed = _battleRandom.Next(1, 1000000),
                         PrefabName = "e26_1",
                         HasShotClock = true,
                         ActiveTeamId = player.ID,
@@ -159,7 +155,7 @@ namespace GameServer
                     BattleGuid = Guid.NewGuid(),
                     BattleType = BattleTypes.WorldEvent,
                     Difficulty = request.Difficulty,
-                    Seed = _matchRandom.Next(1, 1000000),
+                    Seed = _battleRandom.Next(1, 1000000),
                     PrefabName = "e26_1",
                     ActiveTeamId = player.ID,
                     Players = new Dictionary<int, BattleAccountModel> { { player.ID, player }, { opponent.ID, opponent } },
@@ -173,7 +169,7 @@ namespace GameServer
         /// difficulty, in its currency, with the wave's number in event tokens. The account is paid
         /// here; the client pays its copy as the player opens each chest. The event counts as done.
         /// </summary>
-        private void WorldEventRewards(AccountData account, BattleResultsModel results, BattleResultsAccountModel own)
+        private void WorldEventRewards(AccountData account, BattleResultsModel results, BattleResultsAccountModel own, ClientOperationItemModel op, List<ServerOperationItemModel> answers)
         {
             WorldEvent worldEvent = _gameData.Metadata._WorldEvents.Values.First();
             int enemyLosses = results.Players.Where(p => p.Id != own.Id).Sum(p => p.Losses.Count);
@@ -200,10 +196,7 @@ namespace GameServer
                         break;
                 }
                 own.Rewards.Add(new BattleRewardModel { RewardId = rewards[wave - 1], RewardChest = chest });
-                account.Gold += chest.Gold;
-                account.Orbs += chest.Orbs;
-                account.Gems += chest.Gems;
-                account.Tokens += chest.Tokens;
+                GrantChest(account, chest, op, answers);
             }
             account.LastWorldEventCompletion = DateTime.UtcNow;
         }
@@ -254,21 +247,13 @@ namespace GameServer
                 AIType = AITypes.Simple,
                 Team = new BattleTeamModel { Owner = account.AccountID },
             };
-            foreach (Guid guid in request.Team)
-            {
-                CharacterData character = account.CHaracters.FirstOrDefault(c => c.CharacterGuid == guid);
-                if (character == null)
-                    continue;
-                BattleCharacterModel model = BattleCharacter(character.CharacterId, character.Level, character.Evolution, character.EQuippedItems);
-                model.BattleCharacterGuid = character.CharacterGuid;
-                player.Team.Characters.Add(model);
-            }
+            player.Team.Characters.AddRange(TeamCharacters(account, request.Team));
             return player;
         }
 
         private BattleAccountModel MatchOpponent(int level, int size)
         {
-            int id = -_matchRandom.Next(1, 999999);
+            int id = -_battleRandom.Next(1, 999999);
             var opponent = new BattleAccountModel
             {
                 ID = id,
@@ -281,7 +266,7 @@ namespace GameServer
             List<Character> pool = _gameData.Metadata._Characters.Values.Where(c => !c.IsNPC).ToList();
             for (int i = 0; i < size && pool.Count > 0; i++)
             {
-                Character character = pool[_matchRandom.Next(pool.Count)];
+                Character character = pool[_battleRandom.Next(pool.Count)];
                 opponent.Team.Characters.Add(BattleCharacter(character.CharacterID, Math.Max(1, level), 1, null));
             }
             return opponent;
