@@ -199,8 +199,8 @@ namespace GameServer
             int accountId = Read<int>(op);
             AllianceData alliance = AllianceOf(connection);
             StandInAccount member = _accounts.ById(accountId);
-            if (alliance == null || member == null || !alliance.PendingMembers.Remove(accountId)
-                || !IsOfficer(connection, alliance))
+            if (alliance == null || member == null || !IsOfficer(connection, alliance)
+                || !alliance.PendingMembers.Remove(accountId))
                 return;
 
             AccountData memberAccount = member.Data.account;
@@ -228,7 +228,7 @@ namespace GameServer
         {
             int accountId = Read<int>(op);
             AllianceData alliance = AllianceOf(connection);
-            if (alliance == null || !alliance.PendingMembers.Remove(accountId))
+            if (alliance == null || !IsOfficer(connection, alliance) || !alliance.PendingMembers.Remove(accountId))
                 return;
 
             StandInAccount member = _accounts.ById(accountId);
