@@ -42,36 +42,6 @@ namespace Norvelia.Tests
         };
 
         /// <summary>
-        /// A guest is asked to register before choosing an alliance (AllianceSelectionMenu.Show);
-        /// after registering and the first-time guide, the join list shows.
-        /// </summary>
-        private static readonly string[] RegisterIntoAllianceList = PlayerRun.ToMainMenu.Concat(new[]
-        {
-            "click BattleMenu/DragPanel/AllianceButton",
-            "wait 100",
-            "click ModalAlert/Content/ButtonGrid/ButtonTemplate(Clone)",
-            "wait 100",
-            "click ModalRegisterAccount/Content/SelectRegistrationOption/EmailButton",
-            "wait 60",
-            "type ModalRegisterAccount/Content/WithEmail/EmailInput member@example.com",
-            "type ModalRegisterAccount/Content/WithEmail/EmailConfirmInput member@example.com",
-            "type ModalRegisterAccount/Content/WithEmail/PasswordInput secret123",
-            "type ModalRegisterAccount/Content/WithEmail/PasswordConfirmInput secret123",
-            "click ModalRegisterAccount/Content/WithEmail/SubmitButton",
-            "wait 900 ModalUnlockedCharacters/Modal",
-            "wait 240",
-            "click ModalUnlockedCharacters/Modal",
-            "wait 100",
-            "click ModalAlert/Content/ButtonGrid/ButtonTemplate(Clone)",
-            "wait 100",
-            "click ModalEnterReferAFriendCode/Content/Main/SkipButton",
-            "wait 100",
-        }).Concat(Enumerable.Repeat(new[] { "click ModalCharacterDialogue/Modal", "wait 40" }, 5).SelectMany(c => c)).Concat(new[]
-        {
-            "wait 150",
-        }).ToArray();
-
-        /// <summary>
         /// The first account is registered (chat asks for it) and leads an alliance of its own;
         /// registering and founding are other tests' jobs.
         /// </summary>
@@ -135,7 +105,7 @@ namespace Norvelia.Tests
                 // The member's device starts once the leader's has its account, so the leader's is the first.
                 for (int i = 0; i < 600 && !leader.Server.Handlers.Accounts.All.Any(); i++)
                     Thread.Sleep(100);
-                string joined = member.Play(RegisterIntoAllianceList.Concat(new[]
+                string joined = member.Play(AllianceTests.ToAllianceSelection("member@example.com").Concat(new[]
                 {
                     "click AllianceSelectionMenu/Content/Panel_Base_Join/AllianceGrid/AllianceTemplate(Clone)",
                     "wait 30",

@@ -25,31 +25,19 @@ namespace Norvelia.Tests
         /// the player registers by e-mail, skips the friend code and taps through the first-time
         /// guide, whose frozen time holds the alliance list request back.
         /// </summary>
-        private static readonly string[] ToAllianceSelection = PlayerRun.ToMainMenu.Concat(new[]
+        internal static string[] ToAllianceSelection(string email)
         {
-            "click BattleMenu/DragPanel/AllianceButton",
-            "wait 100",
-            "click ModalAlert/Content/ButtonGrid/ButtonTemplate(Clone)",
-            "wait 100",
-            "click ModalRegisterAccount/Content/SelectRegistrationOption/EmailButton",
-            "wait 60",
-            "type ModalRegisterAccount/Content/WithEmail/EmailInput lead@example.com",
-            "type ModalRegisterAccount/Content/WithEmail/EmailConfirmInput lead@example.com",
-            "type ModalRegisterAccount/Content/WithEmail/PasswordInput secret123",
-            "type ModalRegisterAccount/Content/WithEmail/PasswordConfirmInput secret123",
-            "click ModalRegisterAccount/Content/WithEmail/SubmitButton",
-            "wait 900 ModalUnlockedCharacters/Modal",
-            "wait 240",
-            "click ModalUnlockedCharacters/Modal",
-            "wait 100",
-            "click ModalAlert/Content/ButtonGrid/ButtonTemplate(Clone)",
-            "wait 100",
-            "click ModalEnterReferAFriendCode/Content/Main/SkipButton",
-            "wait 100",
-        }).Concat(Enumerable.Repeat(new[] { "click ModalCharacterDialogue/Modal", "wait 40" }, 5).SelectMany(c => c)).Concat(new[]
-        {
-            "wait 150",
-        }).ToArray();
+            return PlayerRun.ToMainMenu.Concat(new[]
+            {
+                "click BattleMenu/DragPanel/AllianceButton",
+                "wait 100",
+                "click ModalAlert/Content/ButtonGrid/ButtonTemplate(Clone)",
+                "wait 100",
+            }).Concat(PlayerRun.RegisterByEmail(email)).Concat(Enumerable.Repeat(new[] { "click ModalCharacterDialogue/Modal", "wait 40" }, 5).SelectMany(c => c)).Concat(new[]
+            {
+                "wait 150",
+            }).ToArray();
+        }
 
         private static string[] NameAndFound(string name)
         {
@@ -96,7 +84,7 @@ namespace Norvelia.Tests
         {
             using (PlayerRun run = AllianceRun(AllianceData.CreationCost))
             {
-                List<string> screens = run.Play(ToAllianceSelection.Concat(new[]
+                List<string> screens = run.Play(ToAllianceSelection("lead@example.com").Concat(new[]
                 {
                     "screens",
                     "click ModalAlert/Content/ButtonGrid/ButtonTemplate(Clone)",
@@ -132,7 +120,7 @@ namespace Norvelia.Tests
             using (PlayerRun run = AllianceRun(AllianceData.CreationCost))
             {
                 run.Server.Handlers.Alliances.Add(OtherAccountsAlliance("Iron Wolves"));
-                List<string> screens = run.Play(ToAllianceSelection.Concat(StartCreating).Concat(NameAndFound("Iron Wolves")).Concat(new[]
+                List<string> screens = run.Play(ToAllianceSelection("lead@example.com").Concat(StartCreating).Concat(NameAndFound("Iron Wolves")).Concat(new[]
                 {
                     "screens",
                     "click ModalAlert/Content/ButtonGrid/ButtonTemplate(Clone)",
@@ -159,7 +147,7 @@ namespace Norvelia.Tests
         {
             using (PlayerRun run = AllianceRun(AllianceData.CreationCost - 1))
             {
-                List<string> screens = run.Play(ToAllianceSelection.Concat(new[]
+                List<string> screens = run.Play(ToAllianceSelection("lead@example.com").Concat(new[]
                 {
                     "click ModalAlert/Content/ButtonGrid/ButtonTemplate(Clone)",
                     "wait 30",

@@ -47,6 +47,36 @@ namespace Norvelia.Tests
             };
         }
 
+        /// <summary>The password that RegisterByEmail registers with.</summary>
+        public const string Password = "secret123";
+
+        /// <summary>
+        /// Registration by e-mail from the registration modal's first page: the e-mail and
+        /// Password, then the unlocked characters' modal once its opening has played, the
+        /// registration's alert, and the friend code skipped.
+        /// </summary>
+        public static string[] RegisterByEmail(string email)
+        {
+            return new[]
+            {
+                "click ModalRegisterAccount/Content/SelectRegistrationOption/EmailButton",
+                "wait 60",
+                "type ModalRegisterAccount/Content/WithEmail/EmailInput " + email,
+                "type ModalRegisterAccount/Content/WithEmail/EmailConfirmInput " + email,
+                "type ModalRegisterAccount/Content/WithEmail/PasswordInput " + Password,
+                "type ModalRegisterAccount/Content/WithEmail/PasswordConfirmInput " + Password,
+                "click ModalRegisterAccount/Content/WithEmail/SubmitButton",
+                "wait 900 ModalUnlockedCharacters/Modal",
+                "wait 240",
+                "click ModalUnlockedCharacters/Modal",
+                "wait 100",
+                "click ModalAlert/Content/ButtonGrid/ButtonTemplate(Clone)",
+                "wait 100",
+                "click ModalEnterReferAFriendCode/Content/Main/SkipButton",
+                "wait 150",
+            };
+        }
+
         public StandInServer Server { get; private set; }
         public string DataFolder { get; private set; }
         private readonly bool _sharesServer;

@@ -10,9 +10,9 @@ namespace Norvelia.Tests
     public class SignInTests
     {
         /// <summary>
-        /// Registers the device's account from the settings menu with an e-mail and password.
+        /// Registers the device's account from the settings menu with an e-mail and PlayerRun.Password.
         /// </summary>
-        private static string[] Register(string email, string password)
+        private static string[] Register(string email)
         {
             return new[]
             {
@@ -20,21 +20,7 @@ namespace Norvelia.Tests
                 "wait 100",
                 "click SettingsMenu/Content/Account_Unregistered/RegisterButton",
                 "wait 100",
-                "click ModalRegisterAccount/Content/SelectRegistrationOption/EmailButton",
-                "type ModalRegisterAccount/Content/WithEmail/EmailInput " + email,
-                "type ModalRegisterAccount/Content/WithEmail/EmailConfirmInput " + email,
-                "type ModalRegisterAccount/Content/WithEmail/PasswordInput " + password,
-                "type ModalRegisterAccount/Content/WithEmail/PasswordConfirmInput " + password,
-                "click ModalRegisterAccount/Content/WithEmail/SubmitButton",
-                "wait 900 ModalUnlockedCharacters/Modal",
-                "wait 240",
-                "click ModalUnlockedCharacters/Modal",
-                "wait 100",
-                "click ModalAlert/Content/ButtonGrid/ButtonTemplate(Clone)",
-                "wait 100",
-                "click ModalEnterReferAFriendCode/Content/Main/SkipButton",
-                "wait 150",
-            };
+            }.Concat(PlayerRun.RegisterByEmail(email)).ToArray();
         }
 
         private static string[] SignIn(string email, string password)
@@ -83,14 +69,14 @@ namespace Norvelia.Tests
                     "click ModalCharacterDialogue/Modal",
                     "wait 120",
                 };
-                List<string> first = run.Play(PlayerRun.ToMainMenu.Concat(tutorial).Concat(Register("aldric@example.com", "secret123")).Concat(new[] { "screens" }).ToArray());
+                List<string> first = run.Play(PlayerRun.ToMainMenu.Concat(tutorial).Concat(Register("aldric@example.com")).Concat(new[] { "screens" }).ToArray());
                 Assert.Contains("Account_Registered/RegisteredEmail  [Text] \"aldric@example.com\"", first[0]);
 
                 // Another device: a new data folder, whose new guest account has not begun the tutorial
                 // and so starts at the login screen.
                 Directory.Delete(run.DataFolder, true);
                 run.Server.Handlers.NewAccountSettings.TutorialProgress = 0;
-                List<string> second = run.Play(SignIn("aldric@example.com", "secret123").Concat(new[] { "screens", "click MenuBarTopMain/Container/Stats", "wait 100", "screens" }).ToArray());
+                List<string> second = run.Play(SignIn("aldric@example.com", PlayerRun.Password).Concat(new[] { "screens", "click MenuBarTopMain/Container/Stats", "wait 100", "screens" }).ToArray());
 
                 // The currencies the server holds for the account.
                 NewAccountSettings start = GameData.Load(AppContext.BaseDirectory).NewAccount;
@@ -105,7 +91,7 @@ namespace Norvelia.Tests
         {
             using (PlayerRun run = new PlayerRun())
             {
-                run.Play(PlayerRun.ToMainMenu.Concat(Register("brenna@example.com", "secret123")).ToArray());
+                run.Play(PlayerRun.ToMainMenu.Concat(Register("brenna@example.com")).ToArray());
 
                 Directory.Delete(run.DataFolder, true);
                 run.Server.Handlers.NewAccountSettings.TutorialProgress = 0;
@@ -113,7 +99,7 @@ namespace Norvelia.Tests
                     "wait 1200 LoginMenu/Panel_Startup/LoginNowButton",
                     "wait 60",
                     "click LoginMenu/Panel_Startup/LoginNowButton",
-                    "type LoginMenu/Panel_Login/PasswordInput secret123",
+                    "type LoginMenu/Panel_Login/PasswordInput " + PlayerRun.Password,
                     "click LoginMenu/Panel_Login/LoginButton",
                     "wait 60",
                     "screens",

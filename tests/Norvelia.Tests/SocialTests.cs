@@ -23,22 +23,7 @@ namespace Norvelia.Tests
                 "wait 60",
                 "click ModalAlert/Content/ButtonGrid/ButtonTemplate(Clone)",
                 "wait 100",
-                "click ModalRegisterAccount/Content/SelectRegistrationOption/EmailButton",
-                "wait 30",
-                "type ModalRegisterAccount/Content/WithEmail/EmailInput " + email,
-                "type ModalRegisterAccount/Content/WithEmail/EmailConfirmInput " + email,
-                "type ModalRegisterAccount/Content/WithEmail/PasswordInput password1",
-                "type ModalRegisterAccount/Content/WithEmail/PasswordConfirmInput password1",
-                "click ModalRegisterAccount/Content/WithEmail/SubmitButton",
-                "wait 900 ModalUnlockedCharacters/Modal",
-                "wait 240",
-                "click ModalUnlockedCharacters/Modal",
-                "wait 100",
-                "click ModalAlert/Content/ButtonGrid/ButtonTemplate(Clone)",
-                "wait 100",
-                "click ModalEnterReferAFriendCode/Content/Main/SkipButton",
-                "wait 150",
-            }).ToArray();
+            }).Concat(PlayerRun.RegisterByEmail(email)).ToArray();
         }
 
         static string[] Then(string[] first, params string[] commands)
