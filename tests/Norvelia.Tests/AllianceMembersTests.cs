@@ -1,4 +1,3 @@
-using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
@@ -47,17 +46,7 @@ namespace Norvelia.Tests
         /// </summary>
         private static AllianceData LeadAlliance(StandInAccount leader)
         {
-            AllianceData alliance = new AllianceData
-            {
-                AllianceGuid = Guid.NewGuid(),
-                AllianceId = 1,
-                Name = "Iron Wolves",
-                AnnouncementMessage = string.Empty,
-                Level = 1,
-                FlagData = new AllianceFlagData { PrimaryId = 1, SecondaryId = 3, TertiaryId = 5 },
-            };
-            alliance.Init();
-            alliance.Members.Add(leader.AccountID, new AllianceMemberData { AccountId = leader.AccountID, Name = leader.DisplayName, Rank = AllianceRanks.Leader });
+            AllianceData alliance = AllianceTests.Alliance("Iron Wolves", leader.AccountID, leader.DisplayName);
             leader.Data.account.AllianceGuid = alliance.AllianceGuid;
             leader.IsRegistered = true;
             leader.Email = "lead@example.com";

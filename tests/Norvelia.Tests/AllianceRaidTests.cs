@@ -1,4 +1,3 @@
-using System;
 using System.Collections.Generic;
 using System.Linq;
 using GameServer;
@@ -39,18 +38,8 @@ namespace Norvelia.Tests
         /// </summary>
         private static AllianceData LeadAlliance(StandInAccount leader, int gold)
         {
-            AllianceData alliance = new AllianceData
-            {
-                AllianceGuid = Guid.NewGuid(),
-                AllianceId = 1,
-                Name = "Iron Wolves",
-                AnnouncementMessage = string.Empty,
-                Level = 1,
-                StoredGold = gold,
-                FlagData = new AllianceFlagData { PrimaryId = 1, SecondaryId = 3, TertiaryId = 5 },
-            };
-            alliance.Init();
-            alliance.Members.Add(leader.AccountID, new AllianceMemberData { AccountId = leader.AccountID, Name = leader.DisplayName, Rank = AllianceRanks.Leader });
+            AllianceData alliance = AllianceTests.Alliance("Iron Wolves", leader.AccountID, leader.DisplayName);
+            alliance.StoredGold = gold;
             leader.Data.account.AllianceGuid = alliance.AllianceGuid;
             return alliance;
         }

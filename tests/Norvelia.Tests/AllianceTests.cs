@@ -59,7 +59,8 @@ namespace Norvelia.Tests
             "wait 100",
         };
 
-        private static AllianceData OtherAccountsAlliance(string name)
+        /// <summary>A new alliance of one member, who leads it.</summary>
+        internal static AllianceData Alliance(string name, int leaderId, string leaderName)
         {
             AllianceData alliance = new AllianceData
             {
@@ -71,7 +72,7 @@ namespace Norvelia.Tests
                 FlagData = new AllianceFlagData { PrimaryId = 1, SecondaryId = 3, TertiaryId = 5 },
             };
             alliance.Init();
-            alliance.Members.Add(99, new AllianceMemberData { AccountId = 99, Name = "Founder", Rank = AllianceRanks.Leader });
+            alliance.Members.Add(leaderId, new AllianceMemberData { AccountId = leaderId, Name = leaderName, Rank = AllianceRanks.Leader });
             return alliance;
         }
 
@@ -119,7 +120,7 @@ namespace Norvelia.Tests
         {
             using (PlayerRun run = AllianceRun(AllianceData.CreationCost))
             {
-                run.Server.Handlers.Alliances.Add(OtherAccountsAlliance("Iron Wolves"));
+                run.Server.Handlers.Alliances.Add(Alliance("Iron Wolves", 99, "Founder"));
                 List<string> screens = run.Play(ToAllianceSelection("lead@example.com").Concat(StartCreating).Concat(NameAndFound("Iron Wolves")).Concat(new[]
                 {
                     "screens",
