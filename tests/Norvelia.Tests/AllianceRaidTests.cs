@@ -18,20 +18,6 @@ namespace Norvelia.Tests
                 .Concat(new[] { "click ModalCharacterDialogue/Modal", "wait 40" }).ToArray();
         }
 
-        /// <summary>A hero strikes an orc with its first ability.</summary>
-        private static string[] Strike(string hero)
-        {
-            return new[]
-            {
-                "click Characters/" + hero + "(Clone)",
-                "wait 15",
-                "click BattleHUD/Content/AbilityContainer/AbilityGrid/AbilityTemplate(Clone)",
-                "wait 15",
-                "click Characters/c4e1s1(Clone)",
-                "wait 120",
-            };
-        }
-
         /// <summary>
         /// The account leads an alliance whose vault holds the raid's gold cost (founding and
         /// depositing are other tests' jobs).
@@ -92,7 +78,7 @@ namespace Norvelia.Tests
                 {
                     "click AllianceEncounterBattleMenu/Content/StartBattleButton",
                     "wait 600",
-                }).Concat(Strike("c1e1s1")).Concat(new[] { "wait 300" }).Concat(Strike("c2e1s1")).Concat(Strike("c3e1s1")).Concat(new[]
+                }).Concat(BattleTests.Strike("c1e1s1")).Concat(new[] { "wait 300" }).Concat(BattleTests.Strike("c2e1s1")).Concat(BattleTests.Strike("c3e1s1")).Concat(new[]
                 {
                     "wait 60",
                     "screens",

@@ -65,16 +65,22 @@ namespace Norvelia.Tests
             }
         }
 
-        /// <summary>Each hero of the team strikes the orc once.</summary>
-        private static readonly string[] EachHeroStrikes = new[] { "c1e1s1", "c2e1s1", "c3e1s1" }.SelectMany(hero => new[]
+        /// <summary>A hero strikes the orc with its first ability.</summary>
+        internal static string[] Strike(string hero)
         {
-            "click Characters/" + hero + "(Clone)",
-            "wait 15",
-            "click BattleHUD/Content/AbilityContainer/AbilityGrid/AbilityTemplate(Clone)",
-            "wait 15",
-            "click Characters/c4e1s1(Clone)",
-            "wait 120",
-        }).ToArray();
+            return new[]
+            {
+                "click Characters/" + hero + "(Clone)",
+                "wait 15",
+                "click BattleHUD/Content/AbilityContainer/AbilityGrid/AbilityTemplate(Clone)",
+                "wait 15",
+                "click Characters/c4e1s1(Clone)",
+                "wait 120",
+            };
+        }
+
+        /// <summary>Each hero of the team strikes the orc once.</summary>
+        private static readonly string[] EachHeroStrikes = new[] { "c1e1s1", "c2e1s1", "c3e1s1" }.SelectMany(Strike).ToArray();
 
         [Fact]
         public void FirstMission_KillingTheOrcWinsTheServersGold()
