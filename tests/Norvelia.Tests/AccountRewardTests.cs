@@ -38,24 +38,8 @@ namespace Norvelia.Tests
                     "click ModalChest/Modal",
                     "wait 200",
                     "screens",
-                    "click BattleMenu/DragPanel/CampaignButton",
-                    "wait 200",
-                    "click ModalAlert/Content/ButtonGrid/ButtonTemplate(Clone)",
-                    "wait 100",
-                    "click ModalCampaignDifficultySelect/Content/ContinueButton",
-                    "wait 100",
-                    "click BattleMapMenu/Content/MapContainer/MapTemplate(Clone)/Nodes/MissionNodeTemplate(Clone)",
-                    "wait 100",
-                }).Concat(new[] { "", "#2", "#3" }.SelectMany(n => new[]
+                }).Concat(BattleTests.ToFirstMissionBattle).Concat(new[]
                 {
-                    "click CampaignMenu/Content/FighterSelectionGrid/FighterSelectionTemplate(Clone)" + n,
-                    "wait 60",
-                    "click ModalSelectCharacter/Content/SelectButton",
-                    "wait 90",
-                })).Concat(new[]
-                {
-                    "click CampaignMenu/Content/StartBattleButton",
-                    "wait 600",
                     "click Characters/c1e1s1(Clone)",
                     "wait 15",
                     "click BattleHUD/Content/AbilityContainer/AbilityGrid/AbilityTemplate(Clone)",
