@@ -44,32 +44,7 @@ namespace Norvelia.Tests
             using (PlayerRun run = new PlayerRun())
             {
                 run.Server.Handlers.NewAccountSettings.TutorialProgress = 4;
-                // The intro tutorial: two dialogues, the chest, the unlocked character, the
-                // name request, then the closing dialogue.
-                string[] tutorial =
-                {
-                    "click ModalCharacterDialogue/Modal",
-                    "wait 120",
-                    "click ModalCharacterDialogue/Modal",
-                    "wait 200",
-                    "click ModalChest/Modal",
-                    "wait 900 ModalUnlockedCharacters/Modal",
-                    "wait 240",
-                    "click ModalUnlockedCharacters/Modal",
-                    "wait 200",
-                    "click ModalCharacterDialogue/Modal",
-                    "wait 30",
-                    "click ModalCharacterDialogue/Modal",
-                    "wait 120",
-                    "type ModalSetDisplayName/Content/NameInput Aldric",
-                    "click ModalSetDisplayName/Content/SubmitButton",
-                    "wait 150",
-                    "click ModalCharacterDialogue/Modal",
-                    "wait 30",
-                    "click ModalCharacterDialogue/Modal",
-                    "wait 120",
-                };
-                List<string> first = run.Play(PlayerRun.ToMainMenu.Concat(tutorial).Concat(Register("aldric@example.com")).Concat(new[] { "screens" }).ToArray());
+                List<string> first = run.Play(PlayerRun.ToMainMenu.Concat(TutorialTests.BattleMenuIntro()).Concat(Register("aldric@example.com")).Concat(new[] { "screens" }).ToArray());
                 Assert.Contains("Account_Registered/RegisteredEmail  [Text] \"aldric@example.com\"", first[0]);
 
                 // Another device: a new data folder, whose new guest account has not begun the tutorial

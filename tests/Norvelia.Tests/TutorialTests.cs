@@ -14,7 +14,7 @@ namespace Norvelia.Tests
         /// overlays ask for taps on the characters, the King Dragon's dialogue, the AI's rounds
         /// between), the outro movie, then the battle menu's intro up to the first mission.
         /// </summary>
-        private static readonly string[] Tutorial =
+        private static readonly string[] Tutorial = new[]
         {
             "wait 1200 ModalNewEnemy/Content/ContinueButton",
             "wait 60",
@@ -56,35 +56,49 @@ namespace Norvelia.Tests
             "click BattleHUD/Content/AbilityContainer/AbilityGrid/AbilityTemplate(Clone)#2",
             "wait 15",
             "click Characters/c4150e1s1(Clone)",
-            // The outro, then the battle menu's intro: two dialogues, the chest, the Bandit,
-            // the name, the closing dialogue and the battle button.
-            "wait 1500 ModalCharacterDialogue/Modal",
-            "wait 60",
-            "click ModalCharacterDialogue/Modal",
-            "wait 120",
-            "click ModalCharacterDialogue/Modal",
-            "wait 200",
-            "click ModalChest/Modal",
-            "wait 900 ModalUnlockedCharacters/Modal",
-            "wait 180",
-            "screens",
-            "click ModalUnlockedCharacters/Modal",
-            "wait 200",
-            "click ModalCharacterDialogue/Modal",
-            "wait 30",
-            "click ModalCharacterDialogue/Modal",
-            "wait 120",
-            "type ModalSetDisplayName/Content/NameInput Aldric",
-            "click ModalSetDisplayName/Content/SubmitButton",
-            "wait 150",
-            "click ModalCharacterDialogue/Modal",
-            "wait 30",
-            "click ModalCharacterDialogue/Modal",
-            "wait 120",
+            // The outro, then the battle menu's intro and its battle button.
+        }.Concat(BattleMenuIntro("screens")).Concat(new[]
+        {
             "click ModalTutorialOverlay/HitboxTemplate(Clone)/Container/Hitbox",
             "wait 900 BattleHUD/Content/OpponentName",
             "screens",
-        };
+        }).ToArray();
+
+        /// <summary>
+        /// The battle menu's intro (the tutorial's step 4): two dialogues, the chest, the Bandit
+        /// unlocked (the given commands run once its opening has played), the name Aldric and the
+        /// closing dialogue.
+        /// </summary>
+        internal static string[] BattleMenuIntro(params string[] atTheBandit)
+        {
+            return new[]
+            {
+                "wait 1500 ModalCharacterDialogue/Modal",
+                "wait 60",
+                "click ModalCharacterDialogue/Modal",
+                "wait 120",
+                "click ModalCharacterDialogue/Modal",
+                "wait 200",
+                "click ModalChest/Modal",
+                "wait 900 ModalUnlockedCharacters/Modal",
+                "wait 240",
+            }.Concat(atTheBandit).Concat(new[]
+            {
+                "click ModalUnlockedCharacters/Modal",
+                "wait 200",
+                "click ModalCharacterDialogue/Modal",
+                "wait 30",
+                "click ModalCharacterDialogue/Modal",
+                "wait 120",
+                "type ModalSetDisplayName/Content/NameInput Aldric",
+                "click ModalSetDisplayName/Content/SubmitButton",
+                "wait 150",
+                "click ModalCharacterDialogue/Modal",
+                "wait 30",
+                "click ModalCharacterDialogue/Modal",
+                "wait 120",
+            }).ToArray();
+        }
 
         [Fact]
         public void NewAccount_PlaysTheTutorialIntoTheFirstMission_AndStartsPastItNextTime()
