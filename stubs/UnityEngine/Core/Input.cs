@@ -1,4 +1,4 @@
-// Part of the engine stand-in (stubs/UnityEngine): Input; there is no keyboard, mouse or touch screen: only a key the player presses through PressKey is down, for one frame, the left mouse button goes down for one frame when the player clicks, and the pointer stands where the player last moved it through MovePointer.
+// Part of the engine stand-in (stubs/UnityEngine): Input; no keyboard, mouse or touch screen is attached, the player's commands stand in for them: a key pressed through PressKey is down for one frame, a click (PressMouseButton) holds the left mouse button down for one frame, and the pointer stays where MovePointer last put it.
 namespace UnityEngine
 {
     public enum KeyCode

@@ -1,5 +1,5 @@
 // Part of the engine stand-in (stubs/UnityEngine): EnginePlayer, what the engine's player does for the game — runs the frame loop —
-// and the commands a user (or a test) gives it: click a button, type into a field, pick a drop-down option, move the pointer over an object in the world, list the screens with their texts.
+// and the commands a user (or a test) gives it: tap an object (mouse button, pointer down and up, click), move the pointer over an object in the world, type into a field, pick a drop-down option, list the screens with their texts.
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
