@@ -23,12 +23,6 @@ namespace Steamworks
 
     public struct CSteamID
     {
-        public ulong m_SteamID;
-
-        public override string ToString()
-        {
-            return m_SteamID.ToString();
-        }
     }
 
     public enum EResult
