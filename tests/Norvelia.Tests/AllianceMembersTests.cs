@@ -60,7 +60,7 @@ namespace Norvelia.Tests
         /// acceptance arrives and shows the leader's announcement.
         /// </summary>
         [Fact]
-        public void JoinRequest_AcceptedByTheLeader_NewMemberSeesTheAnnouncement()
+        public async Task JoinRequest_AcceptedByTheLeader_NewMemberSeesTheAnnouncement()
         {
             using (PlayerRun leader = new PlayerRun())
             using (PlayerRun member = new PlayerRun(leader.Server))
@@ -114,7 +114,7 @@ namespace Norvelia.Tests
                     "wait 600",
                     "screens",
                 }).ToArray())[0];
-                List<string> accepted = leading.Result;
+                List<string> accepted = await leading;
 
                 Assert.Contains("ModalConfirmAllianceMembershipRequest/Content/Message  [Text] \"Let me in\"", accepted[0]);
                 Assert.Contains("ChatMenu/Index/IndexGrid/AllyTemplate(Clone)#2/Info  [Text] \"Member\"", accepted[1]);
