@@ -1,4 +1,3 @@
-using System;
 using System.Collections.Generic;
 using System.Linq;
 using GameServer;
@@ -19,38 +18,14 @@ namespace Norvelia.Tests
                 .Concat(new[] { "click ModalCharacterDialogue/Modal", "wait 40" }).ToArray();
         }
 
-        /// <summary>A hero strikes an orc with its first ability.</summary>
-        private static string[] Strike(string hero)
-        {
-            return new[]
-            {
-                "click Characters/" + hero + "(Clone)",
-                "wait 15",
-                "click BattleHUD/Content/AbilityContainer/AbilityGrid/AbilityTemplate(Clone)",
-                "wait 15",
-                "click Characters/c4e1s1(Clone)",
-                "wait 120",
-            };
-        }
-
         /// <summary>
         /// The account leads an alliance whose vault holds the raid's gold cost (founding and
         /// depositing are other tests' jobs).
         /// </summary>
         private static AllianceData LeadAlliance(StandInAccount leader, int gold)
         {
-            AllianceData alliance = new AllianceData
-            {
-                AllianceGuid = Guid.NewGuid(),
-                AllianceId = 1,
-                Name = "Iron Wolves",
-                AnnouncementMessage = string.Empty,
-                Level = 1,
-                StoredGold = gold,
-                FlagData = new AllianceFlagData { PrimaryId = 1, SecondaryId = 3, TertiaryId = 5 },
-            };
-            alliance.Init();
-            alliance.Members.Add(leader.AccountID, new AllianceMemberData { AccountId = leader.AccountID, Name = leader.DisplayName, Rank = AllianceRanks.Leader });
+            AllianceData alliance = AllianceTests.Alliance("Iron Wolves", leader.AccountID, leader.DisplayName);
+            alliance.StoredGold = gold;
             leader.Data.account.AllianceGuid = alliance.AllianceGuid;
             return alliance;
         }
@@ -103,7 +78,7 @@ namespace Norvelia.Tests
                 {
                     "click AllianceEncounterBattleMenu/Content/StartBattleButton",
                     "wait 600",
-                }).Concat(Strike("c1e1s1")).Concat(new[] { "wait 300" }).Concat(Strike("c2e1s1")).Concat(Strike("c3e1s1")).Concat(new[]
+                }).Concat(BattleTests.Strike("c1e1s1")).Concat(new[] { "wait 300" }).Concat(BattleTests.Strike("c2e1s1")).Concat(BattleTests.Strike("c3e1s1")).Concat(new[]
                 {
                     "wait 60",
                     "screens",
