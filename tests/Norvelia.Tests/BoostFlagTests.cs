@@ -10,9 +10,9 @@ namespace Norvelia.Tests
         /// <summary>
         /// A new account (1000 gold, 50 gems) buys a pack of five War Horns (8 gems) and the Golden
         /// Flag (500 gold), which flies at once, and goes home. Back on the next day with the first
-        /// mission won, it takes a War Horn into the second mission: the boost is preselected on
-        /// the first round's single AP and strikes an orc with the team's power (one level 1
-        /// knight: 50), and one War Horn is used up.
+        /// mission won, it takes a War Horn into the second mission (through the map's guide, which
+        /// points at its node): the boost is preselected on the first round's single AP and strikes
+        /// the level 2 orc with the team's power (one level 1 knight: 50).
         /// </summary>
         [Fact]
         public void BoughtBoostStrikesInBattle_BoughtFlagFlies()
@@ -47,13 +47,15 @@ namespace Norvelia.Tests
                     "click BattleMenu/DragPanel/CampaignButton", "wait 200 ModalAlert/Content/ButtonGrid/ButtonTemplate(Clone)", "wait 30",
                     "click ModalAlert/Content/ButtonGrid/ButtonTemplate(Clone)", "wait 100 ModalCampaignDifficultySelect/Content/ContinueButton", "wait 30",
                     "click ModalCampaignDifficultySelect/Content/ContinueButton", "wait 100",
-                    "click BattleMapMenu/Content/MapContainer/MapTemplate(Clone)/Nodes/MissionNodeTemplate(Clone)#2", "wait 100",
+                    "click ModalTutorialOverlay/HitboxTemplate(Clone)/Container/Hitbox", "wait 100",
                     "click CampaignMenu/Content/FighterSelectionGrid/FighterSelectionTemplate(Clone)", "wait 60 ModalSelectCharacter/Content/SelectButton", "wait 30",
                     "click ModalSelectCharacter/Content/SelectButton", "wait 90",
                     "click CampaignMenu/Content/BattleBoostSelection", "wait 60 ModalSelectBattleBoost/Content/SelectButton", "wait 30",
                     "click ModalSelectBattleBoost/Content/SelectButton", "wait 60",
                     "click CampaignMenu/Content/StartBattleButton", "wait 100 ModalAlert/Content/ButtonGrid/ButtonTemplate(Clone)", "wait 30",
                     "click ModalAlert/Content/ButtonGrid/ButtonTemplate(Clone)", "wait 600 BattleHUD/Content/EndTurnButton", "wait 60",
+                    "screens",
+                    "click Characters/c4e1s1(Clone)", "wait 120",
                     "screens");
 
                 Assert.Contains("Gems/GemsText  [Text] \"42\"", shop[0]);
@@ -66,6 +68,7 @@ namespace Norvelia.Tests
                 Assert.Equal(2, data.ActiveBattleFlagID);
                 Assert.Contains("BattleHUD/Content/OpponentName  [Text] \"The Old Mill\"", battle[1]);
                 Assert.Contains("AbilityContainer/BattleBoostButton/Container/APCost  [Text] \"1\"", battle[1]);
+                Assert.Contains("OpponentCharacterTemplate(Clone)#2/HealthText  [Text] \"500/550\"", battle[2]);
             }
         }
     }
