@@ -45,7 +45,7 @@ public class BattleResults_Sandbox : UI_Menu
             return;
         }
 
-        Display(StringUtils.GetTypeString(typeof(BattleResults_Sandbox)));
+        Display(StringUtils.GetTypeString(typeof(BattleResults_Sandbox)), true);
     }
 
     public static void Hide()
