@@ -311,8 +311,8 @@ public class BattleMenu : UI_Menu
 
     public void CampaignButtonPressed()
     {
-        // isReady blocks double taps. Once set to false it is never reset in this class, so the
-        // buttons only work once per menu instance.
+        // isReady blocks double taps. It is never reset in this class: the buttons that clear it
+        // open a menu that replaces this one.
         if (!isReady)
             return;
         isReady = false;
@@ -354,16 +354,12 @@ public class BattleMenu : UI_Menu
             return;
 
         SoundManager.ExecuteSoundEvent("ModalMenuClick");
-        // If any condition fails, or the menu refuses to open, the downtime alert is shown and
-        // isReady stays true.
-        if (Account.WorldEventsAccessible
+        // The world event menu opens over this one and refuses a second copy, so isReady stays
+        // true. If any condition fails, or the menu refuses to open, the downtime alert is shown.
+        if (!(Account.WorldEventsAccessible
             && GameMetadata.CurrentWorldEventActive
             && Account.WorldEventWaveState == WorldEventWaveStates.WorldEventInProgress
-            && WorldEventMenu.Show())
-        {
-            isReady = false;
-        }
-        else
+            && WorldEventMenu.Show()))
             ModalAlert.ShowAlert(
                 Localization.GetString(2781), 
                 String.Format("{0} {1}", 

@@ -252,6 +252,7 @@ public static partial class GameOperations
         // Close any open modal popups
         ModalWaitScreen.Hide();
         CampaignMenu.Hide();
+        WorldEventMenu.Hide();
 
         // Parse the BattleState from the ServerOperation
         BattleSystem.CurrentBattle = OpSerializer<BattleState>.Deserialize(sop.data);

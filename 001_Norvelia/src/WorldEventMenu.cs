@@ -550,7 +550,7 @@ public class WorldEventMenu : UI_Menu
     }
     /// <summary>
     /// Null slots are dropped, so the server gets one to three fighters in slot order. On success
-    /// the menu stays locked; on failure it closes.
+    /// the menu closes when its battle starts; on failure it closes here.
     /// </summary>
     void StartBattleConfirmed()
     {

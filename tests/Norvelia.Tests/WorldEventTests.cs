@@ -23,6 +23,8 @@ namespace Norvelia.Tests
         /// level 36 (3275 health); level 700 heroes (power 3595) fell one with each strike.
         /// The first wave falls in rounds 1 and 3, the second (level 37) comes in, the player
         /// forfeits: one wave cleared pays the first reward chest, 36 × 10 gold and a token.
+        /// The event is reached through the world map, after the main menu's World Event menu was
+        /// opened and closed; after the results its node opens it again, done until the next event.
         /// </summary>
         [Fact]
         public void WorldEvent_ClearingAWave_PaysItsChestOnTheResults()
@@ -42,9 +44,17 @@ namespace Norvelia.Tests
                 // A third of the results open with a taunt of two lines.
                 string[] tapTaunt = { "wait 120 ModalCharacterDialogue/Modal", "wait 50", "click ModalCharacterDialogue/Modal", "wait 40", "click ModalCharacterDialogue/Modal", "wait 40" };
 
+                // The map's first visit: the quest bot's six lines, then the event's three once they open.
+                string[] tapMap = Enumerable.Range(1, 9).SelectMany(i => new[] { "click ModalCharacterDialogue/Modal", i == 6 || i == 9 ? "wait 100" : "wait 40" }).ToArray();
+
                 List<string> screens = run.Play(PlayerRun.ToMainMenu.Concat(new[]
                 {
-                    "click BattleMenu/DragPanel/WorldEventButton", "wait 100 WorldEventMenu/BeginButton",
+                    "click BattleMenu/DragPanel/WorldEventButton", "wait 100 WorldEventMenu/CloseButton", "wait 60",
+                    "click WorldEventMenu/CloseButton", "wait 60",
+                    "click BattleMenu/DragPanel/CampaignButton", "wait 300 ModalCharacterDialogue/Modal", "wait 50",
+                }).Concat(tapMap).Concat(new[]
+                {
+                    "click WorldMapMenu/Nodes/EventNodeTemplate(Clone)", "wait 100 WorldEventMenu/BeginButton",
                     "click WorldEventMenu/BeginButton", "wait 100 ModalCharacterDialogue/Modal", "wait 50", "screens",
                     "click ModalCharacterDialogue/Modal", "wait 40", "click ModalCharacterDialogue/Modal", "wait 40", "click ModalCharacterDialogue/Modal", "wait 100",
                     "click ModalCharacterDialogue/Modal", "wait 40", "click ModalCharacterDialogue/Modal", "wait 40",
@@ -60,6 +70,8 @@ namespace Norvelia.Tests
                     "wait 600 BattleResults_WorldEvent/Main_Panel/Rewards/Reward1/TapToOpen", "screens",
                     "click BattleResults_WorldEvent/Main_Panel/Rewards/Reward1", "wait 300 ModalChest/TapToOpen",
                     "click ModalChest/Modal", "wait 900 BattleResults_WorldEvent/Main_Panel/ContinueButton", "screens",
+                    "click BattleResults_WorldEvent/Main_Panel/ContinueButton", "wait 300 WorldMapMenu/Nodes/EventNodeTemplate(Clone)", "wait 60",
+                    "click WorldMapMenu/Nodes/EventNodeTemplate(Clone)", "wait 100 WorldEventMenu/InfoContainer/OnCooldownText", "screens",
                 }).ToArray());
 
                 Assert.Contains("ModalCharacterDialogue/Anchor/Textbox/Title  [Text] \"Lorcan\"", screens[0]);
@@ -67,6 +79,7 @@ namespace Norvelia.Tests
                 Assert.Contains("OpponentCharacterTemplate(Clone)#3/LevelText  [Text] \"37\"", screens[1]);
                 Assert.Contains("BattleResults_WorldEvent/Main_Panel/WavesCompleted  [Text] \"Waves completed: 1\"", screens[2]);
                 Assert.Contains("Gold/GoldText  [Text] \"1360\"", screens[3]);
+                Assert.Contains("WorldEventMenu/InfoContainer/EventCompletedText  [Text] \"Coming soon\"", screens[4]);
                 AccountData account = run.Server.Handlers.Accounts.All.Single().Data.account;
                 Assert.Equal(1360, account.Gold);
                 Assert.Equal(1, account.Tokens);
