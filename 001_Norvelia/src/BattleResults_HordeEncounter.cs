@@ -115,7 +115,7 @@ public class BattleResults_HordeEncounter : UI_Menu
 
         // Any entry in the player's losses switches the troop text to the losses message; an empty
         // list shows the no-losses one.
-        TroopDetails.SetText(player_results.Losses.Count > 0 ? "MENU_ARENA_TALLY_LOSSES" : "MENU_ARENA_TALLY_NOLOSSES");
+        TroopDetails.SetText(player_results.Losses.Count > 0 ? 231 : 232);
 
         BuildTallyCharacters();
 
@@ -195,7 +195,7 @@ public class BattleResults_HordeEncounter : UI_Menu
             }
         }
 
-        BattleType.SetText("MENU_ARENA_ALLIANCEENCOUNTER");
+        BattleType.SetText(22);
         Difficulty.SetText(AllianceRaidData.GetNameForDifficulty(BattleSystem.CurrentBattle.BattleResults.Difficulty));
         Rounds.SetText(BattleSystem.CurrentBattle.BattleResults.Rounds.ToString());
         TotalKOs.SetText(opponentLosses.ToString());

@@ -115,8 +115,9 @@ namespace GameServer
         }
 
         /// <summary>
-        /// A pending reward is claimed once: its gems or crates go to the account, and the answer
-        /// tells the client what was granted.
+        /// A pending reward is claimed once: what the client's claim window shows goes to the
+        /// account (a fighter or an item reported as the crates report theirs, CharacterAdded and
+        /// ItemAdded), and the answer tells the client what was granted.
         /// </summary>
         private void RedeemAccountReward(Connection connection, ClientOperationItemModel op, List<ServerOperationItemModel> answers)
         {
@@ -132,6 +133,17 @@ namespace GameServer
             AccountData data = connection.Account.Data.account;
             switch (reward.RewardType)
             {
+                case AccountRewardTypes.Character:
+                    var character = new CharacterData(reward.ObjectId, data.CHaracters.Count < 3 ? 5 : Math.Min(data.PlayerLevel, 20), 1);
+                    data.CHaracters.Add(character);
+                    Answer(answers, op, GameServerOps.CharacterAdded, character);
+                    break;
+                case AccountRewardTypes.Item:
+                    GrantChest(data, new TreasureChest { Item = reward.ObjectId }, op, answers);
+                    break;
+                case AccountRewardTypes.BattleBoost:
+                    GrantChest(data, new TreasureChest { BattleBoost = reward.ObjectId }, op, answers);
+                    break;
                 case AccountRewardTypes.Gems:
                     data.Gems += reward.ObjectId;
                     break;

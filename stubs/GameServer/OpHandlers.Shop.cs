@@ -95,8 +95,9 @@ namespace GameServer
 
         /// <summary>
         /// An owned crate of the type is used first, gems otherwise (the client's own order). The
-        /// crate holds one of the items the game data marks as found in chests; it goes into the
-        /// account (ItemAdded) and the opening is reported (ItemCrateOpened).
+        /// crate holds one of the chest items of its type's qualities (as the workshop's crate
+        /// panel lists them: 1 to 4 standard, 3 to 6 premium); it goes into the account
+        /// (ItemAdded) and the opening is reported (ItemCrateOpened).
         /// </summary>
         private void PurchaseItemCrate(Connection connection, ClientOperationItemModel op, List<ServerOperationItemModel> answers)
         {
@@ -123,7 +124,8 @@ namespace GameServer
                 data.Gems -= cost;
             }
 
-            var item = new ItemData(ChestItemId(data));
+            bool premium = type == ItemCrateTypes.Premium;
+            var item = new ItemData(ChestItemId(data, premium ? 3 : 1, premium ? 6 : 4));
             data.ITems.Add(item);
             Answer(answers, op, GameServerOps.ItemAdded, item);
             Answer(answers, op, GameServerOps.ItemCrateOpened, new ItemCrateDataModel { Type = type, Item = item });
@@ -131,11 +133,12 @@ namespace GameServer
     
 
         /// <summary>
-        /// The chest items are handed out in turn, by how many items the account holds.
+        /// The chest items (of the qualities given) are handed out in turn, by how many items the
+        /// account holds.
         /// </summary>
-        private int ChestItemId(AccountData data)
+        private int ChestItemId(AccountData data, int minQuality = 1, int maxQuality = 6)
         {
-            List<Item> items = _gameData.Metadata._Items.Values.Where(i => i.IsAvailableInChests).ToList();
+            List<Item> items = _gameData.Metadata._Items.Values.Where(i => i.IsAvailableInChests && i.Quality >= minQuality && i.Quality <= maxQuality).ToList();
             return items[data.ITems.Count % items.Count].ID;
         }
 

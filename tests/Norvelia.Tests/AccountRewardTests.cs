@@ -9,11 +9,11 @@ namespace Norvelia.Tests
     public class AccountRewardTests
     {
         /// <summary>
-        /// The new account's welcome reward (20 gems) is claimed from the main menu; its one daily
-        /// quest slot holds "First blood" (win a campaign battle, 10 gems), which the first
-        /// mission's win completes, and on the next start its reward is collected. The knight
-        /// starts at level 90, whose strike (power 545) fells the mission's orc (500 health) in
-        /// the first round.
+        /// The new account's welcome reward (a Phoenix Plume) is claimed from the main menu and
+        /// reaches the account's items; its one daily quest slot holds "First blood" (win a
+        /// campaign battle, 10 gems), which the first mission's win completes, and on the next
+        /// start its reward is collected. The knight starts at level 90, whose strike (power 545)
+        /// fells the mission's orc (500 health) in the first round.
         /// </summary>
         [Fact]
         public void WelcomeReward_IsClaimed_AndACampaignWinCompletesTheDailyQuestWhoseRewardIsPaid()
@@ -24,8 +24,8 @@ namespace Norvelia.Tests
                 settings.WelcomeReward = new RedeemedAccountReward
                 {
                     Reward = new AccountReward { SenderName = "Norvelia", RewardCondition = AccountRewardConditions.Immediate },
-                    RewardType = AccountRewardTypes.Gems,
-                    ObjectId = 20,
+                    RewardType = AccountRewardTypes.Item,
+                    ObjectId = 7,
                 };
                 settings.StartingCharacters[0].Level = 90;
 
@@ -34,10 +34,13 @@ namespace Norvelia.Tests
                     "wait 300 ModalClaimAccountReward/Content/ClaimButton",
                     "wait 40",
                     "click ModalClaimAccountReward/Content/ClaimButton",
-                    "wait 300 ModalChest/TapToOpen",
-                    "click ModalChest/Modal",
-                    "wait 200",
+                    "wait 300 ModalCrateBundle/Content/CrateGridTop/CrateTemplate(Clone)",
+                    "wait 60",
+                    "click ModalCrateBundle/Content/CrateGridTop/CrateTemplate(Clone)",
+                    "wait 120",
                     "screens",
+                    "click ModalCrateBundle/Modal",
+                    "wait 100",
                 }).Concat(BattleTests.ToFirstMissionBattle).Concat(new[]
                 {
                     "click Characters/c1e1s1(Clone)",
@@ -59,10 +62,11 @@ namespace Norvelia.Tests
                     "click AchievementsMenu/Content/DragPanel/Grid/QuestTemplate(Clone)/CollectContainer/CollectButton", "wait 120",
                     "screens")[0];
 
-                Assert.Contains("Gems/GemsText  [Text] \"70\"", screens[0]);
+                Assert.Contains("ModalCrateBundle/Content/ItemName  [Text] \"Phoenix Plume\"", screens[0]);
+                Assert.Contains(run.Server.Handlers.Accounts.All.Single().Data.account.ITems, i => i.ItemId == 7);
                 Assert.Contains("DailyQuestProgressAlert/Container/Title  [Text] \"First blood\"", screens[1]);
                 Assert.Contains("DailyQuestProgressAlert/Container/Description  [Text] \"Quest complete!\"", screens[1]);
-                Assert.Contains("Gems/GemsText  [Text] \"80\"", collected);
+                Assert.Contains("Gems/GemsText  [Text] \"60\"", collected);
                 Assert.Contains("CooldownTemplate(Clone)/Description  [Text] \"Next quest in 23h", collected);
             }
         }

@@ -33,8 +33,8 @@ namespace Norvelia.Tests
         /// <summary>
         /// The leader begins the raid from the vault, joins its first encounter (a horde of two
         /// orcs) from the raid map, fights with a level 20 team, fells one orc and forfeits: the
-        /// horde's results show the knockout, and back on the raid map the encounter has one orc
-        /// left.
+        /// horde's results show the knockout, their type and the fallen troops, and back on the
+        /// raid map the encounter has one orc left.
         /// </summary>
         [Fact]
         public void HordeEncounter_OneOrcFelled_ResultsAndTheHordeLeft()
@@ -98,6 +98,8 @@ namespace Norvelia.Tests
                 Assert.Contains("BattleHUD/Content/OpponentHorde  [Text] \"Enemies left: 1\"", screens[0]);
                 Assert.Contains("BattleResults_HordeEncounter/Main_Panel/TotalKOs  [Text] \"1\"", screens[1]);
                 Assert.Contains("BattleResults_HordeEncounter/Main_Panel/Defeat  [Text] \"Defeat\"", screens[1]);
+                Assert.Contains("BattleResults_HordeEncounter/Main_Panel/BattleType  [Text] \"Horde\"", screens[1]);
+                Assert.Contains("BattleResults_HordeEncounter/Main_Panel/TroopDetails  [Text] \"Some of your troops fell in battle.\"", screens[1]);
                 Assert.Contains("AllianceMenu/Content/Panel_Base_Battle/Panel_Base_Battle_RaidMap/RaidName  [Text] \"Orc Warcamp\"", screens[2]);
                 Assert.Contains("AllianceEncounterBattleMenu/Content/Objective  [Text] \"Horde left: 1/2\"", screens[2]);
                 Assert.Equal(0, alliance.StoredGold);

@@ -14,8 +14,8 @@ namespace Norvelia.Tests
 
         /// <summary>
         /// A level 25 Knight evolves for 5000 gold into a Knight Captain whose health and power the
-        /// server raises by a quarter; a premium crate (300 orbs) brings a Paladin, who is dismissed
-        /// for 200 orbs.
+        /// server raises by a quarter; the crate panel's View all lists the player's ten fighters
+        /// (no enemies); a premium crate (300 orbs) brings a Paladin, who is dismissed for 200 orbs.
         /// </summary>
         [Fact]
         public void EvolveAndDismiss_ChangeTheFighterAndTheRoster()
@@ -33,6 +33,8 @@ namespace Norvelia.Tests
                     "click ModalCharacterEvolution/Content/UpgradeButton", "wait 300",
                     Archer, "wait 30", Knight, "wait 30", "screens",
                     "click BarracksMenu/Anchor_CrateButtons/PremiumCratesButton", "wait 30",
+                    "click BarracksMenu/CratePanel/ViewAllButton", "wait 60", "screens",
+                    "click ModalCharacterEncyclopedia/Content/CloseButton", "wait 60",
                     "click BarracksMenu/CratePanel/OpenCrateButton", "wait 500 BarracksMenu/SelectionPanel/DestroyCharacterButton", "wait 30",
                     "click BarracksMenu/SelectionPanel/DestroyCharacterButton", "wait 60",
                     "click ModalDestroyCharacter/Content/DestroyButton", "wait 30", AlertYes, "wait 120", "screens",
@@ -43,9 +45,12 @@ namespace Norvelia.Tests
                 Assert.Contains("StatsContainer/Health  [Text] \"3200\"", screens[0]);
                 Assert.Contains("StatsContainer/Power  [Text] \"275\"", screens[0]);
                 Assert.Contains("Gold/GoldText  [Text] \"0\"", screens[0]);
-                Assert.Contains("Orbs/OrbsText  [Text] \"200\"", screens[1]);
-                Assert.Contains("CharacterGrid/CharacterTemplate(Clone)#3", screens[1]);
-                Assert.DoesNotContain("CharacterGrid/CharacterTemplate(Clone)#4", screens[1]);
+                const string AllFighters = "ModalCharacterEncyclopedia/Content/Grid/Template(Clone)/Grid/Template(Clone)";
+                Assert.Contains(AllFighters + "#10", screens[1]);
+                Assert.DoesNotContain(AllFighters + "#11", screens[1]);
+                Assert.Contains("Orbs/OrbsText  [Text] \"200\"", screens[2]);
+                Assert.Contains("CharacterGrid/CharacterTemplate(Clone)#3", screens[2]);
+                Assert.DoesNotContain("CharacterGrid/CharacterTemplate(Clone)#4", screens[2]);
                 AccountData account = run.Server.Handlers.Accounts.All.Single().Data.account;
                 Assert.Equal(200, account.Orbs);
                 Assert.Equal(new[] { 1, 2, 3 }, account.CHaracters.Select(c => c.CharacterId));

@@ -8,11 +8,12 @@ namespace Norvelia.Tests
     public class BoostFlagTests
     {
         /// <summary>
-        /// A new account (1000 gold, 50 gems) buys a pack of five War Horns (8 gems) and the Golden
-        /// Flag (500 gold), which flies at once, and goes home. Back on the next day with the first
-        /// mission won, it takes a War Horn into the second mission (through the map's guide, which
-        /// points at its node): the boost is preselected on the first round's single AP and strikes
-        /// the level 2 orc with the team's power (one level 1 knight: 50).
+        /// A new account (1000 gold, 50 gems) buys a pack of five War Horns (8 gems; the draft-only
+        /// Bulwark is not for sale) and the Golden Flag (500 gold), which flies at once, and goes
+        /// home. Back on the next day with the first mission won, it takes a War Horn into the
+        /// second mission (through the map's guide, which points at its node): the boost is
+        /// preselected on the first round's single AP and strikes the level 2 orc with the team's
+        /// power (one level 1 knight: 50).
         /// </summary>
         [Fact]
         public void BoughtBoostStrikesInBattle_BoughtFlagFlies()
@@ -60,6 +61,7 @@ namespace Norvelia.Tests
 
                 Assert.Contains("Gems/GemsText  [Text] \"42\"", shop[0]);
                 Assert.Contains("BoostTemplate(Clone)/Owned  [Text] \"Owned: 5\"", shop[0]);
+                Assert.DoesNotContain("\"Bulwark\"", shop[0]);
                 Assert.Contains("Gold/GoldText  [Text] \"500\"", shop[1]);
                 Assert.Contains("ShopMenu_BattleFlags/SoldOut", shop[1]);
                 Assert.Contains("BattleMenu/DragPanel/CampaignButton", shop[2]);

@@ -14,7 +14,8 @@ namespace Norvelia.Tests
         /// Two registered friends (registration and friend codes have their own tests in SocialTests,
         /// so the server makes them so between the runs): A sends a gift chest from the friend's
         /// context menu; B finds it among the private conversations, collects it and gets
-        /// gamedata.json's gift chest (100 gold) from A.
+        /// gamedata.json's gift chest (100 gold) from A. A is a moderator, whose admin chest for B
+        /// first refuses a gold of -5 with its alert.
         /// </summary>
         [Fact]
         public void GiftChest_SentToAFriend_IsCollectedByTheFriend()
@@ -27,18 +28,24 @@ namespace Norvelia.Tests
                 AccountStore accounts = a.Server.Handlers.Accounts;
                 StandInAccount first = accounts.ById(1), second = accounts.ById(2);
                 first.IsRegistered = second.IsRegistered = true;
+                first.Role = "moderator";
                 first.Friends[second.AccountID] = FriendshipTypes.Friend;
                 second.Friends[first.AccountID] = FriendshipTypes.Friend;
 
-                a.Play("wait 400", ChatButton, "wait 100",
+                string refused = a.Play("wait 400", ChatButton, "wait 100",
                     "click ChatMenu/Index/IndexGrid/FriendTemplate(Clone)", "wait 30",
-                    "click ModalContextMenu/Container/Top/ButtonTemplate(Clone)#2", "wait 60");
+                    "click ModalContextMenu/Container/Top/ButtonTemplate(Clone)", "wait 90",
+                    "type ModalAdminChest/Content/GoldInput -5", "click ModalAdminChest/Content/ConfirmButton", "wait 30", "screens",
+                    "click ModalAdminChest/Content/CancelButton", "wait 60",
+                    "click ChatMenu/Index/IndexGrid/FriendTemplate(Clone)", "wait 30",
+                    "click ModalContextMenu/Container/Top/ButtonTemplate(Clone)#3", "wait 60")[0];
                 List<string> screens = b.Play("wait 400", ChatButton, "wait 100",
                     "click ChatMenu/TabsGrid/InactiveTabTemplate(Clone)", "wait 60", "screens",
                     "click ChatMenu/Index/IndexGrid/GiftTemplate(Clone)", "wait 30",
                     "click ModalContextMenu/Container/Top/ButtonTemplate(Clone)", "wait 300 ModalChest/TapToOpen", "screens",
                     "click ModalChest/Modal", "wait 400", "screens");
 
+                Assert.Contains("ModalPushAlert/Container/Message  [Text] \"The gold must be 0 or more.\"", refused);
                 Assert.Contains("ChatMenu/Index/IndexGrid/GiftTemplate(Clone)/Name  [Text] \"Player1\"", screens[0]);
                 Assert.Contains("ModalChest/Title  [Text] \"Player1\"", screens[1]);
                 Assert.Contains("Gold/GoldText  [Text] \"1100\"", screens[2]);

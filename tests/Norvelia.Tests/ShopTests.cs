@@ -90,13 +90,15 @@ namespace Norvelia.Tests
 
         /// <summary>
         /// The workshop's first visit gives the first chest item (Iron Sword); the new account's
-        /// own item crate then opens to the next chest item, which the workshop shows.
+        /// own item crate then opens to the next chest item, which the workshop shows. A premium
+        /// crate (300 gems) opens to the third of its qualities' (3 to 6) items, the Dragon Charm.
         /// </summary>
         [Fact]
         public void OpeningAnItemCrate_ShowsTheItemItHeld()
         {
             using (PlayerRun run = new PlayerRun())
             {
+                run.Server.Handlers.NewAccountSettings.Gems = 350;
                 List<string> screens = run.Play(PlayerRun.ToMainMenu.Concat(new[]
                 {
                     "click MenuBarBottomMain/Container/LeftAnchorBar/WorkshopButton",
@@ -114,10 +116,17 @@ namespace Norvelia.Tests
                     "click WorkshopMenu/CratePanel/OpenButton",
                     "wait 200",
                     "screens",
+                    "click WorkshopMenu/Anchor_CrateButtons/PremiumCratesButton",
+                    "wait 60",
+                    "click WorkshopMenu/CratePanel/OpenButton",
+                    "wait 200",
+                    "screens",
                 }).ToArray());
 
                 Assert.Contains("WorkshopMenu/SelectionPanel/Name  [Text] \"Oak Shield\"", screens[0]);
-                Assert.Contains("Gems/GemsText  [Text] \"50\"", screens[0]);
+                Assert.Contains("Gems/GemsText  [Text] \"350\"", screens[0]);
+                Assert.Contains("WorkshopMenu/SelectionPanel/Name  [Text] \"Dragon Charm\"", screens[1]);
+                Assert.Contains("Gems/GemsText  [Text] \"50\"", screens[1]);
             }
         }
     }
