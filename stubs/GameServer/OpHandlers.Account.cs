@@ -77,8 +77,9 @@ namespace GameServer
 
         #region Account rewards
         /// <summary>
-        /// The account's unclaimed rewards; a new account starts with the welcome reward of
-        /// gamedata.json's NewAccount section.
+        /// The account's unclaimed rewards; a new account gets the welcome reward of gamedata.json's
+        /// NewAccount section once it is past the battle menu's intro (whose menu asks for rewards
+        /// while the intro runs).
         /// </summary>
         private List<RedeemedAccountReward> PendingRewards(StandInAccount account)
         {
@@ -86,6 +87,8 @@ namespace GameServer
             if (!_accountRewards.TryGetValue(account, out rewards))
             {
                 rewards = new List<RedeemedAccountReward>();
+                if (account.Data.account.TutorialProgress <= BattleMenuTutorialModule)
+                    return rewards;
                 RedeemedAccountReward welcome = _gameData.NewAccount.WelcomeReward;
                 if (welcome != null)
                 {

@@ -204,8 +204,9 @@ namespace GameServer
         /// The client's final battle data decides the outcome: the winner is the team left
         /// standing, the player's losses are its defeated characters. A won mission pays the gold
         /// and orbs (in a chest) the team screen promised, XP by the mission's level and
-        /// difficulty, and counts as completed. The first client to send its results decides for
-        /// all the battle's players; a repeated send for the same battle gets the same results again.
+        /// difficulty (each player level it reaches pays that level's reward), and counts as
+        /// completed. The first client to send its results decides for all the battle's players; a
+        /// repeated send for the same battle gets the same results again.
         /// </summary>
         private void SendBattleResults(Connection connection, ClientOperationItemModel op, List<ServerOperationItemModel> answers)
         {
@@ -268,6 +269,7 @@ namespace GameServer
                 {
                     account.PlayerXP -= CharacterData.GetBoostRequirementForLevel(account.PlayerLevel);
                     account.PlayerLevel++;
+                    GrantChest(account, LevelUpReward(account.PlayerLevel), op, answers);
                 }
                 if (!account.CampaignMissions.Contains(mission.ID))
                     account.CampaignMissions.Add(mission.ID);
@@ -284,6 +286,36 @@ namespace GameServer
             _lastResults[connection.Account] = (data.BattleGuid, answers[answers.Count - 1]);
             AnswerOpponents(connection, battle, answers);
             EndBattle(battle);
+        }
+
+        /// <summary>
+        /// What reaching a player level pays, as the client credits it on the device
+        /// (Account.BoostPlayer_Local): a reward of its own for each level below 20, then by the
+        /// level's last digit.
+        /// </summary>
+        private static TreasureChest LevelUpReward(int level)
+        {
+            switch (level)
+            {
+                case 2: return new TreasureChest { BattleBoost = 20 };
+                case 3: case 7: case 12: case 14: case 18: return new TreasureChest { Gems = 25 };
+                case 4: return new TreasureChest { BattleBoost = 18 };
+                case 5: return new TreasureChest { CharacterCrates = 1 };
+                case 6: case 11: return new TreasureChest { Orbs = 500 };
+                case 8: case 15: return new TreasureChest { PremiumItemCrates = 1 };
+                case 9: return new TreasureChest { Gold = 500 };
+                case 10: return new TreasureChest { PremiumCharacterCrates = 1 };
+                case 13: return new TreasureChest { BattleBoost = 25 };
+                case 16: return new TreasureChest { Gold = 1000 };
+                case 17: return new TreasureChest { BattleBoost = 11 };
+                case 19: return new TreasureChest { BattleBoost = 19 };
+            }
+            int digit = level % 10;
+            if (digit == 0)
+                return level == 50 || level == 100 ? new TreasureChest { EliteCharacterCrates = 1 } : new TreasureChest { PremiumCharacterCrates = 1 };
+            if (digit == 5)
+                return new TreasureChest { PremiumItemCrates = 1 };
+            return digit % 2 == 1 ? new TreasureChest { CharacterCrates = 1 } : new TreasureChest { Gems = 25 };
         }
 
         /// <summary>The mission's level, raised by 35 on heroic and 95 on champion.</summary>

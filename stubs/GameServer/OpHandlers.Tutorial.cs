@@ -1,4 +1,4 @@
-// Part of the game's server stand-in (stubs/GameServer): the first-start tutorial's ops — its progress and its battle — and the Bandit its battle-menu step unlocks.
+// Part of the game's server stand-in (stubs/GameServer): the first-start tutorial's ops — its progress and its battle — and the chest and the Bandit its battle-menu step gives.
 using System.Collections.Generic;
 using System.Linq;
 using TorlaNex.MightAndMayhem.Client.Data;
@@ -25,7 +25,9 @@ namespace GameServer
 
         /// <summary>
         /// Keeps the module the client is at. Reaching the battle-menu step gives the account the
-        /// Bandit, which that step shows as unlocked; the client adds it from CharacterAdded.
+        /// chest that step opens (500 gold and 100 gems, which the client adds on the device alone,
+        /// BattleMenu.CompleteChestDrop) and the Bandit, which that step shows as unlocked; the
+        /// client adds it from CharacterAdded.
         /// </summary>
         private void SetTutorialProgress(Connection connection, ClientOperationItemModel op, List<ServerOperationItemModel> answers)
         {
@@ -33,8 +35,11 @@ namespace GameServer
                 return;
             AccountData account = connection.Account.Data.account;
             account.TutorialProgress = Read<int>(op);
+            if (account.TutorialProgress != BattleMenuTutorialModule)
+                return;
+            GrantChest(account, new TreasureChest { Gold = 500, Gems = 100 }, op, answers);
 
-            if (account.TutorialProgress != BattleMenuTutorialModule || account.CHaracters.Any(c => c.CharacterId == BanditCharacterId))
+            if (account.CHaracters.Any(c => c.CharacterId == BanditCharacterId))
                 return;
             Character bandit = _gameData.Metadata._Characters[BanditCharacterId];
             var character = new CharacterData(BanditCharacterId, bandit.StartingLevel, 1);

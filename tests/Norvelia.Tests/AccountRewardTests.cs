@@ -11,9 +11,10 @@ namespace Norvelia.Tests
         /// <summary>
         /// The new account's welcome reward (20 gems) is claimed from the main menu; its one daily
         /// quest slot holds "First blood" (win a campaign battle, 10 gems), which the first
-        /// mission's win completes, and on the next start its reward is collected. The knight
-        /// starts at level 90, whose strike (power 545) fells the mission's orc (500 health) in
-        /// the first round.
+        /// mission's win (on the next start) completes, and on the start after its reward is
+        /// collected. The knight starts at level 90, whose strike (power 545) fells the mission's
+        /// orc (500 health) in the first round. The account is 5 XP short of levels 2 and 3, which
+        /// the win's 5 XP reach: the start after keeps their rewards, the Battle Cry boost and 25 gems.
         /// </summary>
         [Fact]
         public void WelcomeReward_IsClaimed_AndACampaignWinCompletesTheDailyQuestWhoseRewardIsPaid()
@@ -38,7 +39,14 @@ namespace Norvelia.Tests
                     "click ModalChest/Modal",
                     "wait 200",
                     "screens",
-                }).Concat(BattleTests.ToFirstMissionBattle).Concat(new[]
+                }).ToArray());
+
+                // The account is registered (as SignInTests does it), so the main menu's registration
+                // reminder stays away, and 5 XP short of levels 2 and 3.
+                StandInAccount account = run.Server.Handlers.Accounts.All.Single();
+                account.IsRegistered = true;
+                account.Data.account.PlayerXP = 40;
+                screens.AddRange(run.Play(new[] { "wait 400 BattleMenu/DragPanel/CampaignButton", "wait 30" }.Concat(BattleTests.ToFirstMissionBattle).Concat(new[]
                 {
                     "click Characters/c1e1s1(Clone)",
                     "wait 15",
@@ -47,23 +55,27 @@ namespace Norvelia.Tests
                     "click Characters/c4e1s1(Clone)",
                     "wait 900 DailyQuestProgressAlert/Container/Title",
                     "screens",
-                }).ToArray());
+                }).ToArray()));
 
-                // The next start collects the quest's reward from the achievements. The account is
-                // registered by then (as SignInTests does it), so the main menu's registration
-                // reminder stays away.
-                run.Server.Handlers.Accounts.All.Single().IsRegistered = true;
-                string collected = run.Play("wait 400 BattleMenu/DragPanel/CampaignButton", "wait 30",
+                // The next start collects the quest's reward from the achievements, and shows the
+                // boosts in the shop.
+                List<string> next = run.Play("wait 400 BattleMenu/DragPanel/CampaignButton", "wait 30",
                     "click MenuBarBottomMain/Container/AchievementsButton", "wait 100",
                     "click AchievementsMenu/Content/DailyTabButton", "wait 60",
                     "click AchievementsMenu/Content/DragPanel/Grid/QuestTemplate(Clone)/CollectContainer/CollectButton", "wait 120",
-                    "screens")[0];
+                    "screens",
+                    "click MenuBarBottomMain/Container/ShopButton", "wait 60",
+                    "click ShopMenu/BoostsButton", "wait 60",
+                    "screens");
+                string collected = next[0];
 
                 Assert.Contains("Gems/GemsText  [Text] \"70\"", screens[0]);
                 Assert.Contains("DailyQuestProgressAlert/Container/Title  [Text] \"First blood\"", screens[1]);
                 Assert.Contains("DailyQuestProgressAlert/Container/Description  [Text] \"Quest complete!\"", screens[1]);
-                Assert.Contains("Gems/GemsText  [Text] \"80\"", collected);
+                Assert.Contains("Gems/GemsText  [Text] \"105\"", collected);
                 Assert.Contains("CooldownTemplate(Clone)/Description  [Text] \"Next quest in 23h", collected);
+                Assert.Contains("PlayerXP  [Text] \"Level 3 (XP 0 / 30)\"", collected);
+                Assert.Matches(@"(BoostTemplate\(Clone\)(#\d)?)/Name  \[Text\] ""Battle Cry""[\s\S]*\1/Owned  \[Text\] ""Owned: 1""", next[1]);
             }
         }
     }

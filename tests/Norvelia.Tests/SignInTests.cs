@@ -43,7 +43,8 @@ namespace Norvelia.Tests
         {
             using (PlayerRun run = new PlayerRun())
             {
-                run.Server.Handlers.NewAccountSettings.TutorialProgress = 4;
+                // The account starts at the tutorial's outro, which leads into the battle menu's intro.
+                run.Server.Handlers.NewAccountSettings.TutorialProgress = 3;
                 List<string> first = run.Play(PlayerRun.ToMainMenu.Concat(TutorialTests.BattleMenuIntro()).Concat(Register("aldric@example.com")).Concat(new[] { "screens" }).ToArray());
                 Assert.Contains("Account_Registered/RegisteredEmail  [Text] \"aldric@example.com\"", first[0]);
 
@@ -53,10 +54,11 @@ namespace Norvelia.Tests
                 run.Server.Handlers.NewAccountSettings.TutorialProgress = 0;
                 List<string> second = run.Play(SignIn("aldric@example.com", PlayerRun.Password).Concat(new[] { "screens", "click MenuBarTopMain/Container/Stats", "wait 100", "screens" }).ToArray());
 
-                // The currencies the server holds for the account.
+                // The currencies the server holds for the account: the new account's and the intro
+                // chest's 500 gold and 100 gems.
                 NewAccountSettings start = GameData.Load(AppContext.BaseDirectory).NewAccount;
-                Assert.Contains("Gold/GoldText  [Text] \"" + start.Gold + "\"", second[0]);
-                Assert.Contains("Gems/GemsText  [Text] \"" + start.Gems + "\"", second[0]);
+                Assert.Contains("Gold/GoldText  [Text] \"" + (start.Gold + 500) + "\"", second[0]);
+                Assert.Contains("Gems/GemsText  [Text] \"" + (start.Gems + 100) + "\"", second[0]);
                 Assert.Contains("ModalCastleInfo/Content/PlayerName  [Text] \"Aldric\"", second[1]);
             }
         }

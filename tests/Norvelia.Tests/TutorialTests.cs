@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using GameServer;
 using TorlaNex.MightAndMayhem.Client.Data;
 using TorlaNex.MightAndMayhem.Client.Models;
 using Xunit;
@@ -105,7 +106,10 @@ namespace Norvelia.Tests
         {
             using (PlayerRun run = new PlayerRun())
             {
+                // Stock data: the tutorial from the start, and the welcome reward, which waits until
+                // the battle menu's intro is over.
                 run.Server.Handlers.NewAccountSettings.TutorialProgress = 0;
+                run.Server.Handlers.NewAccountSettings.WelcomeReward = GameData.Load(AppContext.BaseDirectory).NewAccount.WelcomeReward;
                 // A new account is offered the login screen; the quest starts there.
                 List<string> first = run.Play(new[]
                 {
@@ -116,6 +120,7 @@ namespace Norvelia.Tests
 
                 Assert.Contains("ModalUnlockedCharacters/CharacterName  [Text] \"Bandit\"", first[0]);
                 Assert.Contains("BattleHUD/Content/OpponentName  [Text] \"The Road In\"", first[1]);
+                Assert.DoesNotContain("ModalClaimAccountReward", first[1]);
                 AccountData account = run.Server.Handlers.Accounts.All.Single().Data.account;
                 Assert.Equal(5, account.TutorialProgress);
                 Assert.Contains(account.CHaracters, c => c.CharacterId == 27);
@@ -123,13 +128,17 @@ namespace Norvelia.Tests
                 Assert.Equal("Aldric", account.DisplayName);
 
                 // The next start on the device, a day later and with the mission left behind (a
-                // start resumes a battle it was quit in): the main menu, offering the day's reward.
+                // start resumes a battle it was quit in): the main menu, offering the day's reward and
+                // the welcome reward, with the intro chest's 500 gold and 100 gems kept.
                 account.LastDailyReward = DateTime.UtcNow.AddDays(-1);
                 account.LastBattleState = null;
                 List<string> second = run.Play("wait 900 DailyRewardModal/Content/RerollButton", "screens");
 
                 Assert.Contains("DailyRewardModal/Content/RerollButton", second[0]);
                 Assert.DoesNotContain("ModalCharacterDialogue", second[0]);
+                Assert.Contains("ModalClaimAccountReward/Content/ClaimButton", second[0]);
+                Assert.Contains("Gold/GoldText  [Text] \"1500\"", second[0]);
+                Assert.Contains("Gems/GemsText  [Text] \"150\"", second[0]);
             }
         }
     }
