@@ -120,12 +120,29 @@ namespace Norvelia.Tests
             }
         }
 
+        /// <summary>Taps through the lines of a dialogue once it has slid in, and lets it close.</summary>
+        private static IEnumerable<string> Dialogue(int lines)
+        {
+            return new[] { "wait 300 ModalCharacterDialogue/Modal", "wait 60" }
+                .Concat(Enumerable.Repeat(new[] { "click ModalCharacterDialogue/Modal", "wait 10" }, lines).SelectMany(c => c))
+                .Concat(new[] { "wait 90" });
+        }
+
+        /// <summary>
+        /// A new account whose campaign difficulty opens Legendary goes to the campaign through the
+        /// world map (the world event's dialogues, then the first zone); the first mission opens on
+        /// Legendary, its orc evolved twice, and the battle is forfeited.
+        /// </summary>
         [Fact]
-        public void Forfeit_EndsInDefeatWithoutLoot()
+        public void Forfeit_OnLegendary_EndsInDefeatWithoutLoot()
         {
             using (PlayerRun run = new PlayerRun())
             {
-                List<string> screens = run.Play(PlayerRun.ToMainMenu.Concat(ToFirstMissionBattle).Concat(new[]
+                run.Server.Handlers.NewAccountSettings.CampaignDifficulty = 3;
+                List<string> screens = run.Play(PlayerRun.ToMainMenu
+                    .Concat(new[] { "click BattleMenu/DragPanel/CampaignButton" }).Concat(Dialogue(6)).Concat(Dialogue(3))
+                    .Concat(new[] { "click WorldMapMenu/Nodes/ZoneNodeTemplate(Clone)/Hitbox", "wait 200" })
+                    .Concat(ToFirstMissionBattle.Skip(2)).Concat(new[]
                 {
                     "click BattleHUD/Content/PlayerButtonsContainer/ForfeitButton",
                     "wait 60",
@@ -140,6 +157,7 @@ namespace Norvelia.Tests
                     "screens",
                 }).ToArray());
 
+                Assert.Contains("BattleResults_Campaign/Main_Panel/MissionName  [Text] \"The Road In - Legendary\"", screens[0]);
                 Assert.Contains("BattleResults_Campaign/Main_Panel/MissionStatus  [Text] \"Defeated\"", screens[0]);
                 Assert.Contains("BattleResults_Campaign/Main_Panel/LootGold  [Text] \"0\"", screens[0]);
                 Assert.Contains("BattleResults_Campaign/Main_Panel/RetryButton", screens[0]);

@@ -12,7 +12,10 @@ namespace Norvelia.Tests
         /// Flag (500 gold), which flies at once, and goes home. Back on the next day with the first
         /// mission won, it takes a War Horn into the second mission (through the map's guide, which
         /// points at its node): the boost is preselected on the first round's single AP and strikes
-        /// the level 2 orc with the team's power (one level 1 knight: 50).
+        /// the level 2 orc with the team's power (one level 1 knight: 50). After the Priestess's
+        /// word on the enemy's turn, the mission's boost tutorial has a War Horn picked again and
+        /// aimed at the orc (tapped where it stands), which strikes both orcs (30 each); then the
+        /// player forfeits to the results.
         /// </summary>
         [Fact]
         public void BoughtBoostStrikesInBattle_BoughtFlagFlies()
@@ -56,6 +59,18 @@ namespace Norvelia.Tests
                     "click ModalAlert/Content/ButtonGrid/ButtonTemplate(Clone)", "wait 600 BattleHUD/Content/EndTurnButton", "wait 60",
                     "screens",
                     "click Characters/c4e1s1(Clone)", "wait 120",
+                    "screens",
+                    "wait 900 ModalCharacterDialogue/Modal", "wait 60",
+                    "click ModalCharacterDialogue/Modal",
+                    "wait 1500 ModalTutorialOverlay/HitboxTemplate(Clone)/Container/Hitbox", "wait 60",
+                    "click ModalTutorialOverlay/HitboxTemplate(Clone)/Container/Hitbox", "wait 60 ModalSelectBattleBoost/Content/SelectButton", "wait 30",
+                    "click ModalSelectBattleBoost/Content/SelectButton", "wait 90",
+                    "screens",
+                    "point Characters/c4e1s1(Clone)",
+                    "click ModalTutorialOverlay/Modal", "wait 120",
+                    "screens",
+                    "click BattleHUD/Content/PlayerButtonsContainer/ForfeitButton", "wait 60",
+                    "click ModalForfeitMatch/Content/ForfeitButton", "wait 900 BattleResults_Campaign/Main_Panel/MissionStatus", "wait 30",
                     "screens");
 
                 Assert.Contains("Gems/GemsText  [Text] \"42\"", shop[0]);
@@ -69,6 +84,11 @@ namespace Norvelia.Tests
                 Assert.Contains("BattleHUD/Content/OpponentName  [Text] \"The Old Mill\"", battle[1]);
                 Assert.Contains("AbilityContainer/BattleBoostButton/Container/APCost  [Text] \"1\"", battle[1]);
                 Assert.Contains("OpponentCharacterTemplate(Clone)#2/HealthText  [Text] \"500/550\"", battle[2]);
+                Assert.Contains("ModalTutorialOverlay/TextboxTemplate_Bottom(Clone)/Base/Title  [Text] \"Choose a target\"", battle[3]);
+                Assert.DoesNotContain("ModalTutorialOverlay", battle[4]);
+                Assert.Contains("OpponentCharacterTemplate(Clone)/HealthText  [Text] \"470/500\"", battle[4]);
+                Assert.Contains("OpponentCharacterTemplate(Clone)#2/HealthText  [Text] \"470/550\"", battle[4]);
+                Assert.Contains("BattleResults_Campaign/Main_Panel/MissionStatus  [Text] \"Defeated\"", battle[5]);
             }
         }
     }

@@ -1,6 +1,9 @@
+using System;
 using System.Collections.Generic;
 using System.Linq;
+using GameServer;
 using TorlaNex.MightAndMayhem.Client.Data;
+using TorlaNex.MightAndMayhem.Client.Models.BattleSystem;
 using Xunit;
 
 namespace Norvelia.Tests
@@ -50,8 +53,11 @@ namespace Norvelia.Tests
 
         /// <summary>
         /// A level-40 account enters for free, drafts the server's offers (three fighters, then the
-        /// three items and the boost), fields one fighter and forfeits: the results are the
-        /// tournament's, and the record keeps no victory and loses that fighter.
+        /// three items and the boost), fields one fighter with the drafted boost (Bulwark), and the
+        /// battle loads. Restarted, the game resumes it; the boost shields the fighter, and the
+        /// player forfeits: the results are the tournament's, and the record keeps no victory,
+        /// loses that fighter and the used boost. (The account is past normal difficulty: on
+        /// normal, the battle shows no boost button until the map has moved past the first mission.)
         /// </summary>
         [Fact]
         public void Tournament_DraftedFighterLostInBattleLeavesTheDraft()
@@ -59,6 +65,7 @@ namespace Norvelia.Tests
             using (PlayerRun run = new PlayerRun())
             {
                 run.Server.Handlers.NewAccountSettings.PlayerLevel = 40;
+                run.Server.Handlers.NewAccountSettings.CampaignDifficulty = 2;
                 IEnumerable<string> commands = PlayerRun.ToMainMenu
                     .Concat(new[] { "click BattleMenu/DragPanel/EliteTournamentButton" })
                     .Concat(Dialogue(6))
@@ -90,7 +97,29 @@ namespace Norvelia.Tests
                         "wait 40",
                         "click ModalSelectCharacter/Content/SelectButton",
                         "wait 60",
+                        "click DraftBattleMenu/DetailsPanel/BattleBoostSelection/BattleBoost",
+                        "wait 300 ModalSelectBattleBoost/Content/SelectButton",
+                        "wait 30",
+                        "click ModalSelectBattleBoost/Content/SelectButton",
+                        "wait 60",
                         "click DraftBattleMenu/DetailsPanel/StartBattleButton",
+                        "wait 1500 BattleHUD/Content/EndTurnButton",
+                    });
+                run.Play(commands.ToArray());
+
+                AccountData account = run.Server.Handlers.Accounts.All.Single().Data.account;
+                BattleCharacterModel fighter = account.LastBattleState.BattleData.Players[account.AccountID].Team.Characters.Single();
+                Character character = GameData.Load(AppContext.BaseDirectory).Metadata._Characters[fighter.CharacterID];
+                string model = "Characters/c" + character.AssetId + "e" + character.GetEvolution(fighter.Evolution).AssetId + "s1(Clone)";
+                List<string> screens = run.Play(
+                        "wait 1500 BattleHUD/Content/EndTurnButton",
+                        "wait 30",
+                        "screens",
+                        "click BattleHUD/Content/AbilityContainer/BattleBoostButton",
+                        "wait 15",
+                        "click " + model,
+                        "wait 120",
+                        "screens",
                         "wait 1500 BattleHUD/Content/PlayerButtonsContainer/ForfeitButton",
                         "wait 30",
                         "click BattleHUD/Content/PlayerButtonsContainer/ForfeitButton",
@@ -101,20 +130,21 @@ namespace Norvelia.Tests
                         "screens",
                         "click BattleResults_EliteTournament/Main_Panel/ContinueButton",
                         "wait 300 DraftBattleMenu/DetailsPanel/ResignButton",
-                        "screens",
-                    });
-                List<string> screens = run.Play(commands.ToArray());
+                        "screens");
 
-                Assert.Contains("BattleResults_EliteTournament/Main_Panel/Characters/CharacterTemplate(Clone)/Level  [Text] \"10\"", screens[0]);
-                Assert.DoesNotContain("CharacterTemplate(Clone)#2", screens[0]);
-                Assert.Contains("DraftBattleMenu/DetailsPanel/InfoText  [Text] \"3 victories to go, then the next one ranks you up.\"", screens[1]);
+                Assert.Contains("AbilityContainer/BattleBoostButton/Container/APCost  [Text] \"1\"", screens[0]);
+                Assert.DoesNotContain("AbilityContainer/BattleBoostButton", screens[1]);
+                Assert.Contains("BattleResults_EliteTournament/Main_Panel/Characters/CharacterTemplate(Clone)/Level  [Text] \"10\"", screens[2]);
+                Assert.DoesNotContain("CharacterTemplate(Clone)#2", screens[2]);
+                Assert.Contains("DraftBattleMenu/DetailsPanel/InfoText  [Text] \"3 victories to go, then the next one ranks you up.\"", screens[3]);
 
-                EliteTournamentData record = run.Server.Handlers.Accounts.All.Single().Data.account.EliteTournamentData;
+                EliteTournamentData record = account.EliteTournamentData;
                 Assert.True(record.DraftCompleted);
                 Assert.Equal(0, record.CurrentVictories);
                 Assert.Equal(2, record.EquippedDraftCharacters.Count);
                 Assert.All(record.EquippedDraftCharacters.Values, items => Assert.Single(items));
                 Assert.Empty(record.DraftedItems);
+                Assert.Empty(record.DraftedBattleBoosts);
             }
         }
     }
