@@ -120,14 +120,6 @@ namespace Norvelia.Tests
             }
         }
 
-        /// <summary>Taps through the lines of a dialogue once it has slid in, and lets it close.</summary>
-        private static IEnumerable<string> Dialogue(int lines)
-        {
-            return new[] { "wait 300 ModalCharacterDialogue/Modal", "wait 60" }
-                .Concat(Enumerable.Repeat(new[] { "click ModalCharacterDialogue/Modal", "wait 10" }, lines).SelectMany(c => c))
-                .Concat(new[] { "wait 90" });
-        }
-
         /// <summary>
         /// A new account whose campaign difficulty opens Legendary goes to the campaign through the
         /// world map (the world event's dialogues, then the first zone); the first mission opens on
@@ -140,7 +132,7 @@ namespace Norvelia.Tests
             {
                 run.Server.Handlers.NewAccountSettings.CampaignDifficulty = 3;
                 List<string> screens = run.Play(PlayerRun.ToMainMenu
-                    .Concat(new[] { "click BattleMenu/DragPanel/CampaignButton" }).Concat(Dialogue(6)).Concat(Dialogue(3))
+                    .Concat(new[] { "click BattleMenu/DragPanel/CampaignButton" }).Concat(EliteTournamentTests.Dialogue(6)).Concat(EliteTournamentTests.Dialogue(3))
                     .Concat(new[] { "click WorldMapMenu/Nodes/ZoneNodeTemplate(Clone)/Hitbox", "wait 200" })
                     .Concat(ToFirstMissionBattle.Skip(2)).Concat(new[]
                 {

@@ -11,10 +11,10 @@ namespace Norvelia.Tests
     public class EliteTournamentTests
     {
         /// <summary>
-        /// Waits for the Priestess's dialogue to open (taps count once it has slid in, after 0.8 s),
+        /// Waits for a character's dialogue to open (taps count once it has slid in, after 0.8 s),
         /// taps through its lines and waits for it to close.
         /// </summary>
-        private static IEnumerable<string> Dialogue(int lines)
+        internal static IEnumerable<string> Dialogue(int lines)
         {
             yield return "wait 600 ModalCharacterDialogue/Modal";
             yield return "wait 60";

@@ -44,15 +44,12 @@ namespace Norvelia.Tests
                 // A third of the results open with a taunt of two lines.
                 string[] tapTaunt = { "wait 120 ModalCharacterDialogue/Modal", "wait 50", "click ModalCharacterDialogue/Modal", "wait 40", "click ModalCharacterDialogue/Modal", "wait 40" };
 
-                // The map's first visit: the quest bot's six lines, then the event's three once they open.
-                string[] tapMap = Enumerable.Range(1, 9).SelectMany(i => new[] { "click ModalCharacterDialogue/Modal", i == 6 || i == 9 ? "wait 100" : "wait 40" }).ToArray();
-
                 List<string> screens = run.Play(PlayerRun.ToMainMenu.Concat(new[]
                 {
                     "click BattleMenu/DragPanel/WorldEventButton", "wait 100 WorldEventMenu/CloseButton", "wait 60",
                     "click WorldEventMenu/CloseButton", "wait 60",
-                    "click BattleMenu/DragPanel/CampaignButton", "wait 300 ModalCharacterDialogue/Modal", "wait 50",
-                }).Concat(tapMap).Concat(new[]
+                    "click BattleMenu/DragPanel/CampaignButton",
+                }).Concat(EliteTournamentTests.Dialogue(6)).Concat(EliteTournamentTests.Dialogue(3)).Concat(new[]
                 {
                     "click WorldMapMenu/Nodes/EventNodeTemplate(Clone)", "wait 100 WorldEventMenu/BeginButton",
                     "click WorldEventMenu/BeginButton", "wait 100 ModalCharacterDialogue/Modal", "wait 50", "screens",
