@@ -667,6 +667,7 @@ public class BattleMenu : UI_Menu
 
     private void Tutorial_EnterBarracks_3(ModalTutorialOverlay.TutorialOverlayOutput output)
     {
+        Account.ContextualTutorialCompleted(ContextualTutorials.BarracksVisited);
         MenuBarBottomMain.instance.BarracksPressed();
     }
 

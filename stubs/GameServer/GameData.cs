@@ -144,6 +144,7 @@ namespace GameServer
         /// </summary>
         public int TutorialProgress { get; set; }
         public int StandardItemCrates { get; set; }
+        public int StandardCharacterCrates { get; set; }
         public AccountFlags Flags { get; set; }
 
         /// <summary>

@@ -320,6 +320,7 @@ namespace GameServer
             data.CampaignDifficulty = settings.CampaignDifficulty;
             data.TutorialProgress = settings.TutorialProgress;
             data.StandardItemCrates = settings.StandardItemCrates;
+            data.StandardCharacterCrates = settings.StandardCharacterCrates;
             data.Flags = settings.Flags;
             data.AccountCreationTimestamp = DateTime.UtcNow;
             foreach (CharacterData start in settings.StartingCharacters)

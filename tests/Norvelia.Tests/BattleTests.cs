@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
+using TorlaNex.MightAndMayhem.Client.Data;
 using Xunit;
 
 namespace Norvelia.Tests
@@ -41,13 +42,42 @@ namespace Norvelia.Tests
             "wait 600",
         }).ToArray();
 
+        /// <summary>
+        /// An account with the Bandit as a fourth fighter (as the first-start tutorial leaves it)
+        /// opens its first team screen on normal: the Priestess's team tutorial puts the Knight in
+        /// the third slot beside the Bandit; the Archer fills the first.
+        /// </summary>
         [Fact]
         public void FirstMission_KnightsStrikeTakesItsPowerFromTheOrc()
         {
             using (PlayerRun run = new PlayerRun())
             {
-                List<string> screens = run.Play(PlayerRun.ToMainMenu.Concat(ToFirstMissionBattle).Concat(new[]
+                run.Server.Handlers.NewAccountSettings.StartingCharacters = new[] { 1, 2, 3, 27 }.Select(id => new CharacterData(id, 1, 1)).ToList();
+                List<string> screens = run.Play(PlayerRun.ToMainMenu.Concat(ToFirstMissionWithTheKnight.Take(8)).Concat(new[]
                 {
+                    "wait 100 ModalCharacterDialogue/Modal",
+                    "wait 60",
+                    "screens",
+                    "click ModalCharacterDialogue/Modal",
+                    "wait 30",
+                    "click ModalCharacterDialogue/Modal",
+                    "wait 100 ModalTutorialOverlay/HitboxTemplate(Clone)/Container/Hitbox",
+                    "wait 30",
+                    "click ModalTutorialOverlay/HitboxTemplate(Clone)/Container/Hitbox",
+                    "wait 60 ModalSelectCharacter/Content/SelectButton",
+                    "wait 30",
+                    "click ModalSelectCharacter/Content/SelectButton",
+                    "wait 100 ModalCharacterDialogue/Modal",
+                    "wait 60",
+                    "click ModalCharacterDialogue/Modal",
+                    "wait 60",
+                    "click CampaignMenu/Content/FighterSelectionGrid/FighterSelectionTemplate(Clone)#2",
+                    "wait 60 ModalSelectCharacter/Content/SelectButton",
+                    "wait 30",
+                    "click ModalSelectCharacter/Content/SelectButton",
+                    "wait 90",
+                    "click CampaignMenu/Content/StartBattleButton",
+                    "wait 600",
                     "screens",
                     "click Characters/c1e1s1(Clone)",
                     "wait 15",
@@ -58,10 +88,11 @@ namespace Norvelia.Tests
                     "screens",
                 }).ToArray());
 
-                Assert.Contains("BattleHUD/Content/OpponentName  [Text] \"The Road In\"", screens[0]);
-                Assert.Contains("BattleHUD/Content/EndTurnButton", screens[0]);
+                Assert.Contains("ModalCharacterDialogue/Anchor/Textbox/Dialogue  [Text] \"You have more fighters than a team can take, commander.\"", screens[0]);
+                Assert.Contains("BattleHUD/Content/OpponentName  [Text] \"The Road In\"", screens[1]);
+                Assert.Contains("BattleHUD/Content/EndTurnButton", screens[1]);
                 // Strike: one enemy takes the level 1 knight's power (50) off its 500 health.
-                Assert.Contains("OpponentCharacterTemplate(Clone)/HealthText  [Text] \"450/500\"", screens[1]);
+                Assert.Contains("OpponentCharacterTemplate(Clone)/HealthText  [Text] \"450/500\"", screens[2]);
             }
         }
 

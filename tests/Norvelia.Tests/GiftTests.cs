@@ -15,7 +15,8 @@ namespace Norvelia.Tests
         /// so the server makes them so between the runs): A sends a gift chest from the friend's
         /// context menu; B finds it among the private conversations, collects it and gets
         /// gamedata.json's gift chest (100 gold) from A. A is a moderator, whose admin chest for B
-        /// first refuses a gold of -5 with its alert.
+        /// first refuses a gold of -5 with its alert. A then removes B from the friend list, which
+        /// asks first.
         /// </summary>
         [Fact]
         public void GiftChest_SentToAFriend_IsCollectedByTheFriend()
@@ -32,20 +33,26 @@ namespace Norvelia.Tests
                 first.Friends[second.AccountID] = FriendshipTypes.Friend;
                 second.Friends[first.AccountID] = FriendshipTypes.Friend;
 
-                string refused = a.Play("wait 400", ChatButton, "wait 100",
+                List<string> sender = a.Play("wait 400", ChatButton, "wait 100",
                     "click ChatMenu/Index/IndexGrid/FriendTemplate(Clone)", "wait 30",
                     "click ModalContextMenu/Container/Top/ButtonTemplate(Clone)", "wait 90",
                     "type ModalAdminChest/Content/GoldInput -5", "click ModalAdminChest/Content/ConfirmButton", "wait 30", "screens",
                     "click ModalAdminChest/Content/CancelButton", "wait 60",
                     "click ChatMenu/Index/IndexGrid/FriendTemplate(Clone)", "wait 30",
-                    "click ModalContextMenu/Container/Top/ButtonTemplate(Clone)#3", "wait 60")[0];
+                    "click ModalContextMenu/Container/Top/ButtonTemplate(Clone)#3", "wait 60",
+                    "click ChatMenu/Index/IndexGrid/FriendTemplate(Clone)", "wait 30",
+                    "click ModalContextMenu/Container/Top/ButtonTemplate(Clone)#4", "wait 60", "screens",
+                    "click ModalAlert/Content/ButtonGrid/ButtonTemplate(Clone)", "wait 60", "screens");
                 List<string> screens = b.Play("wait 400", ChatButton, "wait 100",
                     "click ChatMenu/TabsGrid/InactiveTabTemplate(Clone)", "wait 60", "screens",
                     "click ChatMenu/Index/IndexGrid/GiftTemplate(Clone)", "wait 30",
                     "click ModalContextMenu/Container/Top/ButtonTemplate(Clone)", "wait 300 ModalChest/TapToOpen", "screens",
                     "click ModalChest/Modal", "wait 400", "screens");
 
-                Assert.Contains("ModalPushAlert/Container/Message  [Text] \"The gold must be 0 or more.\"", refused);
+                Assert.Contains("ModalPushAlert/Container/Message  [Text] \"The gold must be 0 or more.\"", sender[0]);
+                Assert.Contains("ModalAlert/Content/Body  [Text] \"Remove this friend from your friend list?\"", sender[1]);
+                Assert.DoesNotContain("FriendTemplate(Clone)", sender[2]);
+                Assert.False(second.Friends.ContainsKey(first.AccountID));
                 Assert.Contains("ChatMenu/Index/IndexGrid/GiftTemplate(Clone)/Name  [Text] \"Player1\"", screens[0]);
                 Assert.Contains("ModalChest/Title  [Text] \"Player1\"", screens[1]);
                 Assert.Contains("Gold/GoldText  [Text] \"1100\"", screens[2]);
