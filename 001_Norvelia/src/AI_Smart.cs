@@ -204,19 +204,19 @@ public class AI_Smart: AI
 						//damages
 						if(effect.EffectType == EffectTypes.Damage || effect.EffectType == EffectTypes.Poison)
 						{
-							// FloorToInt truncates chance times multiplier, so a product under 1
-							// gives zero estimated damage. Example: 0.8 * 1.2 = 0.96 floors to 0.
-							damage += prevScore * Mathf.FloorToInt(effect.GetChance(targetManag) * effect.Multiplier);
+							// FloorToInt truncates power times chance times multiplier to a whole
+							// damage estimate.
+							damage += Mathf.FloorToInt(prevScore * effect.GetChance(targetManag) * effect.Multiplier);
 						}
 						else if(effect.EffectType == EffectTypes.HealthDamage)
 						{
-							damage += prevScore * BattleManager.Instance.AP * Mathf.FloorToInt(effect.GetChance(targetManag) * effect.Multiplier);
+							damage += Mathf.FloorToInt(prevScore * BattleManager.Instance.AP * effect.GetChance(targetManag) * effect.Multiplier);
 						}
 						else if(effect.EffectType == EffectTypes.StackedHealDamage)
 						{
 							// charManager is read without a null check, so this branch needs a
 							// character source rather than a battle boost.
-							damage += prevScore * charManager.CachedCharacter.NumStatusEffect(EffectTypes.HealStack) * Mathf.FloorToInt(effect.GetChance(targetManag) * effect.Multiplier * 0.5f);
+							damage += Mathf.FloorToInt(prevScore * charManager.CachedCharacter.NumStatusEffect(EffectTypes.HealStack) * effect.GetChance(targetManag) * effect.Multiplier * 0.5f);
 						}
 						else if(effect.EffectType == EffectTypes.Regen)
 						{
@@ -339,7 +339,7 @@ public class AI_Smart: AI
 						
 						if(effect.EffectType == EffectTypes.StatusInterval || effect.EffectType == EffectTypes.PoisonInterval)
 						{
-							charBaseScore *= charManager.CachedCharacter.NumStatusEffect(EffectTypes.DoT);
+							charBaseScore *= targetManag.CachedCharacter.NumStatusEffect(EffectTypes.DoT);
 						}
 
 						if(effect.EffectType == EffectTypes.Link && !targetManag.HasStatusEffect(EffectTypes.Link) && !targetManag.HasAbilityWithEffect(EffectTypes.SidekickCanBeSelected) && !targetManag.HasAbilityWithEffect(EffectTypes.BoondoggleCanBeSelected))
