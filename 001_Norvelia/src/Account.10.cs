@@ -977,7 +977,7 @@ public partial class Account
 		int numFriends = friendList.Values.Where(delegate(Friendship f) { return f != null && (f.FriendshipType == FriendshipTypes.Friend || f.FriendshipType == FriendshipTypes.SocialFriend); }).Count();
 		if (numFriends >= 100)
 		{
-			RejectFriendRequest(friend.AccountID);
+			GameOperations.RequestRejectFriendRequest(friend.AccountID);
 			return;
 		}
 
