@@ -866,14 +866,19 @@ public partial class Account
 	/// <param name="characterGuid">Character GUID.</param>
 	public static bool TrainFighter(Guid characterGuid)
 	{
-		// TrainFighter returns false only when the character is missing or gold is short. It does
-		// not check whether the character is already training, so a repeat call charges again and
-		// adds the same key to TrainingLog a second time.
+		// TrainFighter returns false when the character is missing, already has a TrainingLog
+		// entry, or gold is short.
 		CharacterData characterData = Account.GetCharacterByGuid (characterGuid);
 
 		if (characterData == null)
 		{
 			Debug.LogErrorFormat("Account.TrainFighter : Invalid character Guid[{0}] No Character exists in Barracks with that cID.", characterGuid);
+			return false;
+		}
+
+		if (ins.TrainingLog.ContainsKey(characterGuid))
+		{
+			Debug.LogErrorFormat("Account.TrainFighter : Character Guid[{0}] is already training.", characterGuid);
 			return false;
 		}
 
