@@ -203,6 +203,10 @@ public partial class Account
       return false;
     }
 
+    // Only an item in the loose inventory can be sold, not one a character wears.
+    if (!HasItem(itemGuid))
+      return false;
+
     Item item = GameMetadata.Items[itemData.ItemId];
     // The sale value comes from the current item level. The item is removed from inventory locally
     // before the server request.
@@ -240,7 +244,8 @@ public partial class Account
       ItemData itemData = GetItem(itemGuid);
       Item item = GameMetadata.Items[itemData.ItemId];
 
-      Gold += item.GetSellValue(itemData.ItemLevel);
+      if (HasItem(itemGuid))
+        Gold += item.GetSellValue(itemData.ItemLevel);
       RemoveItem(itemGuid);
     }
 
@@ -343,7 +348,7 @@ public partial class Account
   {
     CharacterData characterData = GetCharacterByGuid(confirmEquip_CharacterId);
 
-    if (characterData == null)
+    if (characterData == null || !HasItem(confirmEquip_ItemId))
     {
       return;
     }
@@ -353,8 +358,7 @@ public partial class Account
     ItemData clone = new ItemData(GetItem(confirmEquip_ItemId));
     characterData.EQuippedItems[confirmEquip_ItemSlot] = clone;
 
-    // RemoveItem looks only in the loose inventory list. An item picked from another character's
-    // equipment stays where it was.
+    // RemoveItem looks only in the loose inventory list, which holds the item as checked above.
     RemoveItem(confirmEquip_ItemId);
 
     if (CharacterEquipmentModified != null)
