@@ -172,7 +172,7 @@ public partial class Account
         }
 
         // check if this achievement has advanced ranks... reached a milestone in progress
-        if (achievementData.Rank < achievement.Ranks.Length && achievementData.Progress >= achievement.Ranks[achievementData.Rank])
+        while (achievementData.Rank < achievement.Ranks.Length && achievementData.Progress >= achievement.Ranks[achievementData.Rank])
         {
             // advance rank up! (and show some sort of popup if this is an enabled achievement)
             achievementData.Rank++;
