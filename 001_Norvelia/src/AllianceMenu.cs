@@ -158,6 +158,8 @@ public class AllianceMenu : UI_Menu
     private bool GrantingRewards = false;
     /** Whether or not this menu is currently waiting for the server to categorize a reward. */
     private bool WaitingForReward = false;
+    /** Whether or not the reward polling loop is already running for this menu. */
+    private bool RewardLoopRunning = false;
     /** Whether or not this menu is currently updating the raid timer. */
     private bool UpdatingRaidTimer = false;
     /** Whether or not this menu should default to showing the raid map when the map has been loaded. */
@@ -1544,8 +1546,8 @@ public class AllianceMenu : UI_Menu
     /** Method invoked whenever the server indicates the account has an unclaimed reward. */
     private void OnAllianceRewardAvailable()
     {
-        // This guard only checks the flag. The polling loop started on scene load keeps running,
-        // so a second loop may start while the first is idle between batches.
+        // This guard only checks the flag. The polling loop itself exits at once if another loop
+        // is already running, so only one loop polls at a time.
         if ( !GrantingRewards )
         {
             StartCoroutine(GrantAllianceRewards());
@@ -1564,6 +1566,11 @@ public class AllianceMenu : UI_Menu
     /** Method used to request rewards for the user and deliver the results via modals. */
     private IEnumerator GrantAllianceRewards()
     {
+        if ( RewardLoopRunning )
+        {
+            yield break;
+        }
+        RewardLoopRunning = true;
         // This loop polls once a second for the life of the menu. A batch starts only when the
         // local account has a non-empty unclaimed list in the alliance data.
         while ( true )
