@@ -37,6 +37,15 @@ public class AnimatedText : MonoBehaviour
         }
     }
 
+    void OnEnable()
+    {
+        // Deactivation ends the loop's coroutine but leaves the flag set; the loop resumes here.
+        if (animating)
+        {
+            StartCoroutine(AnimateValueLoop());
+        }
+    }
+
     public void SetValue(int targetValue)
     {
         CurrentValue = targetValue;
