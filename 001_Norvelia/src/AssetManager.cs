@@ -116,7 +116,7 @@ public class AssetManager : MonoBehaviour
 		
 		ins.loadBundleQueue.Add(loadItem);
 		
-		if (!ins.isDownloading)
+		if (!ins.isBundleLoading)
 		{
 			ins.StartCoroutine("LoadAssetBundles");
 		}
@@ -174,7 +174,7 @@ public class AssetManager : MonoBehaviour
 			ins.downloadAll = false;
 			completionHandler(new List<DownloadResults>());
 		}
-		else if (!ins.isDownloading)
+		else if (!ins.isBundleLoading)
 		{
 			ins.StartCoroutine("LoadAssetBundles");
 		}
@@ -216,8 +216,9 @@ public class AssetManager : MonoBehaviour
 			return;
 		}
 		
-		if (ins.isDownloading)
+		if (ins.isBundleLoading)
 		{
+			ins.isBundleLoading = false;
 			ins.isDownloading = false;
 			ins.StopCoroutine("LoadAssetBundles");
 
@@ -496,6 +497,7 @@ public class AssetManager : MonoBehaviour
 					// uh oh, it timed out. 
 					if (timedOut == true)
 					{
+						FailBundleItem(item);
 						lastBundle = BundleURL;
 						continue;
 					}
@@ -505,6 +507,7 @@ public class AssetManager : MonoBehaviour
 						if (www.error != null)
 						{
 							Debug.LogError("AssetManager.DownloadAssetBundles : Bundle Download Error [" + www.error + "]");
+							FailBundleItem(item);
 							
 							yield return new WaitForSeconds(0.1f);
 
@@ -533,6 +536,7 @@ public class AssetManager : MonoBehaviour
 						if (www.error != null)
 						{
 							Debug.LogError("AssetManager.DownloadAssetBundles : Bundle Download Error [" + www.error + "]");
+							FailBundleItem(item);
 
 							yield return new WaitForSeconds(0.1f);
 
@@ -586,6 +590,15 @@ public class AssetManager : MonoBehaviour
 				{
 					item.LoadCompletionHandler(assetBundle);
 				}
+
+				if (item.downloadOnly)
+				{
+					if (item.DownloadCompletionHandler != null)
+					{
+						item.DownloadCompletionHandler(new DownloadResults(item.Bundle, true));
+					}
+					bundlesLoaded.Add(new DownloadResults(item.Bundle, true));
+				}
 			}
 
 			loadBundleQueue.RemoveAll(i => i == item);
@@ -611,6 +624,24 @@ public class AssetManager : MonoBehaviour
 		{
 			ModalWaitScreen.Hide();
 		}
+	}
+
+	private void FailBundleItem(LoadBundleQueueItem item)
+	{
+		if (item.downloadOnly)
+		{
+			if (item.DownloadCompletionHandler != null)
+			{
+				item.DownloadCompletionHandler(new DownloadResults(item.Bundle, false));
+			}
+			bundlesLoaded.Add(new DownloadResults(item.Bundle, false));
+		}
+		else if (item.LoadCompletionHandler != null)
+		{
+			item.LoadCompletionHandler(null);
+		}
+
+		loadBundleQueue.RemoveAll(i => i == item);
 	}
 
 	private AssetBundle GetCachedBundle(string bundleUrl)
