@@ -8,7 +8,7 @@ public class Attach2Camera : MonoBehaviour {
     public bool parent = true;
 
 	void Start () {
-        c = Camera.current;
+        c = Camera.current != null ? Camera.current : Camera.main;
         // When parented, offset is camera-local; otherwise it is a world offset applied once.
         if (parent)
         {
