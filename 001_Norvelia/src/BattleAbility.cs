@@ -367,9 +367,13 @@ public class BattleAbility : MonoBehaviour
         // Effects are added in EffectList order. Activate later runs them in this same order.
         foreach (AbilityEffect effect in AbilityData.EffectList)
         {
-            // AddAbilityEffectComponent can return null, and the result is used here without a
-            // check.
+            // AddAbilityEffectComponent can return null. Such effects get no component and are
+            // skipped.
             BattleAbilityEffect battleAbilityEffect = AddAbilityEffectComponent(effect.EffectType);
+            if (battleAbilityEffect == null)
+            {
+                continue;
+            }
             battleAbilityEffect.Init(this, effect);
 
             BattleAbilityEffects.Add(battleAbilityEffect);

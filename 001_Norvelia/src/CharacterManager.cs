@@ -586,9 +586,12 @@ public class CharacterManager : MonoBehaviour
         }
 
         StatusEffect effectToAdd = AddStatusEffectComponent(model.Type);
-        effectToAdd.Data = model;
-        effectToAdd.Init();
-        ActiveEffects.Add(effectToAdd);
+        if (effectToAdd != null)
+        {
+            effectToAdd.Data = model;
+            effectToAdd.Init();
+            ActiveEffects.Add(effectToAdd);
+        }
 
         
         int existingIndex = -1;
@@ -609,6 +612,12 @@ public class CharacterManager : MonoBehaviour
         else
         {
             CachedCharacter.StatusEffects.Add(model);
+        }
+
+        // Types without a client component are only stored on the character.
+        if (effectToAdd == null)
+        {
+            return;
         }
 
         // Effects restored from saved battle data that already activated are not activated again,
