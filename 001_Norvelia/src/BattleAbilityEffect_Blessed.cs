@@ -41,7 +41,7 @@ public class BattleAbilityEffect_Blessed : BattleAbilityEffect
 		}
 
 		// Do we have any living team mates?
-		bool hasLivingTeam = true;
+		bool hasLivingTeam = false;
 
 		foreach(CharacterManager characterManager in BattleManager.Instance.CharacterManagers)
 		{
@@ -62,7 +62,7 @@ public class BattleAbilityEffect_Blessed : BattleAbilityEffect
 				continue;
 			}
 
-			hasLivingTeam = false;
+			hasLivingTeam = true;
 			break;
 		}
 
