@@ -137,5 +137,6 @@ public class BattleAbilityEffect_ComboIfTargetTakenDamage : BattleAbilityEffect
 
 		// Cleared after promotion so the same damage is not carried into a later turn twice.
 		this.targetsDamagedTemp.Clear();
+		this.happened = false;
 	}
 }
