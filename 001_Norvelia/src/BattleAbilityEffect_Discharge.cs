@@ -111,7 +111,7 @@ public class BattleAbilityEffect_Discharge : BattleAbilityEffect
 
             foreach (CharacterManager characterToDamage in targets)
             {
-                if (characterToDamage == null)
+                if (characterToDamage == null || SourceCharacter == null)
                 {
                     continue;
                 }
