@@ -79,7 +79,7 @@ public class BattleAbilityEffect_Haymaker : BattleAbilityEffect
 			return;
 		}
 
-		if (SourceAbility != ability)
+		if (ability == null || ability.Type == AbilityTypes.NormalAttack || ability.SourceCharacter != SourceCharacter)
 		{
 			return;
 		}
