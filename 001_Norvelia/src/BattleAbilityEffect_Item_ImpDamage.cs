@@ -38,8 +38,8 @@ public class BattleAbilityEffect_Item_ImpDamage : BattleAbilityEffect
 	{
 		if (ability == null) return;
 		
-		// Pursue abilities never arm the bonus.
-		if (ability.Type == AbilityTypes.Pursue) return;
+		// Pursue and passive abilities never arm the bonus.
+		if (ability.Type == AbilityTypes.Pursue || ability.Type == AbilityTypes.Passive) return;
 		
 		if (SourceCharacter == null) return;
 		if (SourceCharacter != ability.SourceCharacter) return;
