@@ -67,12 +67,7 @@ public class BattleAbilityEffect_NegStatusDamageMultiplier : BattleAbilityEffect
 
 	void OnAbilityComplete(BattleAbility ability, CharacterManager target, bool success)
 	{
-		if (SourceAbility == null)
-		{
-			return;
-		}
-
-		if (SourceAbility != ability)
+		if (ability == null || ability.Type == AbilityTypes.Skill || ability.SourceCharacter != SourceCharacter)
 		{
 			return;
 		}
@@ -81,12 +76,12 @@ public class BattleAbilityEffect_NegStatusDamageMultiplier : BattleAbilityEffect
 		{
 			return;
 		}
-		// Clearing happened here resets the state once the owning ability finishes.
+		// Clearing happened here resets the state once the owner's ability finishes.
 		happened = false;
 	}
 
 	/// <summary>
-	/// This runs for every damage allocation from the owner, whether or not happened is set.
+	/// This runs for damage allocations from the owner while happened is set.
 	/// </summary>
 	void OnDamageAllocation(BattleAbilityEffect effect, CharacterManager target, string damageType, ref float damage)
 	{
@@ -106,6 +101,11 @@ public class BattleAbilityEffect_NegStatusDamageMultiplier : BattleAbilityEffect
 		}
 
 		if (target == null)
+		{
+			return;
+		}
+
+		if (!happened)
 		{
 			return;
 		}
