@@ -75,6 +75,9 @@ public class BattleAbilityEffect_Rally : BattleAbilityEffect
 
         abilitiesActivated++;
 
+        if (SourceCharacter != null && SourceCharacter.HasStatusEffect(EffectTypes.NoProtect))
+            return;
+
         Activate();
     }
 
