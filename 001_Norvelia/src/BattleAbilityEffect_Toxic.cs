@@ -77,6 +77,10 @@ public class BattleAbilityEffect_Toxic : BattleAbilityEffect
 		}
 		foreach (CharacterManager target in targets)
 		{
+			if (target == null)
+			{
+				continue;
+			}
 			target.ApplyEffect(this, EffectTypes.Poison, 5091, (int)BaseValue, Potency, true, true, true, string.Empty, string.Empty);
 		}
 		targets.Clear();
