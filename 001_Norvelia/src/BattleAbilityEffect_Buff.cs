@@ -60,6 +60,11 @@ public class BattleAbilityEffect_Buff : BattleAbilityEffect
 		// Go through each target
 		foreach (CharacterManager characterManager in targets)
 		{
+			if (characterManager == null)
+			{
+				continue;
+			}
+
 			// Apply buff
 			characterManager.ApplyEffect(this, EffectTypes.Blocker, 5086, (int)BaseValue, Mathf.FloorToInt((float)characterManager.CachedCharacter.Power * Multiplier));
 		}

@@ -67,6 +67,8 @@ public class BattleAbilityEffect_Item_ApplyRandomSENeg : BattleAbilityEffect
 		
 		foreach(CharacterManager character in targets)
 		{	
+			if (character == null) continue;
+			
 			// Roll 0 to 6, e.g. 0.5 * 7 = 3.5 floors to 3, which gives Poison; 0, or any value
 			// outside 1 to 6, falls to the Stun default.
 			int num = UnityEngine.Mathf.FloorToInt(BattleManager.Instance.GetRandomFloat() * 7.0f);

@@ -46,9 +46,13 @@ public class BattleAbilityEffect_VoidRage : BattleAbilityEffect
 		{
 			return;
 		}
-		// There is no null check on these targets, unlike in the transform effects.
+		// Targets destroyed since they were queued are skipped, as in the transform effects.
 		foreach (CharacterManager affectedTarget in targets)
 		{
+			if (affectedTarget == null)
+			{
+				continue;
+			}
 			affectedTarget.ApplyEffect(this, EffectTypes.Rage, 5148, (int)BaseValue, Multiplier, false, false, true, string.Empty, string.Empty);
 		}
 		targets.Clear();
