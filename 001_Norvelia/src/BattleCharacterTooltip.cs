@@ -76,6 +76,8 @@ public class BattleCharacterTooltip : UI_Menu {
 		// An instance created without a chosen fighter closes at once and never becomes
 		// ActiveInstance.
 		if(targetCharacter == null) {
+			TooltipIsActivating = false;
+
 			Close();
 
 			return;
@@ -83,7 +85,7 @@ public class BattleCharacterTooltip : UI_Menu {
 
 		ActiveInstance = this;
 
-		// If Awake exits early above, this flag is never cleared here and Show keeps returning.
+		// The early exit above clears this flag too, so later Show calls are not blocked.
 		TooltipIsActivating = false;
 
 		AbilityTemplate.SetActive(false);
