@@ -650,8 +650,8 @@ public class BattleHUD : UI_Menu
 
         CheckForProvokeTargets(character);
 
-        // A rebuild is already in progress, so this selection is dropped. The flag is cleared only
-        // when ActivateAbilityUI finishes, two frames after the last button is added.
+        // A rebuild is already in progress, so this selection is dropped. The flag is cleared when
+        // ActivateAbilityUI exits early, or two frames after the last button is added.
         if (!isRebuildingAbilities)
         {
             isRebuildingAbilities = true;
@@ -1079,10 +1079,16 @@ public class BattleHUD : UI_Menu
         DestroyImmediateChildren(AbilityGrid, new List<GameObject>() { AbilityTemplate }, true);
 
         if (character == null || character.ActiveAbilities == null)
+        {
+            isRebuildingAbilities = false;
             yield break;
+        }
 
 		if (BattleSystem.CurrentBattle == null || BattleSystem.CurrentBattle.BattleEnded)
+        {
+            isRebuildingAbilities = false;
             yield break;
+        }
 		
 		AbilityContainer.SetActive(true);
 
