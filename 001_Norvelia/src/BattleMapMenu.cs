@@ -26,6 +26,7 @@ public class BattleMapMenu : UI_Menu
 
 	GameObject lastUnlocked;
 	RawImage chestSparkle;
+	List<GameObject> builtMaps = new List<GameObject>();
 
 	public static BattleMapMenu ActiveInstance;
 
@@ -117,6 +118,13 @@ public class BattleMapMenu : UI_Menu
         // rebuild and compared with every zone.
         int[] zones = new int[]{1,2,3,5,4,6};
         int chestZone = MathUtils.GetRandomInt(1, 7);
+        foreach (GameObject oldMap in builtMaps)
+        {
+            if (oldMap != null)
+                Destroy(oldMap);
+        }
+        builtMaps.Clear();
+        lastUnlocked = null;
         foreach(int zoneId in zones) {
             BuildZoneMap(GameMetadata.Zones[zoneId], chestZone);
         }
@@ -125,6 +133,7 @@ public class BattleMapMenu : UI_Menu
 	private void BuildZoneMap(Zone zone, int chest)
 	{
 		GameObject mapObj = Instantiate(MapTemplate);
+		builtMaps.Add(mapObj);
 		mapObj.SetActive(true);
 
 		RectTransform rt = mapObj.GetComponent<RectTransform>();
