@@ -87,6 +87,8 @@ public class BattleResults_Arena : UI_Menu
 	{
 		base.Awake();
 
+		ActiveInstance = this;
+
 		MenuBarTopMain.Set(MenuBarTopMain.State.Tally);
 		MenuBarBottomMain.Set(MenuBarBottomMain.State.Tally, false);
 
@@ -196,6 +198,9 @@ public class BattleResults_Arena : UI_Menu
 	protected override void OnDestroy()
 	{
 		base.OnDestroy();
+
+		if (ActiveInstance == this)
+			ActiveInstance = null;
 
 		// Closing the results screen also unloads the battle.
 		BattleManager.Unload();

@@ -67,6 +67,8 @@ public class BattleResults_HordeEncounter : UI_Menu
     {
         base.Awake();
 
+        ActiveInstance = this;
+
         MenuBarTopMain.Set(MenuBarTopMain.State.Hidden);
         MenuBarBottomMain.Set(MenuBarBottomMain.State.Tally);
 
