@@ -74,6 +74,7 @@ public class BattleResults_BossEncounter : UI_Menu
 	protected override void Awake()
 	{
 		base.Awake();
+		ActiveInstance = this;
 
 		MenuBarTopMain.Set(MenuBarTopMain.State.Tally);
 		MenuBarBottomMain.Set(MenuBarBottomMain.State.Tally, false);
@@ -131,6 +132,10 @@ public class BattleResults_BossEncounter : UI_Menu
 	protected override void OnDestroy()
 	{
 		base.OnDestroy();
+		if (ActiveInstance == this)
+		{
+			ActiveInstance = null;
+		}
 		BattleManager.Unload();
 	}
 	#endregion
