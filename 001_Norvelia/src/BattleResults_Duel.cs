@@ -72,6 +72,8 @@ public class BattleResults_Duel : UI_Menu
     {
         base.Awake();
 
+        ActiveInstance = this;
+
         MenuBarTopMain.Set(MenuBarTopMain.State.Tally);
         MenuBarBottomMain.Set(MenuBarBottomMain.State.Tally, false);
 
@@ -166,6 +168,11 @@ public class BattleResults_Duel : UI_Menu
     protected override void OnDestroy()
     {
         base.OnDestroy();
+
+        if (ActiveInstance == this)
+        {
+            ActiveInstance = null;
+        }
 
         // Leaving this screen unloads the battle.
         BattleManager.Unload();
