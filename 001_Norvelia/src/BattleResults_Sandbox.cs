@@ -36,7 +36,7 @@ public class BattleResults_Sandbox : UI_Menu
     private RectTransform   ActiveBackground;
     private List<BattleResults_ResultsCharacter>   TallyCharacters = new List<BattleResults_ResultsCharacter>();
 
-    public static BattleResults_Duel ActiveInstance;
+    public static BattleResults_Sandbox ActiveInstance;
 
     public static void Show()
     {
@@ -61,6 +61,8 @@ public class BattleResults_Sandbox : UI_Menu
     protected override void Awake()
     {
         base.Awake();
+
+        ActiveInstance = this;
 
         MenuBarTopMain.Set(MenuBarTopMain.State.Tally);
         MenuBarBottomMain.Set(MenuBarBottomMain.State.Tally);
@@ -128,6 +130,11 @@ public class BattleResults_Sandbox : UI_Menu
     protected override void OnDestroy()
     {
         base.OnDestroy();
+
+        if(this == ActiveInstance)
+        {
+            ActiveInstance = null;
+        }
 
         BattleManager.Unload();
     }
