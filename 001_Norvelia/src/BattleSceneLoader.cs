@@ -279,7 +279,7 @@ public class BattleSceneLoader : MonoBehaviour
 
                     foreach(BattleCharacterModel bcm in model.Team.Characters)
                     {
-                        if (bcm.IsActive)
+                        if (bcm != null && bcm.IsActive)
                             numCharactersActive++;
                     }
 
