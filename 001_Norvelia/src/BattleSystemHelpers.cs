@@ -152,7 +152,7 @@ public static class BattleTeamModelExtensions
 
         foreach (var character in team.Characters)
         {
-            if (!character.IsActive)
+            if (character == null || !character.IsActive)
                 continue;
 
             if (mustBeAlive && character.IsDead)
@@ -177,7 +177,7 @@ public static class BattleTeamModelExtensions
 
         foreach (var character in team.Characters)
         {
-            if (character.IsDead)
+            if (character == null || character.IsDead)
                 continue;
 
             value++;
