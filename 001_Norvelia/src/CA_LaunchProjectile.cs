@@ -57,8 +57,12 @@ public class CA_LaunchProjectile : CA_BaseAction
                     break;
                 }
             }
+            if (SourceBone == null)
+            {
+                SourceBone = transform;
+            }
         }
-        else
+        else if (Source == null || SourceBoneName == string.Empty)
         {
             SourceBone = transform;
         }
