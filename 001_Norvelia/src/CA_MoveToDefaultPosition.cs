@@ -34,7 +34,7 @@ public class CA_MoveToDefaultPosition : CA_BaseAction
             return;
         }
 
-        // The starting position is treated as a local position.
-        LeanTween.moveLocal(Source.GetWorldObject(), Source.StartingPosition, Duration);
+        // The starting position is a world position.
+        LeanTween.move(Source.GetWorldObject(), Source.StartingPosition, Duration);
     }
 }

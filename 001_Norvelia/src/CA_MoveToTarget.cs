@@ -41,7 +41,9 @@ public class CA_MoveToTarget : CA_BaseAction
 
                 // TargetPos is overwritten here, so later activations without sub-targets reuse
                 // the last computed point.
-                TargetPos = SubTargets[0].GetWorldObject().transform.position + (dir * OffsetDistance);
+                Vector3 worldTarget = SubTargets[0].GetWorldObject().transform.position + (dir * OffsetDistance);
+                Transform parent = Source.GetWorldObject().transform.parent;
+                TargetPos = parent != null ? parent.InverseTransformPoint(worldTarget) : worldTarget;
             }
             else
             {
