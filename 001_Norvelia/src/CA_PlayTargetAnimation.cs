@@ -36,7 +36,7 @@ public class CA_PlayTargetAnimation : CA_BaseAction
             return;
         }
 
-        // A null entry reaches the visual-dead check before the null check in PlayTargetAnimation.
+        // A null entry is skipped before the visual-dead check.
         foreach (CharacterManager target in SubTargets)
         {
             // Skip the source if it's in this list
@@ -46,7 +46,7 @@ public class CA_PlayTargetAnimation : CA_BaseAction
             }
 
             // We block if the character is masked as being visually dead through the impact behavior
-            if (target.isVisuallyDead)
+            if (target == null || target.isVisuallyDead)
             {
                 continue;
             }
