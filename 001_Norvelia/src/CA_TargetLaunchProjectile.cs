@@ -176,16 +176,14 @@ public class CA_TargetLaunchProjectile : CA_BaseAction {
             int x = 0;
             
             //Spread the projectiles!
-            foreach (Vector3 v in targetLocations) {
-                // Every target location restarts the projectile index, so with several locations
-                // each projectile's spline is replaced by the path to the last location.
-                x = 0;
-
+            if (targetLocations.Count > 0) {
+                // Each projectile takes the next target location in turn, wrapping around.
                 foreach(Transform t in this.SourceBones) {
                     // A null bone is skipped without advancing x, so projectiles and bones can
                     // fall out of step.
                     if (t == null) continue;
 
+                    Vector3 v = targetLocations[x % targetLocations.Count];
                     path = ArcToPoint.GetVectorArray(t.position, v, arcVector, this.MoveTime);
 
                     LeanTween.moveSpline(projectiles[x], path, this.MoveTime).setEase(LeanTweenType.linear).setOrientToPath(true);
@@ -200,8 +198,9 @@ public class CA_TargetLaunchProjectile : CA_BaseAction {
 
             //Send all projectiles to their new positions
             foreach(Vector3 v in targetLocations) {
-                // Linear flight indexes projectiles by target location, so the number of locations
-                // must not exceed the number of projectiles.
+                // Linear flight indexes projectiles by target location; locations beyond the
+                // number of projectiles are not used.
+                if (i >= projectiles.Count) break;
                 LeanTween.moveLocal(projectiles[i], v, this.MoveTime).setEase(LeanTweenType.linear);
                 i++;
             }
