@@ -10,14 +10,17 @@ public class CFX_AutoDestructShuriken : MonoBehaviour {
 	}
 
 	/// <summary>
-	/// Polls every half second, including children, and destroys the object once no particles
-	/// remain.
+	/// Polls every half second, including children, and destroys the object (or only deactivates it
+	/// when OnlyDeactivate is set) once no particles remain.
 	/// </summary>
 	IEnumerator CheckIfAlive () {
 		while(true) {
 			yield return new WaitForSeconds(0.5f);
 			if(!GetComponent<ParticleSystem>().IsAlive(true)) {
-				Destroy(gameObject);
+				if(OnlyDeactivate)
+					gameObject.SetActive(false);
+				else
+					Destroy(gameObject);
 				break;
 			}
 		}
