@@ -298,7 +298,7 @@ public class CharacterShaderSwap : MonoBehaviour
         if(sourceObj != source.GetWorldObject())
         {
             init(source);
-            setType(currentType);
+            setType(currentType, true);
         }
         // Pulses rim power between 0.5 and 0.84, e.g. Time.time 0.5 gives PingPong 0.16 and 0.66.
         if(currentType == ShaderSwapTypes.Immunized || currentType == ShaderSwapTypes.VoidRage || currentType == ShaderSwapTypes.Ionize)
