@@ -488,10 +488,12 @@ public class CinematicAbility : MonoBehaviour
         if(i < SourceEffect.Count && SourceEffect[i] != null)
         {
             GameObject so = CFX_SpawnSystem.Instance.GetNextObject(SourceEffect[i].EffectToPlay, false);
-            // The offset is added to wherever the pooled object already sits, not to a spawn
-            // point. A null pooled object would throw here.
-            so.transform.position += SourceEffect[i].Offset;
-            so.SetActive(true);
+            // The effect is placed at this unit's position plus the offset.
+            if(so != null)
+            {
+                so.transform.position = transform.position + SourceEffect[i].Offset;
+                so.SetActive(true);
+            }
         }
 
         //Do target affect
