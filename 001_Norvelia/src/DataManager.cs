@@ -137,8 +137,8 @@ public class DataManager
 				byte[] encryptedData = File.ReadAllBytes(Application.persistentDataPath + "/" + theFileName);
 				using(MemoryStream tstr = new MemoryStream())
 				{
-					// Same 32-byte IV header as SaveEncryptedFile writes; _Encryptor is not
-					// rebuilt here, so it must already hold the matching IV.
+					// Same 32-byte IV header as SaveEncryptedFile writes; _Encryptor is
+					// rebuilt below so it holds the matching IV.
 					tstr.Write(encryptedData, 0, 32);
 					_IV = tstr.ToArray();
 					tstr.SetLength(0);
@@ -146,6 +146,7 @@ public class DataManager
 					encryptedData = tstr.ToArray();
 				}
 				
+				_Encryptor = new Encryptor(_Key, _IV);
 				byte[] inputBuffer = _Encryptor.DirectDecrypt(encryptedData);
 				using(MemoryStream sr = new MemoryStream(inputBuffer))
 				{
