@@ -55,6 +55,9 @@ public class Fader_A2B : MonoBehaviour {
             delta += Time.deltaTime;            
             yield return null;
         }
+        Color endColor = mat.GetColor(colorProperty);
+        endColor.a = TargetOpacity;
+        mat.SetColor(colorProperty, endColor);
         
     }
     
