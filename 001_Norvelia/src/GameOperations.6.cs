@@ -327,13 +327,16 @@ public static partial class GameOperations
 
     /// <summary>
     /// Daily reward state is reset before the payload is checked. The modal closes and the options
-    /// are cleared even when the rewards fail to deserialize. DailyRewardOptions must not be null
-    /// here, or Clear throws.
+    /// are cleared even when the rewards fail to deserialize. A null DailyRewardOptions list is
+    /// left as it is.
     /// </summary>
     public static void DailyRewardReceivedServerOp(ServerOperationItemModel sOp)
     {
         Account.account.LastDailyReward = ServerTime.Now;
-        Account.account.DailyRewardOptions.Clear();
+        if (Account.account.DailyRewardOptions != null)
+        {
+            Account.account.DailyRewardOptions.Clear();
+        }
         DailyRewardModal.Hide();
 
         RewardDataModel rewards = DeserializeOp<RewardDataModel>(sOp.data);
