@@ -53,11 +53,11 @@ public class GameOperationsManager : MonoBehaviour {
     public bool flushNow = false;
 
     /// <summary>
-    /// Time of the last batch flush, measured in local time. The heartbeat timer uses UTC, so the
+    /// Time of the last batch flush, measured in UTC like the heartbeat timer, though the
     /// two are never compared with each other.
     /// </summary>
     [System.NonSerialized]
-    public DateTime LastOperation = DateTime.Now;
+    public DateTime LastOperation = DateTime.UtcNow;
 
     [System.NonSerialized]
     public bool SendHeartbeat = true;
@@ -98,8 +98,8 @@ public class GameOperationsManager : MonoBehaviour {
     /// empty request is still sent.
     /// </summary>
     public void FlushClient(IGameOperationItem item = null) {
+        List<ClientOperationItem> ops = new List<ClientOperationItem>();
         try {
-            List<ClientOperationItem> ops = new List<ClientOperationItem>();
             if(item != null) {
                 SystemLogger.Log("Sending immediate priority game op " + item.ToString(), string.Empty);
                 ops.Add((ClientOperationItem)item);
@@ -113,7 +113,7 @@ public class GameOperationsManager : MonoBehaviour {
                     ops.Add((ClientOperationItem)queueItem);
                 }
 
-                LastOperation = DateTime.Now;
+                LastOperation = DateTime.UtcNow;
             }
 
             GameOpRequestModel opRequest = new GameOpRequestModel();
@@ -139,6 +139,10 @@ public class GameOperationsManager : MonoBehaviour {
             flushNow = false;
         } catch (Exception ex) {
             Debug.LogException(ex);
+            if(item == null) {
+                foreach(var op in ops)
+                    _queueClient.TryEnqueue(op);
+            }
         }
     }
     public void FlushServer() {
@@ -254,8 +258,8 @@ public class GameOperationsManager : MonoBehaviour {
         StartupScreen.TargetProgressValue = 0.2f;
 
         // Each pass handles server messages first, then either a forced flush or the heartbeat and
-        // timer checks. Only the idle branch yields, so a forced flush loops again in the same
-        // frame.
+        // timer checks. The idle branch and a failed forced flush yield, so a successful forced
+        // flush loops again in the same frame.
         while(!stopping) {
             if(_queueServer.Count > 0) {
                 FlushServer();
@@ -265,6 +269,8 @@ public class GameOperationsManager : MonoBehaviour {
             if (flushNow) {
                 //flush now
                 FlushClient();
+                if (flushNow)
+                    yield return new WaitForSeconds( 0.1f );
             } else {
                 if(!stopping) {
 
@@ -287,7 +293,7 @@ public class GameOperationsManager : MonoBehaviour {
                     // A timed flush runs at least 1000 ms after the last batch and only when ops
                     // are waiting. The loop continues without yielding so the flush happens
                     // straight away; otherwise it sleeps 0.1 s.
-                    if((DateTime.Now.Subtract(LastOperation).TotalMilliseconds) >= FLUSH_INTERVAL && _queueClient.Count > 0) {
+                    if((DateTime.UtcNow.Subtract(LastOperation).TotalMilliseconds) >= FLUSH_INTERVAL && _queueClient.Count > 0) {
                         flushNow = true;
                     } else {
                         yield return new WaitForSeconds( 0.1f );
