@@ -147,6 +147,11 @@ public class HorizontalScrollSnap : MonoBehaviour, IBeginDragHandler, IEndDragHa
     private List<Transform> pagedots;
 
     /// <summary>
+    /// padding and bullets created by Initialize
+    /// </summary>
+    private List<GameObject> spawnedObjects = new List<GameObject>();
+
+    /// <summary>
     /// whether the user is dragging
     /// </summary>
     private bool dragging;
@@ -242,6 +247,17 @@ public class HorizontalScrollSnap : MonoBehaviour, IBeginDragHandler, IEndDragHa
         // get a list of pages by examining the container for transforms that are NOT the container
         // and are active
         var Tranform = screensContainer.transform;
+        foreach (GameObject spawned in spawnedObjects)
+        {
+            if (spawned != null)
+            {
+                spawned.SetActive(false);
+                Destroy(spawned);
+            }
+        }
+        spawnedObjects.Clear();
+        pagedots.Clear();
+        positions.Clear();
         // GetComponentsInChildren also returns the container and grandchildren. The parent check
         // keeps direct children only.
         List<RectTransform> validPages = screensContainer.GetComponentsInChildren<RectTransform>().Where(p => p.parent == Tranform && p.gameObject.activeInHierarchy).ToList();
@@ -276,6 +292,7 @@ public class HorizontalScrollSnap : MonoBehaviour, IBeginDragHandler, IEndDragHa
                 var paddingIndex = i % PaddingTemplates.Length;
 
                 var padding = Instantiate<GameObject>(PaddingTemplates[paddingIndex]);
+                spawnedObjects.Add(padding);
                 padding.SetActive(true);
                 var ptrans = padding.transform;
                 ptrans.SetParent(PaddingTemplates[paddingIndex].transform.parent);
@@ -303,7 +320,7 @@ public class HorizontalScrollSnap : MonoBehaviour, IBeginDragHandler, IEndDragHa
         }
 
         // An out-of-range StartPage is pulled into range, so 9 with four pages starts on page 3.
-        var startingPage = Mathf.Clamp((float)StartPage, 0, pages - 1);
+        var startingPage = Mathf.Max(0f, Mathf.Clamp((float)StartPage, 0, pages - 1));
 
         if (pages > 1)
         {
@@ -329,6 +346,7 @@ public class HorizontalScrollSnap : MonoBehaviour, IBeginDragHandler, IEndDragHa
             {
                 // create our bullet
                 var newDotB = GameObject.Instantiate<GameObject>(PageControlBaseTemplate);
+                spawnedObjects.Add(newDotB);
                 newDotB.SetActive(true);
 
                 // get our bullet's transform
@@ -363,6 +381,7 @@ public class HorizontalScrollSnap : MonoBehaviour, IBeginDragHandler, IEndDragHa
             {
                 // create our bullet
                 var newDot = GameObject.Instantiate<GameObject>(PageControlDotTemplate);
+                spawnedObjects.Add(newDot);
                 newDot.SetActive(true);
 
                 // get our bullet's transform
@@ -392,7 +411,7 @@ public class HorizontalScrollSnap : MonoBehaviour, IBeginDragHandler, IEndDragHa
         }
 
         // Set last so Update never reads positions while they are still being filled.
-        initialized = true;
+        initialized = pages > 0;
 
 
     }
