@@ -322,6 +322,11 @@ public class ItemDraftMenu : UI_Menu {
     DisplayUtils.SetItemQualityIcon(item.ID, ItemType);
     GameObject itemAssetPrefab = (GameObject)Resources.Load(string.Format("Asset Bundles/Items/I1/Item_{0}/prefabs/Item_{0}", item.ID), typeof(GameObject));
     if (itemAssetPrefab == null) {
+      if (cachedCrateObjects.Any(i => !i.Opened)) {
+        isClickable = true;
+      } else {
+        StartCoroutine(AssignItemsToCharacters());
+      }
       return;
     }
     GameObject itemModel = Instantiate(itemAssetPrefab);
