@@ -192,6 +192,8 @@ public class AllianceMenu : UI_Menu
                 // the menu with the remembered DefaultToMap value.
                 AlertManager.RegisterConditionalEvent(AllianceDataLoaded, ShowDelayed);
                 GameOperations.RequestAllianceData();
+                // The wait screen is closed after 5s if the data never comes, as the loading screen stops waiting.
+                AlertManager.RegisterEvent(5f, o => { if (!AllianceDataLoaded()) ModalWaitScreen.Hide(); });
             }
             else
             {

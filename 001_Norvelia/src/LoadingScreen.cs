@@ -79,13 +79,15 @@ public class LoadingScreen : UI_Menu
 
     public IEnumerator WaitForChatLogs()
     {
-        // If the player has an alliance, this waits for its data with no time limit. The later
+        // If the player has an alliance, this waits up to about 5s for its data. The later
         // alliance retry has a 5s limit.
         if (Account.Alliance == null && Account.account.AllianceGuid != Guid.Empty)
         {
             GameOperations.RequestAllianceData();
-            while (Account.Alliance == null)
+            float allianceWait = 0;
+            while (Account.Alliance == null && allianceWait < 5)
             {
+                allianceWait += 0.1f;
                 yield return new WaitForSeconds(0.1f);
             }
         }

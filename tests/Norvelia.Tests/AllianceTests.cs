@@ -78,7 +78,8 @@ namespace Norvelia.Tests
 
         /// <summary>
         /// Founding costs AllianceData.CreationCost gems; the founder leads the new alliance and the
-        /// alliance menu shows it.
+        /// alliance menu shows it. Restarted after the server has lost the alliance, the game stops
+        /// waiting for its data and reaches the main menu.
         /// </summary>
         [Fact]
         public void CreateAlliance_FounderLeadsItInTheAllianceMenu()
@@ -107,6 +108,10 @@ namespace Norvelia.Tests
                 Assert.Equal(0, account.Gems);
                 Assert.Equal(alliance.AllianceGuid, account.AllianceGuid);
                 Assert.Equal(AllianceRanks.Leader, alliance.Members[account.AccountID].Rank);
+
+                run.Server.Handlers.Alliances.Clear();
+                List<string> restart = run.Play("wait 1500 BattleMenu/DragPanel/CampaignButton", "screens");
+                Assert.Contains("BattleMenu/DragPanel/CampaignButton", restart[0]);
             }
         }
 
