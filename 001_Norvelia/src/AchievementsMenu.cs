@@ -161,8 +161,9 @@ public class AchievementsMenu : UI_Menu
             if (data == null)
                 continue;
 
-            // This indexer assumes every quest ID held by the account exists in the metadata;
-            // achievements are checked with ContainsKey but quests are not.
+            // Quests missing from the metadata are skipped, as achievements are.
+            if (!GameMetadata.DailyQuests.ContainsKey(data.ID))
+                continue;
             var quest = GameMetadata.DailyQuests[data.ID];
             if (data.Progress < quest.TargetValue)
                 continue;
@@ -279,7 +280,7 @@ public class AchievementsMenu : UI_Menu
         DestroyImmediateChildren(Grid, false);
 
         // Inactive quests are shown as cooldown entries so each quest slot the account holds keeps
-        // a visible row.
+        // a visible row; active quests missing from the metadata are skipped.
         foreach (var entry in Account.account.DailyQuests)
         {
             if (!entry.IsActive)
@@ -288,7 +289,7 @@ public class AchievementsMenu : UI_Menu
                 var comp = t.GetComponent<AchievementsMenu_DailyQuestItemCooldown>();
                 comp.Set(entry.ID);
             }
-            else
+            else if (GameMetadata.DailyQuests.ContainsKey(entry.ID))
             {
                 var t = AddNode(QuestTemplate);
                 var comp = t.GetComponent<AchievementsMenu_DailyQuestItem>();

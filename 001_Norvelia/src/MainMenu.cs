@@ -407,7 +407,12 @@ public class MainMenu : UI_Menu
                 continue;
             }
 
-            // The indexer is used with no ContainsKey check, unlike the achievement loop above.
+            // Skip quests that are missing from the metadata, like the achievement loop above.
+            if (!GameMetadata.DailyQuests.ContainsKey(data.ID))
+            {
+                continue;
+            }
+
             DailyQuest quest = GameMetadata.DailyQuests[data.ID];
 
             //do not count if not complete

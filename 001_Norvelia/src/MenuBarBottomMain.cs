@@ -218,7 +218,8 @@ public class MenuBarBottomMain : UI_Menu
         foreach(var d in Account.account.DailyQuests)
         {
             if(d == null) continue;
-            // Every daily quest id must be in the metadata, since it is read without a check.
+            // Quests missing from the metadata are skipped, as achievements are.
+            if(!GameMetadata.DailyQuests.ContainsKey(d.ID)) continue;
             var q = GameMetadata.DailyQuests[d.ID];
             if(d.Progress < q.TargetValue) continue;
             achievements++;
