@@ -98,8 +98,8 @@ public class MapSceneCamera : MonoBehaviour
 
         // Runs in both branches: when presets are ignored, this still applies the last saved
         // position and rotation, and only zoom is forced to 7.
-        cachedTransform.position = new Vector3(PlayerPrefs.GetFloat("MCamPx"), PlayerPrefs.GetFloat("MCamPy"), PlayerPrefs.GetFloat("MCamPz"));
-        cachedTransform.rotation = new Quaternion(PlayerPrefs.GetFloat("MCamRx"), PlayerPrefs.GetFloat("MCamRy"), PlayerPrefs.GetFloat("MCamRz"), PlayerPrefs.GetFloat("MCamRw"));
+        cachedTransform.position = new Vector3(PlayerPrefs.GetFloat("MCamPx", .23f), PlayerPrefs.GetFloat("MCamPy", 7f), PlayerPrefs.GetFloat("MCamPz", -.34f));
+        cachedTransform.rotation = new Quaternion(PlayerPrefs.GetFloat("MCamRx", cachedTransform.rotation.x), PlayerPrefs.GetFloat("MCamRy", cachedTransform.rotation.y), PlayerPrefs.GetFloat("MCamRz", cachedTransform.rotation.z), PlayerPrefs.GetFloat("MCamRw", cachedTransform.rotation.w));
 
         // Start the target at the restored position so the camera does not glide away on its first
         // frame.
