@@ -33,12 +33,14 @@ public class MapSceneObject : MonoBehaviour, IPointerClickHandler
 
     public void Init(int id)
     {
+        bool idChanged = Id != id;
         Id = id;
 
         // Before Start, the transform is not cached yet; OnLoad then runs from Start instead.
         if (cachedTransform == null) return;
 
         if (!hasInitialized) InitReady();
+        else if (idChanged) { OnUnload(); InitReady(); }
     }
 
     void InitReady()
