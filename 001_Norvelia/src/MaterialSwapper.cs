@@ -23,7 +23,7 @@ public class MaterialSwapper : MonoBehaviour
     public void OnDestroy()
     {
         var skin = GetComponentInChildren<SkinnedMeshRenderer>();
-        if (skin == null) return;
+        if (skin == null || oldMat == null) return;
 
         skin.material = oldMat;
         // Restores the single original material.
