@@ -192,11 +192,14 @@ public class MenuBarTopMain : UI_Menu
         // modal, which writes the "bmpsc" key. It also needs the battle menu to be open and at
         // least one campaign mission. In any other case an existing scaler is removed and the
         // scale is reset.
-        if(this.statsScaler == null && !PlayerPrefs.HasKey("bmpsc") && BattleMenu.ActiveInstance != null
+        if(!PlayerPrefs.HasKey("bmpsc") && BattleMenu.ActiveInstance != null
            && Account.account.CampaignMissions != null && Account.account.CampaignMissions.Count > 0)
         {
-            this.statsScaler = this.Stats.gameObject.AddComponent<Scaler>();
-            this.statsScaler.Set(1.05f, 2f);
+            if(this.statsScaler == null)
+            {
+                this.statsScaler = this.Stats.gameObject.AddComponent<Scaler>();
+                this.statsScaler.Set(1.05f, 2f);
+            }
         }
         else if(this.statsScaler != null)
         {
