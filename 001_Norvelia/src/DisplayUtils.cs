@@ -191,8 +191,17 @@ public static class DisplayUtils
         SetIcon(target, "Skins", string.Format("{0}_{1}", skin.IconAtlasID, skin.IconID));
     }
 
+    /// <summary>
+    /// An id of 0 or below (the "no item" choice) shows the empty-slot icon.
+    /// </summary>
     public static void SetItemIcon(int itemId, RawImage target, bool disabled = false, bool fadeIn = true)
     {
+        if (itemId <= 0)
+        {
+            SetIcon(target, "Items", "Empty", disabled, fadeIn);
+            return;
+        }
+
         Item item = GameMetadata.Items[itemId];
         SetIcon(target, "Items", string.Format("{0}_{1}", item.IconAtlasID, item.IconID), disabled, fadeIn);
     }

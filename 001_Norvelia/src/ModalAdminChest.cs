@@ -538,7 +538,7 @@ public class ModalAdminChest : UI_Menu {
 	public void OnConfirmBattleBoostTapped() {
 		SetButtonSelected(targetBoostNode, false);
 
-		DisplayUtils.SetBattleBoostIcon(targetBoostNode.GetId(), SelectedBattleBoostIcon);
+		DisplayUtils.SetBattleBoostIcon((targetBoostNode == null) ? 0 : targetBoostNode.GetId(), SelectedBattleBoostIcon);
 
 		ShowMain();
 	}
@@ -546,7 +546,7 @@ public class ModalAdminChest : UI_Menu {
 	public void OnConfirmItemTapped() {
 		SetButtonSelected(targetItemNode, false);
 
-		DisplayUtils.SetItemIcon(targetItemNode.GetId(), SelectedItemIcon);
+		DisplayUtils.SetItemIcon((targetItemNode == null) ? 0 : targetItemNode.GetId(), SelectedItemIcon);
 
 		ShowMain();
 	}

@@ -15,7 +15,7 @@ namespace Norvelia.Tests
         /// so the server makes them so between the runs): A sends a gift chest from the friend's
         /// context menu; B finds it among the private conversations, collects it and gets
         /// gamedata.json's gift chest (100 gold) from A. A is a moderator, whose admin chest for B
-        /// first refuses a gold of -5 with its alert. A then removes B from the friend list, which
+        /// closes its item list confirmed with no item picked, then refuses a gold of -5 with its alert. A then removes B from the friend list, which
         /// asks first.
         /// </summary>
         [Fact]
@@ -36,6 +36,7 @@ namespace Norvelia.Tests
                 List<string> sender = a.Play("wait 400", ChatButton, "wait 100",
                     "click ChatMenu/Index/IndexGrid/FriendTemplate(Clone)", "wait 30",
                     "click ModalContextMenu/Container/Top/ButtonTemplate(Clone)", "wait 90",
+                    "click ModalAdminChest/Content/ItemButton", "wait 30", "click ModalAdminChest/SelectItemPanel/ConfirmButton", "wait 30",
                     "type ModalAdminChest/Content/GoldInput -5", "click ModalAdminChest/Content/ConfirmButton", "wait 30", "screens",
                     "click ModalAdminChest/Content/CancelButton", "wait 60",
                     "click ChatMenu/Index/IndexGrid/FriendTemplate(Clone)", "wait 30",
