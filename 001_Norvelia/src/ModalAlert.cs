@@ -124,10 +124,12 @@ public class ModalAlert : UI_Menu {
 		base.Update();
 
 		if (ActiveInstance == this) {
-			if (Input.GetKeyDown(KeyCode.Return)) {
+			if (Input.GetKeyDown(KeyCode.Return) && isReady) {
 				// Return selects the first key in the dictionary's enumeration order, which a
 				// Dictionary does not promise to match insertion order.
 				keyToInvoke = aButtons.Keys.ToList()[0];
+
+				Close();
 			}
 		}
 	}
