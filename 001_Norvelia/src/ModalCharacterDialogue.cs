@@ -35,7 +35,16 @@ public class ModalCharacterDialogue : UI_Menu {
 		// When a dialogue is already open, it is closed and this call is replayed once
 		// ActiveInstance becomes null.
 		if(ActiveInstance != null) {
+			if(ActiveInstance.timeWasFrozen) {
+				ActiveInstance.timeWasFrozen = false;
+				TimeManager.MultiplyTimescale(10000000f, 0f);
+			}
+			Action previousHandler = OnCompletionHandler;
+			OnCompletionHandler = null;
 			Hide();
+			if(previousHandler != null) {
+				previousHandler();
+			}
 			AlertManager.RegisterConditionalEvent(new AlertEventCondition(() => {
 				return ActiveInstance == null;
 			}), o => {
@@ -322,12 +331,15 @@ public class ModalCharacterDialogue : UI_Menu {
 		// Each dialogue's instance freezes and restores time on its own, so time runs briefly
 		// between dialogues.
 		if(timeWasFrozen) {
+			timeWasFrozen = false;
 			TimeManager.MultiplyTimescale(10000000f, 0f);
 		}
 		
 		if(currentDialogue >= CharacterDialogues.Length) {
-			if(OnCompletionHandler != null) {
-				OnCompletionHandler();
+			Action handler = OnCompletionHandler;
+			OnCompletionHandler = null;
+			if(handler != null) {
+				handler();
 			}
 			Hide();
 		} else {
