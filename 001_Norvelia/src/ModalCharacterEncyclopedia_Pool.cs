@@ -30,7 +30,7 @@ public class ModalCharacterEncyclopedia_Pool : MonoBehaviour
             this.CreateCharacterNode(c, false);
 
         foreach(int c in lockedCharacterIds)
-            this.CreateCharacterNode(c, false);
+            this.CreateCharacterNode(c, true);
 
         foreach(int c in unownedCharacterIds)
             this.CreateCharacterNode(c, false);
