@@ -27,6 +27,7 @@ public class ModalContextMenu : UI_Menu
     public static ModalContextMenu ActiveInstance;
 
     Vector2 lastPosition;
+    Action dismissCallback;
 
     public static void Show(Vector2 pos, object returnObject, iContextMenuData[] contextItems)
     {
@@ -40,8 +41,8 @@ public class ModalContextMenu : UI_Menu
         TargetPosition = pos;
         ButtonData = contextItems;
 
-        // Closes any open menu first so its OnDismiss runs; the static fields were already
-        // replaced, so that old menu's OnDestroy calls the new onDismiss.
+        // Closes any open menu first so its OnDismiss runs; each menu captured its own callback
+        // in Awake, so that old menu's OnDestroy calls its own onDismiss.
         Hide();
 
         UI_Menu.Display("ModalContextMenu", false);
@@ -58,6 +59,7 @@ public class ModalContextMenu : UI_Menu
         base.Awake();
 
         ActiveInstance = this;
+        dismissCallback = OnDismiss;
 
         Top_ButtonTemplate.gameObject.SetActive(false);
         Bottom_ButtonTemplate.gameObject.SetActive(false);
@@ -97,9 +99,9 @@ public class ModalContextMenu : UI_Menu
     {
         base.OnDestroy();
         // OnDismiss runs whenever the menu is destroyed, including closes without a button press.
-        if (OnDismiss != null)
+        if (dismissCallback != null)
         {
-            OnDismiss();
+            dismissCallback();
         }
     }
 
@@ -173,12 +175,12 @@ public class ModalContextMenu : UI_Menu
             Buttons[tag].Action(ReturnObject);
         }
 
-        if (OnDismiss != null)
+        if (dismissCallback != null)
         {
-            OnDismiss();
+            dismissCallback();
             // It is cleared after running so the OnDestroy from the following Close does not call
             // it a second time.
-            OnDismiss = null;
+            dismissCallback = null;
         }
 
         Close();
