@@ -411,10 +411,10 @@ public class ModalCrateBundle : UI_Menu
 
         // instantiate item
         GameObject newItem = (GameObject)Resources.Load(string.Format("Asset Bundles/Items/I1/Item_{0}/prefabs/Item_{0}", item.ID), typeof(GameObject));
-        // If no item prefab exists the sequence never runs, so isClickable stays false and later
-        // taps are ignored.
+        // If no item prefab exists the sequence never runs, so taps are allowed again right away.
         if (newItem == null)
         {
+            isClickable = true;
             return;
         }
         
