@@ -23,7 +23,7 @@ public class ModalEnterReferAFriendCode : UI_Menu {
     public LocalizedText FriendName;
 
     /// <summary>
-    /// Static, so a handler from an earlier Show stays in place when the next Show passes null.
+    /// Static; each Show replaces it, and a Show without a handler clears it.
     /// </summary>
     private static Action CompletionHandler;
 
@@ -37,6 +37,8 @@ public class ModalEnterReferAFriendCode : UI_Menu {
 
         if (completionHandler != null)
             CompletionHandler = completionHandler;
+        else
+            CompletionHandler = null;
         Display("ModalEnterReferAFriendCode");
     }
 
