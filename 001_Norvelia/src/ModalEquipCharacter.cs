@@ -128,9 +128,9 @@ public class ModalEquipCharacter : UI_Menu
             }
         }
 
-        var itemList = Account.account.ITems.ToList();
-        // Sorts highest quality first; this indexes GameMetadata.Items directly, so an owned item
-        // id missing from metadata throws here before the ContainsKey check in the loop.
+        var itemList = Account.account.ITems.Where(i => GameMetadata.Items.ContainsKey(i.ItemId)).ToList();
+        // Sorts highest quality first; this indexes GameMetadata.Items directly, so owned item
+        // ids missing from metadata are left out of the list before sorting.
         itemList.Sort((x, y) => (GameMetadata.Items[y.ItemId].Quality.CompareTo(GameMetadata.Items[x.ItemId].Quality)));
 
         foreach (var itemData in itemList)

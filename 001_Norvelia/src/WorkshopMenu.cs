@@ -350,9 +350,9 @@ public class WorkshopMenu : UI_Menu
         GameObject workshopObject = null;
         GameObject firstItem = null;
 
-        // Null entries in the account list are dropped before sorting, because the comparer
-        // dereferences every element.
-        var items = Account.account.ITems.Where((ItemData a) => a != null).ToList();
+        // Null entries and item ids missing from metadata are dropped before sorting, because the
+        // comparer looks every element up.
+        var items = Account.account.ITems.Where((ItemData a) => a != null && GameMetadata.Items.ContainsKey(a.ItemId)).ToList();
 
         // The list is ordered by descending quality and then ascending ItemId, so the node order
         // and the scroll math are the same on every rebuild.
