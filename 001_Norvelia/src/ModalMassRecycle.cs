@@ -90,10 +90,10 @@ public class ModalMassRecycle : UI_Menu {
         DestroyImmediateChildren(Grid);
 
         bool hasItems = false;
-        List<ItemData> itemList = Account.account.ITems.ToList();
+        List<ItemData> itemList = Account.account.ITems.Where(i => GameMetadata.Items.ContainsKey(i.ItemId)).ToList();
 
-        // Sorts ascending by quality before the metadata check below, so an item whose ItemId is
-        // missing from GameMetadata.Items fails here first.
+        // Sorts ascending by quality; items whose ItemId is missing from GameMetadata.Items were
+        // already left out above.
         itemList.Sort((ItemData x, ItemData y) => {
             return GameMetadata.Items[x.ItemId].Quality.CompareTo(GameMetadata.Items[y.ItemId].Quality);
         });
