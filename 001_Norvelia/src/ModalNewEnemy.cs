@@ -83,6 +83,7 @@ public class ModalNewEnemy : UI_Menu {
     #endregion
     protected override void Awake() {
         base.Awake();
+        ActiveInstance = this;
 
         if (cachedData == null) {
             Debug.LogError("ModalNewEnemy.Init : Data is null.");
@@ -205,6 +206,7 @@ public class ModalNewEnemy : UI_Menu {
     public void OnContinueTapped() {
         SoundManager.ExecuteSoundEvent("ModalMenuClick");
 
+        ContinueButton.SetActive(false);
         StartCoroutine(CloseSequence());
     }
     #endregion
