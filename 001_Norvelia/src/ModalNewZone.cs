@@ -116,6 +116,7 @@ public class ModalNewZone : UI_Menu {
     public void OnContinueTapped() {
         SoundManager.ExecuteSoundEvent("ModalMenuClick");
 
+        ContinueButton.SetActive(false);
         StartCoroutine(CloseSequence());
     }
     #endregion
