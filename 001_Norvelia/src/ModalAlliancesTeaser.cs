@@ -76,6 +76,7 @@ public class ModalAlliancesTeaser : UI_Menu
         // Taps are ignored until the open sequence finishes, so a close cannot overlap the open
         // tween.
         if (isReady == false) { return; }
+        isReady = false;
         StartCoroutine(CloseSequence());
     }
     #endregion

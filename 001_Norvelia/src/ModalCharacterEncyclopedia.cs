@@ -118,14 +118,14 @@ public class ModalCharacterEncyclopedia : UI_Menu
     #region Event Listeners
 
     /// <summary>
-    /// Repeated taps while not ready are ignored, but a tap during closing still starts a second
-    /// close sequence.
+    /// Repeated taps while not ready are ignored, and so are taps during closing.
     /// </summary>
     public void OnCloseTapped()
     {
         if (isReady == false)
             return;
 
+        isReady = false;
         StartCoroutine(CloseSequence());
     }
 

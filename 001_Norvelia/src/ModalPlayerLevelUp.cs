@@ -187,6 +187,7 @@ public void OnContinueTapped ()
 if (isReady == false)
 return;
 
+isReady = false;
 SoundManager.ExecuteSoundEvent("ModalMenuClick");
 StartCoroutine(CloseSequence());
 }
