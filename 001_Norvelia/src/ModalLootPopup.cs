@@ -31,6 +31,7 @@ public class ModalLootPopup : UI_Menu
 
     public static ModalLootPopup ActiveInstance = null;
     private bool _dismissed = false;
+    private Action _pressHandler;
 
     public enum PopupTypes
     {
@@ -43,7 +44,7 @@ public class ModalLootPopup : UI_Menu
     {
         // Unlike the other dialogs, a newer popup replaces an open one instead of being ignored.
         if (ActiveInstance != null)
-            Destroy(ActiveInstance.gameObject);
+            ActiveInstance.Close();
 
         // An unknown id shows nothing, but an open popup has already been destroyed.
         if (!GameMetadata.Items.ContainsKey(id))
@@ -62,7 +63,7 @@ public class ModalLootPopup : UI_Menu
     public static void ShowBattleBoost(string title, int id, Action onPressHandler, Vector3 offset, bool showDimmer = false)
     {
         if (ActiveInstance != null)
-            Destroy(ActiveInstance.gameObject);
+            ActiveInstance.Close();
 
         if (!GameMetadata.BattleBoosts.ContainsKey(id))
             return;
@@ -80,7 +81,7 @@ public class ModalLootPopup : UI_Menu
     public static void ShowReward(string title, string description, int iconId, Action onPressHandler, Vector3 offset, bool showDimmer = false)
     {
         if (ActiveInstance != null)
-            Destroy(ActiveInstance.gameObject);
+            ActiveInstance.Close();
 
         CachedTitle = title;
         CachedDescription = description;
@@ -105,6 +106,7 @@ public class ModalLootPopup : UI_Menu
     {
         base.Awake();
         ActiveInstance = this;
+        _pressHandler = CachedPressHandler;
 
         Name.SetText(CachedDescription);
 
@@ -143,8 +145,8 @@ public class ModalLootPopup : UI_Menu
 
     public void OnDismissCompleted(object obj)
     {
-        if (CachedPressHandler != null)
-            CachedPressHandler();
+        if (_pressHandler != null)
+            _pressHandler();
         Close();
     }
 

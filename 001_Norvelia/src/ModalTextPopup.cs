@@ -22,6 +22,7 @@ public class ModalTextPopup : UI_Menu
     public static ModalTextPopup ActiveInstance;
 
     private bool _dismissed;
+    private Action _pressHandler;
 
     #region Behaviours
     public static void Show(string title, string subject, Action onPressHandler, Vector3 offset, bool showDimmer = false)
@@ -30,7 +31,7 @@ public class ModalTextPopup : UI_Menu
         // the press handler, are overwritten.
         if (ActiveInstance != null)
         {
-            Destroy(ActiveInstance.gameObject);
+            ActiveInstance.Close();
         }
 
         CachedTitle = title;
@@ -56,6 +57,7 @@ public class ModalTextPopup : UI_Menu
     {
         base.Awake();
         ActiveInstance = this;
+        _pressHandler = CachedPressHandler;
 
         // The half-opacity dimmer and the tap-to-continue prompt appear only when showDimmer is
         // true.
@@ -112,13 +114,16 @@ public class ModalTextPopup : UI_Menu
     #region Callbacks
     public void OnDismissCompleted(object obj)
     {
-        // The handler runs before Close, while this popup still exists.
-        if (CachedPressHandler != null)
+        // The handler runs before Close. A popup already destroyed by a newer Show is not closed again.
+        if (_pressHandler != null)
         {
-            CachedPressHandler();
+            _pressHandler();
         }
 
-        Close();
+        if (this != null)
+        {
+            Close();
+        }
     }
 
     public void Dismiss()
