@@ -507,6 +507,8 @@ public class ModalTutorialOverlay : UI_Menu {
     }
 
     private void Dismiss(TutorialOverlayOutput output) {
+        readyToContinue = false;
+
         // The callback runs before Close, while ActiveInstance is still this overlay, so a Show
         // called from the callback is queued rather than shown at once.
         if (cachedData.OnCompletedCallback != null) {
