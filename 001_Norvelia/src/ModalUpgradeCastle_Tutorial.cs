@@ -50,6 +50,7 @@ public class ModalUpgradeCastle_Tutorial : UI_Menu
             return;
 
         ActiveInstance.Close();
+        ActiveInstance = null;
     }
 
     #endregion
@@ -58,6 +59,8 @@ public class ModalUpgradeCastle_Tutorial : UI_Menu
     protected override void Awake()
     {
         base.Awake();
+
+        ActiveInstance = this;
 
         // Spawn in the castle
         GameObject model = Instantiate((GameObject)Resources.Load("UI/CastleUpgrades/castle_1", typeof(GameObject)));
@@ -104,6 +107,9 @@ public class ModalUpgradeCastle_Tutorial : UI_Menu
         // Runs after the slide and fade finish but before Close.
         if (CompletionHandler != null)
             CompletionHandler();
+
+        if (ActiveInstance == this)
+            ActiveInstance = null;
 
         Close();
     }
