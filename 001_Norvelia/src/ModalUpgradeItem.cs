@@ -316,7 +316,7 @@ public class ModalUpgradeItem : UI_Menu
     }
 
     /// <summary>
-    /// Failure sequence: red tint and a reset-to-base message; the cost is not refreshed here.
+    /// Failure sequence: red tint and a reset-to-base message; the labels and cost are refreshed at the end.
     /// </summary>
     IEnumerator RunUpgradeFailedSequence()
     {
@@ -378,6 +378,10 @@ public class ModalUpgradeItem : UI_Menu
         this.LevelUpSubText.cachedTransform.localScale = bonusScale;
 
         this.UpgradeButton.SetActive( CurrentItem.ItemLevel < 10 );
+        Name.SetText( CurrentItem.GetLocalizedName() );
+        Description.SetText( CurrentItem.GetLocalizedDescription() );
+        Level.SetText( CurrentItem.GetHeaderDisplayItemLevel() );
+        UpdateUpgradeCost();
         
         this.isReady = true;
     }
@@ -509,6 +513,7 @@ public class ModalUpgradeItem : UI_Menu
             return;
         }
 
+        isReady = false;
         SoundManager.ExecuteSoundEvent( @"ModalMenuClick" );
         StartCoroutine( CloseSequence() );
     }
