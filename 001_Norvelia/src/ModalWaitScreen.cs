@@ -25,6 +25,8 @@ public class ModalWaitScreen : UI_Menu
     public GameObject MessageContainer;
     public LocalizedText Message;
 
+    private bool delayElapsed;
+
 
 
     public static void Show()
@@ -74,7 +76,7 @@ public class ModalWaitScreen : UI_Menu
             return;
         }
 
-        ModalWaitScreen.ActiveInstance.Message.SetText( msg );
+        ModalWaitScreen.ActiveInstance.SetMessage( msg );
     }
 
     protected override void Awake()
@@ -101,12 +103,23 @@ public class ModalWaitScreen : UI_Menu
         if ( this.Message != null )
         {
             this.Message.SetText( msg );
+            if ( msg != null && msg.Length > 1 )
+            {
+                MessageContainer.SetActive( true );
+            }
+            if ( this.delayElapsed && this.BG != null && this.Message.text.text.Length > 0 )
+            {
+                this.BG.enabled = true;
+                this.Message.enabled = true;
+            }
         }
     }
 
     IEnumerator ShowUIAfterDelay()
     {
         yield return new WaitForSeconds( ModalWaitScreen.cachedDelay );
+
+        this.delayElapsed = true;
 
         // Stays hidden if there is no text, so an empty wait screen blocks input without drawing
         // anything visible.
