@@ -141,7 +141,7 @@ public class ProjectileAbility : BaseAbility
 						if(CineAbilityRef.ProjectileEffect[effectIndex].Time > 0f)
 						{
 							tmp.transform.LookAt(targetPos);
-							LeanTween.moveLocal(tmp, targetPos, CineAbilityRef.ProjectileEffect[effectIndex].Time).setEase(LeanTweenType.linear);
+							LeanTween.move(tmp, targetPos, CineAbilityRef.ProjectileEffect[effectIndex].Time).setEase(LeanTweenType.linear);
 						}
 					}
 				}
