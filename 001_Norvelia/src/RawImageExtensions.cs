@@ -235,11 +235,12 @@ public static class RawImageExtensions
         {
             float next = nextPosition;
 
-            // Skips slots whose container name already exists; if all 20 slots are taken, this
-            // loop never ends.
+            // Skips slots whose container name already exists; if all 20 slots are taken, slots
+            // past 19 are tried in turn.
+            int tries = 0;
             while (cameraExistsInHierarchy(next))
             {
-                next = nextPosition;
+                next = ++tries < 20 ? nextPosition : tries;
             }
 
             GameObject obj = new GameObject(string.Format("Cam{0}", next));
