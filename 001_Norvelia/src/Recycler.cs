@@ -93,7 +93,7 @@ public class Recycler
     {
         if (onObjectRecyclerChanged != null)
         {
-            IEnumerable<GameObject> availableObjects = Objects.Where(item => item.activeInHierarchy == false);
+            IEnumerable<GameObject> availableObjects = Objects.Where(item => item != null && item.activeInHierarchy == false);
             // Reports (free count, total count), both taken from the whole list.
             onObjectRecyclerChanged(availableObjects.Count(), Objects.Count());
         }
