@@ -933,12 +933,14 @@ public class SandboxMenu : UI_Menu
 		}
 
 		Dictionary<int, BattleAccountModel> players = new Dictionary<int, BattleAccountModel>();
+		bool assignedMainPlayer = false;
 		foreach (var player in battle.Players.Values)
 		{
-			// The human player, or the first player when all are bots, takes the local account id
-			// and the active team. If two players are human, both get the same id and Add throws.
-			if (!player.IsBot || !hasMainPlayer)
+			// The first human player, or the first player when all are bots, takes the local
+			// account id and the active team. Any further human player plays as a bot.
+			if (!assignedMainPlayer && (!player.IsBot || !hasMainPlayer))
 			{
+				assignedMainPlayer = true;
 				hasMainPlayer = true;
 				player.ID = Account.AccountID;
 				battle.ActiveTeamId = Account.AccountID;
@@ -948,6 +950,7 @@ public class SandboxMenu : UI_Menu
 				// Bots get negative ids so they can never clash with the positive local account
 				// id. Two bots could still draw the same value.
 				player.ID = MathUtils.GetRandomInt(1, 999999) * -1;
+				player.IsBot = true;
 			}
 			players.Add(player.ID, player);
 		}
