@@ -189,13 +189,22 @@ public class ShopMenu_Treasure : UI_Menu
     private IEnumerator WatchAd()
     {
         // If the ad service is not ready, a wait screen is shown and the coroutine polls each
-        // frame until it is. There is no timeout.
+        // frame until it is, giving up when offline or when the placement has no fill or is disabled.
         if (!Advertisement.isInitialized || !Advertisement.IsReady("rewardedVideo"))
         {
             ModalWaitScreen.Show(true);
             yield return null;
             while (!Advertisement.isInitialized || !Advertisement.IsReady("rewardedVideo"))
             {
+                if (Application.internetReachability == NetworkReachability.NotReachable
+                    || (Advertisement.isInitialized
+                        && (Advertisement.GetPlacementState("rewardedVideo") == PlacementState.NoFill
+                            || Advertisement.GetPlacementState("rewardedVideo") == PlacementState.Disabled)))
+                {
+                    ModalWaitScreen.Hide();
+                    isReady = true;
+                    yield break;
+                }
                 yield return null;
             }
             ModalWaitScreen.Hide();

@@ -11,6 +11,15 @@ namespace UnityEngine.Advertisements
         Finished
     }
 
+    public enum PlacementState
+    {
+        Ready,
+        NotAvailable,
+        Disabled,
+        Waiting,
+        NoFill
+    }
+
     public class ShowOptions
     {
         public string gamerSid { get; set; }
@@ -33,6 +42,11 @@ namespace UnityEngine.Advertisements
         public static bool IsReady(string placementId)
         {
             return true;
+        }
+
+        public static PlacementState GetPlacementState(string placementId)
+        {
+            return PlacementState.Ready;
         }
 
         public static void Show(string placementId, ShowOptions options)

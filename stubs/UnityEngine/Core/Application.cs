@@ -4,6 +4,13 @@ using System.IO;
 
 namespace UnityEngine
 {
+    public enum NetworkReachability
+    {
+        NotReachable,
+        ReachableViaCarrierDataNetwork,
+        ReachableViaLocalAreaNetwork
+    }
+
     public static class Application
     {
         public delegate void LogCallback(string condition, string stackTrace, LogType type);
@@ -23,6 +30,11 @@ namespace UnityEngine
 
         /// <summary>True once Quit was called; the player stops its loop on it.</summary>
         internal static bool s_QuitRequested;
+
+        public static NetworkReachability internetReachability
+        {
+            get { return NetworkReachability.ReachableViaLocalAreaNetwork; }
+        }
 
         public static SystemLanguage systemLanguage
         {
