@@ -138,9 +138,8 @@ public class SpriteMapModule : ScriptableObject, IDictionary<string, Sprite> {
 			return spriteMap[key];
 		}
 		set {
-			// Unlike Add, this writes only into the map returned by the getter and does not
-			// rewrite sprites.
-			spriteMap[key] = value;
+			// Like Add, this writes through the map setter so sprites is rewritten.
+			AddOrUpdate (key, value);
 		}
 	}
 	
