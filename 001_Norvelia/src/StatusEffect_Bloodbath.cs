@@ -66,6 +66,7 @@ public class StatusEffect_Bloodbath : StatusEffect
         Stacks = Math.Max(model.Stacks, Stacks);
         if (model.Potency > Potency)
         {
+            model.Stacks = Stacks;
             TargetCharacter.RemoveEffect(this);
             return;
         }

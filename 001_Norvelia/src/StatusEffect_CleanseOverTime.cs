@@ -103,14 +103,15 @@ public class StatusEffect_CleanseOverTime : StatusEffect
             return;
         }
 
-        // Stacks are raised to the newer count before the potency check, so even a replaced effect
-        // briefly takes the longer duration.
+        // Stacks are raised to the newer count before the potency check, and a stronger copy that
+        // replaces this one is given that longer duration.
         Stacks = Math.Max(model.Stacks, Stacks);
 
         // A stronger incoming copy replaces this one by letting its application go through; an
         // equal or weaker one is merged and cancelled.
         if (model.Potency > Potency)
         {
+            model.Stacks = Stacks;
             TargetCharacter.RemoveEffect(this);
 
             return;

@@ -61,6 +61,7 @@ public class StatusEffect_Exposed : StatusEffect
         {
             // Removing this one lets the stronger application go through, since cancelApplication
             // stays false.
+            model.Stacks = Stacks;
             TargetCharacter.RemoveEffect(this);
         }
         else

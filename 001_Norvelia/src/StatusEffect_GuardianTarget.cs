@@ -68,6 +68,7 @@ public class StatusEffect_GuardianTarget : StatusEffect
 
         if (model.Potency > Potency)
         {
+            model.Stacks = Stacks;
             TargetCharacter.RemoveEffect(this);
         }
         else

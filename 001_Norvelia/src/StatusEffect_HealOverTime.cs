@@ -51,6 +51,7 @@ public class StatusEffect_HealOverTime : StatusEffect
 
         if (model.Potency > Potency)
         {
+            model.Stacks = Stacks;
             TargetCharacter.RemoveEffect(this);
         }
         else

@@ -136,6 +136,7 @@ public class StatusEffect_Ionize : StatusEffect
 		// duration still counts.
 		if (model.Potency > Potency)
 		{
+			model.Stacks = Stacks;
 			TargetCharacter.RemoveEffect(this);
 
 			return;

@@ -90,6 +90,7 @@ public class StatusEffect_LifeLeech : StatusEffect
 
 		if (model.Potency > Potency)
 		{
+			model.Stacks = Stacks;
 			TargetCharacter.RemoveEffect(this);
 
 			return;

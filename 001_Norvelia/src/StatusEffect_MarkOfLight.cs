@@ -110,6 +110,7 @@ public class StatusEffect_MarkOfLight : StatusEffect
 
 		if (model.Potency > Potency)
 		{
+			model.Stacks = Stacks;
 			TargetCharacter.RemoveEffect(this);
 
 			return;

@@ -73,6 +73,7 @@ public class StatusEffect_Poison : StatusEffect
 				// this effect, otherwise the new one is cancelled.
 				Stacks = Mathf.Max (model.Stacks, Stacks);
 				if (model.Potency > Potency) {
+						model.Stacks = Stacks;
 						TargetCharacter.RemoveEffect (this);
 						return;
 				}

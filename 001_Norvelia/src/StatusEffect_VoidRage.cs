@@ -71,6 +71,7 @@ public class StatusEffect_VoidRage : StatusEffect
 
 		if (model.Potency > Potency)
 		{
+			model.Stacks = Stacks;
 			TargetCharacter.RemoveEffect(this);
 			return;
 		}

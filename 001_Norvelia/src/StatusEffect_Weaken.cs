@@ -61,6 +61,7 @@ public class StatusEffect_Weaken : StatusEffect
 
 		if (model.Potency > Potency)
 		{
+			model.Stacks = Stacks;
 			TargetCharacter.RemoveEffect(this);
 		}
 		else
