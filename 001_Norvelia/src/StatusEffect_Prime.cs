@@ -54,9 +54,9 @@ public class StatusEffect_Prime : StatusEffect
 				BattleEvents.OnStatusEffectAdded -= OnStatusEffectAdded;
 				BattleEvents.OnClientCharacterDefeated -= OnClientCharacterDefeated;
 	
-				// Only one Data.Potency is subtracted, while each stack added in
-				// OnStatusEffectAdded added Potency.
-				TargetCharacter.CachedCharacter.PowerMod -= Mathf.FloorToInt (Data.Potency);
+				// Each stack, the initial one and each added in OnStatusEffectAdded, added the
+				// floored Potency, so it is subtracted once per stack.
+				TargetCharacter.CachedCharacter.PowerMod -= Mathf.FloorToInt (Data.Potency) * Stacks;
 		}
 
 		protected override string IconId ()
@@ -133,7 +133,10 @@ public class StatusEffect_Prime : StatusEffect
 				
 				TargetCharacter.CachedCharacter.PowerMod += Mathf.FloorToInt (Potency);
 				
-				// Assumes the world object exists here, unlike the other growth calls.
+				// The world object may not be loaded yet, as in the other growth calls.
+				if (TargetCharacter.GetWorldObject () == null) {
+						return;
+				}
 				GrowthEffect growthEffect = TargetCharacter.GetWorldObject ().GetComponent<GrowthEffect> ();	
 				if (growthEffect == null) {
 						return;
