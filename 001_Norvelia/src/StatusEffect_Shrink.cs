@@ -10,6 +10,8 @@ public class StatusEffect_Shrink : global::StatusEffect
 {
 	private Shrinker shrinker;
 
+	private GameObject shrunkObject;
+
 	public StatusEffect_Shrink()
 	{
 	}
@@ -50,9 +52,7 @@ public class StatusEffect_Shrink : global::StatusEffect
 		if (flag)
 		{
 			Transform transform = worldObject.transform;
-			// Undoes one 0.75 scale. LoadFX also runs on battle start and on character load, and
-			// each run multiplies again, so the scale only returns to normal when LoadFX ran
-			// exactly once on the current model.
+			// Undoes the single 0.75 scale that LoadFX applies to the current model.
 			transform.localScale /= 0.75f;
 			GameObject original = (GameObject)Resources.Load("Cinematic/Prefabs/Voodoo_Bang");
 			UnityEngine.Object.Instantiate<GameObject>(original, worldObject.transform.position, original.transform.rotation);
@@ -149,9 +149,12 @@ public class StatusEffect_Shrink : global::StatusEffect
 			if (!flag2)
 			{
 				Transform transform = worldObject.transform;
-				// Multiplies the current scale instead of setting it, so every call shrinks the
-				// model further.
-				transform.localScale *= 0.75f;
+				// Scales each model once; later calls on the same model leave its scale as it is.
+				if (this.shrunkObject != worldObject)
+				{
+					transform.localScale *= 0.75f;
+					this.shrunkObject = worldObject;
+				}
 				GameObject original = (GameObject)Resources.Load("Cinematic/Prefabs/Voodoo_Bang");
 				UnityEngine.Object.Instantiate<GameObject>(original, worldObject.transform.position, original.transform.rotation);
 			}
