@@ -36,16 +36,18 @@ public class StatusEffect_Stealth : StatusEffect {
 		UnityEngine.Object.Instantiate (UnityEngine.Resources.Load ("Cinematic/Prefabs/Stealth_Exit"), TargetCharacter.GetWorldObject ().transform.position, Quaternion.identity);
 		
 		var animator = TargetCharacter.GetWorldObject ().GetComponentInChildren<Animator> ();
-		animator.enabled = true;
+		if (animator != null) animator.enabled = true;
 		// LoadFX froze the animator, so playing Idle on re-enable avoids resuming a stale pose.
-		animator.Play ("Idle");
+		if (animator != null) animator.Play ("Idle");
 
 		if (TargetCharacter.CharacterBlobShadow != null) TargetCharacter.CharacterBlobShadow.gameObject.SetActive (true);
 
 		var skinnedMeshRenderers = TargetCharacter.GetWorldObject ().GetComponentsInChildren<SkinnedMeshRenderer> ();
-		// Only skinned meshes are re-enabled here, even though LoadFX also hid plain
-		// MeshRenderers.
+		// Skinned meshes and the plain MeshRenderers that LoadFX also hid are re-enabled here.
 		foreach (var skinnedMeshRenderer in skinnedMeshRenderers) skinnedMeshRenderer.enabled = true;
+
+		var meshRenderers = TargetCharacter.GetWorldObject ().GetComponentsInChildren<MeshRenderer> ();
+		foreach (var meshRenderer in meshRenderers) meshRenderer.enabled = true;
 
 		var particleSystems = TargetCharacter.GetWorldObject ().GetComponentsInChildren<ParticleSystem> ();
 		foreach (var particleSystem in particleSystems) {
