@@ -126,9 +126,12 @@ public class TimeManager : MonoBehaviour
         {
             // Dividing by the same factor undoes the change even when other changes overlap.
             // Example: 1 × 0.5 × 2 = 1, and after undoing only the 0.5 the scale is 2. An amount
-            // of 0 is never undone, because dividing 0 gives 0.
-            Time.timeScale /= amount;
-            SoundManager.MatchTimeScale();
+            // of 0 is never undone, because dividing by 0 would make the scale invalid.
+            if (amount != 0)
+            {
+                Time.timeScale /= amount;
+                SoundManager.MatchTimeScale();
+            }
             validIds.Remove(id);
         }
     }
