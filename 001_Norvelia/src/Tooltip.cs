@@ -408,9 +408,9 @@ public class Tooltip : UI_Menu
         {
             return;
         }
-        // Any active touch closes the box, not only a new one, but this is checked only after
-        // isReady is set.
-        if (Input.touchCount > 0 || Input.GetMouseButtonDown(0))
+        // Only a new touch or press closes the box, and this is checked only after isReady is
+        // set.
+        if (Input.touches.Any(t => t.phase == TouchPhase.Began) || Input.GetMouseButtonDown(0))
         {
             Close();
         }

@@ -11,6 +11,20 @@ namespace UnityEngine
         F12 = 293
     }
 
+    public enum TouchPhase
+    {
+        Began,
+        Moved,
+        Stationary,
+        Ended,
+        Canceled
+    }
+
+    public struct Touch
+    {
+        public TouchPhase phase { get; set; }
+    }
+
     public static class Input
     {
         static KeyCode s_PressedKey = KeyCode.None;
@@ -50,6 +64,11 @@ namespace UnityEngine
         public static int touchCount
         {
             get { return 0; }
+        }
+
+        public static Touch[] touches
+        {
+            get { return new Touch[0]; }
         }
 
         public static bool GetKeyDown(KeyCode key)
