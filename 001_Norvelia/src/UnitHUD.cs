@@ -43,6 +43,7 @@ public class UnitHUD : MonoBehaviour {
 		}
 
 		void OnDisable () {
-			GameObject.Destroy(this);
+			if (targetSet && targetTransform == null)
+				GameObject.Destroy(this);
 		}
 }
