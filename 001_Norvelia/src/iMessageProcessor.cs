@@ -101,12 +101,17 @@ public class iMessageProcessor
 
         // Temporary accumulation buffer is empty
         if (_msgBufferPosition == 0) {
+            if (size < 4) {
+                _msgBufferPosition = size;
+                System.Buffer.BlockCopy(buffer, offset, _msgBuffer, 0, size);
+                return;
+            }
             // Read the length data directly from the incoming byte buffer
                 msgSize = BitConverter.ToInt32(buffer, offset) + 4;
 
                 // On an invalid size the rest of this chunk is discarded. The position stays 0, so
                 // the next chunk is read as the start of a new frame.
-                if (msgSize < 0 || msgSize > MaxMessageSize) {
+                if (msgSize < 4 || msgSize > MaxMessageSize) {
                     SystemLogger.LogError(string.Format("Expected message size [{0}] is invalid", msgSize), "MessageProcessor");
                     return;
                 }
@@ -126,10 +131,12 @@ public class iMessageProcessor
                     // of the temporary accumulation buffer
                     if (size >= 4) {
                         msgSize = BitConverter.ToInt32(buffer, offset) + 4;
-                        if (msgSize < 0 || msgSize > MaxMessageSize) {
+                        if (msgSize < 4 || msgSize > MaxMessageSize) {
                             SystemLogger.LogError(string.Format("Expected message size [{0}] is invalid", msgSize), "MessageProcessor");
                             return;
                         }
+                        if (msgSize > _msgBuffer.Length)
+                            Array.Resize(ref _msgBuffer, msgSize);
                     } else {
                         _msgBufferPosition = size;
                         System.Buffer.BlockCopy(buffer, offset, _msgBuffer, 0, _msgBufferPosition);
@@ -148,6 +155,11 @@ public class iMessageProcessor
                 // First completes the 4-byte header. For example, with 1 byte held, 3 more are
                 // copied before the length can be read.
                 int headerBytesToCopy = 4 - _msgBufferPosition;
+                if (headerBytesToCopy > size) {
+                    System.Buffer.BlockCopy(buffer, offset, _msgBuffer, _msgBufferPosition, size);
+                    _msgBufferPosition += size;
+                    return;
+                }
                 System.Buffer.BlockCopy(buffer, offset, _msgBuffer, _msgBufferPosition, headerBytesToCopy);
 
                 offset += headerBytesToCopy;
@@ -157,7 +169,7 @@ public class iMessageProcessor
 
             // Get the expected size of the current message
             msgSize = BitConverter.ToInt32(_msgBuffer, 0) + 4;
-            if (msgSize < 0 || msgSize > MaxMessageSize) {
+            if (msgSize < 4 || msgSize > MaxMessageSize) {
                 SystemLogger.LogError(string.Format("Expected message size [{0}] is invalid", msgSize), "MessageProcessor");
                 // An invalid length discards the partial frame and restarts framing at the next
                 // chunk.
@@ -198,7 +210,7 @@ public class iMessageProcessor
                     // in the empty-accumulator branch.
                     msgSize = BitConverter.ToInt32(buffer, offset) + 4;
 
-                    if (msgSize < 0 || msgSize > MaxMessageSize) {
+                    if (msgSize < 4 || msgSize > MaxMessageSize) {
                         SystemLogger.LogError(string.Format("Expected message size [{0}] is invalid", msgSize), "MessageProcessor");
                         _msgBufferPosition = 0;
                         return;
@@ -208,6 +220,8 @@ public class iMessageProcessor
                         offset += msgSize;
                         size -= msgSize;
                     } else {
+                        if (msgSize > _msgBuffer.Length)
+                            Array.Resize(ref _msgBuffer, msgSize);
                         _msgBufferPosition = size;
                         System.Buffer.BlockCopy(buffer, offset, _msgBuffer, 0, _msgBufferPosition);
                         // Bail out because we need to read the rest of the message
@@ -393,9 +407,13 @@ public class iMessageProcessor
                 // dest has the ciphertext's length. With PKCS7 and a 16-byte block, that is 1 to
                 // 16 bytes more than the plaintext.
                 byte[] dest = new byte[msg.Data.Length];
-                cs.Read(dest, 0, msg.Data.Length);
-                cs.Flush();
-                msg.Data = dest;
+                using (MemoryStream outMs = new MemoryStream()) {
+                    int read;
+                    while ((read = cs.Read(dest, 0, dest.Length)) > 0)
+                        outMs.Write(dest, 0, read);
+                    cs.Flush();
+                    msg.Data = outMs.ToArray();
+                }
             }
         }
 
