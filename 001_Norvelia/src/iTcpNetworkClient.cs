@@ -184,7 +184,17 @@ public class iTcpNetworkClient {
 
 	public void EndGetHostEntry(IAsyncResult ar)
     {
-        IPHostEntry host = Dns.EndGetHostEntry(ar);
+        IPHostEntry host;
+        try
+        {
+            host = Dns.EndGetHostEntry(ar);
+        }
+        catch (Exception ex)
+        {
+            Debug.LogException(ex);
+            BeginConnectIPv6();
+            return;
+        }
 
         cachedIPv4EndPoint = null;
         // Each IPv4 match overwrites the last one, so when there are several IPv4 addresses the
@@ -334,6 +344,10 @@ public class iTcpNetworkClient {
 						// A zero-byte read means the remote side closed the connection.
 						Disconnect();
 					}
+				}
+				catch (ObjectDisposedException)
+				{
+					// The socket was closed locally while a receive was pending, so the disconnect has already been handled.
 				}
 				catch (Exception ex)
 				{
