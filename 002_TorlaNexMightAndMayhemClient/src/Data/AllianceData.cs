@@ -244,6 +244,7 @@ namespace TorlaNex.MightAndMayhem.Client.Data
             if (EncounterCompletionTimes == null) EncounterCompletionTimes = new Dictionary<int, TimeSpan>();
             if (TransactionLog == null) TransactionLog = new List<AllianceMemberTransactionModel>();
             if (CompletedRaids == null) CompletedRaids = new Dictionary<int, int>();
+            if (CompletedEncounters == null) CompletedEncounters = new List<AllianceRaidEncounterLogData>();
         }
 
         /// <summary>
