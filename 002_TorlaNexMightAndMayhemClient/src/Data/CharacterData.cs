@@ -290,6 +290,7 @@ namespace TorlaNex.MightAndMayhem.Client.Data
             DateAdded = new DateTime(clone.DateAdded.Ticks);
             Level = clone.Level;
             CharacterGuid = clone.CharacterGuid;
+            EvolutionBonus = clone.EvolutionBonus;
 
             // Always non-null afterwards, even if the source list was null; null entries are kept
             // to preserve slot positions.
