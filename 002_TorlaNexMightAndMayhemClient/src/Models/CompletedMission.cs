@@ -32,6 +32,7 @@ namespace TorlaNex.MightAndMayhem.Client.Models
         {
             // Difficulty is 1-based; passing 0 or less gives a negative index and throws.
             var idx = difficulty - 1;
+            if (StarsEarned == null) StarsEarned = new List<int>();
             while (StarsEarned.Count <= idx)
             {
                 StarsEarned.Add(0);
@@ -45,6 +46,7 @@ namespace TorlaNex.MightAndMayhem.Client.Models
         public void SetStarsForDifficulty(int difficulty, int stars)
         {
             var idx = difficulty - 1;
+            if (StarsEarned == null) StarsEarned = new List<int>();
             while (StarsEarned.Count <= idx) StarsEarned.Add(0);
             StarsEarned[idx] = stars;
         }
