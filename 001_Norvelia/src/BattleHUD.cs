@@ -626,7 +626,6 @@ public class BattleHUD : UI_Menu
 
     private void OnCasterSelected(CharacterManager character)
     {
-        //battle issue #232
         foreach (CharacterManager iCharMan in BattleManager.Instance.CharacterManagers)
         {
             CharacterShaderSwap.Remove(iCharMan, ShaderSwapTypes.Provoke);
@@ -1207,7 +1206,7 @@ public class BattleHUD : UI_Menu
 
     #endregion
 
-    #region provoke issue 232
+    #region provoke
     private void CheckForProvokeTargets(CharacterManager selected)
     {
         if (selected == null)
