@@ -549,7 +549,7 @@ public class AllianceSelectionMenu : UI_Menu
     {
         var options = new Dictionary<string, System.Action<string>>();
         options.Add(Localization.GetString(156), AllianceNameSubmitted);
-        options.Add(Localization.GetString(157), null);
+        options.Add(Localization.GetString(Localization.CommonStrings.Cancel), null);
         
         TextInputDialogue.ShowTextInputDialogue(
             Localization.GetString(158),

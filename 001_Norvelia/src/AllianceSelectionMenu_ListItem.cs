@@ -64,7 +64,7 @@ public class AllianceSelectionMenu_ListItem : MonoBehaviour
         // Any pending request, to whichever alliance, limits every row to the cancel option.
         if (Account.account.PendingAllianceId > 0)
         {
-            ModalContextMenu.Show(Icon.transform.position, null, new iContextMenuData[] { new iContextMenuData(Localization.GetString(157),
+            ModalContextMenu.Show(Icon.transform.position, null, new iContextMenuData[] { new iContextMenuData(Localization.GetString(Localization.CommonStrings.Cancel),
                                                                                       OnCancelPressed,
                                                                                       iContextMenuData.Types.Negative) },
                                                                  OnContextMenuDismissed);

@@ -613,7 +613,7 @@ public class BarracksMenu : UI_Menu
         }
         else
         {
-            target.GetComponentInChildren<LocalizedText>().SetText("{0} {1}", 0, ability.APCost.ToString(), Localization.GetString(204));
+            target.GetComponentInChildren<LocalizedText>().SetText("{0} {1}", 0, ability.APCost.ToString(), Localization.GetString(Localization.CommonStrings.AP));
         }
 
         return targetTransform;
@@ -1148,7 +1148,7 @@ public class BarracksMenu : UI_Menu
         }
         else if(character.ItemSlots() <= slot)
         {
-            Tooltip.Show(source.transform.position, Localization.GetString(191, slot + 1), Localization.GetString(192, slot + 1), Localization.GetString(193), " ", false, false);
+            Tooltip.Show(source.transform.position, Localization.GetString(191, slot + 1), Localization.GetString(192, slot + 1), Localization.GetString(Localization.CommonStrings.Locked), " ", false, false);
         }
         else
         {

@@ -66,7 +66,7 @@ public class BattleAbilityEffect_Evade : BattleAbilityEffect
 
 		if ( !ignoreFloatingText )
 		{
-			BattleHUD.ShowFloatingText( SourceCharacter, Localization.GetString( 4829 ), QueuedTextTriggers.Immediate );
+			BattleHUD.ShowFloatingText( SourceCharacter, Localization.GetString( StringIds.Evade ), QueuedTextTriggers.Immediate );
 		}
 
 		ignoreFloatingText = false;

@@ -69,7 +69,7 @@ public class BattleAbilityEffect_Item_Execute : BattleAbilityEffect
 		// Deals exactly the target's remaining health.
 		cachedTarget.ApplyDamage(this, cachedTarget.CachedCharacter.CurrentHealth, QueuedTextTriggers.Immediate, true);
 		
-		BattleHUD.ShowFloatingText(cachedTarget, Localization.GetString(4830), QueuedTextTriggers.Immediate);
+		BattleHUD.ShowFloatingText(cachedTarget, Localization.GetString(StringIds.Execute), QueuedTextTriggers.Immediate);
 	}
 	#endregion
 }

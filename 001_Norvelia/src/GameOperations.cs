@@ -335,7 +335,7 @@ public static partial class GameOperations
         // has a null callback, which acts as a cancel. Since both labels come from localisation,
         // two equal strings would make Add throw.
         choices.Add(Localization.GetString(156), RedemptionCodeEntered);
-        choices.Add(Localization.GetString(157), null);
+        choices.Add(Localization.GetString(Localization.CommonStrings.Cancel), null);
         TextInputDialogue.ShowTextInputDialogue(Localization.GetString(5211), Localization.GetString(3991), choices);
     }
 

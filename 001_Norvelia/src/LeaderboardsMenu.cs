@@ -55,7 +55,7 @@ public class LeaderboardsMenu : UI_Menu
         // Once the season has ended, only the alert is shown and the menu never opens.
         if (Account.HasArenaTournamentSeasonEnded())
         {
-            ModalAlert.ShowAlert(Localization.GetString(3780), Localization.GetString(2613), Localization.GetString(3782), null);
+            ModalAlert.ShowAlert(Localization.GetString(3780), Localization.GetString(2613), Localization.GetString(Localization.CommonStrings.Okay), null);
             return;
         }
 
@@ -493,7 +493,7 @@ public class LeaderboardsMenu : UI_Menu
             }
             else
             {
-                ModalAlert.ShowAlert(Localization.GetString(3780), Localization.GetString(2613), Localization.GetString(3782), SeasonEndConfirmed);
+                ModalAlert.ShowAlert(Localization.GetString(3780), Localization.GetString(2613), Localization.GetString(Localization.CommonStrings.Okay), SeasonEndConfirmed);
                 break;
             }
 

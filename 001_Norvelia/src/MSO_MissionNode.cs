@@ -83,7 +83,7 @@ public class MSO_MissionNode : MapSceneObject
 
         if (!mission.IsUnlocked())
         {
-            MapObjectContextMenu.Show(MapSceneManager.ActiveSceneCamera, cachedTransform, null, Localization.GetString(mission.NameId), Localization.GetString(193));
+            MapObjectContextMenu.Show(MapSceneManager.ActiveSceneCamera, cachedTransform, null, Localization.GetString(mission.NameId), Localization.GetString(Localization.CommonStrings.Locked));
             return;
         }
 

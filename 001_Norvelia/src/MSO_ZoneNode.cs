@@ -72,7 +72,7 @@ public class MSO_ZoneNode : MapSceneObject
             }
             else
             {
-                MapObjectContextMenu.Show(MapSceneManager.ActiveSceneCamera, cachedTransform, null, Localization.GetString(zone.NameId), Localization.GetString(193));
+                MapObjectContextMenu.Show(MapSceneManager.ActiveSceneCamera, cachedTransform, null, Localization.GetString(zone.NameId), Localization.GetString(Localization.CommonStrings.Locked));
             }
         }
     }
@@ -98,7 +98,7 @@ public class MSO_ZoneNode : MapSceneObject
                 Explore();
             }
             else
-                MapObjectContextMenu.Show(MapSceneManager.ActiveSceneCamera, cachedTransform, null, Localization.GetString(zone.NameId), Localization.GetString(193));
+                MapObjectContextMenu.Show(MapSceneManager.ActiveSceneCamera, cachedTransform, null, Localization.GetString(zone.NameId), Localization.GetString(Localization.CommonStrings.Locked));
         }
     }
     void Explore()

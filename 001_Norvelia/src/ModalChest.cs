@@ -580,7 +580,7 @@ public class ModalChest : UI_Menu
 
             // The "^N" count is added only when there is more than one, e.g. 3 crates show the
             // name followed by " ^3"; a single crate shows just the name.
-            ModalLootPopup.ShowReward(Localization.GetString(3679), Localization.GetString(2747) + (chest.ItemCrates > 1 ? " ^" + chest.ItemCrates : string.Empty), 147, NextSequence, chestOffset, false);
+            ModalLootPopup.ShowReward(Localization.GetString(3679), Localization.GetString(Localization.CommonStrings.Item_Crate) + (chest.ItemCrates > 1 ? " ^" + chest.ItemCrates : string.Empty), 147, NextSequence, chestOffset, false);
             if (!isFakeChest)
                 Account.account.StandardItemCrates += chest.ItemCrates;
             

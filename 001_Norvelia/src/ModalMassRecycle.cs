@@ -228,7 +228,7 @@ public class ModalMassRecycle : UI_Menu {
         props.Add(Localization.GetString(Localization.CommonStrings.Cancel), null);
 
         ModalAlert.ShowAlert(
-            Localization.GetString(110),
+            Localization.GetString(Localization.CommonStrings.Are_you_sure),
             Localization.GetString(5384, SelectedItems.Count, recycleValue.ToString()),
             props);
     }

@@ -57,7 +57,7 @@ public class StatusEffect_Parry : StatusEffect
 				if (!ignoreFloatingText) {
 						BattleHUD.ShowFloatingText (
 								TargetCharacter,
-								Localization.GetString (4829),
+								Localization.GetString (StringIds.Evade),
 								QueuedTextTriggers.Immediate);
 				}
 				// Reset before removal so a later parry by a reused instance starts with text

@@ -57,10 +57,10 @@ public class Tooltip : UI_Menu
             switch (itemId)
             {
                 case -1:
-                    Show(position, Localization.GetString(2765), Localization.GetString(2759), Localization.GetString(2747), " ");
+                    Show(position, Localization.GetString(2765), Localization.GetString(2759), Localization.GetString(Localization.CommonStrings.Item_Crate), " ");
                     break;
                 case -2:
-                    Show(position, Localization.GetString(2765), Localization.GetString(2760), Localization.GetString(2747), " ");
+                    Show(position, Localization.GetString(2765), Localization.GetString(2760), Localization.GetString(Localization.CommonStrings.Item_Crate), " ");
                     break;
                 case -3:
                     Show(position, Localization.GetString(5202), Localization.GetString(2759), Localization.GetString(5209), " ");
@@ -246,7 +246,7 @@ public class Tooltip : UI_Menu
                 Show(position, Localization.GetString(5333), Localization.GetString(1027), " ", " ");
                 break;
             case WorldEventReward.Item_Bonus_Unit:
-                Show(position, Localization.GetString(2765), Localization.GetString(2747), " ", " ");
+                Show(position, Localization.GetString(2765), Localization.GetString(Localization.CommonStrings.Item_Crate), " ", " ");
                 break;
             case WorldEventReward.Item_Bonus_Skill:
                 Show(position, Localization.GetString(5334), Localization.GetString(4892), " ", " ");
