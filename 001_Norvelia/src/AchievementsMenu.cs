@@ -257,7 +257,7 @@ public class AchievementsMenu : UI_Menu
 
     private Transform CreateAchievementNode(TorlaNex.MightAndMayhem.Client.Data.Achievement a)
     {
-        var tObj = GameObject.Instantiate(AchievementTemplate) as GameObject;
+        var tObj = GameObject.Instantiate(AchievementTemplate);
         tObj.SetActive(true);
 
         var t = tObj.transform;
@@ -316,7 +316,7 @@ public class AchievementsMenu : UI_Menu
     /// </summary>
     private Transform AddNode(GameObject template)
     {
-        var tObj = GameObject.Instantiate(template) as GameObject;
+        var tObj = GameObject.Instantiate(template);
         tObj.SetActive(true);
 
         var t = tObj.transform;

@@ -598,7 +598,7 @@ public class AllianceMenu : UI_Menu
      */
     private Transform CreateActiveBoostNode(AllianceBoost boost)
     {
-        GameObject instance = Instantiate(ActiveBoostTemplate) as GameObject;
+        GameObject instance = Instantiate(ActiveBoostTemplate);
         instance.SetActive(true);
         Transform activeBoostNode = instance.transform;
         activeBoostNode.SetParent(ActiveBoostTemplate.transform.parent);
@@ -662,7 +662,7 @@ public class AllianceMenu : UI_Menu
      */
     private Transform CreateEncounterLogNode(AllianceRaidEncounterLogData data)
     {
-        GameObject instance = Instantiate(AllianceEncounterLogTemplate) as GameObject;
+        GameObject instance = Instantiate(AllianceEncounterLogTemplate);
         instance.SetActive(true);
         Transform logNode = instance.transform;
         logNode.SetParent(AllianceEncounterLogTemplate.transform.parent);
@@ -729,7 +729,7 @@ public class AllianceMenu : UI_Menu
      */
     private Transform CreateDonationNode(AllianceMemberTransactionTotal log, bool highlight = false)
     {
-        GameObject instance = Instantiate(AllianceDonationTemplate) as GameObject;
+        GameObject instance = Instantiate(AllianceDonationTemplate);
         instance.SetActive(true);
         Transform logNode = instance.transform;
         logNode.SetParent(AllianceDonationTemplate.transform.parent);
@@ -766,7 +766,7 @@ public class AllianceMenu : UI_Menu
      */
     private Transform CreateAllianceBoostNode(AllianceBoost node)
     {
-        GameObject instance = Instantiate(AllianceBoostTemplate) as GameObject;
+        GameObject instance = Instantiate(AllianceBoostTemplate);
         instance.SetActive(true);
         Transform boostNode = instance.transform;
         boostNode.SetParent(AllianceBoostTemplate.transform.parent);
@@ -801,7 +801,7 @@ public class AllianceMenu : UI_Menu
      */
     private Transform CreateRaidNode(AllianceRaid node)
     {
-        GameObject instance = Instantiate(RaidTemplate) as GameObject;
+        GameObject instance = Instantiate(RaidTemplate);
         instance.SetActive(true);
         Transform boostNode = instance.transform;
         boostNode.SetParent(RaidTemplate.transform.parent);
@@ -926,7 +926,7 @@ public class AllianceMenu : UI_Menu
      */
     private Transform CreateRaidItemLootNode(int itemId)
     {
-        GameObject instance = Instantiate(RaidLootItemTemplate) as GameObject;
+        GameObject instance = Instantiate(RaidLootItemTemplate);
         instance.SetActive(true);
         // Despite its name, this variable is the template's transform and is used only as the
         // source of the clone's parent, position and scale.
@@ -953,7 +953,7 @@ public class AllianceMenu : UI_Menu
      */
     private Transform CreateRaidBoostLootNode(int boostId)
     {
-        GameObject instance = Instantiate(RaidLootItemTemplate) as GameObject;
+        GameObject instance = Instantiate(RaidLootItemTemplate);
         instance.SetActive(true);
         Transform lootNode = RaidLootItemTemplate.transform;
         Transform logNode = instance.transform;

@@ -288,7 +288,7 @@ public class BattleHUD : UI_Menu
 
 		if (music != null)
 		{
-			var obj = (GameObject)Instantiate(music);
+			var obj = Instantiate(music);
 			var t = obj.transform;
 			t.SetParent(this.gameObject.transform);
 			t.localPosition = Vector3.zero;
@@ -1256,7 +1256,7 @@ public class BattleHUD : UI_Menu
 
     private void LoadHealthBar(CharacterManager character)
 	{
-		var hold = (GameObject)Instantiate(HealthBarTemplate);
+		var hold = Instantiate(HealthBarTemplate);
 
         var obj = HealthBarTemplate.transform;
 
@@ -1278,7 +1278,7 @@ public class BattleHUD : UI_Menu
 
     private void LoadChargeBar(CharacterManager character)
     {
-        var hold = (GameObject)Instantiate(ChargeBarTemplate);
+        var hold = Instantiate(ChargeBarTemplate);
 
         var obj = ChargeBarTemplate.transform;
 
@@ -1952,7 +1952,7 @@ public class BattleHUD : UI_Menu
 
 		readyToShowQueuedText = false;
 
-        GameObject container = (GameObject)Instantiate(BattleStateTextContainer);
+        GameObject container = Instantiate(BattleStateTextContainer);
         container.SetActive(true);
         Transform ct = BattleStateTextContainer.transform;
 		Transform t = container.transform;
@@ -2040,7 +2040,7 @@ public class BattleHUD : UI_Menu
             yield return new WaitForSeconds((floatingObjects - 1) * 0.5f);
         }
 
-        GameObject obj = (GameObject)Instantiate(FloatingTextTemplate);
+        GameObject obj = Instantiate(FloatingTextTemplate);
         Transform t1 = obj.transform;
         Transform t2 = FloatingTextTemplate.transform;
         t1.SetParent(t2.parent);

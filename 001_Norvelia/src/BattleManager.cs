@@ -1595,7 +1595,7 @@ public class BattleManager : MonoBehaviour
         // is not paused (speed above 0.01).
         if (resource == null)
             return null;
-        var loadedFX = GameObject.Instantiate(resource) as GameObject;
+        var loadedFX = GameObject.Instantiate(resource);
         loadedFX.SetActive(false);
         if (loadedFX == null)
             return null;

@@ -255,7 +255,7 @@ public class BattleMenu : UI_Menu
     private Transform CreateSaleNode(Sale data)
     {
         // Create the new node.
-        GameObject go = (GameObject)GameObject.Instantiate(SaleTemplate);
+        GameObject go = GameObject.Instantiate(SaleTemplate);
         go.SetActive(true);
 
         // Parent and transform

@@ -396,7 +396,7 @@ public class BattleResults_BossEncounter : UI_Menu
 	}
 	protected void AddTallyCharacterNode(CharacterData data, bool isDead = false)
 	{
-		var tallyChar = GameObject.Instantiate(CharacterTemplate) as GameObject;
+		var tallyChar = GameObject.Instantiate(CharacterTemplate);
 		tallyChar.SetActive(true);
 		var tallyTransform = tallyChar.transform;
 		var templateTransform = CharacterTemplate.transform;

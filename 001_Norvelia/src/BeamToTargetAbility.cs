@@ -51,14 +51,14 @@ public class BeamToTargetAbility : BaseAbility
                     if (CineAbilityRef.ProjectileEffect[i].Parented == true)
                     {
                         FX = GameObject.Instantiate(CineAbilityRef.ProjectileEffect[i].EffectToPlay,
-                        CineAbilityRef.ProjectileEffect[i].SpawnBone.transform.position + CineAbilityRef.ProjectileEffect[i].Offset, transform.rotation) as GameObject;
+                        CineAbilityRef.ProjectileEffect[i].SpawnBone.transform.position + CineAbilityRef.ProjectileEffect[i].Offset, transform.rotation);
                         FX.transform.SetParent(CineAbilityRef.ProjectileEffect[i].SpawnBone.transform          
                             );
                     }
                     else
                     {
                         FX = GameObject.Instantiate(CineAbilityRef.ProjectileEffect[i].EffectToPlay,
-                        CineAbilityRef.ProjectileEffect[i].SpawnBone.transform.position + CineAbilityRef.ProjectileEffect[i].Offset, transform.rotation) as GameObject;
+                        CineAbilityRef.ProjectileEffect[i].SpawnBone.transform.position + CineAbilityRef.ProjectileEffect[i].Offset, transform.rotation);
                     }
 
                    
@@ -68,7 +68,7 @@ public class BeamToTargetAbility : BaseAbility
                     // With no bone, the beam starts 1.5 units above the caster, the same height
                     // used for the target point below.
                     FX = GameObject.Instantiate(CineAbilityRef.ProjectileEffect[i].EffectToPlay,
-                    transform.position + new Vector3(0f, 1.5f, 0f), transform.rotation) as GameObject;
+                    transform.position + new Vector3(0f, 1.5f, 0f), transform.rotation);
                 }
 
                 Vector3 TargetPos = Target.GetWorldObject().transform.position + new Vector3(0f, 1.5f, 0f);

@@ -57,7 +57,7 @@ public class BlobShadow : MonoBehaviour
 	}
 	
 	public static void Create(Transform target, bool ortho) {
-		GameObject obj = (GameObject)Instantiate(Resources.Load("Shadow/Shadow") as GameObject);
+		GameObject obj = Instantiate(Resources.Load("Shadow/Shadow") as GameObject);
 		obj.name = target.gameObject.name + "_BlobShadow";
 		Transform trans = obj.transform;
 		obj.layer = target.gameObject.layer;
@@ -79,7 +79,7 @@ public class BlobShadow : MonoBehaviour
 			Debug.LogWarning("Failed to create blob shadow. target.WorldObject is null.");
 			return null;
 		}
-		GameObject obj = (GameObject)Instantiate(Resources.Load("Shadow/Shadow") as GameObject);
+		GameObject obj = Instantiate(Resources.Load("Shadow/Shadow") as GameObject);
 		obj.name = target.GetWorldObject().transform.name + "_BlobShadow";
 		Transform trans = obj.transform;
 		obj.layer = target.GetWorldObject().layer;

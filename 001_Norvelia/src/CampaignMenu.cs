@@ -294,7 +294,7 @@ public class CampaignMenu : UI_Menu
 
 	private Transform CreateEnemyBanner(CharacterData data)
 	{
-		var clon = Instantiate(EnemyBannerTemplate) as GameObject;
+		var clon = Instantiate(EnemyBannerTemplate);
 		clon.SetActive(true);
 
 		Transform tr = clon.transform;
@@ -447,7 +447,7 @@ public class CampaignMenu : UI_Menu
 			return;
 		}
 
-		var clon = Instantiate(FighterSelectionTemplate) as GameObject;
+		var clon = Instantiate(FighterSelectionTemplate);
 		clon.SetActive(true);
 
 		Transform tr = clon.transform;

@@ -91,7 +91,7 @@ public class DailyRewardModal : UI_Menu
 
     void AddSlotNode(int index)
     {
-        GameObject obj = (GameObject)GameObject.Instantiate(SlotTemplate);
+        GameObject obj = GameObject.Instantiate(SlotTemplate);
         obj.SetActive(true);
 
         Transform clone_rect = obj.transform;

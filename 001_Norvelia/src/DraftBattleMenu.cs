@@ -249,7 +249,7 @@ public class DraftBattleMenu : UI_Menu
 			return;
 		}
 		
-        GameObject obj = (GameObject)GameObject.Instantiate(FighterSelectionTemplate);
+        GameObject obj = GameObject.Instantiate(FighterSelectionTemplate);
         obj.SetActive(true);
 
         Transform clone_rect = obj.transform;
@@ -391,7 +391,7 @@ public class DraftBattleMenu : UI_Menu
 
     private void AddRewardNode(string type, int amount)
     {
-        GameObject obj = (GameObject)GameObject.Instantiate(RewardTemplate);
+        GameObject obj = GameObject.Instantiate(RewardTemplate);
         obj.SetActive(true);
 
         RectTransform clone_rect = obj.GetComponent<RectTransform>();

@@ -181,7 +181,7 @@ public class MapObjectContextMenu : UI_Menu
     /// </summary>
     private Transform CreateButtonNode(string title)
     {
-        GameObject button = (GameObject)GameObject.Instantiate(ButtonTemplate);
+        GameObject button = GameObject.Instantiate(ButtonTemplate);
         button.SetActive(true);
         Transform child = button.transform;
         Transform template = ButtonTemplate.transform;

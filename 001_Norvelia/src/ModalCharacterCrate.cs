@@ -117,7 +117,7 @@ public class ModalCharacterCrate : UI_Menu {
 		readyToContinue = false;
 
 		crateObject = (GameObject)Instantiate(Resources.Load("UI/Prefabs/Assets/CharacterCrate", typeof(GameObject)));
-		crateObjectContainer = Instantiate(CrateTemplate) as GameObject;
+		crateObjectContainer = Instantiate(CrateTemplate);
 		crateObjectContainer.SetActive(true);
 		
 		Transform t = crateObjectContainer.transform;

@@ -221,7 +221,7 @@ public class ModalChest : UI_Menu
                 // The offset lifts reward popups above the chest. It is smaller when modal, where
                 // the chest is drawn into ChestRenderer, than when it is shown in world space.
                 chestOffset = new Vector3(0, (isModalChest ? 42 : 90), 0);
-                chestObject = GameObject.Instantiate((GameObject)Resources.Load("UI/Prefabs/Assets/TreasureChest_Boss", typeof(GameObject))) as GameObject;
+                chestObject = GameObject.Instantiate((GameObject)Resources.Load("UI/Prefabs/Assets/TreasureChest_Boss", typeof(GameObject)));
                 DisplayUtils.AttachParticle("Battle_ChestBoss_Impact", chestObject.transform, isModalChest);
                 
                 // Modal chests shake the chest itself; world chests shake the main camera. The
@@ -234,14 +234,14 @@ public class ModalChest : UI_Menu
                 break;
 
             case ChestTypes.CRATE:
-                chestObject = GameObject.Instantiate((GameObject)Resources.Load("UI/Prefabs/Assets/TreasureChest_Crate", typeof(GameObject))) as GameObject;
+                chestObject = GameObject.Instantiate((GameObject)Resources.Load("UI/Prefabs/Assets/TreasureChest_Crate", typeof(GameObject)));
                 DisplayUtils.AttachParticle("Battle_ChestLarge_Impact", chestObject.transform, isModalChest);
                 break;
             
             case ChestTypes.LARGE:
                 SoundManager.ExecuteSoundEvent("ChestDrop_Large");
                 chestOffset = new Vector3(0, (isModalChest ? 8 : 55) , 0);
-                chestObject = GameObject.Instantiate((GameObject)Resources.Load("UI/Prefabs/Assets/TreasureChest_Large", typeof(GameObject))) as GameObject;
+                chestObject = GameObject.Instantiate((GameObject)Resources.Load("UI/Prefabs/Assets/TreasureChest_Large", typeof(GameObject)));
                 DisplayUtils.AttachParticle("Battle_ChestLarge_Impact", chestObject.transform, isModalChest);
                 
                 if(isModalChest)
@@ -254,7 +254,7 @@ public class ModalChest : UI_Menu
             case ChestTypes.LOCKED:
                 SoundManager.ExecuteSoundEvent("ChestDrop_Large");
                 chestOffset = new Vector3(0, (isModalChest ? 8 : 55) , 0);
-                chestObject = GameObject.Instantiate((GameObject)Resources.Load("UI/Prefabs/Assets/TreasureChest_Locked", typeof(GameObject))) as GameObject;
+                chestObject = GameObject.Instantiate((GameObject)Resources.Load("UI/Prefabs/Assets/TreasureChest_Locked", typeof(GameObject)));
                 DisplayUtils.AttachParticle("Battle_ChestLocked_Impact", chestObject.transform, isModalChest);
                 
                 if(isModalChest)
@@ -267,7 +267,7 @@ public class ModalChest : UI_Menu
             case ChestTypes.NORMAL:
                 SoundManager.ExecuteSoundEvent("ChestDrop_Medium");
                 chestOffset = new Vector3(0, (isModalChest ? -16 : 35) , 0);
-                chestObject = GameObject.Instantiate((GameObject)Resources.Load("UI/Prefabs/Assets/TreasureChest_Medium", typeof(GameObject))) as GameObject;
+                chestObject = GameObject.Instantiate((GameObject)Resources.Load("UI/Prefabs/Assets/TreasureChest_Medium", typeof(GameObject)));
                 DisplayUtils.AttachParticle("Battle_ChestMedium_Impact", chestObject.transform, isModalChest);
                 
                 if(!isModalChest)
@@ -278,21 +278,21 @@ public class ModalChest : UI_Menu
             case ChestTypes.SMALL:
                 SoundManager.ExecuteSoundEvent("ChestDrop_Small");
                 chestOffset = new Vector3(0, (isModalChest ? -36 : 20) , 0);
-                chestObject = GameObject.Instantiate((GameObject)Resources.Load("UI/Prefabs/Assets/TreasureChest_Small", typeof(GameObject))) as GameObject;
+                chestObject = GameObject.Instantiate((GameObject)Resources.Load("UI/Prefabs/Assets/TreasureChest_Small", typeof(GameObject)));
                 DisplayUtils.AttachParticle("Battle_ChestSmall_Impact", chestObject.transform, isModalChest);
                 break;
 
             case ChestTypes.GIFT_CHEST:
                 SoundManager.ExecuteSoundEvent("ChestDrop_Small");
                 chestOffset = new Vector3(0, (isModalChest ? -36 : 20) , 0);
-                chestObject = GameObject.Instantiate((GameObject)Resources.Load("UI/Prefabs/Assets/TreasureChest_Gift", typeof(GameObject))) as GameObject;
+                chestObject = GameObject.Instantiate((GameObject)Resources.Load("UI/Prefabs/Assets/TreasureChest_Gift", typeof(GameObject)));
                 DisplayUtils.AttachParticle("Battle_ChestSmall_Impact", chestObject.transform, isModalChest);
                 break;
 
             case ChestTypes.RewardMedium:
                 SoundManager.ExecuteSoundEvent("ChestDrop_Medium");
                 chestOffset = new Vector3(0, (isModalChest ? -16 : 35) , 0);
-                chestObject = GameObject.Instantiate((GameObject)Resources.Load("UI/Prefabs/Assets/TreasureChest_Medium", typeof(GameObject))) as GameObject;
+                chestObject = GameObject.Instantiate((GameObject)Resources.Load("UI/Prefabs/Assets/TreasureChest_Medium", typeof(GameObject)));
                 // Unlike every other case, this particle is always attached with false, whatever
                 // isModalChest is.
                 DisplayUtils.AttachParticle("Battle_ChestMedium_Impact", chestObject.transform, false);

@@ -88,7 +88,7 @@ public class ModalConfirmDraftCharacter : UI_Menu
 
         foreach (Ability a in abilities)
         {
-            var item = (GameObject)Instantiate(AbilityTemplate);
+            var item = Instantiate(AbilityTemplate);
             item.SetActive(true);
 
             Transform t = item.transform;

@@ -121,7 +121,7 @@ public class ModalContextMenu : UI_Menu
 
     GameObject AddContextButton(iContextMenuData data)
     {
-        var newButton = (GameObject)Instantiate(ButtonTemplate.gameObject);
+        var newButton = Instantiate(ButtonTemplate.gameObject);
         newButton.SetActive(true);
         var t = newButton.GetComponent<RectTransform>();
 

@@ -226,7 +226,7 @@ public class ModalCrateBundle : UI_Menu
         }
 
         // instantiate template
-        GameObject node = (GameObject)Instantiate(CrateTemplate);
+        GameObject node = Instantiate(CrateTemplate);
         node.SetActive(true);
 
         // add to grid
@@ -419,7 +419,7 @@ public class ModalCrateBundle : UI_Menu
         }
         
         // instantiate the prefab
-        itemModel =  Instantiate(newItem) as GameObject;
+        itemModel =  Instantiate(newItem);
 
         // render item to target
         crateObjectContainer.GetComponent<RawImage>().Render3D(itemModel, crateObject.GetComponentInParent<Camera>());

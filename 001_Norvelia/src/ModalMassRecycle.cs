@@ -118,7 +118,7 @@ public class ModalMassRecycle : UI_Menu {
     }
 
     private GameObject CreateItemNode(ItemData itemData, bool equipped = false) {
-        GameObject node = GameObject.Instantiate(Template) as GameObject;
+        GameObject node = GameObject.Instantiate(Template);
         node.SetActive(true);
 
         Transform t = node.transform;

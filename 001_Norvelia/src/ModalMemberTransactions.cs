@@ -68,7 +68,7 @@ public class ModalMemberTransactions : UI_Menu {
     }
 
     private Transform CreateTransactionLog(string log) {
-        GameObject node = GameObject.Instantiate(LogTemplate) as GameObject;
+        GameObject node = GameObject.Instantiate(LogTemplate);
         node.SetActive(true);
 
         Transform t = node.transform;

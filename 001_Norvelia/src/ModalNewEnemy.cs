@@ -184,7 +184,7 @@ public class ModalNewEnemy : UI_Menu {
         }
     }
     protected void AddBattleAbilityNode(Ability ability) {
-        GameObject node = GameObject.Instantiate(AbilityTemplate) as GameObject;
+        GameObject node = GameObject.Instantiate(AbilityTemplate);
         node.SetActive(true);
 
         Transform t = node.transform;

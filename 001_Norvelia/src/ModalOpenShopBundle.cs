@@ -255,7 +255,7 @@ Description.SetText(" ");
 
 // The template is hidden in Awake, so each copy must be activated. It is parented beside the
 // template so it inherits its layout.
-GameObject go = Instantiate(TextureTemplate) as GameObject;
+GameObject go = Instantiate(TextureTemplate);
 go.SetActive(true);
 
 Transform t = go.transform;
@@ -341,7 +341,7 @@ yield return StartCoroutine(HideHeader());
 
 private void SpawnChestBoostGraphic (int iconId, float rotation)
 {
-GameObject go = Instantiate(TextureTemplate) as GameObject;
+GameObject go = Instantiate(TextureTemplate);
 go.SetActive(true);
 
 Transform t = go.transform;

@@ -172,7 +172,7 @@ public class ModalSelectCharacter : UI_Menu {
     }
 
     Transform CreateCharacterNode(CharacterData characterData) {
-        GameObject node = Instantiate(CharacterTemplate) as GameObject;
+        GameObject node = Instantiate(CharacterTemplate);
         node.SetActive(true);
 
         Transform tr = node.transform;
@@ -209,7 +209,7 @@ public class ModalSelectCharacter : UI_Menu {
     }
 
     Transform CreateAbilityNode(Ability ability) {
-        GameObject node = (GameObject)Instantiate(AbilityTemplate);
+        GameObject node = Instantiate(AbilityTemplate);
         node.SetActive(true);
 
         Transform tr = node.transform;
@@ -231,7 +231,7 @@ public class ModalSelectCharacter : UI_Menu {
     }
 
     Transform CreateItemNode(ItemData itemData) {
-        GameObject node = (GameObject)Instantiate(AbilityTemplate);
+        GameObject node = Instantiate(AbilityTemplate);
         node.SetActive(true);
 
         Transform tr = node.transform;

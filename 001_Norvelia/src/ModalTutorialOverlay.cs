@@ -162,7 +162,7 @@ public class ModalTutorialOverlay : UI_Menu {
     /// from data.Name, which OnTargetTapped returns as SelectedHitbox.
     /// </summary>
     private Transform CreateHitbox(TutorialHitbox data) {
-        GameObject obj = Instantiate(HitboxTemplate) as GameObject;
+        GameObject obj = Instantiate(HitboxTemplate);
         obj.SetActive(true);
         Transform t = obj.transform;
         Transform template = HitboxTemplate.transform;
@@ -202,7 +202,7 @@ public class ModalTutorialOverlay : UI_Menu {
             ? TextboxTemplate_Top
             : TextboxTemplate_Bottom;
         
-        GameObject obj = Instantiate(source) as GameObject;
+        GameObject obj = Instantiate(source);
         obj.SetActive(true);
         Transform t = obj.transform;
         Transform template = source.transform;
@@ -272,7 +272,7 @@ public class ModalTutorialOverlay : UI_Menu {
     }
     private Transform CreateCharacterArrow(TutorialCharacter data)
     {
-        GameObject obj = Instantiate(ArrowTemplate) as GameObject;
+        GameObject obj = Instantiate(ArrowTemplate);
         obj.SetActive(true);
         Transform t = obj.transform;
         Transform template = ArrowTemplate.transform;
@@ -309,7 +309,7 @@ public class ModalTutorialOverlay : UI_Menu {
         return t;
     }
     private Transform CreateArrow(TutorialArrow data) {
-        GameObject obj = Instantiate(ArrowTemplate) as GameObject;
+        GameObject obj = Instantiate(ArrowTemplate);
         obj.SetActive(true);
         Transform t = obj.transform;
         Transform template = ArrowTemplate.transform;

@@ -267,7 +267,7 @@ public class ModalUnlockCharacter : UI_Menu {
 
     protected void AddBattleAbilityNode(Ability ability)
     {
-        GameObject obj = Instantiate(AbilityTemplate) as GameObject;
+        GameObject obj = Instantiate(AbilityTemplate);
         obj.SetActive(true);
         Transform t = obj.transform;
         Transform template = AbilityTemplate.transform;

@@ -266,7 +266,7 @@ public class MultiplayerMenu : UI_Menu
             return;
         }
 
-        GameObject obj = Instantiate(this.FighterSelectionTemplate) as GameObject;
+        GameObject obj = Instantiate(this.FighterSelectionTemplate);
         obj.SetActive(true);
         Transform objTransform = obj.transform;
         Transform templateTransform = this.FighterSelectionTemplate.transform;

@@ -51,7 +51,7 @@ public class ObjectSpawner : MonoBehaviour {
 					go = GameObject.Instantiate(
 					SpawnedPrefab[randObject],
 					InheritPosition ? transform.position : SpawnPosition,
-					InheritRotation ? transform.rotation : Quaternion.Euler(SpawnRotation)) as GameObject;
+					InheritRotation ? transform.rotation : Quaternion.Euler(SpawnRotation));
 					
                     lastPosition = transform.position;
                     i++;
@@ -69,7 +69,7 @@ public class ObjectSpawner : MonoBehaviour {
 				go = GameObject.Instantiate(
 					SpawnedPrefab[randObject],
 					InheritPosition ? transform.position : SpawnPosition,
-					InheritRotation ? transform.rotation : Quaternion.Euler(SpawnRotation)) as GameObject;
+					InheritRotation ? transform.rotation : Quaternion.Euler(SpawnRotation));
 					
 				i++;
 					

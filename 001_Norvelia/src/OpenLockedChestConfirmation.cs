@@ -50,7 +50,7 @@ public class OpenLockedChestConfirmation : UI_Menu
 
         // If the chest prefab cannot be loaded, the fade and slide never start, so isReady stays
         // false and both buttons do nothing.
-        GameObject baseObj = Instantiate((GameObject)Resources.Load("UI/Prefabs/Assets/TreasureChest_Large", typeof(GameObject))) as GameObject;
+        GameObject baseObj = Instantiate((GameObject)Resources.Load("UI/Prefabs/Assets/TreasureChest_Large", typeof(GameObject)));
         if (baseObj == null)
         {
             return;

@@ -16,7 +16,7 @@ public class Recycler
         Objects = new List<GameObject>(totalObjectsAtStart);
         Source = go;
         for (int i = 0; i < totalObjectsAtStart; i++) {
-			GameObject clone = Object.Instantiate(go) as GameObject;
+			GameObject clone = Object.Instantiate(go);
             Objects.Add(clone);
 		}
 
@@ -36,7 +36,7 @@ public class Recycler
             if (notFree == null)
             {
 				// No free object means the pool grows by one; there is no upper limit.
-				notFree = Object.Instantiate(Source) as GameObject;
+				notFree = Object.Instantiate(Source);
 				Objects.Add(notFree);
             }
 

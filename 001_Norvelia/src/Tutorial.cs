@@ -24,7 +24,7 @@ public class Tutorial
 	    GameObject prefab = (GameObject) Resources.Load(string.Format("Tutorial/Modules/Tutorial_{0}", moduleId));
 	    if (prefab == null)
 	        return false;
-	    GameObject instantiated = (GameObject) GameObject.Instantiate(prefab);
+	    GameObject instantiated = GameObject.Instantiate(prefab);
 	    ManagerInit.AddChild(instantiated.transform);
 	    // The module survives scene loads, so it must destroy itself when done.
 	    GameObject.DontDestroyOnLoad(instantiated);

@@ -428,7 +428,7 @@ public class WorkshopMenu : UI_Menu
 
     private GameObject CreateItemNode (ItemData itemData)
     {
-        var obj = (GameObject)Instantiate (ItemTemplate);
+        var obj = Instantiate (ItemTemplate);
         obj.SetActive (true);
         var t = obj.transform;
         var source = ItemTemplate.transform;
@@ -574,7 +574,7 @@ public class WorkshopMenu : UI_Menu
 
     private void CreatePotentialItemNode (int itemId)
     {
-        var obj = (GameObject)Instantiate (PotentialItemTemplate);
+        var obj = Instantiate (PotentialItemTemplate);
         obj.SetActive (true);
         var t = obj.transform;
         var source = PotentialItemTemplate.transform;
@@ -640,7 +640,7 @@ public class WorkshopMenu : UI_Menu
     /// </summary>
     private GameObject LoadModel (GameObject resource)
     {
-        var obj = (GameObject)Instantiate (resource);
+        var obj = Instantiate (resource);
 
         if (ItemRotator != null) {
             ItemRotator.DragTarget = obj.transform;
