@@ -242,7 +242,7 @@ public class AI_Smart: AI
 						{
 							// Health of zero would divide by zero; the float result would then be
 							// infinite or NaN, not an exception.
-							float postHealthRatio = (float)(targetManag.CachedCharacter.CurrentHealth - damage) / (float)targetManag.CachedCharacter.Health;
+							float postHealthRatio = (float)(targetManag.CachedCharacter.CurrentHealth - damage) / targetManag.CachedCharacter.Health;
 
 							// Here Multiplier is used as a health-ratio threshold, not as a damage
 							// factor.

@@ -319,7 +319,7 @@ public class AllianceEncounterBattleMenu : UI_Menu
         {
 			Objective.SetText("{0}: {1}/{2}", Localization.GetString(encounter.ProgressPrefixId), Account.Alliance.ActiveRaid.ActiveEncounter.HordeCounter, encounter.HordeSize);
             // Horde progress is the kill ratio. For example, 12 of 40 gives 0.3.
-            Progress.value = (float)Account.Alliance.ActiveRaid.ActiveEncounter.HordeCounter / (float)encounter.HordeSize;
+            Progress.value = (float)Account.Alliance.ActiveRaid.ActiveEncounter.HordeCounter / encounter.HordeSize;
         }
 		else if (encounter.BattleType == BattleTypes.Boss)
         {

@@ -566,7 +566,7 @@ public class BarracksMenu : UI_Menu
                     ReviveProgressText.SetText(DisplayUtils.ConvertSecondsToTimeString(characterData.TrainingTimeRemaining));
                     // The fill is the elapsed share of the sale-adjusted training time. For
                     // example, 30 seconds left of 120 gives 0.75.
-                    ReviveProgress.value = 1f - (float)characterData.TrainingTimeRemaining / (float)GameMetadata.GetCostAdjustmentForSaleType(SaleTypes.REVIVE_TIME, characterData.TrainingTimeCost);
+                    ReviveProgress.value = 1f - (float)characterData.TrainingTimeRemaining / GameMetadata.GetCostAdjustmentForSaleType(SaleTypes.REVIVE_TIME, characterData.TrainingTimeCost);
                 }
             }
         }

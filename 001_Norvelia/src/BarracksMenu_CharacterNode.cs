@@ -126,7 +126,7 @@ public class BarracksMenu_CharacterNode : MonoBehaviour
                 ReviveProgress.gameObject.SetActive(true);
                 // Progress is 1 minus remaining over the adjusted full time. 150 s remaining of
                 // 600 s gives 0.75.
-                ReviveProgress.value = 1 - (float)cachedCharacterData.TrainingTimeRemaining / (float)fullAmt;
+                ReviveProgress.value = 1 - (float)cachedCharacterData.TrainingTimeRemaining / fullAmt;
                 ReviveProgressText.SetText(DisplayUtils.ConvertSecondsToTimeString(cachedCharacterData.TrainingTimeRemaining));
             }
             else

@@ -66,7 +66,7 @@ public class BattleAbilityEffect_Buff : BattleAbilityEffect
 			}
 
 			// Apply buff
-			characterManager.ApplyEffect(this, EffectTypes.Blocker, 5086, (int)BaseValue, Mathf.FloorToInt((float)characterManager.CachedCharacter.Power * Multiplier));
+			characterManager.ApplyEffect(this, EffectTypes.Blocker, 5086, (int)BaseValue, Mathf.FloorToInt(characterManager.CachedCharacter.Power * Multiplier));
 		}
 
 		// Clear our target list

@@ -86,7 +86,7 @@ public class BattleAbilityEffect_EvadeCounter_AllyBased : BattleAbilityEffect
         
         if (!ignoreFloatingText)
         {
-            BattleHUD.ShowFloatingText(SourceCharacter, Localization.GetString((int)StringIds.Evade), QueuedTextTriggers.Immediate);
+            BattleHUD.ShowFloatingText(SourceCharacter, Localization.GetString(StringIds.Evade), QueuedTextTriggers.Immediate);
             
             var evadeFxPrefab = (GameObject) Resources.Load(string.Format("Cinematic/Prefabs/EvadeFX"));
             if (evadeFxPrefab != null)

@@ -44,6 +44,6 @@ public class BattleAbilityEffect_Execute : BattleAbilityEffect
         
         // Damage equal to current health brings the target to zero.
         target.ApplyDamage(this, target.CachedCharacter.CurrentHealth, QueuedTextTriggers.OnVisualImpact, true, string.Empty);
-        BattleHUD.ShowFloatingText(target, Localization.GetString((int)StringIds.Execute), QueuedTextTriggers.OnVisualImpact);
+        BattleHUD.ShowFloatingText(target, Localization.GetString(StringIds.Execute), QueuedTextTriggers.OnVisualImpact);
     }
 }

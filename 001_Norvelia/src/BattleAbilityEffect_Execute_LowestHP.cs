@@ -28,6 +28,6 @@ public class BattleAbilityEffect_Execute_LowestHP : BattleAbilityEffect
         if (lowestHpTarget == null) { return; }
         
         lowestHpTarget.ApplyDamage(this, lowestHpTarget.CachedCharacter.CurrentHealth, QueuedTextTriggers.OnVisualImpact, true, string.Empty);
-        BattleHUD.ShowFloatingText(lowestHpTarget, Localization.GetString((int)StringIds.Execute), QueuedTextTriggers.OnVisualImpact);
+        BattleHUD.ShowFloatingText(lowestHpTarget, Localization.GetString(StringIds.Execute), QueuedTextTriggers.OnVisualImpact);
     }
 }

@@ -87,13 +87,13 @@ public class BattleAbilityEffect_Item_RandomPos : BattleAbilityEffect
 				this.SourceCharacter.ApplyEffect(this, EffectTypes.Evasion, 5085, 1, 0.25f, false, true, true, string.Empty, string.Empty);
 				break;
 			case 2:
-				this.SourceCharacter.ApplyEffect(this, EffectTypes.Regeneration, 5080, 4, (float)Mathf.FloorToInt((float)this.SourceCharacter.CachedCharacter.Power * 0.25f), false, true, true, string.Empty, string.Empty);
+				this.SourceCharacter.ApplyEffect(this, EffectTypes.Regeneration, 5080, 4, Mathf.FloorToInt(this.SourceCharacter.CachedCharacter.Power * 0.25f), false, true, true, string.Empty, string.Empty);
 				break;
 			case 3:
 				this.SourceCharacter.ApplyEffect(this, EffectTypes.MarkOfLight, 5081, 1, 0.5f, false, true, true, string.Empty, string.Empty);
 				break;
 			case 4:
-				this.SourceCharacter.ApplyEffect(this, EffectTypes.Shield, 5083, Mathf.FloorToInt((float)this.SourceCharacter.CachedCharacter.Power * 0.5f), 0f, false, true, true, string.Empty, string.Empty);
+				this.SourceCharacter.ApplyEffect(this, EffectTypes.Shield, 5083, Mathf.FloorToInt(this.SourceCharacter.CachedCharacter.Power * 0.5f), 0f, false, true, true, string.Empty, string.Empty);
 				break;
 			case 5:
 				this.SourceCharacter.ApplyEffect(this, EffectTypes.Reflect, 5084, 2, 0f, false, true, true, string.Empty, string.Empty);
@@ -102,7 +102,7 @@ public class BattleAbilityEffect_Item_RandomPos : BattleAbilityEffect
 				this.SourceCharacter.ApplyEffect(this, EffectTypes.SpeedBoost, 4799, 1, 0f, false, true, true, string.Empty, string.Empty);
 				break;
 			default:
-				this.SourceCharacter.ApplyEffect(this, EffectTypes.Thorns, 5086, 3, (float)Mathf.FloorToInt((float)this.SourceCharacter.CachedCharacter.Power * 0.5f), false, true, true, string.Empty, string.Empty);
+				this.SourceCharacter.ApplyEffect(this, EffectTypes.Thorns, 5086, 3, Mathf.FloorToInt(this.SourceCharacter.CachedCharacter.Power * 0.5f), false, true, true, string.Empty, string.Empty);
 				break;
 		}
 		return;

@@ -75,7 +75,7 @@ public class BattleAbilityEffect_Magnetism : BattleAbilityEffect
 			this.SourceCharacter.RemoveAllEffectsByType(EffectTypes.Magnetism, null);
 			return;
 		}
-		this.SourceCharacter.ApplyEffect(this, EffectTypes.Magnetism, 5119, i, this.Multiplier * (float)i, false, false, true, string.Empty, string.Empty);
+		this.SourceCharacter.ApplyEffect(this, EffectTypes.Magnetism, 5119, i, this.Multiplier * i, false, false, true, string.Empty, string.Empty);
 		return;
 	}
 

@@ -91,7 +91,7 @@ public class BattleAbilityEffect_Transform_Random : BattleAbilityEffect
 			List<int> candidates = candidateIds.ToList();
 			// Example, assuming the random float lies in [0, 1): with 8 candidates, 0.37 gives
 			// floor(2.96), which is index 2.
-			int characterId = candidates[Mathf.FloorToInt(BattleManager.Instance.GetRandomFloat() * (float)candidates.Count)];
+			int characterId = candidates[Mathf.FloorToInt(BattleManager.Instance.GetRandomFloat() * candidates.Count)];
 			Character newCharacter = GameMetadata.Characters[characterId];
 			affectedTarget.ApplyEffect(this, EffectTypes.Transform, 5144, (int)BaseValue, newCharacter.CharacterID, true, true, true, "iS41", "LycanFang");
 		}

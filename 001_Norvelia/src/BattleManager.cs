@@ -399,7 +399,7 @@ public class BattleManager : MonoBehaviour
         // mid-battle dialogue.
         if (target.CachedAccount.ID == Account.account.AccountID)
             return;
-        if (((float)target.CachedCharacter.CurrentHealth / (float)target.CachedCharacter.Health) > 0.5f)
+        if (((float)target.CachedCharacter.CurrentHealth / target.CachedCharacter.Health) > 0.5f)
             return;
 
         if (target.CachedCharacter.CharacterID == 23 && BattleSystem.CurrentBattle.BattleData.MissionID == 9)

@@ -100,7 +100,7 @@ public static class BattleTeamModelExtensions
         foreach(var cc in cm)
             sum += cc.Level;
 
-        return (int)(sum / cm.Count);
+        return sum / cm.Count;
     }
 
     public static int GetTeamSum(this BattleTeamModel team)

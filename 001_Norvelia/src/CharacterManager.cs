@@ -488,7 +488,7 @@ public class CharacterManager : MonoBehaviour
     public void ApplyRemoteHealthModification(string source, int sourceLanguageId, int amount)
     {
         if (CachedCharacter.IsDead) { return; }
-        float value = (float)amount;
+        float value = amount;
         BattleEvents.RemoteDamageAllocation(source, sourceLanguageId, this, ref value);
         amount = Mathf.FloorToInt(value);
         // For remote changes a positive amount is damage and a negative amount is healing, so both

@@ -108,7 +108,7 @@ public class CharacterSelectionNode : MonoBehaviour
                     // Progress is the fraction elapsed: for example, 30 seconds remaining of 120
                     // gives 0.75. The total is sale-adjusted, so the bar's scale shrinks during a
                     // REVIVE_TIME sale.
-                    TrainingBar.value = 1f - ((float)cachedCharacter.TrainingTimeRemaining / (float)totalTrainingCost);
+                    TrainingBar.value = 1f - ((float)cachedCharacter.TrainingTimeRemaining / totalTrainingCost);
                     TrainingTime.gameObject.SetActive(true);
                     TrainingTime.SetText(DisplayUtils.ConvertSecondsToTimeString(cachedCharacter.TrainingTimeRemaining));
                 }

@@ -148,19 +148,19 @@ public class DraftBattleMenu : UI_Menu
 		// drops it because the account has no such character.
 		if (selectedCharacters != null && selectedCharacters.Count == 3) {
 			if (selectedCharacters[0] >= 0) {
-				PlayerPrefs.SetInt("DBMLCS1", (int)selectedCharacters[0]);
+				PlayerPrefs.SetInt("DBMLCS1", selectedCharacters[0]);
 			} else {
 				PlayerPrefs.SetInt("DBMLCS1", -1);
 			}
 			
 			if (selectedCharacters[1] >= 0) {
-				PlayerPrefs.SetInt("DBMLCS2", (int)selectedCharacters[1]);
+				PlayerPrefs.SetInt("DBMLCS2", selectedCharacters[1]);
 			} else {
 				PlayerPrefs.SetInt("DBMLCS2", -1);
 			}
 			
 			if (selectedCharacters[2] >= 0) {
-				PlayerPrefs.SetInt("DBMLCS3", (int)selectedCharacters[2]);
+				PlayerPrefs.SetInt("DBMLCS3", selectedCharacters[2]);
 			} else {
 				PlayerPrefs.SetInt("DBMLCS3", -1);
 			}
@@ -168,7 +168,7 @@ public class DraftBattleMenu : UI_Menu
 		
 		// A value of -1 means no boost was chosen; it fails the owned-boost check when loaded
 		// again.
-		PlayerPrefs.SetInt("DBMLBS", (int)selectedBoost);
+		PlayerPrefs.SetInt("DBMLBS", selectedBoost);
 		PlayerPrefs.Save();
 		
 		SoundManager.ExecuteSoundEvent("startbattle");

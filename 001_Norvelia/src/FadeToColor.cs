@@ -43,7 +43,7 @@ public class FadeToColor : MonoBehaviour
     {
         GUI.color = this.currentColor;
         // The rectangle extends five pixels past every edge so no border shows.
-        GUI.DrawTexture(new Rect(-5f, -5f, (float) (Screen.width + 10), (float) (Screen.height + 10)), this.tex);
+        GUI.DrawTexture(new Rect(-5f, -5f, Screen.width + 10, Screen.height + 10), this.tex);
     }
     
     private void Update()

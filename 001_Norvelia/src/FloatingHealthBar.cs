@@ -30,7 +30,7 @@ public class FloatingHealthBar : MonoBehaviour
         BattleEvents.OnVisualHealthModified += OnVisualHealthModified;
 
         // Fill is CurrentHealth / Health as a float. 30 of 120 gives 0.25.
-        HealthBar.value = (float)Source.CachedCharacter.CurrentHealth / (float)Source.CachedCharacter.Health;
+        HealthBar.value = (float)Source.CachedCharacter.CurrentHealth / Source.CachedCharacter.Health;
         HealthBar.gameObject.SetActive (false);
 
     }
@@ -75,7 +75,7 @@ public class FloatingHealthBar : MonoBehaviour
         float from = HealthBar.value;
         // The tween starts from the value currently displayed, so a hit during an earlier fill
         // continues from where that fill stopped.
-        float to = (float)Source.CachedCharacter.CurrentHealth / (float)Source.CachedCharacter.Health;
+        float to = (float)Source.CachedCharacter.CurrentHealth / Source.CachedCharacter.Health;
 
         // Create a tween to animate
         LeanTween.value(gameObject, OnTweenUpdate, from, to, 0.75f).setEase(LeanTweenType.linear).setUseEstimatedTime(true);

@@ -320,7 +320,7 @@ public class HorizontalScrollSnap : MonoBehaviour, IBeginDragHandler, IEndDragHa
         }
 
         // An out-of-range StartPage is pulled into range, so 9 with four pages starts on page 3.
-        var startingPage = Mathf.Max(0f, Mathf.Clamp((float)StartPage, 0, pages - 1));
+        var startingPage = Mathf.Max(0f, Mathf.Clamp(StartPage, 0, pages - 1));
 
         if (pages > 1)
         {

@@ -252,11 +252,11 @@ public class MenuBarTopMain : UI_Menu
                 LeanTween.value(this.gameObject, (float v) =>
                         {
                             PlayerXPBar.sizeDelta = new Vector2(v, PlayerXPBar.sizeDelta.y);
-                        }, PlayerXPBar.sizeDelta.x, Mathf.Clamp01((float)Account.account.PlayerXP / (float)CharacterData.GetBoostRequirementForLevel(Account.account.PlayerLevel)) * 100f, 1f)
+                        }, PlayerXPBar.sizeDelta.x, Mathf.Clamp01((float)Account.account.PlayerXP / CharacterData.GetBoostRequirementForLevel(Account.account.PlayerLevel)) * 100f, 1f)
                     .setEase(LeanTweenType.easeOutElastic).setUseEstimatedTime(true);
             }
             else
-                PlayerXPBar.sizeDelta = new Vector2(Mathf.Clamp01((float)Account.account.PlayerXP / (float)CharacterData.GetBoostRequirementForLevel(Account.account.PlayerLevel)) * 100f, PlayerXPBar.sizeDelta.y);
+                PlayerXPBar.sizeDelta = new Vector2(Mathf.Clamp01((float)Account.account.PlayerXP / CharacterData.GetBoostRequirementForLevel(Account.account.PlayerLevel)) * 100f, PlayerXPBar.sizeDelta.y);
         }
 
         if(this.CastleIcon != null && animate)

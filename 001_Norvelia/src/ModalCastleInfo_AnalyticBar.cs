@@ -24,6 +24,6 @@ public class ModalCastleInfo_AnalyticBar : MonoBehaviour
         Value.SetText(current.ToString() + " / " + max.ToString());
         // Casting to float avoids integer division; with int division 3/4 would give 0 before the
         // clamp.
-        ProgressBar.value = Mathf.Max(0, Mathf.Min(1f, (float)current / (float)max));
+        ProgressBar.value = Mathf.Max(0, Mathf.Min(1f, (float)current / max));
     }
 }

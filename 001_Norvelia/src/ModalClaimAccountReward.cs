@@ -94,7 +94,7 @@ public class ModalClaimAccountReward : UI_Menu
         
         DisplayUtils.SetUIObjectOpacity(Background, 0);
         // Starts the content two screen heights above, so it slides down into view.
-        Content.transform.localPosition = Vector3.up * ((float)Screen.height * 2.0F);
+        Content.transform.localPosition = Vector3.up * (Screen.height * 2.0F);
         
         StartCoroutine(OpenSequence());
     }
@@ -118,7 +118,7 @@ public class ModalClaimAccountReward : UI_Menu
     {
         isReady = false;
         
-        LeanTween.moveLocal(Content, Vector3.up * ((float)Screen.height * -2.0F), 0.3F).setEase(LeanTweenType.easeInQuad);
+        LeanTween.moveLocal(Content, Vector3.up * (Screen.height * -2.0F), 0.3F).setEase(LeanTweenType.easeInQuad);
         yield return new WaitForSeconds(0.2F);
 
         LeanTween.alpha(Background.gameObject, 0.0F, 0.25F);

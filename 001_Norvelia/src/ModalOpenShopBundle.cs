@@ -310,7 +310,7 @@ float angle = 360f / (amount * 4);
 
 for (int i = 0; i < amount; i++)
 {
-SpawnChestBoostGraphic(boost.AbilityID, ((float)i - ((float)amount / 2f)) * angle + 100);
+SpawnChestBoostGraphic(boost.AbilityID, (i - (amount / 2f)) * angle + 100);
 
 yield return new WaitForSeconds(0.1f);
 }

@@ -155,7 +155,7 @@ ContinueButton.SetActive(true);
 private IEnumerator CloseSequence ()
 {
 // Slides the content down off screen, two screen heights, before fading out.
-LeanTween.moveLocal(Content, Vector3.up * (int)(Screen.height * -2), 0.3f).setEase(LeanTweenType.easeInQuad);
+LeanTween.moveLocal(Content, Vector3.up * (Screen.height * -2), 0.3f).setEase(LeanTweenType.easeInQuad);
 yield return new WaitForSeconds(0.2f);
 
 LeanTween.alpha(Background.gameObject, 0f, 0.25f);

@@ -195,10 +195,10 @@ public class SocialMenu_FriendNode : MonoBehaviour {
 			DuelStatus = DuelStates.PENDING,
 			SourceID = Account.AccountID,
 			SourceName = Account.DisplayName,
-			SourceLanguageId = (int)Account.DisplayNameLanguageId,
+			SourceLanguageId = Account.DisplayNameLanguageId,
 			TargetID = friend.AccountID,
 			TargetName = friend.DisplayName,
-			TargetLanguageId = (int)friend.DisplayNameLanguageId
+			TargetLanguageId = friend.DisplayNameLanguageId
 		});
 	}
 

@@ -178,7 +178,7 @@ namespace TorlaNex.MightAndMayhem.Client.Models.BattleSystem
 			get
 			{
 				// When Health is 0 this divides 0f by 0f and returns NaN.
-				return (float)this.CurrentHealth / (float)this.Health;
+				return (float)this.CurrentHealth / this.Health;
 			}
 		}
 
