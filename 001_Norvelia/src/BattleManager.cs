@@ -167,7 +167,7 @@ public class BattleManager : MonoBehaviour
             var mission = Account.GetMission(BattleSystem.CurrentBattle.BattleData.MissionID);
             if( mission != null )
             {
-                Analytics.LogEvent("Mission", "Rounds", (string)mission.Name, BattleSystem.CurrentBattle.BattleData.CurrentRoundNumber);
+                Analytics.LogEvent("Mission", "Rounds", mission.Name, BattleSystem.CurrentBattle.BattleData.CurrentRoundNumber);
             }
         }
         

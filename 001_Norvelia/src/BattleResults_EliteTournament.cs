@@ -419,7 +419,7 @@ public class BattleResults_EliteTournament : UI_Menu
                     LeanTween.punchScale(Main_Panel,0.15f, 1);
                     LeanTween.shakePosition(Main_Panel, 15, 0.3f, false);
                     SoundManager.ExecuteSoundEvent("OnStar");
-                    DisplayUtils.LoadUIParticle("WaveBonus_ImpactDust", CurrentRankIcon.transform, (Vector2)new Vector3(0, 0, -15), 1, 1, (Camera)null);
+                    DisplayUtils.LoadUIParticle("WaveBonus_ImpactDust", CurrentRankIcon.transform, (Vector2)new Vector3(0, 0, -15), 1, 1, null);
                     yield return new WaitForSeconds(0.3f);
 
                 }

@@ -304,7 +304,7 @@ public class HorizontalScrollSnap : MonoBehaviour, IBeginDragHandler, IEndDragHa
         }
 
         // adjust the container so that the first page is visible in the center
-        (screensContainer as RectTransform).offsetMax = new Vector2((pages * pageSize) + (width - pageSize), 0);
+        screensContainer.offsetMax = new Vector2((pages * pageSize) + (width - pageSize), 0);
 
         // scroll through and get positions
         if (pages > 0)

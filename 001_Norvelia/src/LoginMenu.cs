@@ -49,7 +49,7 @@ public class LoginMenu : UI_Menu
             // Until the default language has loaded, display is deferred to the alert manager,
             // which calls ShowDelayed once CanLoad returns true. Without this the menu would be
             // built before its localized strings exist.
-            AlertManager.RegisterConditionalEvent((AlertEventCondition)LoginMenu.CanLoad, (Action<object[]>)LoginMenu.ShowDelayed, new object[0]);
+            AlertManager.RegisterConditionalEvent(LoginMenu.CanLoad, LoginMenu.ShowDelayed, new object[0]);
         }
         else
         {
