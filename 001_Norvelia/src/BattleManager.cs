@@ -167,7 +167,7 @@ public class BattleManager : MonoBehaviour
             var mission = Account.GetMission(BattleSystem.CurrentBattle.BattleData.MissionID);
             if( mission != null )
             {
-                Analytics.LogEvent("Mission", "Rounds", (string)mission.Name, BattleSystem.CurrentBattle.BattleData.CurrentRoundNumber);
+                Analytics.LogEvent("Mission", "Rounds", mission.Name, BattleSystem.CurrentBattle.BattleData.CurrentRoundNumber);
             }
         }
         
@@ -399,7 +399,7 @@ public class BattleManager : MonoBehaviour
         // mid-battle dialogue.
         if (target.CachedAccount.ID == Account.account.AccountID)
             return;
-        if (((float)target.CachedCharacter.CurrentHealth / (float)target.CachedCharacter.Health) > 0.5f)
+        if (((float)target.CachedCharacter.CurrentHealth / target.CachedCharacter.Health) > 0.5f)
             return;
 
         if (target.CachedCharacter.CharacterID == 23 && BattleSystem.CurrentBattle.BattleData.MissionID == 9)
@@ -1595,7 +1595,7 @@ public class BattleManager : MonoBehaviour
         // is not paused (speed above 0.01).
         if (resource == null)
             return null;
-        var loadedFX = GameObject.Instantiate(resource) as GameObject;
+        var loadedFX = GameObject.Instantiate(resource);
         loadedFX.SetActive(false);
         if (loadedFX == null)
             return null;

@@ -304,7 +304,7 @@ public class HorizontalScrollSnap : MonoBehaviour, IBeginDragHandler, IEndDragHa
         }
 
         // adjust the container so that the first page is visible in the center
-        (screensContainer as RectTransform).offsetMax = new Vector2((pages * pageSize) + (width - pageSize), 0);
+        screensContainer.offsetMax = new Vector2((pages * pageSize) + (width - pageSize), 0);
 
         // scroll through and get positions
         if (pages > 0)
@@ -320,7 +320,7 @@ public class HorizontalScrollSnap : MonoBehaviour, IBeginDragHandler, IEndDragHa
         }
 
         // An out-of-range StartPage is pulled into range, so 9 with four pages starts on page 3.
-        var startingPage = Mathf.Max(0f, Mathf.Clamp((float)StartPage, 0, pages - 1));
+        var startingPage = Mathf.Max(0f, Mathf.Clamp(StartPage, 0, pages - 1));
 
         if (pages > 1)
         {
