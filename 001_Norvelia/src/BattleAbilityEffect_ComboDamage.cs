@@ -57,21 +57,21 @@ public class BattleAbilityEffect_ComboDamage : BattleAbilityEffect
 		this.targets.Add(target);
 
 		// Get the amount of Catalyst stacks on the Source.
-		int num = 0;
+		int catalystStacks = 0;
 		// Stacks are summed across every Catalyst effect, so two effects of 2 and 3 stacks count
 		// as 5.
 		foreach (StatusEffect effect in this.SourceCharacter.ActiveEffects)
 		{
 			if (effect.Data.Type == EffectTypes.CATALYST)
-				num += effect.Stacks;
+				catalystStacks += effect.Stacks;
 		}
 
 		// Apply damage scaled by the current stack of Catalyst effects.
-		if (num > 0)
+		if (catalystStacks > 0)
 		{
 			// Damage is Potency times total stacks; with Potency 10 and 4 stacks this deals 40. No
 			// stacks means no damage.
-			target.ApplyDamage(this, this.Potency * num, QueuedTextTriggers.OnVisualImpact);
+			target.ApplyDamage(this, this.Potency * catalystStacks, QueuedTextTriggers.OnVisualImpact);
 		}
 
 		this.happened = true;

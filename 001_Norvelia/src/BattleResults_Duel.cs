@@ -429,9 +429,9 @@ public class BattleResults_Duel : UI_Menu
         }
 
         // The node is refreshed from the revived character and run again to show its new state.
-        var obj2 = obj.GetComponent<BattleResults_ResultsCharacter>();
-        obj2.Set(character, false);
-        obj2.Run();
+        var resultsCharacter = obj.GetComponent<BattleResults_ResultsCharacter>();
+        resultsCharacter.Set(character, false);
+        resultsCharacter.Run();
     }
 
     void BuildTallyCharacters()

@@ -123,11 +123,11 @@ public class ChatMenu_Ally : MonoBehaviour
 
   private void LeaveAlliancePressed(object target)
   {
-    Dictionary<string, Action> dictionary = new Dictionary<string, Action>();
+    Dictionary<string, Action> buttons = new Dictionary<string, Action>();
     // Confirm runs the request. Cancel maps to null, so cancelling sends nothing.
-    dictionary.Add(Localization.GetString(Localization.CommonStrings.Confirm), new Action(this.OnLeaveAllianceConfirmed));
-    dictionary.Add(Localization.GetString(Localization.CommonStrings.Cancel), (Action) null);
-    ModalAlert.ShowAlert(Localization.GetString(Localization.CommonStrings.Are_you_sure), Localization.GetString(2234, (object[]) Array.Empty<object>()), dictionary);
+    buttons.Add(Localization.GetString(Localization.CommonStrings.Confirm), new Action(this.OnLeaveAllianceConfirmed));
+    buttons.Add(Localization.GetString(Localization.CommonStrings.Cancel), (Action) null);
+    ModalAlert.ShowAlert(Localization.GetString(Localization.CommonStrings.Are_you_sure), Localization.GetString(2234, (object[]) Array.Empty<object>()), buttons);
   }
 
   private void OnLeaveAllianceConfirmed() => GameOperations.RequestLeaveAlliance();
@@ -136,14 +136,14 @@ public class ChatMenu_Ally : MonoBehaviour
   {
     if (this.member == null)
       return;
-    Dictionary<string, Action> dictionary = new Dictionary<string, Action>();
-    dictionary.Add(Localization.GetString(Localization.CommonStrings.Confirm), new Action(this.OnPromoteConfirmed));
-    dictionary.Add(Localization.GetString(Localization.CommonStrings.Cancel), (Action) null);
+    Dictionary<string, Action> buttons = new Dictionary<string, Action>();
+    buttons.Add(Localization.GetString(Localization.CommonStrings.Confirm), new Action(this.OnPromoteConfirmed));
+    buttons.Add(Localization.GetString(Localization.CommonStrings.Cancel), (Action) null);
     // A leader promoting an officer gets a different confirmation text from every other promotion.
     if (Account.Alliance.Members[Account.AccountID].Rank == AllianceRanks.Leader && this.member.Rank == AllianceRanks.Captain)
-      ModalAlert.ShowAlert(Localization.GetString(Localization.CommonStrings.Are_you_sure), Localization.GetString(2235, (object[]) Array.Empty<object>()), dictionary);
+      ModalAlert.ShowAlert(Localization.GetString(Localization.CommonStrings.Are_you_sure), Localization.GetString(2235, (object[]) Array.Empty<object>()), buttons);
     else
-      ModalAlert.ShowAlert(Localization.GetString(Localization.CommonStrings.Are_you_sure), Localization.GetString(2236, (object[]) Array.Empty<object>()), dictionary);
+      ModalAlert.ShowAlert(Localization.GetString(Localization.CommonStrings.Are_you_sure), Localization.GetString(2236, (object[]) Array.Empty<object>()), buttons);
   }
 
   /// <summary>
@@ -160,10 +160,10 @@ public class ChatMenu_Ally : MonoBehaviour
   {
     if (this.member == null)
       return;
-    Dictionary<string, Action> dictionary = new Dictionary<string, Action>();
-    dictionary.Add(Localization.GetString(Localization.CommonStrings.Confirm), new Action(this.OnDemoteConfirmed));
-    dictionary.Add(Localization.GetString(Localization.CommonStrings.Cancel), (Action) null);
-    ModalAlert.ShowAlert(Localization.GetString(Localization.CommonStrings.Are_you_sure), Localization.GetString(2237, (object[]) Array.Empty<object>()), dictionary);
+    Dictionary<string, Action> buttons = new Dictionary<string, Action>();
+    buttons.Add(Localization.GetString(Localization.CommonStrings.Confirm), new Action(this.OnDemoteConfirmed));
+    buttons.Add(Localization.GetString(Localization.CommonStrings.Cancel), (Action) null);
+    ModalAlert.ShowAlert(Localization.GetString(Localization.CommonStrings.Are_you_sure), Localization.GetString(2237, (object[]) Array.Empty<object>()), buttons);
   }
 
   private void OnDemoteConfirmed()
@@ -177,10 +177,10 @@ public class ChatMenu_Ally : MonoBehaviour
   {
     if (this.member == null)
       return;
-    Dictionary<string, Action> dictionary = new Dictionary<string, Action>();
-    dictionary.Add(Localization.GetString(Localization.CommonStrings.Confirm), new Action(this.OnKickConfirmed));
-    dictionary.Add(Localization.GetString(Localization.CommonStrings.Cancel), (Action) null);
-    ModalAlert.ShowAlert(Localization.GetString(Localization.CommonStrings.Are_you_sure), Localization.GetString(2238, (object[]) Array.Empty<object>()), dictionary);
+    Dictionary<string, Action> buttons = new Dictionary<string, Action>();
+    buttons.Add(Localization.GetString(Localization.CommonStrings.Confirm), new Action(this.OnKickConfirmed));
+    buttons.Add(Localization.GetString(Localization.CommonStrings.Cancel), (Action) null);
+    ModalAlert.ShowAlert(Localization.GetString(Localization.CommonStrings.Are_you_sure), Localization.GetString(2238, (object[]) Array.Empty<object>()), buttons);
   }
 
   private void OnKickConfirmed()
@@ -204,10 +204,10 @@ public class ChatMenu_Ally : MonoBehaviour
   {
     if (this.member == null)
       return;
-    Dictionary<string, Action<string>> dictionary = new Dictionary<string, Action<string>>();
-    dictionary.Add(Localization.GetString(Localization.CommonStrings.Send), new Action<string>(this.PrivateMessageTextSubmitted));
-    dictionary.Add(Localization.GetString(Localization.CommonStrings.Cancel), (Action<string>) null);
-    TextInputDialogue.ShowTextInputDialogue(Localization.GetString(2247, (object[]) Array.Empty<object>()), Localization.GetString(2248, (object[]) Array.Empty<object>()), dictionary);
+    Dictionary<string, Action<string>> buttons = new Dictionary<string, Action<string>>();
+    buttons.Add(Localization.GetString(Localization.CommonStrings.Send), new Action<string>(this.PrivateMessageTextSubmitted));
+    buttons.Add(Localization.GetString(Localization.CommonStrings.Cancel), (Action<string>) null);
+    TextInputDialogue.ShowTextInputDialogue(Localization.GetString(2247, (object[]) Array.Empty<object>()), Localization.GetString(2248, (object[]) Array.Empty<object>()), buttons);
   }
 
   private void PrivateMessageTextSubmitted(string messageText)

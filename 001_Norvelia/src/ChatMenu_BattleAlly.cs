@@ -107,10 +107,10 @@ public class ChatMenu_BattleAlly : MonoBehaviour
     transform.SetParent(teamTemplate.parent);
     transform.localPosition = teamTemplate.localPosition;
     transform.localScale = teamTemplate.localScale;
-    ChatMenu_BattleAlly_TeamCharacter component = gameObject.GetComponent<ChatMenu_BattleAlly_TeamCharacter>();
+    ChatMenu_BattleAlly_TeamCharacter teamCharacter = gameObject.GetComponent<ChatMenu_BattleAlly_TeamCharacter>();
     // A template without the character component still produces an empty node.
-    if ((UnityEngine.Object) component != (UnityEngine.Object) null)
-      component.Set(data, this.cachedData.ID);
+    if ((UnityEngine.Object) teamCharacter != (UnityEngine.Object) null)
+      teamCharacter.Set(data, this.cachedData.ID);
     return transform;
   }
 

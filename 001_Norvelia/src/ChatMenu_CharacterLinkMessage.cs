@@ -24,12 +24,12 @@ public class ChatMenu_CharacterLinkMessage : MonoBehaviour
     this.User.SetText(message.SourceName, message.SourceNameLanguageId, (object[]) Array.Empty<object>());
     // The localized text is split at '@'. For "A@B", "A" goes before the link and "B" after it.
     // Without '@' only the pre-text is set, and segments after a second '@' are dropped.
-    string[] strArray = Localization.GetString(message.MessageLanguageId, (object[]) Array.Empty<object>()).Split('@');
+    string[] segments = Localization.GetString(message.MessageLanguageId, (object[]) Array.Empty<object>()).Split('@');
     this.Timestamp.SetText(DataUtils.AutoConvertTimeToDate(message.Timestamp), 0, (object[]) Array.Empty<object>());
-    if (strArray.Length > 0)
-      this.PreMessage.SetText(strArray[0], 0, (object[]) Array.Empty<object>());
-    if (strArray.Length > 1)
-      this.PostMessage.SetText(strArray[1], 0, (object[]) Array.Empty<object>());
+    if (segments.Length > 0)
+      this.PreMessage.SetText(segments[0], 0, (object[]) Array.Empty<object>());
+    if (segments.Length > 1)
+      this.PostMessage.SetText(segments[1], 0, (object[]) Array.Empty<object>());
     // For an unknown character ID the link text is left as it was.
     if (!GameMetadata.Characters.ContainsKey(this.characterId))
       return;
@@ -43,8 +43,8 @@ public class ChatMenu_CharacterLinkMessage : MonoBehaviour
     Character character = GameMetadata.Characters[this.characterId];
     // Vector3 converts to Vector4 with w = 0, so the matrix applies rotation and scale but no
     // translation. The 50,-15 offset is therefore added to the world position separately.
-    Vector3 vector3 = (Vector3) (this.LinkMessage.cachedTransform.localToWorldMatrix * (Vector4) new Vector3(50f, -15f, 0.0f));
-    Tooltip.Show((Vector2) (this.LinkMessage.cachedTransform.position + vector3), Localization.GetString(character.GetFlavor(character.Rarity == 2 ? 2 : 1), (object[]) Array.Empty<object>()), Localization.GetString(character.GetName(character.Rarity == 2 ? 2 : 1), (object[]) Array.Empty<object>()), " ", " ", false, false);
+    Vector3 offset = (Vector3) (this.LinkMessage.cachedTransform.localToWorldMatrix * (Vector4) new Vector3(50f, -15f, 0.0f));
+    Tooltip.Show((Vector2) (this.LinkMessage.cachedTransform.position + offset), Localization.GetString(character.GetFlavor(character.Rarity == 2 ? 2 : 1), (object[]) Array.Empty<object>()), Localization.GetString(character.GetName(character.Rarity == 2 ? 2 : 1), (object[]) Array.Empty<object>()), " ", " ", false, false);
     SoundManager.ExecuteSoundEvent("OnMenuToggled");
   }
 }

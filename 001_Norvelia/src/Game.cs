@@ -378,12 +378,12 @@ public static class Game
             return;
         }
 
-        var dictionary = (Json.Deserialize(result.RawResult) as Dictionary<string, object>);
+        var userData = (Json.Deserialize(result.RawResult) as Dictionary<string, object>);
         
         string username;
-        if (dictionary.ContainsKey("username"))
+        if (userData.ContainsKey("username"))
         {
-            username = (dictionary["username"] as string);
+            username = (userData["username"] as string);
         }
         else
         {
@@ -393,9 +393,9 @@ public static class Game
         }
         
         string email;
-        if (dictionary.ContainsKey("email"))
+        if (userData.ContainsKey("email"))
         {
-            email = (dictionary["email"] as string);
+            email = (userData["email"] as string);
         }
         else
         {

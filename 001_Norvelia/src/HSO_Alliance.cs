@@ -10,13 +10,13 @@ public class HSO_Alliance : HomeSceneObject
     protected override void OnDoubleTap()
     {
         base.OnDoubleTap();
-        int num = 0;
+        int allianceLevel = 0;
         // No alliance counts as level 0.
         if (Account.Alliance != null)
         {
-            num = Account.Alliance.Level;
+            allianceLevel = Account.Alliance.Level;
         }
-        if (num > 0)
+        if (allianceLevel > 0)
         {
             this.EnterAlliance();
         }
@@ -53,12 +53,12 @@ public class HSO_Alliance : HomeSceneObject
         base.OnTap();
         SoundManager.ExecuteSoundEvent("OnTapAlliance");
         LeanTween.punchScale(base.gameObject, 0.05f, 1f);
-        int num = 0;
+        int allianceLevel = 0;
         if (Account.Alliance != null)
         {
-            num = Account.Alliance.Level;
+            allianceLevel = Account.Alliance.Level;
         }
-        if (num > 0)
+        if (allianceLevel > 0)
         {
             MapObjectContextMenu.Show(HomeSceneManager.ActiveSceneCamera, this.cachedTransform.parent,
                 Localization.GetString(LocalizationKeys.iHomeAllianceHeader, new string[0]),

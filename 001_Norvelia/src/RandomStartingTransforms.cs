@@ -42,67 +42,67 @@ public class RandomStartingTransforms : MonoBehaviour {
 	
 	void Start ()
 	{
-		Vector3 temp = new Vector3(0,0,0);
-		Vector3 temp2 = new Vector3(0,0,0);
+		Vector3 translation = new Vector3(0,0,0);
+		Vector3 rotation = new Vector3(0,0,0);
 		// Scale begins from the current value, so axes left off keep their scale. Position and
 		// rotation are added to the current values.
-		Vector3 temp3 = gameObject.transform.localScale;
+		Vector3 scale = gameObject.transform.localScale;
 		
 		if(translateX == true)
 		{
-			temp.x = UnityEngine.Random.Range ( translateMin , translateMax );
+			translation.x = UnityEngine.Random.Range ( translateMin , translateMax );
 		}
 		if(translateY == true)
 		{
-			temp.y = UnityEngine.Random.Range ( translateMin , translateMax );
+			translation.y = UnityEngine.Random.Range ( translateMin , translateMax );
 		}
 		if(translateZ == true)
 		{
-			temp.z = UnityEngine.Random.Range ( translateMin , translateMax );
+			translation.z = UnityEngine.Random.Range ( translateMin , translateMax );
 		}
 		
 		//rotation
 		if(rotationX == true)
 		{
-			temp2.x = UnityEngine.Random.Range ( rotateMin , rotateMax );
+			rotation.x = UnityEngine.Random.Range ( rotateMin , rotateMax );
 		}
 		if(rotationY == true)
 		{
-			temp2.y = UnityEngine.Random.Range ( rotateMin , rotateMax );
+			rotation.y = UnityEngine.Random.Range ( rotateMin , rotateMax );
 		}
 		if(rotationZ == true)
 		{
-			temp2.z = UnityEngine.Random.Range ( rotateMin , rotateMax );
+			rotation.z = UnityEngine.Random.Range ( rotateMin , rotateMax );
 		}
 		
 		//scale
 		if(uniformScale == true)
 		{
 			// One draw is shared by all three axes, and the per-axis scale flags are then ignored.
-			temp3.x = UnityEngine.Random.Range ( scaleMin , scaleMax );
-			temp3.y = temp3.x;
-			temp3.z = temp3.x;
+			scale.x = UnityEngine.Random.Range ( scaleMin , scaleMax );
+			scale.y = scale.x;
+			scale.z = scale.x;
 		}
 		
 		
 		if ( scaleX == true && uniformScale == false)
 		{
-			temp3.x = UnityEngine.Random.Range ( scaleMin , scaleMax );
+			scale.x = UnityEngine.Random.Range ( scaleMin , scaleMax );
 		}
 		if ( scaleY == true && uniformScale == false)
 		{
-			temp3.y = UnityEngine.Random.Range ( scaleMin , scaleMax );
+			scale.y = UnityEngine.Random.Range ( scaleMin , scaleMax );
 		}
 		if ( scaleZ == true && uniformScale == false)
 		{
-			temp3.z = UnityEngine.Random.Range ( scaleMin , scaleMax );
+			scale.z = UnityEngine.Random.Range ( scaleMin , scaleMax );
 		}
 		
 		//apply
-		gameObject.transform.localPosition += temp;
+		gameObject.transform.localPosition += translation;
 		// Rotation is added as world Euler angles, while the translation is added in local space.
-		gameObject.transform.eulerAngles += temp2;
-		gameObject.transform.localScale = temp3;
+		gameObject.transform.eulerAngles += rotation;
+		gameObject.transform.localScale = scale;
 		
 		// This only applies if a TrailRenderer is present. Equal min and max defaults give fixed
 		// values.

@@ -126,15 +126,15 @@ public class SocialMenu : UI_Menu
     this.DestroyImmediateChildren(this.FriendsGrid, false);
     // With SelectedType Pending the pending tab shows both sent and received requests; other
     // types match exactly.
-    List<Friendship> list1 = Account.FriendList.Values.Where<Friendship>((Func<Friendship, bool>) (a => a != null && (a.FriendshipType == SocialMenu.SelectedType || (SocialMenu.SelectedType == FriendshipTypes.Pending && (a.FriendshipType == FriendshipTypes.Pending || a.FriendshipType == FriendshipTypes.Requested))))).ToList<Friendship>();
-    List<Friendship> list2 = list1.Where<Friendship>((Func<Friendship, bool>) (a => a.IsOnline)).ToList<Friendship>();
-    List<Friendship> list3 = list1.Where<Friendship>((Func<Friendship, bool>) (a => !a.IsOnline)).ToList<Friendship>();
+    List<Friendship> friends = Account.FriendList.Values.Where<Friendship>((Func<Friendship, bool>) (a => a != null && (a.FriendshipType == SocialMenu.SelectedType || (SocialMenu.SelectedType == FriendshipTypes.Pending && (a.FriendshipType == FriendshipTypes.Pending || a.FriendshipType == FriendshipTypes.Requested))))).ToList<Friendship>();
+    List<Friendship> onlineFriends = friends.Where<Friendship>((Func<Friendship, bool>) (a => a.IsOnline)).ToList<Friendship>();
+    List<Friendship> offlineFriends = friends.Where<Friendship>((Func<Friendship, bool>) (a => !a.IsOnline)).ToList<Friendship>();
     // Comparison is reversed (y against x) to sort descending.
-    list2.Sort((Comparison<Friendship>) ((x, y) => y.Stats.LastUpdate.CompareTo(x.Stats.LastUpdate)));
-    list3.Sort((Comparison<Friendship>) ((x, y) => y.Stats.LastUpdate.CompareTo(x.Stats.LastUpdate)));
-    foreach (Friendship m in list2)
+    onlineFriends.Sort((Comparison<Friendship>) ((x, y) => y.Stats.LastUpdate.CompareTo(x.Stats.LastUpdate)));
+    offlineFriends.Sort((Comparison<Friendship>) ((x, y) => y.Stats.LastUpdate.CompareTo(x.Stats.LastUpdate)));
+    foreach (Friendship m in onlineFriends)
       this.CreateFriendNode(m);
-    foreach (Friendship m in list3)
+    foreach (Friendship m in offlineFriends)
       this.CreateFriendNode(m);
   }
 
@@ -143,13 +143,13 @@ public class SocialMenu : UI_Menu
     // Clones take the template's parent, position and scale; the template itself stays inactive.
     GameObject gameObject = UnityEngine.Object.Instantiate<GameObject>(this.FriendTemplate);
     gameObject.SetActive(true);
-    Transform transform1 = gameObject.transform;
-    Transform transform2 = this.FriendTemplate.transform;
-    transform1.SetParent(transform2.parent);
-    transform1.localPosition = transform2.localPosition;
-    transform1.localScale = transform2.localScale;
-    transform1.GetComponent<SocialMenu_FriendNode>().Set(m);
-    return transform1;
+    Transform nodeTransform = gameObject.transform;
+    Transform templateTransform = this.FriendTemplate.transform;
+    nodeTransform.SetParent(templateTransform.parent);
+    nodeTransform.localPosition = templateTransform.localPosition;
+    nodeTransform.localScale = templateTransform.localScale;
+    nodeTransform.GetComponent<SocialMenu_FriendNode>().Set(m);
+    return nodeTransform;
   }
 
   /// <summary>
@@ -187,9 +187,9 @@ public class SocialMenu : UI_Menu
     this.SetPendingNotification(true);
     // The cap notice appears only above 95 of 100 accepted friends, so from 96 friends; otherwise
     // a single space blanks it.
-    int num = ((IEnumerable<Friendship>) Account.FriendList.Values).Where<Friendship>((Func<Friendship, bool>) (a => a != null && (a.FriendshipType == FriendshipTypes.Friend || a.FriendshipType == FriendshipTypes.SocialFriend))).Count<Friendship>();
-    if (num / 100f > 0.95f)
-      this.FriendCap.SetText(4976, 0, num, 100);
+    int friendCount = ((IEnumerable<Friendship>) Account.FriendList.Values).Where<Friendship>((Func<Friendship, bool>) (a => a != null && (a.FriendshipType == FriendshipTypes.Friend || a.FriendshipType == FriendshipTypes.SocialFriend))).Count<Friendship>();
+    if (friendCount / 100f > 0.95f)
+      this.FriendCap.SetText(4976, 0, friendCount, 100);
     else
       this.FriendCap.SetText(" ", 0);
     this.RebuildFriendsList();
@@ -223,11 +223,11 @@ public class SocialMenu : UI_Menu
     }
     else
     {
-      int num = ((IEnumerable<Friendship>) Account.FriendList.Values).Where<Friendship>((Func<Friendship, bool>) (a => a != null && (a.FriendshipType == FriendshipTypes.Pending || a.FriendshipType == FriendshipTypes.Requested))).Count<Friendship>();
-      if (num > 0)
+      int pendingCount = ((IEnumerable<Friendship>) Account.FriendList.Values).Where<Friendship>((Func<Friendship, bool>) (a => a != null && (a.FriendshipType == FriendshipTypes.Pending || a.FriendshipType == FriendshipTypes.Requested))).Count<Friendship>();
+      if (pendingCount > 0)
       {
         this.PendingRequests.SetActive(true);
-        this.PendingRequestsText.SetText(num.ToString(), 0);
+        this.PendingRequestsText.SetText(pendingCount.ToString(), 0);
       }
       else
         this.PendingRequests.SetActive(false);

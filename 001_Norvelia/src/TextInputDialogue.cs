@@ -71,11 +71,11 @@ public class TextInputDialogue : UI_Menu
   {
     GameObject gameObject = UnityEngine.Object.Instantiate<GameObject>(this.ButtonTemplate);
     gameObject.SetActive(true);
-    RectTransform component1 = gameObject.GetComponent<RectTransform>();
-    RectTransform component2 = this.ButtonTemplate.GetComponent<RectTransform>();
-    component1.SetParent(component2.parent);
-    component1.localPosition = component2.localPosition;
-    component1.localScale = component2.localScale;
+    RectTransform buttonRect = gameObject.GetComponent<RectTransform>();
+    RectTransform templateRect = this.ButtonTemplate.GetComponent<RectTransform>();
+    buttonRect.SetParent(templateRect.parent);
+    buttonRect.localPosition = templateRect.localPosition;
+    buttonRect.localScale = templateRect.localScale;
     GameObjectExtensions.SetSid(gameObject, type);
     gameObject.GetComponentInChildren<LocalizedText>().SetText(type, 0);
   }
