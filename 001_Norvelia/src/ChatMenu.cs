@@ -988,7 +988,7 @@ public class ChatMenu : UI_Menu
 
 		foreach (ChatMessage m in chatList)
 		{
-			switch ((ChatMessageTypes)m.MessageType)
+			switch (m.MessageType)
 			{
 				default:
 					break;

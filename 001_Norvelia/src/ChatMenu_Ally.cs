@@ -26,9 +26,9 @@ public class ChatMenu_Ally : MonoBehaviour
     if (data == null)
       return;
     this.member = data;
-    this.Name.SetText(this.member.Name, this.member.NameLanguageId, (object[]) Array.Empty<object>());
-    this.Info.SetText(this.member.GetLocalizationKeyForRank(), 0, (object[]) Array.Empty<object>());
-    ((Behaviour) this.Status).enabled = data.IsOnline;
+    this.Name.SetText(this.member.Name, this.member.NameLanguageId, Array.Empty<object>());
+    this.Info.SetText(this.member.GetLocalizationKeyForRank(), 0, Array.Empty<object>());
+    this.Status.enabled = data.IsOnline;
   }
 
   /// <summary>
@@ -39,22 +39,22 @@ public class ChatMenu_Ally : MonoBehaviour
   {
     List<iContextMenuData> contextMenuDataList = new List<iContextMenuData>();
     if (this.member.AccountId == Account.AccountID)
-      contextMenuDataList.Add(new iContextMenuData(Localization.GetString(2226, (object[]) Array.Empty<object>()), new Action<object>(this.LeaveAlliancePressed), iContextMenuData.Types.Negative));
+      contextMenuDataList.Add(new iContextMenuData(Localization.GetString(2226, Array.Empty<object>()), new Action<object>(this.LeaveAlliancePressed), iContextMenuData.Types.Negative));
     else
     {
       // The cast to UnityEngine.Object uses Unity's null comparison, so a destroyed BattleManager
       // also counts as absent. Duels are offered only outside a battle.
-      if ((UnityEngine.Object) BattleManager.Instance == (UnityEngine.Object) null)
-        contextMenuDataList.Add(new iContextMenuData(Localization.GetString(2227, (object[]) Array.Empty<object>()), new Action<object>(this.RequestDuelPressed), iContextMenuData.Types.Positive));
+      if (BattleManager.Instance == null)
+        contextMenuDataList.Add(new iContextMenuData(Localization.GetString(2227, Array.Empty<object>()), new Action<object>(this.RequestDuelPressed), iContextMenuData.Types.Positive));
       // Compares the enums as ints. Rank actions appear only when the target's rank value is
       // strictly below the viewer's, so equal ranks get none.
       if ((int) this.member.Rank < (int) Account.Alliance.Members[Account.AccountID].Rank)
       {
-        contextMenuDataList.Add(new iContextMenuData(Localization.GetString(2228, (object[]) Array.Empty<object>()), new Action<object>(this.PromoteMemberPressed), iContextMenuData.Types.Positive));
+        contextMenuDataList.Add(new iContextMenuData(Localization.GetString(2228, Array.Empty<object>()), new Action<object>(this.PromoteMemberPressed), iContextMenuData.Types.Positive));
         // Demote is offered only to officers. Promote and kick are offered to every lower rank.
         if (this.member.Rank == AllianceRanks.Captain)
-          contextMenuDataList.Add(new iContextMenuData(Localization.GetString(2229, (object[]) Array.Empty<object>()), new Action<object>(this.DemoteMemberPressed), iContextMenuData.Types.Negative));
-        contextMenuDataList.Add(new iContextMenuData(Localization.GetString(2230, (object[]) Array.Empty<object>()), new Action<object>(this.KickMemberPressed), iContextMenuData.Types.Negative));
+          contextMenuDataList.Add(new iContextMenuData(Localization.GetString(2229, Array.Empty<object>()), new Action<object>(this.DemoteMemberPressed), iContextMenuData.Types.Negative));
+        contextMenuDataList.Add(new iContextMenuData(Localization.GetString(2230, Array.Empty<object>()), new Action<object>(this.KickMemberPressed), iContextMenuData.Types.Negative));
       }
     }
     if (this.member.AccountId != Account.AccountID)
@@ -66,27 +66,27 @@ public class ChatMenu_Ally : MonoBehaviour
         // friendship type adds no entries here.
         if (AuthManager.IsModOrAdmin || friend.FriendshipType == TorlaNex.Social.Models.FriendshipTypes.Friend || friend.FriendshipType == TorlaNex.Social.Models.FriendshipTypes.SocialFriend)
         {
-          contextMenuDataList.Add(new iContextMenuData(Localization.GetString(2240, (object[]) Array.Empty<object>()), new Action<object>(this.SendMessagePressed), iContextMenuData.Types.Positive));
+          contextMenuDataList.Add(new iContextMenuData(Localization.GetString(2240, Array.Empty<object>()), new Action<object>(this.SendMessagePressed), iContextMenuData.Types.Positive));
           // The gift entry is always listed but is disabled while no gift chest is available.
-          contextMenuDataList.Add(new iContextMenuData(Localization.GetString(3678, (object[]) Array.Empty<object>()), new Action<object>(this.SendGiftChestPressed), Account.account.GiftChestAvailable ? iContextMenuData.Types.Positive : iContextMenuData.Types.Disabled));
+          contextMenuDataList.Add(new iContextMenuData(Localization.GetString(3678, Array.Empty<object>()), new Action<object>(this.SendGiftChestPressed), Account.account.GiftChestAvailable ? iContextMenuData.Types.Positive : iContextMenuData.Types.Disabled));
         }
       }
       else
       {
         if (AuthManager.IsModOrAdmin)
         {
-          contextMenuDataList.Add(new iContextMenuData(Localization.GetString(2240, (object[]) Array.Empty<object>()), new Action<object>(this.SendMessagePressed), iContextMenuData.Types.Positive));
-          contextMenuDataList.Add(new iContextMenuData(Localization.GetString(3678, (object[]) Array.Empty<object>()), new Action<object>(this.SendGiftChestPressed), Account.account.GiftChestAvailable ? iContextMenuData.Types.Positive : iContextMenuData.Types.Disabled));
+          contextMenuDataList.Add(new iContextMenuData(Localization.GetString(2240, Array.Empty<object>()), new Action<object>(this.SendMessagePressed), iContextMenuData.Types.Positive));
+          contextMenuDataList.Add(new iContextMenuData(Localization.GetString(3678, Array.Empty<object>()), new Action<object>(this.SendGiftChestPressed), Account.account.GiftChestAvailable ? iContextMenuData.Types.Positive : iContextMenuData.Types.Disabled));
         }
         // Friend requests are offered only when the member has no friendship entry at all.
-        contextMenuDataList.Add(new iContextMenuData(Localization.GetString(2242, (object[]) Array.Empty<object>()), new Action<object>(this.AddFriendPressed), iContextMenuData.Types.Positive));
+        contextMenuDataList.Add(new iContextMenuData(Localization.GetString(2242, Array.Empty<object>()), new Action<object>(this.AddFriendPressed), iContextMenuData.Types.Positive));
       }
     }
     if (contextMenuDataList.Count <= 0)
       return;
     // The menu passes a null target, and every handler ignores its argument and reads member
     // instead.
-    ModalContextMenu.Show((Vector2) this.ContextMenu.position, (object) null, contextMenuDataList.ToArray(), new Action(this.OnContextMenuDismissed));
+    ModalContextMenu.Show((Vector2) this.ContextMenu.position, null, contextMenuDataList.ToArray(), new Action(this.OnContextMenuDismissed));
   }
 
   private void RequestDuelPressed(object target)
@@ -98,7 +98,7 @@ public class ChatMenu_Ally : MonoBehaviour
     // Offline members get an alert instead of a duel request.
     if (!this.member.IsOnline)
     {
-      ModalAlert.ShowAlert(Localization.GetString(3325, (object[]) Array.Empty<object>()), Localization.GetString(3324, (object[]) Array.Empty<object>()), (Action) null);
+      ModalAlert.ShowAlert(Localization.GetString(3325, Array.Empty<object>()), Localization.GetString(3324, Array.Empty<object>()), (Action) null);
     }
     else
     {
@@ -126,8 +126,8 @@ public class ChatMenu_Ally : MonoBehaviour
     Dictionary<string, Action> buttons = new Dictionary<string, Action>();
     // Confirm runs the request. Cancel maps to null, so cancelling sends nothing.
     buttons.Add(Localization.GetString(Localization.CommonStrings.Confirm), new Action(this.OnLeaveAllianceConfirmed));
-    buttons.Add(Localization.GetString(Localization.CommonStrings.Cancel), (Action) null);
-    ModalAlert.ShowAlert(Localization.GetString(Localization.CommonStrings.Are_you_sure), Localization.GetString(2234, (object[]) Array.Empty<object>()), buttons);
+    buttons.Add(Localization.GetString(Localization.CommonStrings.Cancel), null);
+    ModalAlert.ShowAlert(Localization.GetString(Localization.CommonStrings.Are_you_sure), Localization.GetString(2234, Array.Empty<object>()), buttons);
   }
 
   private void OnLeaveAllianceConfirmed() => GameOperations.RequestLeaveAlliance();
@@ -138,12 +138,12 @@ public class ChatMenu_Ally : MonoBehaviour
       return;
     Dictionary<string, Action> buttons = new Dictionary<string, Action>();
     buttons.Add(Localization.GetString(Localization.CommonStrings.Confirm), new Action(this.OnPromoteConfirmed));
-    buttons.Add(Localization.GetString(Localization.CommonStrings.Cancel), (Action) null);
+    buttons.Add(Localization.GetString(Localization.CommonStrings.Cancel), null);
     // A leader promoting an officer gets a different confirmation text from every other promotion.
     if (Account.Alliance.Members[Account.AccountID].Rank == AllianceRanks.Leader && this.member.Rank == AllianceRanks.Captain)
-      ModalAlert.ShowAlert(Localization.GetString(Localization.CommonStrings.Are_you_sure), Localization.GetString(2235, (object[]) Array.Empty<object>()), buttons);
+      ModalAlert.ShowAlert(Localization.GetString(Localization.CommonStrings.Are_you_sure), Localization.GetString(2235, Array.Empty<object>()), buttons);
     else
-      ModalAlert.ShowAlert(Localization.GetString(Localization.CommonStrings.Are_you_sure), Localization.GetString(2236, (object[]) Array.Empty<object>()), buttons);
+      ModalAlert.ShowAlert(Localization.GetString(Localization.CommonStrings.Are_you_sure), Localization.GetString(2236, Array.Empty<object>()), buttons);
   }
 
   /// <summary>
@@ -162,8 +162,8 @@ public class ChatMenu_Ally : MonoBehaviour
       return;
     Dictionary<string, Action> buttons = new Dictionary<string, Action>();
     buttons.Add(Localization.GetString(Localization.CommonStrings.Confirm), new Action(this.OnDemoteConfirmed));
-    buttons.Add(Localization.GetString(Localization.CommonStrings.Cancel), (Action) null);
-    ModalAlert.ShowAlert(Localization.GetString(Localization.CommonStrings.Are_you_sure), Localization.GetString(2237, (object[]) Array.Empty<object>()), buttons);
+    buttons.Add(Localization.GetString(Localization.CommonStrings.Cancel), null);
+    ModalAlert.ShowAlert(Localization.GetString(Localization.CommonStrings.Are_you_sure), Localization.GetString(2237, Array.Empty<object>()), buttons);
   }
 
   private void OnDemoteConfirmed()
@@ -179,8 +179,8 @@ public class ChatMenu_Ally : MonoBehaviour
       return;
     Dictionary<string, Action> buttons = new Dictionary<string, Action>();
     buttons.Add(Localization.GetString(Localization.CommonStrings.Confirm), new Action(this.OnKickConfirmed));
-    buttons.Add(Localization.GetString(Localization.CommonStrings.Cancel), (Action) null);
-    ModalAlert.ShowAlert(Localization.GetString(Localization.CommonStrings.Are_you_sure), Localization.GetString(2238, (object[]) Array.Empty<object>()), buttons);
+    buttons.Add(Localization.GetString(Localization.CommonStrings.Cancel), null);
+    ModalAlert.ShowAlert(Localization.GetString(Localization.CommonStrings.Are_you_sure), Localization.GetString(2238, Array.Empty<object>()), buttons);
   }
 
   private void OnKickConfirmed()
@@ -206,8 +206,8 @@ public class ChatMenu_Ally : MonoBehaviour
       return;
     Dictionary<string, Action<string>> buttons = new Dictionary<string, Action<string>>();
     buttons.Add(Localization.GetString(Localization.CommonStrings.Send), new Action<string>(this.PrivateMessageTextSubmitted));
-    buttons.Add(Localization.GetString(Localization.CommonStrings.Cancel), (Action<string>) null);
-    TextInputDialogue.ShowTextInputDialogue(Localization.GetString(2247, (object[]) Array.Empty<object>()), Localization.GetString(2248, (object[]) Array.Empty<object>()), buttons);
+    buttons.Add(Localization.GetString(Localization.CommonStrings.Cancel), null);
+    TextInputDialogue.ShowTextInputDialogue(Localization.GetString(2247, Array.Empty<object>()), Localization.GetString(2248, Array.Empty<object>()), buttons);
   }
 
   private void PrivateMessageTextSubmitted(string messageText)

@@ -30,27 +30,27 @@ public class ChatMenu_BattleAlly : MonoBehaviour
       return;
     // The template stays hidden; it is only the prototype that team nodes are cloned from.
     this.TeamTemplate.SetActive(false);
-    this.Name.SetText(data.AccountData.Name, data.AccountData.NameLanguageId, (object[]) Array.Empty<object>());
+    this.Name.SetText(data.AccountData.Name, data.AccountData.NameLanguageId, Array.Empty<object>());
     switch (data.AccountData.Team.Role)
     {
       case TeamRoles.Fighter:
-        this.Info.SetText(2302, 0, (object[]) Array.Empty<object>());
+        this.Info.SetText(2302, 0, Array.Empty<object>());
         this.Role.sprite = SpriteMap.GetSprite("Type_Fighter_Standard");
         break;
       case TeamRoles.Tank:
-        this.Info.SetText(2303, 0, (object[]) Array.Empty<object>());
+        this.Info.SetText(2303, 0, Array.Empty<object>());
         this.Role.sprite = SpriteMap.GetSprite("Type_Tank_Standard");
         break;
       case TeamRoles.Healer:
-        this.Info.SetText(2304, 0, (object[]) Array.Empty<object>());
+        this.Info.SetText(2304, 0, Array.Empty<object>());
         this.Role.sprite = SpriteMap.GetSprite("Type_Healer_Standard");
         break;
       // Any other role, such as Attacker, shows the enemies-defeated count and falls back to the
       // fighter icon.
       default:
-        this.Info.SetText(2305, 0, (object[]) new object[1]
+        this.Info.SetText(2305, 0, new object[1]
         {
-          (object) data.EnemiesDefeated
+          data.EnemiesDefeated
         });
         this.Role.sprite = SpriteMap.GetSprite("Type_Fighter_Standard");
         break;
@@ -61,7 +61,7 @@ public class ChatMenu_BattleAlly : MonoBehaviour
     {
       this.Name.alpha = 0.5f;
       DisplayUtils.SetAlpha(this.Role, 0.5f);
-      this.Info.SetText(2306, 0, (object[]) Array.Empty<object>());
+      this.Info.SetText(2306, 0, Array.Empty<object>());
     }
     else
     {
@@ -79,7 +79,7 @@ public class ChatMenu_BattleAlly : MonoBehaviour
   {
     // Destroy is deferred to the end of the frame, so the old nodes still exist until then.
     foreach (Transform immediateChild in this.TeamGrid.GetImmediateChildren(false))
-      UnityEngine.Object.Destroy((UnityEngine.Object) immediateChild.gameObject);
+      UnityEngine.Object.Destroy(immediateChild.gameObject);
     List<BattleCharacterModel> characterModelList = new List<BattleCharacterModel>();
     // Builds a centred order. For indices 0..4 the list is D,B,A,C,E, and after Reverse it is
     // E,C,A,B,D. Even indices run descending, then odd indices ascending, so index 0 sits in the
@@ -109,7 +109,7 @@ public class ChatMenu_BattleAlly : MonoBehaviour
     transform.localScale = teamTemplate.localScale;
     ChatMenu_BattleAlly_TeamCharacter teamCharacter = gameObject.GetComponent<ChatMenu_BattleAlly_TeamCharacter>();
     // A template without the character component still produces an empty node.
-    if ((UnityEngine.Object) teamCharacter != (UnityEngine.Object) null)
+    if (teamCharacter != null)
       teamCharacter.Set(data, this.cachedData.ID);
     return transform;
   }
@@ -133,7 +133,7 @@ public class ChatMenu_BattleAlly : MonoBehaviour
     // Ignores updates that arrive before Set and updates for other accounts.
     if (this.cachedData == null || data.AccountData.ID != this.cachedData.ID)
       return;
-    if (this.cachedData.Team.Characters.Where<BattleCharacterModel>((Func<BattleCharacterModel, bool>) (c => c != null)).Select<BattleCharacterModel, int>((Func<BattleCharacterModel, int>) (c => c.CharacterID)).ToList<int>() != data.AccountData.Team.Characters.Where<BattleCharacterModel>((Func<BattleCharacterModel, bool>) (c => c != null)).Select<BattleCharacterModel, int>((Func<BattleCharacterModel, int>) (c => c.CharacterID)).ToList<int>())
+    if (this.cachedData.Team.Characters.Where<BattleCharacterModel>(c => c != null).Select<BattleCharacterModel, int>(c => c.CharacterID).ToList<int>() != data.AccountData.Team.Characters.Where<BattleCharacterModel>(c => c != null).Select<BattleCharacterModel, int>(c => c.CharacterID).ToList<int>())
     {
       this.cachedData = data.AccountData.Duplicate();
       this.RebuildTeam();
@@ -141,9 +141,9 @@ public class ChatMenu_BattleAlly : MonoBehaviour
     // Only attackers get their defeated count refreshed; other roles keep the role text.
     if (data.AccountData.Team.Role != TeamRoles.Attacker)
       return;
-    this.Info.SetText(2305, 0, (object[]) new object[1]
+    this.Info.SetText(2305, 0, new object[1]
     {
-      (object) data.EnemiesDefeated
+      data.EnemiesDefeated
     });
   }
 
@@ -153,7 +153,7 @@ public class ChatMenu_BattleAlly : MonoBehaviour
     if (this.cachedData == null || this.cachedData.ID != Account.AccountID)
       return;
     BattleAccountModel accountModel = BattleSystem.CurrentBattle.BattleData.GetAccountModel(Account.AccountID);
-    if (this.cachedData.Team.Characters.Where<BattleCharacterModel>((Func<BattleCharacterModel, bool>) (c => c != null)).Select<BattleCharacterModel, int>((Func<BattleCharacterModel, int>) (c => c.CharacterID)).ToList<int>() != accountModel.Team.Characters.Where<BattleCharacterModel>((Func<BattleCharacterModel, bool>) (c => c != null)).Select<BattleCharacterModel, int>((Func<BattleCharacterModel, int>) (c => c.CharacterID)).ToList<int>())
+    if (this.cachedData.Team.Characters.Where<BattleCharacterModel>(c => c != null).Select<BattleCharacterModel, int>(c => c.CharacterID).ToList<int>() != accountModel.Team.Characters.Where<BattleCharacterModel>(c => c != null).Select<BattleCharacterModel, int>(c => c.CharacterID).ToList<int>())
     {
       this.cachedData = accountModel.Duplicate();
       this.RebuildTeam();
@@ -161,9 +161,9 @@ public class ChatMenu_BattleAlly : MonoBehaviour
     if (accountModel.Team.Role != TeamRoles.Attacker)
       return;
     // The count is the number of opponent characters flagged DefeatedThisBattle.
-    this.Info.SetText(2305, 0, (object[]) new object[1]
+    this.Info.SetText(2305, 0, new object[1]
     {
-      (object) BattleDataExtensions.GetOpponentAccount(BattleSystem.CurrentBattle.BattleData).Team.Characters.Count<BattleCharacterModel>((Func<BattleCharacterModel, bool>) (i => i.DefeatedThisBattle))
+      BattleDataExtensions.GetOpponentAccount(BattleSystem.CurrentBattle.BattleData).Team.Characters.Count<BattleCharacterModel>(i => i.DefeatedThisBattle)
     });
   }
 }

@@ -36,10 +36,10 @@ public class ChatMenu_BattleAlly_TeamCharacter : MonoBehaviour
   /// </summary>
   private void UpdateStatus()
   {
-    ((Behaviour) this.Skull).enabled = this.cachedData.IsDead;
+    this.Skull.enabled = this.cachedData.IsDead;
     // Below a quarter of health the bar turns red. For example, 0.2 is red and 0.25 is green.
     this.Health.value = this.cachedData.CurrentHealthRatio;
-    ((Selectable) this.Health).targetGraphic.color = (double) this.cachedData.CurrentHealthRatio < 0.25 ? Color.red : Color.green;
+    this.Health.targetGraphic.color = (double) this.cachedData.CurrentHealthRatio < 0.25 ? Color.red : Color.green;
   }
 
   private void Start()

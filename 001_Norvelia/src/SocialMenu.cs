@@ -44,7 +44,7 @@ public class SocialMenu : UI_Menu
     {
       Dictionary<string, System.Action> buttons = new Dictionary<string, System.Action>();
       buttons.Add(Localization.GetString(138, new object[0]), OnRegisterNowPressed);
-      buttons.Add(Localization.GetString(139, new object[0]), (System.Action) null);
+      buttons.Add(Localization.GetString(139, new object[0]), null);
       ModalAlert.ShowAlert(Localization.GetString(140, new object[0]), Localization.GetString(356, new object[0]), buttons);
     }
     else
@@ -126,12 +126,12 @@ public class SocialMenu : UI_Menu
     this.DestroyImmediateChildren(this.FriendsGrid, false);
     // With SelectedType Pending the pending tab shows both sent and received requests; other
     // types match exactly.
-    List<Friendship> friends = Account.FriendList.Values.Where<Friendship>((Func<Friendship, bool>) (a => a != null && (a.FriendshipType == SocialMenu.SelectedType || (SocialMenu.SelectedType == FriendshipTypes.Pending && (a.FriendshipType == FriendshipTypes.Pending || a.FriendshipType == FriendshipTypes.Requested))))).ToList<Friendship>();
-    List<Friendship> onlineFriends = friends.Where<Friendship>((Func<Friendship, bool>) (a => a.IsOnline)).ToList<Friendship>();
-    List<Friendship> offlineFriends = friends.Where<Friendship>((Func<Friendship, bool>) (a => !a.IsOnline)).ToList<Friendship>();
+    List<Friendship> friends = Account.FriendList.Values.Where<Friendship>(a => a != null && (a.FriendshipType == SocialMenu.SelectedType || (SocialMenu.SelectedType == FriendshipTypes.Pending && (a.FriendshipType == FriendshipTypes.Pending || a.FriendshipType == FriendshipTypes.Requested)))).ToList<Friendship>();
+    List<Friendship> onlineFriends = friends.Where<Friendship>(a => a.IsOnline).ToList<Friendship>();
+    List<Friendship> offlineFriends = friends.Where<Friendship>(a => !a.IsOnline).ToList<Friendship>();
     // Comparison is reversed (y against x) to sort descending.
-    onlineFriends.Sort((Comparison<Friendship>) ((x, y) => y.Stats.LastUpdate.CompareTo(x.Stats.LastUpdate)));
-    offlineFriends.Sort((Comparison<Friendship>) ((x, y) => y.Stats.LastUpdate.CompareTo(x.Stats.LastUpdate)));
+    onlineFriends.Sort((x, y) => y.Stats.LastUpdate.CompareTo(x.Stats.LastUpdate));
+    offlineFriends.Sort((x, y) => y.Stats.LastUpdate.CompareTo(x.Stats.LastUpdate));
     foreach (Friendship m in onlineFriends)
       this.CreateFriendNode(m);
     foreach (Friendship m in offlineFriends)
@@ -187,7 +187,7 @@ public class SocialMenu : UI_Menu
     this.SetPendingNotification(true);
     // The cap notice appears only above 95 of 100 accepted friends, so from 96 friends; otherwise
     // a single space blanks it.
-    int friendCount = ((IEnumerable<Friendship>) Account.FriendList.Values).Where<Friendship>((Func<Friendship, bool>) (a => a != null && (a.FriendshipType == FriendshipTypes.Friend || a.FriendshipType == FriendshipTypes.SocialFriend))).Count<Friendship>();
+    int friendCount = Account.FriendList.Values.Where<Friendship>(a => a != null && (a.FriendshipType == FriendshipTypes.Friend || a.FriendshipType == FriendshipTypes.SocialFriend)).Count<Friendship>();
     if (friendCount / 100f > 0.95f)
       this.FriendCap.SetText(4976, 0, friendCount, 100);
     else
@@ -223,7 +223,7 @@ public class SocialMenu : UI_Menu
     }
     else
     {
-      int pendingCount = ((IEnumerable<Friendship>) Account.FriendList.Values).Where<Friendship>((Func<Friendship, bool>) (a => a != null && (a.FriendshipType == FriendshipTypes.Pending || a.FriendshipType == FriendshipTypes.Requested))).Count<Friendship>();
+      int pendingCount = Account.FriendList.Values.Where<Friendship>(a => a != null && (a.FriendshipType == FriendshipTypes.Pending || a.FriendshipType == FriendshipTypes.Requested)).Count<Friendship>();
       if (pendingCount > 0)
       {
         this.PendingRequests.SetActive(true);
@@ -236,7 +236,7 @@ public class SocialMenu : UI_Menu
 
   private void OnFriendRequestSent()
   {
-    ModalPushAlert.ShowAlert(Localization.GetString(2727, new object[0]), string.Empty, 0, string.Empty, 0, (System.Action) null);
+    ModalPushAlert.ShowAlert(Localization.GetString(2727, new object[0]), string.Empty, 0, string.Empty, 0, null);
   }
 
   /// <summary>
@@ -250,8 +250,8 @@ public class SocialMenu : UI_Menu
       // An empty error string is treated as no error.
       if (result.Error != null && result.Error != string.Empty)
       {
-        Debug.Log((object) result.Error);
-        Debug.Log((object) result.RawResult);
+        Debug.Log(result.Error);
+        Debug.Log(result.RawResult);
         ModalAlert.ShowAlert(Localization.GetString(3691, new object[0]), result.Error, (System.Action) null);
       }
       else if (Facebook.Unity.FB.IsLoggedIn)
@@ -261,7 +261,7 @@ public class SocialMenu : UI_Menu
       }
       else
       {
-        Debug.LogWarning((object) "User canceled Facebook login");
+        Debug.LogWarning("User canceled Facebook login");
       }
     }
     finally
@@ -354,7 +354,7 @@ public class SocialMenu : UI_Menu
     {
       // The wait screen stays until OnFBLogin hides it.
       ModalWaitScreen.Show();
-      Facebook.Unity.FB.LogInWithReadPermissions((IEnumerable<string>) new List<string>()
+      Facebook.Unity.FB.LogInWithReadPermissions(new List<string>()
       {
         "email"
       }, new Facebook.Unity.FacebookDelegate<Facebook.Unity.ILoginResult>(this.OnFBLogin));

@@ -87,9 +87,9 @@ public class TextInputDialogue : UI_Menu
   {
     this.isReady = false;
     LeanTween.alpha(this.Background.gameObject, 0.75f, 0.25f);
-    yield return (object) new WaitForSeconds(0.2f);
+    yield return new WaitForSeconds(0.2f);
     LeanTween.moveLocal(this.Content, Vector3.zero, 0.3f).setEase(LeanTweenType.easeOutQuad);
-    yield return (object) new WaitForSeconds(0.3f);
+    yield return new WaitForSeconds(0.3f);
     this.isReady = true;
   }
 
@@ -100,9 +100,9 @@ public class TextInputDialogue : UI_Menu
   {
     this.isReady = false;
     LeanTween.moveLocal(this.Content, Vector3.up * (float) (Screen.height * -2), 0.3f).setEase(LeanTweenType.easeInQuad);
-    yield return (object) new WaitForSeconds(0.2f);
+    yield return new WaitForSeconds(0.2f);
     LeanTween.alpha(this.Background.gameObject, 0.0f, 0.25f);
-    yield return (object) new WaitForSeconds(0.3f);
+    yield return new WaitForSeconds(0.3f);
     this.Close();
   }
 
