@@ -228,10 +228,9 @@ public static class Game
             GameRunningState.NetworkError, 
             GameRunningState.ZombieApocalypse
         };
-        GameRunningState[] array2 = array;
-        for (int i = 0; i < array2.Length; i++)
+        for (int i = 0; i < array.Length; i++)
         {
-            GameRunningState gameRunningState = array2[i];
+            GameRunningState gameRunningState = array[i];
             if (gameRunningState == aState)
             {
                 return true;
