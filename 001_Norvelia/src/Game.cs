@@ -228,10 +228,9 @@ public static class Game
             GameRunningState.NetworkError, 
             GameRunningState.ZombieApocalypse
         };
-        GameRunningState[] array2 = array;
-        for (int i = 0; i < array2.Length; i++)
+        for (int i = 0; i < array.Length; i++)
         {
-            GameRunningState gameRunningState = array2[i];
+            GameRunningState gameRunningState = array[i];
             if (gameRunningState == aState)
             {
                 return true;
@@ -378,12 +377,12 @@ public static class Game
             return;
         }
 
-        var dictionary = (Json.Deserialize(result.RawResult) as Dictionary<string, object>);
+        var userData = (Json.Deserialize(result.RawResult) as Dictionary<string, object>);
         
         string username;
-        if (dictionary.ContainsKey("username"))
+        if (userData.ContainsKey("username"))
         {
-            username = (dictionary["username"] as string);
+            username = (userData["username"] as string);
         }
         else
         {
@@ -393,9 +392,9 @@ public static class Game
         }
         
         string email;
-        if (dictionary.ContainsKey("email"))
+        if (userData.ContainsKey("email"))
         {
-            email = (dictionary["email"] as string);
+            email = (userData["email"] as string);
         }
         else
         {
