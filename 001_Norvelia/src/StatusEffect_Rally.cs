@@ -37,8 +37,7 @@ public class StatusEffect_Rally : global::StatusEffect
 
 	private void OnRoundEndIn(int activeTeamId)
 	{
-		bool flag = base.TargetCharacter == null;
-		if (flag)
+		if (base.TargetCharacter == null)
 		{
 			return;
 		}
@@ -47,13 +46,11 @@ public class StatusEffect_Rally : global::StatusEffect
 
 	private void OnDamageAllocation(BattleAbilityEffect effect, CharacterManager target, string damageType, ref float value)
 	{
-		bool flag = base.TargetCharacter == null;
-		if (flag)
+		if (base.TargetCharacter == null)
 		{
 			return;
 		}
-		bool flag2 = base.TargetCharacter != target;
-		if (flag2)
+		if (base.TargetCharacter != target)
 		{
 			return;
 		}
@@ -64,23 +61,19 @@ public class StatusEffect_Rally : global::StatusEffect
 
 	private void OnStatusEffectAdded(BattleStatusEffectModel model, ref bool cancelApplication)
 	{
-		bool flag = model.Type != this.Data.Type;
-		if (flag)
+		if (model.Type != this.Data.Type)
 		{
 			return;
 		}
-		bool flag2 = model.Target != this.Data.Target;
-		if (flag2)
+		if (model.Target != this.Data.Target)
 		{
 			return;
 		}
-		bool flag3 = model.Source != this.Data.Source;
-		if (flag3)
+		if (model.Source != this.Data.Source)
 		{
 			return;
 		}
-		bool flag4 = model.SourceAbility != this.Data.SourceAbility;
-		if (flag4)
+		if (model.SourceAbility != this.Data.SourceAbility)
 		{
 			return;
 		}
@@ -93,14 +86,12 @@ public class StatusEffect_Rally : global::StatusEffect
 
 	private void OnCharacterDefeated(CharacterManager character, BattleAbilityEffect source)
 	{
-		bool flag = character == null;
-		if (flag)
+		if (character == null)
 		{
 			return;
 		}
 		// Unlike the other checks, this one also ends the effect when the caster falls.
-		bool flag2 = character != base.TargetCharacter && character != base.SourceCharacter;
-		if (flag2)
+		if (character != base.TargetCharacter && character != base.SourceCharacter)
 		{
 			return;
 		}

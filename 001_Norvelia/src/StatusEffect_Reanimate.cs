@@ -39,20 +39,17 @@ public class StatusEffect_Reanimate : StatusEffect
 		// Decrements on every round end whatever the team id, so Stacks is the number of round
 		// ends left.
 		base.Stacks--;
-		bool flag = base.Stacks > 0;
-		if (flag)
+		if (base.Stacks > 0)
 		{
 			return;
 		}
-		bool flag2 = base.TargetCharacter == null;
-		if (flag2)
+		if (base.TargetCharacter == null)
 		{
 			return;
 		}
 		// Revives with Potency as a fraction of max health, e.g. Health 1000 and Potency 0.5 give
 		// 500. The floating text and effects are shown only when the revive succeeds.
-		bool flag3 = base.TargetCharacter.ApplyRevive(null, (float)base.TargetCharacter.CachedCharacter.Health * this.Potency, 1.33f, false);
-		if (flag3)
+		if (base.TargetCharacter.ApplyRevive(null, (float)base.TargetCharacter.CachedCharacter.Health * this.Potency, 1.33f, false))
 		{
 			BattleHUD.ShowFloatingText(base.TargetCharacter, Localization.GetString(4838, new object[0]), QueuedTextTriggers.Immediate);
 			base.StartCoroutine("spawnFX");
@@ -61,13 +58,11 @@ public class StatusEffect_Reanimate : StatusEffect
 
 	private void OnStatusEffectAdded(BattleStatusEffectModel model, ref bool cancelApplication)
 	{
-		bool flag = model.Type != this.Data.Type;
-		if (flag)
+		if (model.Type != this.Data.Type)
 		{
 			return;
 		}
-		bool flag2 = model.Target != this.Data.Target;
-		if (flag2)
+		if (model.Target != this.Data.Target)
 		{
 			return;
 		}
@@ -78,13 +73,11 @@ public class StatusEffect_Reanimate : StatusEffect
 
 	private void OnCharacterRevived(CharacterManager character)
 	{
-		bool flag = base.TargetCharacter == null;
-		if (flag)
+		if (base.TargetCharacter == null)
 		{
 			return;
 		}
-		bool flag2 = base.TargetCharacter != character;
-		if (flag2)
+		if (base.TargetCharacter != character)
 		{
 			return;
 		}

@@ -35,13 +35,11 @@ public class StatusEffect_RegrowHead : StatusEffect
 	private void OnRoundEndIn(int activeTeamId)
 	{
 		base.Stacks--;
-		bool flag = base.Stacks > 0;
-		if (flag)
+		if (base.Stacks > 0)
 		{
 			return;
 		}
-		bool flag2 = base.TargetCharacter == null;
-		if (flag2)
+		if (base.TargetCharacter == null)
 		{
 			return;
 		}
@@ -50,8 +48,7 @@ public class StatusEffect_RegrowHead : StatusEffect
 		foreach (BattleCharacterModel battleCharacterModel in base.TargetCharacter.CachedAccount.Team.Characters)
 		{
 			// Only active characters that are still alive count toward the average.
-			bool flag3 = !battleCharacterModel.IsActive || battleCharacterModel.IsDead;
-			if (!flag3)
+			if (battleCharacterModel.IsActive && !battleCharacterModel.IsDead)
 			{
 				num += 1f;
 				num2 += battleCharacterModel.CurrentHealthRatio;
@@ -59,14 +56,12 @@ public class StatusEffect_RegrowHead : StatusEffect
 		}
 		// With no living active teammate, nothing is revived and the effect stays with Stacks at
 		// zero or below.
-		bool flag4 = num <= 0f;
-		if (!flag4)
+		if (num > 0f)
 		{
 			// Average health ratio, e.g. 0.8 and 0.4 give 0.6, so a bearer with 1000 max health
 			// returns with 600.
 			float num3 = num2 / num;
-			bool flag5 = base.TargetCharacter.ApplyRevive(null, (float)base.TargetCharacter.CachedCharacter.Health * num3, 1.33f, true);
-			if (flag5)
+			if (base.TargetCharacter.ApplyRevive(null, (float)base.TargetCharacter.CachedCharacter.Health * num3, 1.33f, true))
 			{
 				BattleManager.LoadFX("RegrowHead", base.TargetCharacter.GetWorldObject(), "b_Origin", string.Empty);
 			}
@@ -75,13 +70,11 @@ public class StatusEffect_RegrowHead : StatusEffect
 
 	private void OnStatusEffectAdded(BattleStatusEffectModel model, ref bool cancelApplication)
 	{
-		bool flag = model.Type != this.Data.Type;
-		if (flag)
+		if (model.Type != this.Data.Type)
 		{
 			return;
 		}
-		bool flag2 = model.Target != this.Data.Target;
-		if (flag2)
+		if (model.Target != this.Data.Target)
 		{
 			return;
 		}
@@ -92,13 +85,11 @@ public class StatusEffect_RegrowHead : StatusEffect
 
 	private void OnCharacterRevived(CharacterManager character)
 	{
-		bool flag = base.TargetCharacter == null;
-		if (flag)
+		if (base.TargetCharacter == null)
 		{
 			return;
 		}
-		bool flag2 = base.TargetCharacter != character;
-		if (flag2)
+		if (base.TargetCharacter != character)
 		{
 			return;
 		}

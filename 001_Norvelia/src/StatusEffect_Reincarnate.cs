@@ -36,13 +36,11 @@ public class StatusEffect_Reincarnate : global::StatusEffect
 
 	private void OnRoundEndIn(int activeTeamId)
 	{
-		bool flag = base.TargetCharacter == null;
-		if (flag)
+		if (base.TargetCharacter == null)
 		{
 			return;
 		}
-		bool flag2 = !base.TargetCharacter.CachedCharacter.IsDead;
-		if (flag2)
+		if (!base.TargetCharacter.CachedCharacter.IsDead)
 		{
 			base.TargetCharacter.RemoveEffect(this);
 		}
@@ -51,16 +49,14 @@ public class StatusEffect_Reincarnate : global::StatusEffect
 			// Counts down only while dead. The revive happens on the round end where Stacks
 			// reaches zero.
 			base.Stacks--;
-			bool flag3 = base.Stacks > 0;
-			if (!flag3)
+			if (base.Stacks <= 0)
 			{
 				// Started before the revive, with its own delay, so the ash pile is cleared after
 				// the revive has begun.
 				base.StartCoroutine(this.ShowFX());
 				// Revives at Health * Potency with a different final argument from Reanimate. The
 				// text appears only when the revive succeeds.
-				bool flag4 = base.TargetCharacter.ApplyRevive(null, (float)base.TargetCharacter.CachedCharacter.Health * this.Potency, 1.8f, false);
-				if (flag4)
+				if (base.TargetCharacter.ApplyRevive(null, (float)base.TargetCharacter.CachedCharacter.Health * this.Potency, 1.8f, false))
 				{
 					BattleHUD.ShowFloatingText(base.TargetCharacter, Localization.GetString(4839, new object[0]), QueuedTextTriggers.Immediate);
 				}
@@ -70,13 +66,11 @@ public class StatusEffect_Reincarnate : global::StatusEffect
 
 	private void OnStatusEffectAdded(BattleStatusEffectModel model, ref bool cancelApplication)
 	{
-		bool flag = model.Type != this.Data.Type;
-		if (flag)
+		if (model.Type != this.Data.Type)
 		{
 			return;
 		}
-		bool flag2 = model.Target != this.Data.Target;
-		if (flag2)
+		if (model.Target != this.Data.Target)
 		{
 			return;
 		}
@@ -86,13 +80,11 @@ public class StatusEffect_Reincarnate : global::StatusEffect
 
 	private void OnCharacterRevived(CharacterManager character)
 	{
-		bool flag = base.TargetCharacter == null;
-		if (flag)
+		if (base.TargetCharacter == null)
 		{
 			return;
 		}
-		bool flag2 = base.TargetCharacter != character;
-		if (flag2)
+		if (base.TargetCharacter != character)
 		{
 			return;
 		}
@@ -103,26 +95,21 @@ public class StatusEffect_Reincarnate : global::StatusEffect
 	{
 		yield return new WaitForSeconds(1.75f);
 		// The bearer or its world object may be gone after the wait, so each is checked again.
-		bool flag = base.TargetCharacter == null;
-		if (!flag)
+		if (base.TargetCharacter != null)
 		{
 			GameObject wo = base.TargetCharacter.GetWorldObject();
-			bool flag2 = wo == null;
-			if (!flag2)
+			if (wo != null)
 			{
 				Transform wot = wo.transform;
-				bool flag3 = wot == null;
-				if (!flag3)
+				if (wot != null)
 				{
 					GameObject reanimateFX = (GameObject)Resources.Load("Cinematic/Prefabs/Reincarnate", typeof(GameObject));
-					bool flag4 = reanimateFX != null;
-					if (flag4)
+					if (reanimateFX != null)
 					{
 						UnityEngine.Object.Instantiate<GameObject>(reanimateFX, wot.position, reanimateFX.transform.rotation);
 					}
 					Transform AshPile = wot.Find("b_Origin/Death_Ashes(Clone)");
-					bool flag5 = AshPile != null;
-					if (flag5)
+					if (AshPile != null)
 					{
 						// Detached from the character before it is destroyed 1.5 seconds later, so
 						// the pile outlives any change to the character model.

@@ -32,14 +32,11 @@ public class StatusEffect_Role_Damage : StatusEffect
 
 	private void OnDamageAllocation(BattleAbilityEffect effect, CharacterManager target, string damageType, ref float damage)
 	{
-		bool flag = effect == null;
-		if (!flag)
+		if (effect != null)
 		{
-			bool flag2 = base.TargetCharacter == null;
-			if (!flag2)
+			if (base.TargetCharacter != null)
 			{
-				bool flag3 = base.TargetCharacter == effect.SourceCharacter;
-				if (flag3)
+				if (base.TargetCharacter == effect.SourceCharacter)
 				{
 					// e.g. 100 damage, Potency 0.2, 1 stack gives 120.
 					damage += damage * this.Potency * (float)base.Stacks;
@@ -50,11 +47,9 @@ public class StatusEffect_Role_Damage : StatusEffect
 
 	private void OnStatusEffectAdded(BattleStatusEffectModel model, ref bool cancelApplication)
 	{
-		bool flag = model.Type != this.Data.Type;
-		if (!flag)
+		if (model.Type == this.Data.Type)
 		{
-			bool flag2 = model.Target != this.Data.Target;
-			if (!flag2)
+			if (model.Target == this.Data.Target)
 			{
 				// A new role effect of this type replaces the old one: the old one removes itself
 				// and the application is not cancelled.

@@ -38,17 +38,13 @@ public class StatusEffect_Role_Healer : StatusEffect
 
 	private void OnHealAllocation(BattleAbilityEffect effect, CharacterManager target, string healType, ref float amount)
 	{
-		bool flag = effect == null;
-		if (!flag)
+		if (effect != null)
 		{
-			bool flag2 = base.TargetCharacter == null;
-			if (!flag2)
+			if (base.TargetCharacter != null)
 			{
-				bool flag3 = base.TargetCharacter != target;
-				if (!flag3)
+				if (base.TargetCharacter == target)
 				{
-					bool flag4 = base.TargetCharacter.CachedAccount.Team.Role != TeamRoles.Healer;
-					if (!flag4)
+					if (base.TargetCharacter.CachedAccount.Team.Role == TeamRoles.Healer)
 					{
 						// The multiplier is fixed at 1.5, independent of Potency and Stacks.
 						amount *= 1.5f;
@@ -60,16 +56,13 @@ public class StatusEffect_Role_Healer : StatusEffect
 
 	private void OnHealApplied(BattleAbilityEffect effect, CharacterManager target, string healType, float amount)
 	{
-		bool flag = base.TargetCharacter == null;
-		if (!flag)
+		if (base.TargetCharacter != null)
 		{
-			bool flag2 = base.TargetCharacter != target;
-			if (!flag2)
+			if (base.TargetCharacter == target)
 			{
 				// With alliance boost 2 active, each applied heal also grants a shield worth half
 				// of it, floored, e.g. a 75 heal gives 37.
-				bool flag3 = !Account.HasActiveAllianceBoost(2);
-				if (!flag3)
+				if (Account.HasActiveAllianceBoost(2))
 				{
 					base.TargetCharacter.ApplyEffect(null, EffectTypes.ShieldHealth, 5150, (int)Mathf.FloorToInt(amount / 2f), 0f, false, true, true, "iS54", "AllyShield");
 				}
@@ -79,13 +72,11 @@ public class StatusEffect_Role_Healer : StatusEffect
 
 	private void OnRoundEndIn(int AccountRefID)
 	{
-		bool flag = base.TargetCharacter == null;
-		if (!flag)
+		if (base.TargetCharacter != null)
 		{
 			// The round-end argument is compared with the bearer's team id, so the heal fires only
 			// for the bearer's own team.
-			bool flag2 = AccountRefID != base.TargetCharacter.TeamId;
-			if (!flag2)
+			if (AccountRefID == base.TargetCharacter.TeamId)
 			{
 				// Heal is Health * Stacks * Potency, e.g. 1000 * 1 * 0.05 = 50.
 				base.TargetCharacter.ApplyHeal(null, (float)base.TargetCharacter.CachedCharacter.Health * (float)base.Stacks * this.Potency, QueuedTextTriggers.Immediate, false, "healer_role");
@@ -95,11 +86,9 @@ public class StatusEffect_Role_Healer : StatusEffect
 
 	private void OnStatusEffectAdded(BattleStatusEffectModel model, ref bool cancelApplication)
 	{
-		bool flag = model.Type != this.Data.Type;
-		if (!flag)
+		if (model.Type == this.Data.Type)
 		{
-			bool flag2 = model.Target != this.Data.Target;
-			if (!flag2)
+			if (model.Target == this.Data.Target)
 			{
 				base.TargetCharacter.RemoveEffect(this);
 			}

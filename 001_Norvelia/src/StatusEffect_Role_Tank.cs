@@ -31,14 +31,11 @@ public class StatusEffect_Role_Tank : StatusEffect
 
 	private void OnDamageAllocation(BattleAbilityEffect effect, CharacterManager target, string damageType, ref float damage)
 	{
-		bool flag = effect == null;
-		if (!flag)
+		if (effect != null)
 		{
-			bool flag2 = base.TargetCharacter == null;
-			if (!flag2)
+			if (base.TargetCharacter != null)
 			{
-				bool flag3 = base.TargetCharacter != target;
-				if (!flag3)
+				if (base.TargetCharacter == target)
 				{
 					// e.g. 100 damage, 2 stacks, Potency 0.1 gives 80.
 					damage -= damage * (float)base.Stacks * this.Potency;
@@ -49,11 +46,9 @@ public class StatusEffect_Role_Tank : StatusEffect
 
 	private void OnStatusEffectAdded(BattleStatusEffectModel model, ref bool cancelApplication)
 	{
-		bool flag = model.Type != this.Data.Type;
-		if (!flag)
+		if (model.Type == this.Data.Type)
 		{
-			bool flag2 = model.Target != this.Data.Target;
-			if (!flag2)
+			if (model.Target == this.Data.Target)
 			{
 				// A newer tank role effect replaces this one rather than merging with it.
 				base.TargetCharacter.RemoveEffect(this);

@@ -39,8 +39,7 @@ public class StatusEffect_Shield : global::StatusEffect
 		BattleEvents.OnStatusEffectAdded -= new BattleEvents.StatusEffectApplicationRequest(this.OnStatusEffectAdded);
 		BattleEvents.OnCharacterDefeated -= new Action<CharacterManager, BattleAbilityEffect>(this.OnCharacterDefeated);
 		BattleEvents.OnCharacterLoaded -= new Action<CharacterManager>(this.OnCharacterLoaded);
-		bool flag = this.fx != null;
-		if (flag)
+		if (this.fx != null)
 		{
 			UnityEngine.Object.Destroy(this.fx);
 		}
@@ -66,17 +65,14 @@ public class StatusEffect_Shield : global::StatusEffect
 
 	private void OnDamageAllocation(BattleAbilityEffect effect, CharacterManager target, string damageType, ref float value)
 	{
-		bool flag = base.TargetCharacter == null;
-		if (!flag)
+		if (base.TargetCharacter != null)
 		{
-			bool flag2 = base.TargetCharacter != target;
-			if (!flag2)
+			if (base.TargetCharacter == target)
 			{
 				// Partial absorb floors the damage, e.g. 50 stacks against 12.7 damage leave 38
 				// and the hit is fully blocked. When damage is at least Stacks, the remainder
 				// passes through and Stacks becomes 0.
-				bool flag3 = (float)base.Stacks > value;
-				if (flag3)
+				if ((float)base.Stacks > value)
 				{
 					base.Stacks -= Mathf.FloorToInt(value);
 					value = 0f;
@@ -92,14 +88,11 @@ public class StatusEffect_Shield : global::StatusEffect
 
 	private void OnVisualImpact(BattleAbility ability, CharacterManager target)
 	{
-		bool flag = base.TargetCharacter == null;
-		if (!flag)
+		if (base.TargetCharacter != null)
 		{
-			bool flag2 = base.TargetCharacter != target;
-			if (!flag2)
+			if (base.TargetCharacter == target)
 			{
-				bool flag3 = base.Stacks <= 0;
-				if (flag3)
+				if (base.Stacks <= 0)
 				{
 					// An empty shield is removed on visual impact so it disappears with the hit,
 					// and again at turn end in case no impact comes.
@@ -111,8 +104,7 @@ public class StatusEffect_Shield : global::StatusEffect
 
 	private void OnTurnEndIn()
 	{
-		bool flag = base.Stacks > 0;
-		if (flag)
+		if (base.Stacks > 0)
 		{
 			return;
 		}
@@ -121,16 +113,13 @@ public class StatusEffect_Shield : global::StatusEffect
 
 	private void OnStatusEffectAdded(BattleStatusEffectModel model, ref bool cancelApplication)
 	{
-		bool flag = model.Type != this.Data.Type;
-		if (!flag)
+		if (model.Type == this.Data.Type)
 		{
-			bool flag2 = model.Target != this.Data.Target;
-			if (!flag2)
+			if (model.Target == this.Data.Target)
 			{
 				// A larger incoming shield replaces this one. An equal or smaller one is
 				// discarded, so shields never add up.
-				bool flag3 = model.Stacks > base.Stacks;
-				if (flag3)
+				if (model.Stacks > base.Stacks)
 				{
 					base.TargetCharacter.RemoveEffect(this);
 				}
@@ -144,11 +133,9 @@ public class StatusEffect_Shield : global::StatusEffect
 
 	private void OnCharacterDefeated(CharacterManager character, BattleAbilityEffect source)
 	{
-		bool flag = base.TargetCharacter == null;
-		if (!flag)
+		if (base.TargetCharacter != null)
 		{
-			bool flag2 = base.TargetCharacter != character;
-			if (!flag2)
+			if (base.TargetCharacter == character)
 			{
 				base.TargetCharacter.RemoveEffect(this);
 			}
@@ -157,14 +144,11 @@ public class StatusEffect_Shield : global::StatusEffect
 
 	private void OnCharacterLoaded(CharacterManager character)
 	{
-		bool flag = base.TargetCharacter == null;
-		if (!flag)
+		if (base.TargetCharacter != null)
 		{
-			bool flag2 = base.TargetCharacter != character;
-			if (!flag2)
+			if (base.TargetCharacter == character)
 			{
-				bool flag3 = this.fx != null;
-				if (flag3)
+				if (this.fx != null)
 				{
 					UnityEngine.Object.Destroy(this.fx);
 				}
@@ -178,14 +162,11 @@ public class StatusEffect_Shield : global::StatusEffect
 
 	private void LoadFX()
 	{
-		bool flag = this.fx != null;
-		if (!flag)
+		if (this.fx == null)
 		{
-			bool flag2 = base.TargetCharacter == null;
-			if (!flag2)
+			if (base.TargetCharacter != null)
 			{
-				bool flag3 = base.TargetCharacter.GetWorldObject() == null;
-				if (!flag3)
+				if (base.TargetCharacter.GetWorldObject() != null)
 				{
 					// An empty FXOverride falls back to the default "Shield" effect.
 					this.fx = BattleManager.LoadFX((this.Data.FXOverride.Length <= 0) ? "Shield" : this.Data.FXOverride, base.TargetCharacter.GetWorldObject(), "b_Origin", string.Empty);

@@ -31,8 +31,7 @@ public class StatusEffect_Shrink : global::StatusEffect
 		base.Activate();
 		// Set before the null check, so it is true even when no target exists.
 		this.happened = true;
-		bool flag = base.TargetCharacter == null;
-		if (!flag)
+		if (base.TargetCharacter != null)
 		{
 			base.TargetCharacter.CachedCharacter.PowerMod -= Mathf.FloorToInt(this.Data.Potency);
 			this.LoadFX();
@@ -48,8 +47,7 @@ public class StatusEffect_Shrink : global::StatusEffect
 		BattleEvents.OnCharacterDefeated -= new Action<CharacterManager, BattleAbilityEffect>(this.OnCharacterDefeated);
 		BattleEvents.OnCharacterLoaded -= new Action<CharacterManager>(this.OnCharacterLoaded);
 		GameObject worldObject = (base.TargetCharacter != null) ? base.TargetCharacter.GetWorldObject() : null;
-		bool flag = worldObject != null;
-		if (flag)
+		if (worldObject != null)
 		{
 			Transform transform = worldObject.transform;
 			// Undoes the single 0.75 scale that LoadFX applies to the current model.
@@ -57,8 +55,7 @@ public class StatusEffect_Shrink : global::StatusEffect
 			GameObject original = (GameObject)Resources.Load("Cinematic/Prefabs/Voodoo_Bang");
 			UnityEngine.Object.Instantiate<GameObject>(original, worldObject.transform.position, original.transform.rotation);
 		}
-		bool flag2 = base.TargetCharacter == null;
-		if (!flag2)
+		if (base.TargetCharacter != null)
 		{
 			// Must add back exactly what Activate took away. Both use floor of Data.Potency, so
 			// Potency must not change while the effect is active.
@@ -85,13 +82,11 @@ public class StatusEffect_Shrink : global::StatusEffect
 	{
 		// Counts down on every round end. The effect is removed when Stacks reaches zero.
 		base.Stacks--;
-		bool flag = base.Stacks > 0;
-		if (flag)
+		if (base.Stacks > 0)
 		{
 			return;
 		}
-		bool flag2 = base.TargetCharacter == null;
-		if (!flag2)
+		if (base.TargetCharacter != null)
 		{
 			base.TargetCharacter.RemoveEffect(this);
 		}
@@ -99,11 +94,9 @@ public class StatusEffect_Shrink : global::StatusEffect
 
 	private void OnStatusEffectAdded(BattleStatusEffectModel model, ref bool cancelApplication)
 	{
-		bool flag = model.Type != this.Data.Type;
-		if (!flag)
+		if (model.Type == this.Data.Type)
 		{
-			bool flag2 = model.Target != this.Data.Target;
-			if (!flag2)
+			if (model.Target == this.Data.Target)
 			{
 				// Repeat applications extend the duration to the larger count. Power is not
 				// reduced a second time.
@@ -115,11 +108,9 @@ public class StatusEffect_Shrink : global::StatusEffect
 
 	private void OnCharacterDefeated(CharacterManager character, BattleAbilityEffect source)
 	{
-		bool flag = base.TargetCharacter == null;
-		if (!flag)
+		if (base.TargetCharacter != null)
 		{
-			bool flag2 = base.TargetCharacter != character;
-			if (!flag2)
+			if (base.TargetCharacter == character)
 			{
 				base.TargetCharacter.RemoveEffect(this);
 			}
@@ -128,11 +119,9 @@ public class StatusEffect_Shrink : global::StatusEffect
 
 	private void OnCharacterLoaded(CharacterManager character)
 	{
-		bool flag = base.TargetCharacter == null;
-		if (!flag)
+		if (base.TargetCharacter != null)
 		{
-			bool flag2 = base.TargetCharacter != character;
-			if (!flag2)
+			if (base.TargetCharacter == character)
 			{
 				this.LoadFX();
 			}
@@ -141,12 +130,10 @@ public class StatusEffect_Shrink : global::StatusEffect
 
 	private void LoadFX()
 	{
-		bool flag = base.TargetCharacter == null;
-		if (!flag)
+		if (base.TargetCharacter != null)
 		{
 			GameObject worldObject = base.TargetCharacter.GetWorldObject();
-			bool flag2 = worldObject == null;
-			if (!flag2)
+			if (worldObject != null)
 			{
 				Transform transform = worldObject.transform;
 				// Scales each model once; later calls on the same model leave its scale as it is.
