@@ -43,25 +43,25 @@ public class StatusEffect_RegrowHead : StatusEffect
 		{
 			return;
 		}
-		float num = 0f;
-		float num2 = 0f;
+		float livingCount = 0f;
+		float healthRatioSum = 0f;
 		foreach (BattleCharacterModel battleCharacterModel in base.TargetCharacter.CachedAccount.Team.Characters)
 		{
 			// Only active characters that are still alive count toward the average.
 			if (battleCharacterModel.IsActive && !battleCharacterModel.IsDead)
 			{
-				num += 1f;
-				num2 += battleCharacterModel.CurrentHealthRatio;
+				livingCount += 1f;
+				healthRatioSum += battleCharacterModel.CurrentHealthRatio;
 			}
 		}
 		// With no living active teammate, nothing is revived and the effect stays with Stacks at
 		// zero or below.
-		if (num > 0f)
+		if (livingCount > 0f)
 		{
 			// Average health ratio, e.g. 0.8 and 0.4 give 0.6, so a bearer with 1000 max health
 			// returns with 600.
-			float num3 = num2 / num;
-			if (base.TargetCharacter.ApplyRevive(null, (float)base.TargetCharacter.CachedCharacter.Health * num3, 1.33f, true))
+			float averageHealthRatio = healthRatioSum / livingCount;
+			if (base.TargetCharacter.ApplyRevive(null, (float)base.TargetCharacter.CachedCharacter.Health * averageHealthRatio, 1.33f, true))
 			{
 				BattleManager.LoadFX("RegrowHead", base.TargetCharacter.GetWorldObject(), "b_Origin", string.Empty);
 			}

@@ -49,9 +49,9 @@ public class StatusEffect_Shrink : global::StatusEffect
 		GameObject worldObject = (base.TargetCharacter != null) ? base.TargetCharacter.GetWorldObject() : null;
 		if (worldObject != null)
 		{
-			Transform transform = worldObject.transform;
+			Transform modelTransform = worldObject.transform;
 			// Undoes the single 0.75 scale that LoadFX applies to the current model.
-			transform.localScale /= 0.75f;
+			modelTransform.localScale /= 0.75f;
 			GameObject original = (GameObject)Resources.Load("Cinematic/Prefabs/Voodoo_Bang");
 			UnityEngine.Object.Instantiate<GameObject>(original, worldObject.transform.position, original.transform.rotation);
 		}
@@ -135,11 +135,11 @@ public class StatusEffect_Shrink : global::StatusEffect
 			GameObject worldObject = base.TargetCharacter.GetWorldObject();
 			if (worldObject != null)
 			{
-				Transform transform = worldObject.transform;
+				Transform modelTransform = worldObject.transform;
 				// Scales each model once; later calls on the same model leave its scale as it is.
 				if (this.shrunkObject != worldObject)
 				{
-					transform.localScale *= 0.75f;
+					modelTransform.localScale *= 0.75f;
 					this.shrunkObject = worldObject;
 				}
 				GameObject original = (GameObject)Resources.Load("Cinematic/Prefabs/Voodoo_Bang");

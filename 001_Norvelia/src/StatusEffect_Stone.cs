@@ -62,15 +62,15 @@ public class StatusEffect_Stone : StatusEffect
 			return;
 		}
 		// The exit effect spawns where the statue stood and destroys itself after 5 seconds.
-		UnityEngine.GameObject gameObject = (UnityEngine.GameObject)UnityEngine.Resources.Load("Cinematic/Prefabs/Statue_Exit");
-		UnityEngine.GameObject gameObject2 = UnityEngine.Object.Instantiate<UnityEngine.GameObject>(gameObject, worldObject.transform.position, gameObject.transform.rotation);
-		UnityEngine.Object.Destroy(gameObject2, 5f);
-		UnityEngine.Animator componentInChildren = worldObject.GetComponentInChildren<UnityEngine.Animator>();
-		if (componentInChildren != null)
+		UnityEngine.GameObject prefab = (UnityEngine.GameObject)UnityEngine.Resources.Load("Cinematic/Prefabs/Statue_Exit");
+		UnityEngine.GameObject exitFX = UnityEngine.Object.Instantiate<UnityEngine.GameObject>(prefab, worldObject.transform.position, prefab.transform.rotation);
+		UnityEngine.Object.Destroy(exitFX, 5f);
+		UnityEngine.Animator animator = worldObject.GetComponentInChildren<UnityEngine.Animator>();
+		if (animator != null)
 		{
 			// Restores the normal speed, undoing the near-zero speed that LoadFX sets, so the
 			// character animates again.
-			componentInChildren.speed = 1f;
+			animator.speed = 1f;
 		}
 	}
 
@@ -215,11 +215,11 @@ public class StatusEffect_Stone : StatusEffect
 			fx = UnityEngine.Object.Instantiate<UnityEngine.GameObject>(original, TargetCharacter.GetWorldObject().transform.position, original.transform.rotation);
 		}
 		fxLoaded = true;
-		UnityEngine.Animator componentInChildren = TargetCharacter.GetWorldObject().GetComponentInChildren<UnityEngine.Animator>();
-		if (componentInChildren != null)
+		UnityEngine.Animator animator = TargetCharacter.GetWorldObject().GetComponentInChildren<UnityEngine.Animator>();
+		if (animator != null)
 		{
 			// A tiny but nonzero speed holds the current pose. Remove sets the speed back to 1.
-			componentInChildren.speed = 1E-13f;
+			animator.speed = 1E-13f;
 		}
 	}
 }

@@ -93,9 +93,9 @@ public class StatusEffect_Thorns : StatusEffect
 			return;
 		}
 		// With 100 damage and Potency 0.3, the target keeps 70 and the attacker takes 30.
-		float num = value * Data.Potency;
-		value = value - num;
-		effect.SourceCharacter.ApplyDamage(null, num, QueuedTextTriggers.OnVisualImpact, true, "thorns");
+		float reflectedDamage = value * Data.Potency;
+		value = value - reflectedDamage;
+		effect.SourceCharacter.ApplyDamage(null, reflectedDamage, QueuedTextTriggers.OnVisualImpact, true, "thorns");
 	}
 
 	private void OnStatusEffectAdded(TorlaNex.MightAndMayhem.Client.Models.BattleSystem.BattleStatusEffectModel model, ref bool cancelApplication)

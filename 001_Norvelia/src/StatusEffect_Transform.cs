@@ -51,14 +51,14 @@ public class StatusEffect_Transform : StatusEffect
 		TorlaNex.MightAndMayhem.Client.Models.BattleSystem.BattleCharacterModel battleCharacterModel = TargetCharacter.CachedCharacter.Duplicate(false);
 		// Potency holds the character key, floored. For example, 12.7 selects 12.
 		TorlaNex.MightAndMayhem.Client.Data.Character character = GameMetadata.Characters[UnityEngine.Mathf.FloorToInt(Potency)];
-		int num = 1;
+		int evolution = 1;
 		// The original evolution is kept only if the new character has it. Otherwise it falls back
 		// to 1.
 		if (character.Evolutions.ContainsKey(TargetCharacter.CachedCharacter.Evolution))
 		{
-			num = TargetCharacter.CachedCharacter.Evolution;
+			evolution = TargetCharacter.CachedCharacter.Evolution;
 		}
-		SwapCharacterManager(character.BuildBattleCharacter(TargetCharacter.CachedCharacter.Level, num, 1, TargetCharacter.CachedCharacter.BaseStatMultiplier, null));
+		SwapCharacterManager(character.BuildBattleCharacter(TargetCharacter.CachedCharacter.Level, evolution, 1, TargetCharacter.CachedCharacter.BaseStatMultiplier, null));
 		// If a snapshot for this character already exists, for example when OnStatusEffectAdded
 		// reruns Activate, the first one is kept. Remove then restores the pre-transform form, not
 		// an intermediate one.
@@ -118,19 +118,19 @@ public class StatusEffect_Transform : StatusEffect
 		BattleManager.DelayProcessing(0.3f);
 		System.Guid battleCharacterGuid = battleCharacterModel.BattleCharacterGuid;
 		SwapCharacterManager(battleCharacterModel);
-		int num = -1;
+		int snapshotIndex = -1;
 		// Only one matching entry is removed, the last one found.
 		for (int i = 0; i < TargetCharacter.CachedAccount.Team.Transforms.Count; i++)
 		{
-			TorlaNex.MightAndMayhem.Client.Models.BattleSystem.BattleCharacterModel battleCharacterModel2 = TargetCharacter.CachedAccount.Team.Transforms[i];
-			if (battleCharacterModel2.BattleCharacterGuid == battleCharacterGuid)
+			TorlaNex.MightAndMayhem.Client.Models.BattleSystem.BattleCharacterModel entry = TargetCharacter.CachedAccount.Team.Transforms[i];
+			if (entry.BattleCharacterGuid == battleCharacterGuid)
 			{
-				num = i;
+				snapshotIndex = i;
 			}
 		}
-		if (num >= 0)
+		if (snapshotIndex >= 0)
 		{
-			TargetCharacter.CachedAccount.Team.Transforms.RemoveAt(num);
+			TargetCharacter.CachedAccount.Team.Transforms.RemoveAt(snapshotIndex);
 		}
 		LoadFX();
 	}
@@ -261,10 +261,10 @@ public class StatusEffect_Transform : StatusEffect
 		UnityEngine.GameObject worldObject = TargetCharacter.GetWorldObject();
 		if (worldObject != null)
 		{
-			UnityEngine.Animator component = worldObject.GetComponent<UnityEngine.Animator>();
-			if (component != null)
+			UnityEngine.Animator animator = worldObject.GetComponent<UnityEngine.Animator>();
+			if (animator != null)
 			{
-				component.Play("Idle");
+				animator.Play("Idle");
 			}
 		}
 	}
@@ -279,12 +279,12 @@ public class StatusEffect_Transform : StatusEffect
 		// An empty or null FXOverride falls back to the Transmogrify prefab. A missing prefab
 		// skips both the effect and the health refresh.
 		string path = string.Format("Cinematic/Prefabs/{0}", (Data.FXOverride != null && Data.FXOverride.Length > 0) ? Data.FXOverride : "Transmogrify");
-		UnityEngine.GameObject gameObject = (UnityEngine.GameObject)UnityEngine.Resources.Load(path);
-		if (gameObject == null)
+		UnityEngine.GameObject prefab = (UnityEngine.GameObject)UnityEngine.Resources.Load(path);
+		if (prefab == null)
 		{
 			return;
 		}
-		UnityEngine.Object.Instantiate<UnityEngine.GameObject>(gameObject, TargetCharacter.GetWorldObject().transform.position, gameObject.transform.rotation);
+		UnityEngine.Object.Instantiate<UnityEngine.GameObject>(prefab, TargetCharacter.GetWorldObject().transform.position, prefab.transform.rotation);
 		BattleEvents.VisualHealthModified(TargetCharacter);
 	}
 
@@ -304,9 +304,9 @@ public class StatusEffect_Transform : StatusEffect
 		TargetCharacter.CachedCharacter.Evolution = data.Evolution;
 		// The fraction of health lost carries over to the new maximum. At a 0.65 ratio and a new
 		// Health of 999, HealthMod is FloorToInt(-349.65), which gives -350.
-		float num = 1f - TargetCharacter.CachedCharacter.CurrentHealthRatio;
+		float lostHealthRatio = 1f - TargetCharacter.CachedCharacter.CurrentHealthRatio;
 		TargetCharacter.CachedCharacter.Health = data.Health;
-		TargetCharacter.CachedCharacter.HealthMod = UnityEngine.Mathf.FloorToInt((float)data.Health * -num);
+		TargetCharacter.CachedCharacter.HealthMod = UnityEngine.Mathf.FloorToInt((float)data.Health * -lostHealthRatio);
 		TargetCharacter.Init();
 		BattleEvents.CharacterHealthModified(TargetCharacter);
 	}
