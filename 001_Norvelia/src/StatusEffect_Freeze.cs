@@ -28,7 +28,7 @@ public class StatusEffect_Freeze : StatusEffect
         if (TargetCharacter == null) return;
         if (TargetCharacter.GetWorldObject() == null) return;
         GameObject fxPrefab = (GameObject)Resources.Load("Cinematic/Prefabs/" + "Freeze_Trail");
-        GameObject o = (GameObject)MonoBehaviour.Instantiate(fxPrefab, TargetCharacter.GetWorldObject().transform.position, fxPrefab.transform.rotation);
+        GameObject o = MonoBehaviour.Instantiate(fxPrefab, TargetCharacter.GetWorldObject().transform.position, fxPrefab.transform.rotation);
         o.transform.SetParent(TargetCharacter.GetWorldObject().transform);
     }
 
@@ -58,7 +58,7 @@ public class StatusEffect_Freeze : StatusEffect
 
         GameObject unfreezeFXPrefab = (GameObject)Resources.Load("Cinematic/Prefabs/" + "Freeze_Exit");
 
-        GameObject unfreezePOF = (GameObject)MonoBehaviour.Instantiate(unfreezeFXPrefab, charPrefabObj.transform.position, unfreezeFXPrefab.transform.rotation);
+        GameObject unfreezePOF = MonoBehaviour.Instantiate(unfreezeFXPrefab, charPrefabObj.transform.position, unfreezeFXPrefab.transform.rotation);
 
         // The exit burst cleans itself up after 5 seconds.
         UnityEngine.Object.Destroy(unfreezePOF, 5.0f);
@@ -134,7 +134,7 @@ public class StatusEffect_Freeze : StatusEffect
         if (TargetCharacter.GetWorldObject() == null) return;
 
         GameObject fxPrefab = (GameObject)Resources.Load("Cinematic/Prefabs/" + "Freeze_Bang");
-        GameObject o = (GameObject)MonoBehaviour.Instantiate(fxPrefab, TargetCharacter.GetWorldObject().transform.Find("b_Origin/b_Root").transform.position, fxPrefab.transform.rotation);
+        GameObject o = MonoBehaviour.Instantiate(fxPrefab, TargetCharacter.GetWorldObject().transform.Find("b_Origin/b_Root").transform.position, fxPrefab.transform.rotation);
 
         if (fx == null)
         {

@@ -42,16 +42,16 @@ public class StatusEffect_Hologram : StatusEffect
         BattleCharacterModel duplicate = TargetCharacter.CachedCharacter.Duplicate();
 
         // Potency carries the character id, floored to an int.
-        Character cachedCharacter = GameMetadata.Characters[(int)Mathf.FloorToInt(Potency)];
+        Character cachedCharacter = GameMetadata.Characters[Mathf.FloorToInt(Potency)];
         // Falls back to evolution 1 when the new character lacks the target's current evolution.
         int evolution = 1;
 
         if (cachedCharacter.Evolutions.ContainsKey(TargetCharacter.CachedCharacter.Evolution))
         {
-            evolution = (int)TargetCharacter.CachedCharacter.Evolution;
+            evolution = TargetCharacter.CachedCharacter.Evolution;
         }
 
-        SwapCharacterManager(cachedCharacter.BuildBattleCharacter((int)TargetCharacter.CachedCharacter.Level, evolution, (int)1, (int)TargetCharacter.CachedCharacter.BaseStatMultiplier, null) );
+        SwapCharacterManager(cachedCharacter.BuildBattleCharacter(TargetCharacter.CachedCharacter.Level, evolution, 1, (int)TargetCharacter.CachedCharacter.BaseStatMultiplier, null) );
 
         //CHECK IF THE ORIGINAL CHARACTER IS ALREADY STORED
         foreach (BattleCharacterModel b in TargetCharacter.CachedAccount.Team.Transforms)

@@ -56,7 +56,7 @@ public class StatusEffect_Rally : global::StatusEffect
 		}
 		// Reduction is value * Potency * Stacks, e.g. 100 damage, Potency 0.1, 2 stacks gives 80.
 		// Nothing caps the product, so Potency * Stacks above 1 turns damage negative.
-		value -= value * this.Potency * (float)this.Stacks;
+		value -= value * this.Potency * this.Stacks;
 	}
 
 	private void OnStatusEffectAdded(BattleStatusEffectModel model, ref bool cancelApplication)

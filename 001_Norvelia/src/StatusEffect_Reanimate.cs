@@ -49,7 +49,7 @@ public class StatusEffect_Reanimate : StatusEffect
 		}
 		// Revives with Potency as a fraction of max health, e.g. Health 1000 and Potency 0.5 give
 		// 500. The floating text and effects are shown only when the revive succeeds.
-		if (base.TargetCharacter.ApplyRevive(null, (float)base.TargetCharacter.CachedCharacter.Health * this.Potency, 1.33f, false))
+		if (base.TargetCharacter.ApplyRevive(null, base.TargetCharacter.CachedCharacter.Health * this.Potency, 1.33f, false))
 		{
 			BattleHUD.ShowFloatingText(base.TargetCharacter, Localization.GetString(4838, new object[0]), QueuedTextTriggers.Immediate);
 			base.StartCoroutine("spawnFX");

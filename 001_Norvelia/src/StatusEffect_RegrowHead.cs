@@ -61,7 +61,7 @@ public class StatusEffect_RegrowHead : StatusEffect
 			// Average health ratio, e.g. 0.8 and 0.4 give 0.6, so a bearer with 1000 max health
 			// returns with 600.
 			float averageHealthRatio = healthRatioSum / livingCount;
-			if (base.TargetCharacter.ApplyRevive(null, (float)base.TargetCharacter.CachedCharacter.Health * averageHealthRatio, 1.33f, true))
+			if (base.TargetCharacter.ApplyRevive(null, base.TargetCharacter.CachedCharacter.Health * averageHealthRatio, 1.33f, true))
 			{
 				BattleManager.LoadFX("RegrowHead", base.TargetCharacter.GetWorldObject(), "b_Origin", string.Empty);
 			}

@@ -56,7 +56,7 @@ public class StatusEffect_Reincarnate : global::StatusEffect
 				base.StartCoroutine(this.ShowFX());
 				// Revives at Health * Potency with a different final argument from Reanimate. The
 				// text appears only when the revive succeeds.
-				if (base.TargetCharacter.ApplyRevive(null, (float)base.TargetCharacter.CachedCharacter.Health * this.Potency, 1.8f, false))
+				if (base.TargetCharacter.ApplyRevive(null, base.TargetCharacter.CachedCharacter.Health * this.Potency, 1.8f, false))
 				{
 					BattleHUD.ShowFloatingText(base.TargetCharacter, Localization.GetString(4839, new object[0]), QueuedTextTriggers.Immediate);
 				}

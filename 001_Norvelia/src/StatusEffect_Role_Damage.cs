@@ -39,7 +39,7 @@ public class StatusEffect_Role_Damage : StatusEffect
 				if (base.TargetCharacter == effect.SourceCharacter)
 				{
 					// e.g. 100 damage, Potency 0.2, 1 stack gives 120.
-					damage += damage * this.Potency * (float)base.Stacks;
+					damage += damage * this.Potency * base.Stacks;
 				}
 			}
 		}

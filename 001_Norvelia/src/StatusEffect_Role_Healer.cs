@@ -64,7 +64,7 @@ public class StatusEffect_Role_Healer : StatusEffect
 				// of it, floored, e.g. a 75 heal gives 37.
 				if (Account.HasActiveAllianceBoost(2))
 				{
-					base.TargetCharacter.ApplyEffect(null, EffectTypes.ShieldHealth, 5150, (int)Mathf.FloorToInt(amount / 2f), 0f, false, true, true, "iS54", "AllyShield");
+					base.TargetCharacter.ApplyEffect(null, EffectTypes.ShieldHealth, 5150, Mathf.FloorToInt(amount / 2f), 0f, false, true, true, "iS54", "AllyShield");
 				}
 			}
 		}
@@ -79,7 +79,7 @@ public class StatusEffect_Role_Healer : StatusEffect
 			if (AccountRefID == base.TargetCharacter.TeamId)
 			{
 				// Heal is Health * Stacks * Potency, e.g. 1000 * 1 * 0.05 = 50.
-				base.TargetCharacter.ApplyHeal(null, (float)base.TargetCharacter.CachedCharacter.Health * (float)base.Stacks * this.Potency, QueuedTextTriggers.Immediate, false, "healer_role");
+				base.TargetCharacter.ApplyHeal(null, (float)base.TargetCharacter.CachedCharacter.Health * base.Stacks * this.Potency, QueuedTextTriggers.Immediate, false, "healer_role");
 			}
 		}
 	}

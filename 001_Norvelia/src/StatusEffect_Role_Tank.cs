@@ -38,7 +38,7 @@ public class StatusEffect_Role_Tank : StatusEffect
 				if (base.TargetCharacter == target)
 				{
 					// e.g. 100 damage, 2 stacks, Potency 0.1 gives 80.
-					damage -= damage * (float)base.Stacks * this.Potency;
+					damage -= damage * base.Stacks * this.Potency;
 				}
 			}
 		}

@@ -72,14 +72,14 @@ public class StatusEffect_Shield : global::StatusEffect
 				// Partial absorb floors the damage, e.g. 50 stacks against 12.7 damage leave 38
 				// and the hit is fully blocked. When damage is at least Stacks, the remainder
 				// passes through and Stacks becomes 0.
-				if ((float)base.Stacks > value)
+				if (base.Stacks > value)
 				{
 					base.Stacks -= Mathf.FloorToInt(value);
 					value = 0f;
 				}
 				else
 				{
-					value -= (float)base.Stacks;
+					value -= base.Stacks;
 					base.Stacks = 0;
 				}
 			}

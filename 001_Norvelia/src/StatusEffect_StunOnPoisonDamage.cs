@@ -48,7 +48,7 @@ public class StatusEffect_StunOnPoisonDamage : StatusEffect
 		{
 			return;
 		}
-		TargetCharacter.ApplyEffect((BattleAbilityEffect)null, TorlaNex.MightAndMayhem.Client.Models.EffectTypes.BattleBehaviorStun, 5095, 2, 0f, true, true, true, string.Empty, string.Empty);
+		TargetCharacter.ApplyEffect(null, TorlaNex.MightAndMayhem.Client.Models.EffectTypes.BattleBehaviorStun, 5095, 2, 0f, true, true, true, string.Empty, string.Empty);
 	}
 
 	private void OnStatusEffectAdded(TorlaNex.MightAndMayhem.Client.Models.BattleSystem.BattleStatusEffectModel model, ref bool cancelApplication)

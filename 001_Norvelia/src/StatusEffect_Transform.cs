@@ -306,7 +306,7 @@ public class StatusEffect_Transform : StatusEffect
 		// Health of 999, HealthMod is FloorToInt(-349.65), which gives -350.
 		float lostHealthRatio = 1f - TargetCharacter.CachedCharacter.CurrentHealthRatio;
 		TargetCharacter.CachedCharacter.Health = data.Health;
-		TargetCharacter.CachedCharacter.HealthMod = UnityEngine.Mathf.FloorToInt((float)data.Health * -lostHealthRatio);
+		TargetCharacter.CachedCharacter.HealthMod = UnityEngine.Mathf.FloorToInt(data.Health * -lostHealthRatio);
 		TargetCharacter.Init();
 		BattleEvents.CharacterHealthModified(TargetCharacter);
 	}
