@@ -593,11 +593,7 @@ public class AssetManager : MonoBehaviour
 
 				if (item.downloadOnly)
 				{
-					if (item.DownloadCompletionHandler != null)
-					{
-						item.DownloadCompletionHandler(new DownloadResults(item.Bundle, true));
-					}
-					bundlesLoaded.Add(new DownloadResults(item.Bundle, true));
+					ReportDownload(item, true);
 				}
 			}
 
@@ -626,15 +622,20 @@ public class AssetManager : MonoBehaviour
 		}
 	}
 
+	private void ReportDownload(LoadBundleQueueItem item, bool success)
+	{
+		if (item.DownloadCompletionHandler != null)
+		{
+			item.DownloadCompletionHandler(new DownloadResults(item.Bundle, success));
+		}
+		bundlesLoaded.Add(new DownloadResults(item.Bundle, success));
+	}
+
 	private void FailBundleItem(LoadBundleQueueItem item)
 	{
 		if (item.downloadOnly)
 		{
-			if (item.DownloadCompletionHandler != null)
-			{
-				item.DownloadCompletionHandler(new DownloadResults(item.Bundle, false));
-			}
-			bundlesLoaded.Add(new DownloadResults(item.Bundle, false));
+			ReportDownload(item, false);
 		}
 		else if (item.LoadCompletionHandler != null)
 		{

@@ -35,16 +35,9 @@ public class ModalCharacterDialogue : UI_Menu {
 		// When a dialogue is already open, it is closed and this call is replayed once
 		// ActiveInstance becomes null.
 		if(ActiveInstance != null) {
-			if(ActiveInstance.timeWasFrozen) {
-				ActiveInstance.timeWasFrozen = false;
-				TimeManager.MultiplyTimescale(10000000f, 0f);
-			}
-			Action previousHandler = OnCompletionHandler;
-			OnCompletionHandler = null;
+			ActiveInstance.UnfreezeTime();
 			Hide();
-			if(previousHandler != null) {
-				previousHandler();
-			}
+			RunCompletionHandler();
 			AlertManager.RegisterConditionalEvent(new AlertEventCondition(() => {
 				return ActiveInstance == null;
 			}), o => {
@@ -330,20 +323,29 @@ public class ModalCharacterDialogue : UI_Menu {
 		
 		// Each dialogue's instance freezes and restores time on its own, so time runs briefly
 		// between dialogues.
+		UnfreezeTime();
+		
+		if(currentDialogue >= CharacterDialogues.Length) {
+			RunCompletionHandler();
+			Hide();
+		} else {
+			Next();
+		}
+	}
+
+	private void UnfreezeTime() {
 		if(timeWasFrozen) {
 			timeWasFrozen = false;
 			TimeManager.MultiplyTimescale(10000000f, 0f);
 		}
-		
-		if(currentDialogue >= CharacterDialogues.Length) {
-			Action handler = OnCompletionHandler;
-			OnCompletionHandler = null;
-			if(handler != null) {
-				handler();
-			}
-			Hide();
-		} else {
-			Next();
+	}
+
+	// The handler is taken off before it runs, so a dialogue it opens cannot run it again.
+	private static void RunCompletionHandler() {
+		Action handler = OnCompletionHandler;
+		OnCompletionHandler = null;
+		if(handler != null) {
+			handler();
 		}
 	}
 
