@@ -236,8 +236,6 @@ public class BattleAbilityEffect : MonoBehaviour
                 case TargetingMethods.Ally_Position_Forward:
                 case TargetingMethods.Ally_Position_Backward:
                 case TargetingMethods.Ally_Position_Row:
-                // Enemy_Position_ClosestZ is counted as single-target here and also listed as
-                // ally-targeting in TargetsAllies.
                 case TargetingMethods.Enemy_Position_ClosestZ:
                     return true;
 
@@ -260,6 +258,7 @@ public class BattleAbilityEffect : MonoBehaviour
                 case TargetingMethods.Enemies:
                 case TargetingMethods.Enemies_AdjacentToAlly:
                 case TargetingMethods.Enemies_AdjacentToSelf:
+                case TargetingMethods.Enemy_Position_ClosestZ:
                     // Any targeting method not listed falls to the default and is treated as not
                     // targeting allies.
                     return false;
@@ -274,7 +273,6 @@ public class BattleAbilityEffect : MonoBehaviour
                 case TargetingMethods.Ally_Position_Forward:
                 case TargetingMethods.Ally_Position_Backward:
                 case TargetingMethods.Ally_Position_Row:
-                case TargetingMethods.Enemy_Position_ClosestZ:
                     return true;
 
                 default:
