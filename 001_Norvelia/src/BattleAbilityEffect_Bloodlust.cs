@@ -78,7 +78,13 @@ public class BattleAbilityEffect_Bloodlust : BattleAbilityEffect
 
 	private void OnVisualImpact(BattleAbility ability, CharacterManager target)
 	{
-		// Reacts to any ability's impact, not only SourceAbility, once a kill has been recorded.
+		// Reacts to the impact of any of the source character's abilities, not only SourceAbility,
+		// once a kill has been recorded.
+		if (ability.SourceCharacter != SourceCharacter)
+		{
+			return;
+		}
+
 		if (happened == false)
 		{
 			return;

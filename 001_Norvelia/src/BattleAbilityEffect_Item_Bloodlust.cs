@@ -50,6 +50,8 @@ public class BattleAbilityEffect_Item_Bloodlust : BattleAbilityEffect
 	
 	private void OnVisualImpact(BattleAbility ability, CharacterManager target)
 	{
+		// Only the wearer's own ability takes the recorded kill.
+		if (ability.SourceCharacter != SourceCharacter) return;
 		if (!happened) return;
 		
 		happened = false;
