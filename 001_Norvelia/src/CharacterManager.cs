@@ -527,13 +527,13 @@ public class CharacterManager : MonoBehaviour
             switch (source.TargetRestriction)
             {
                 case TargetingRestrictions.DeadOnly:
-                    if (CachedCharacter.IsDead)
+                    if (!CachedCharacter.IsDead)
                     {
                         return;
                     }
                     break;
                 case TargetingRestrictions.LivingOnly:
-                    if (!CachedCharacter.IsDead)
+                    if (CachedCharacter.IsDead)
                     {
                         return;
                     }
