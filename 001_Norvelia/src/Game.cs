@@ -387,7 +387,7 @@ public static class Game
         else
         {
             // A missing username falls back to "Player"; a missing email leaves it empty, so no
-            // attempt is made.
+            // attempt is made and the login screen follows all the same.
             username = "Player";
         }
         
@@ -409,8 +409,8 @@ public static class Game
                 email,
                 AccessToken.CurrentAccessToken.UserId
             }));
-            TransitionGameState(GameRunningState.LoginScreen);
         }
+        TransitionGameState(GameRunningState.LoginScreen);
     }
     
     public static IEnumerator FacebookFriendListUpdate()
