@@ -30,8 +30,7 @@ public class ModalBettingDialogue : UI_Menu
 
     bool isReady;
     /// <summary>
-    /// Close reason: 2 confirmed, 1 dismissed with close, 0 otherwise; the default 0 runs the
-    /// cancel callback.
+    /// Close reason: 2 confirmed, 1 failed, 0 dismissed with close; 0 runs the cancel callback.
     /// </summary>
     Int32 trigger;
     #endregion
@@ -149,7 +148,7 @@ public class ModalBettingDialogue : UI_Menu
         if (isReady == false) { return; }
         isReady = false;
         SoundManager.ExecuteSoundEvent("ModalMenuClick");
-        trigger = 1;
+        trigger = 0;
         StartCoroutine(CloseSequence());
     }
     #endregion
