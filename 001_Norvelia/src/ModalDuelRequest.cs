@@ -44,11 +44,12 @@ public class ModalDuelRequest : UI_Menu
         Display("ModalDuelRequest", guarded: false);
     }
     /// <summary>
-    /// Deferred entry point; only shows if request data is present.
+    /// Deferred entry point; only shows if request data is present and no request is open, so
+    /// several deferred shows open one modal.
     /// </summary>
     static public void ShowDelayed(object obj)
     {
-        if (duelData == null)
+        if (duelData == null || ActiveInstance != null)
             return;
 
         Display("ModalDuelRequest", guarded: false);
