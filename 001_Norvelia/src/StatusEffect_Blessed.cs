@@ -126,7 +126,8 @@ public class StatusEffect_Blessed : StatusEffect
 
     private void OnStatusEffectAdded(BattleStatusEffectModel model, ref bool cancelApplication)
     {
-        // Any new effect on this target is refused while this one is held, whatever its type.
+        // A second copy on this target is refused while this one is held.
+        if (model.Type != Data.Type) return;
         if (model.Target != Data.Target) return;
         // We should only be able to Have One Ghost Per Character
         cancelApplication = true;
