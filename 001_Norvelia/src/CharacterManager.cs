@@ -1997,14 +1997,15 @@ public class CharacterManager : MonoBehaviour
 
     public static CharacterManager ChargingCharacter;
     /// <summary>
-    /// This resets Charge and the shared ChargingCharacter and raises CharacterChargeModified even
-    /// when no charge was in progress, so it can be called freely on defeat and at round end.
+    /// This resets Charge and raises CharacterChargeModified even when no charge was in progress,
+    /// so it can be called freely on defeat and at round end; the shared ChargingCharacter is
+    /// cleared only when it is this character.
     /// </summary>
     public void EndCharging()
     {
         Charge = 0f;
         IsCharging = false;
-        ChargingCharacter = null;
+        if (ChargingCharacter == this) { ChargingCharacter = null; }
         BattleEvents.CharacterChargeModified(this);
         if (TeamId == Account.AccountID)
         {
