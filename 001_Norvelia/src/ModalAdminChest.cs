@@ -259,14 +259,14 @@ public class ModalAdminChest : UI_Menu {
 
 	/// <summary>
 	/// Nodes are built only on the first visit, while the template is the parent's only child;
-	/// later visits keep the nodes but clear the selection.
+	/// later visits keep the nodes and the selection, and mark it again.
 	/// </summary>
 	public void ShowBattleBoostSelector() {
 		Content.SetActive(false);
 		SelectBattleBoostPanel.SetActive(true);
 		SelectItemPanel.SetActive(false);
 
-		targetBoostNode = null;
+		SetButtonSelected(targetBoostNode, true);
 		if (BattleBoostTemplate.transform.parent.childCount <= 1) {
 			// Id 0 is added first as the "no boost" choice, matching the 0 sent when nothing is
 			// picked.
@@ -282,7 +282,7 @@ public class ModalAdminChest : UI_Menu {
 		SelectBattleBoostPanel.SetActive(false);
 		SelectItemPanel.SetActive(true);
 
-		targetItemNode = null;
+		SetButtonSelected(targetItemNode, true);
 		// Same first-visit rule as the boost list; node 0 stands for "no item".
 		if (ItemTemplate.transform.parent.childCount <= 1) {
 			CreateItemNode(0);
@@ -533,7 +533,7 @@ public class ModalAdminChest : UI_Menu {
 	}
 
 	/// <summary>
-	/// This reads targetBoostNode, which ShowBattleBoostSelector clears to null on each visit.
+	/// This reads targetBoostNode, which stays from the last visit until another node is tapped.
 	/// </summary>
 	public void OnConfirmBattleBoostTapped() {
 		SetButtonSelected(targetBoostNode, false);
