@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
+using System.Text.RegularExpressions;
 using System.Threading.Tasks;
 using GameServer;
 using TorlaNex.Social.Models;
@@ -94,6 +95,52 @@ namespace Norvelia.Tests
                 Assert.Contains("BattleResults_Duel/Main_Panel/TroopDetails  [Text] \"All of your troops survived.\"", asking[1]);
                 Assert.Contains("BattleResults_Duel/Main_Panel/WinnerName  [Text] \"Player1\"", asked[2]);
                 Assert.Contains("BattleResults_Duel/Main_Panel/TroopDetails  [Text] \"Some of your troops fell in battle.\"", asked[2]);
+            }
+        }
+
+        /// <summary>
+        /// Two friends ask B for a duel while B's remove-friend question is open; once B answers No,
+        /// one duel request opens, not one for each.
+        /// </summary>
+        [Fact]
+        public async Task DuelRequestsWhileAQuestionIsOpen_OpenOneRequest()
+        {
+            using (PlayerRun a = new PlayerRun())
+            using (PlayerRun b = new PlayerRun(a.Server))
+            using (PlayerRun c = new PlayerRun(a.Server))
+            {
+                foreach (PlayerRun run in new[] { a, b, c })
+                    run.Play("wait 1500 ModalEUToS/Content/AgreeButton");
+                AccountStore accounts = a.Server.Handlers.Accounts;
+                StandInAccount asked = accounts.ById(2);
+                foreach (StandInAccount asker in new[] { accounts.ById(1), accounts.ById(3) })
+                {
+                    asker.IsRegistered = asked.IsRegistered = true;
+                    asker.Friends[asked.AccountID] = FriendshipTypes.Friend;
+                    asked.Friends[asker.AccountID] = FriendshipTypes.Friend;
+                }
+
+                string[] toFriend =
+                {
+                    "click MenuBarTopMain/Container/Buttons/ChatButton",
+                    "wait 300 ChatMenu/Index/IndexGrid/FriendTemplate(Clone)",
+                    "click ChatMenu/Index/IndexGrid/FriendTemplate(Clone)",
+                    "wait 30",
+                };
+                Task[] askers = new[] { a, c }.Select(run => Task.Run(() => run.Play(PlayerRun.ToMainMenu
+                    .Concat(new[] { "wait 600" }).Concat(toFriend)
+                    .Concat(new[] { "click ModalContextMenu/Container/Top/ButtonTemplate(Clone)#3", "wait 3600" }).ToArray()))).ToArray();
+                List<string> screens = b.Play(PlayerRun.ToMainMenu.Concat(toFriend).Concat(new[]
+                {
+                    "click ModalContextMenu/Container/Top/ButtonTemplate(Clone)#4",
+                    "wait 2400",
+                    "click ModalAlert/Content/ButtonGrid/ButtonTemplate(Clone)#2",
+                    "wait 300",
+                    "screens",
+                }).ToArray());
+                await Task.WhenAll(askers);
+
+                Assert.Single(Regex.Matches(screens[0], "ModalDuelRequest[^ /]*/Content/Challenger "));
             }
         }
     }
